@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// One loading prompt row, carrying both literal Text and a TextId.
+/// </summary>
+[Serializable()]
+public class LoadPromptData {
+    public int Id;
+    public string Text;
+    public int TextId;
+}

@@ -1,0 +1,54 @@
+using PhysicsProject;
+using Script.Config;
+using Script.Manager.Game;
+using Script.Manager.GameAudio;
+using UnityEngine;
+
+/// <summary>
+/// Trigger zone that puts the player in humanoid form and plays the zone's enter sound.
+/// </summary>
+public class PhysicsItemHumanEntry : PhysicsItemBase
+{
+    public BoxCollider boxCollider;
+
+    void Awake()
+    {
+        // A test scene has no core object to call Init, so it calls Init itself with null.
+        if (IsTestScene)
+        {
+            Init(null);
+        }
+    }
+
+    public override void Init(UgcCore.ObjectCore.Logic.CoreObject coreObject)
+    {
+        base.Init(coreObject);
+        boxCollider = gameObject.AddComponent<BoxCollider>();
+        boxCollider.isTrigger = true;
+        // The sound is loaded here so that it is ready when the player first enters.
+        AudioManager.GetInstance().LoadBlockEffect(_coreObject.GetData().SrcId,
+            ConfigData.BlockAudioEvent.Enter);
+    }
+
+    void OnTriggerEnter(Collider other)
+    {
+        if (other.CompareTag("Player"))
+        {
+            AudioManager.GetInstance().PlayBlockEffect(_coreObject.GetData().SrcId,
+                ConfigData.BlockAudioEvent.Enter);
+            PlayerController.instance.SetAsHumanoidState();
+        }
+    }
+
+    private void OnEnable()
+    {
+        if (boxCollider != null)
+            boxCollider.enabled = true;
+    }
+
+    private void OnDisable()
+    {
+        if (boxCollider != null)
+            boxCollider.enabled = false;
+    }
+}

@@ -1,0 +1,20 @@
+using Script.UILogic.RemoteLevel;
+using UgcCore.EventCore;
+
+namespace Script.Events
+{
+    /// <summary>
+    /// One payload for both level and music downloads, told apart by name.
+    /// </summary>
+    public class DownLoadRemoteLevelEvent : CoreEvent
+    {
+        public        IRemoteLevelListItem RemoteLevelItem;
+
+        public static string DownloadRemoteLevel = "download_remote_level";
+        public static string DownloadRemoteMusic = "down_load_remote_music";
+        public DownLoadRemoteLevelEvent(string eventName, IRemoteLevelListItem remoteLevelInfo) : base(eventName)
+        {
+            RemoteLevelItem = remoteLevelInfo;
+        }
+    }
+}

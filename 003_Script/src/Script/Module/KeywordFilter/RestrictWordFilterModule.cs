@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using Script.Manager.Config;
+using Script.Manager.Config.ConfigData;
+using UnityEngine;
+
+namespace Script.Module.KeywordFilter
+{
+    public class RestrictWordFilterModule : GameModuleBase
+    {
+        static RestrictWordFilterData _keywordData;
+        protected override void OnInited()
+        {
+            base.OnInited();
+            _keywordData = GetManager<DataConfigManager>().GetConfigData<RestrictWordFilterData>("keyword_filter_data");
+        }
+
+        public static bool Validate(string word)
+        {
+            string subStr = "";
+            for (int i = 0; i < word.Length; i++)
+            {
+                subStr = word[i].ToString();
+                List<string> list = _keywordData.GetListByHead(subStr);
+                if (list == null)
+                {
+                    continue;
+                }
+
+                if (list.Count == 0)
+                {
+                    return true;
+                }
+
+                foreach (var s in list)
+                {
+                    if (s.Length > word.Length - i - 1)
+                    {
+                        continue;
+                    }
+                    if (word.Substring (i+1,s.Length).Equals(s))
+                    {
+                        return true;
+                    }
+                }
+            }
+
+            return false;
+        }
+
+        public static string Filter(string keyword, string replacer = "*")
+        {
+            return keyword;
+        }
+        
+        
+    }
+}

@@ -1,0 +1,13 @@
+using Script.Manager.Object.ObjectData;
+using UgcCore;
+
+
+namespace Script.Module.Object.ObjectData
+{
+    [System.Serializable]
+    public class BeatData : CollidableObjectData
+    {
+        public float offset;
+        public float offsetY;
+    }
+}

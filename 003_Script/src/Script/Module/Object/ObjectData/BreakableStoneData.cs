@@ -1,0 +1,11 @@
+using Script.Manager.Object.ObjectData;
+
+
+namespace Script.Module.Object.ObjectData
+{
+    [System.Serializable]
+    public class BreakableStoneData : CollidableObjectData
+    {
+
+    }
+}

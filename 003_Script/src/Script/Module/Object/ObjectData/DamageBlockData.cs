@@ -1,0 +1,10 @@
+using Script.Manager.Object.ObjectData;
+
+
+namespace Script.Module.Object.ObjectData
+{
+    [System.Serializable]
+    public class DamageBlockData : CollidableObjectData
+    {
+    }
+}

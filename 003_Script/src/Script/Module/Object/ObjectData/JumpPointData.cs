@@ -1,0 +1,11 @@
+using System;
+using Script.Manager.Object.ObjectData;
+
+
+namespace Script.Module.Object.ObjectData
+{
+    [System.Serializable]
+    public class JumpPointData : CollidableObjectData
+    {
+    }
+}

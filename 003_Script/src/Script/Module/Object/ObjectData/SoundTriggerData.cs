@@ -1,0 +1,12 @@
+using Script.Manager.Object.ObjectData;
+using UgcCore;
+
+
+namespace Script.Module.Object.ObjectData
+{
+    [System.Serializable]
+    public class SoundTriggerData : BeatData
+    {
+
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using Script.Manager.Object.ObjectData;
+using Script.Manager.Object.ObjectLogic;
+
+namespace Script.World.Controller.Boss.Trigger
+{
+    public abstract class BossTriggerCheckBase
+    {
+        protected BossBlockData _data;
+        protected BossBlock _boss;
+        
+        public event Action TriggerEvent;
+
+        protected BossTriggerCheckBase(BossBlock boss)
+        {
+            _boss = boss;
+            // The as cast leaves _data null when the boss data is not BossBlockData.
+            _data = boss.GetData() as BossBlockData;
+        }
+
+        /// <summary>
+        /// Handlers are dropped after one dispatch, so each subscription fires at most once.
+        /// </summary>
+        protected void DispatchTriggerEvent()
+        {
+            TriggerEvent?.Invoke();
+            TriggerEvent = null;
+        }
+
+        public abstract void Start();
+
+        public abstract void Stop();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Store
+{
+    /// <summary>
+    /// Declares no members; everything it has comes from Store.
+    /// </summary>
+    public class PlayerSelfStore : Store
+    {
+    }
+}

@@ -1,0 +1,128 @@
+/// <summary>
+/// UI资源定义
+/// </summary>
+public enum UISourceEnum
+{
+    /// <summary>
+    /// Ids start at 1, so an unset UISourceEnum (0) names no panel. Numbers are not contiguous: 3,
+    /// 29, 88 and 98 have no member. Never loop over the range or derive one id from another.
+    /// </summary>
+    Alert = 1,
+    SelectionFrame = 2,
+    /// <summary>
+    /// No member uses 3.
+    /// </summary>
+    ControlBtn = 4,
+    AttackModelPanel = 5,
+    HelpBtn = 6,
+    PropertyBtn = 7,
+    SelectBackgroundBtn = 8,
+    ScaleGrid = 9,
+    Save = 10,
+    Return = 11,
+    Play = 12,
+    Eraser = 13,
+    MoveStage = 14,
+    Music = 15,
+    Setting = 16,
+    StartPointToCenterBtn = 17,
+    ShowScaleInfo = 18,
+    MoveOperationBtn = 19,
+    Paste = 20,
+    MusicEditPanel = 21,
+    EditMusicBtn = 22,
+    PlayPauseBtn = 23,
+    RewardCount = 24,
+    ReadyUI = 25,
+    LevelFileList = 26,
+    SettingPanel = 27,
+    Prompt = 28,
+    /// <summary>
+    /// No member uses 29.
+    /// </summary>
+    CheckpointCompetePanel = 30,
+    PromptRotation = 31,
+    LoginPanel = 32,
+    StartGamePanel = 33,
+    UploadLevelPanel = 34,
+    RemoteLevelList = 35,
+    CreateLevelInfoPanel = 36,
+    MusicSelectPanel = 37,
+    AudioControllerPanel = 38,
+    PlayPauseOptionPanel = 39,
+    QuitEditPanel = 40,
+    DeleteRemoteLevelPanel = 41,
+    DownloadRemoteLevelPanel = 42,
+    TextBlockSettingPanel = 43,
+    PhotographPanel = 44,
+    BackgroundSettingPanel = 45,
+    AudioRecorderPanel = 46,
+    PromptText = 47,
+    RegisterPanel = 48,
+    AdventureLevelPanel = 49,
+    TouchEffect = 50,
+    MobileGameSettingPanel = 51,
+    PCSourceListPanel = 52,
+    AlbumPanel = 53,
+    PlayerShopPanel = 54,
+    AlertSetting = 55,
+    ShopPanel = 56,
+    AlertSave = 57,
+    KeySettingPanel = 58,
+    NewProcessPanel = 59,
+    CustomSymbolBlockPanel = 60,
+    CustomBlockPanel = 61,
+    Tips = 62,
+    RightClickSourceInfo = 63,
+    OptionPanel = 64,
+    PCAudioControllerPanel = 65,
+    BackgroundDiscolorationBlockPanel = 66,
+    MobileFeedbackPanel = 67,
+    SuperSpringPanel = 68,
+    PositionHandlePanel = 69,
+    SuperContinuousBlockPanel = 70,
+    UserAgreementPanel = 71,
+    TipsMusic = 72,
+    BossEditPanel = 73,
+    UgcBlockPanel = 74,
+    CustomModulePanel = 75,
+    AccountPanel = 76,
+    ModifyNamePanel = 77,
+    ModifySignPanel = 78,
+    OtherPlayerPanel = 79,
+    TipsInformation = 80,
+    DailyStagePanel = 81,
+    EditHelpPanel = 82,
+    LevelUpPanel = 83,
+    BuyStaminaPanel = 84,
+    RevivePanel = 85,
+    ProducerLevelPanel = 86,
+    LevelInfoPanel = 87,
+    /// <summary>
+    /// No member uses 88.
+    /// </summary>
+    ProducerLevelUpPanel = 89,
+    MailPanel = 90,
+    UploadLevelWaiting = 91,
+    AnnouncementPanel = 92,
+    RegisterPhonePanel = 93,
+    RegisterEmailPanel = 94,
+    SharePanel = 95,
+    ShareRewardPanel = 96,
+    ProducerExpUpPanel = 97,
+    /// <summary>
+    /// No member uses 98.
+    /// </summary>
+    ActivityRewardPanel = 99,
+    ActivationPanel = 100,
+    NickNamePanel = 101,
+    ServerNotice = 102,
+    Tutorial = 103,
+    PromptWaiting = 104,
+    BossPresetsPanel = 105,
+    ContactPanel = 106,
+    /// <summary>
+    /// Append new entries after 107 so that existing numbers keep their meaning.
+    /// </summary>
+    SelectLevelModePanel = 107,
+}
