@@ -1,5 +1,4 @@
 using Script.UILogic.Common;
-using Script.UILogic.Event;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using Script.Manager.Config;
 using Script.Manager.Config.ConfigData;
-using Script.Manager.Data;
 using Script.Manager.Game;
 using Script.Module.Account;
 using Script.Module.Currency;

@@ -16,6 +16,7 @@ using Script.WindowsInteractive;
 using System.IO;
 using System.Runtime.InteropServices;
 using Script.Module.Resource;
+using LevelLoader = Script.Manager.Level.LevelLoader;
 
 /// <summary>
 /// Panel that lets the player pick a picture from disk, pan and rotate it inside a fixed frame,

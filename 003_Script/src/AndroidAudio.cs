@@ -5,6 +5,7 @@ using Script.Manager.GameAudio;
 using UgcCore.AudioCore;
 using UgcCore.Interfaces;
 using UnityEngine;
+using Script.Mobile;
 
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using Script.Manager.Object.ObjectLogic;
 using Script.Module.Effects;
-using Script.Module.Music;
 using UgcCore.CameraCore;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using System;
-using Script.GameMaterial.Functions.Character;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using Script.GameMaterial.Functions.Character;
 using Script.Manager.Level;
 using UnityEngine;
 using UnityEngine.EventSystems;

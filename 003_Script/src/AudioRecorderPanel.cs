@@ -7,6 +7,7 @@ using Script.Manager.Level;
 using Script.UILogic.Common;
 using UnityEngine;
 using UnityEngine.UI;
+using LevelLoader = Script.Manager.Level.LevelLoader;
 
 /// <summary>
 /// Records a short voice clip through AudioProcessor and saves it into the first free voice block

@@ -4,6 +4,7 @@ using Script.Manager.Game;
 using Script.Manager.Object;
 using Script.Module.Stage.StageBackground;
 using UnityEngine;
+using ObjectLogic = Script.Manager.Object.ObjectLogic;
 
 /// <summary>
 /// Background layer that shifts with the camera moves reported by the parent BackgroundController.

@@ -1,5 +1,5 @@
 using System;
-using static Script.UILogic.BossBlockEdit.BossPropertyFieldsPanelImplements;
+using Script.UILogic.BossBlockEdit.BossPropertyFieldsPanelImplements;
 
 /// <summary>
 /// One keyframe for boss block editing: a Duration plus transform, action, track and speed-lock

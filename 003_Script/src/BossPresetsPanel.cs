@@ -4,7 +4,6 @@ using Script.Manager.Config.ConfigData;
 using Script.Manager.GameAudio;
 using Script.Manager.Object;
 using Script.Manager.Object.ObjectLogic;
-using Script.Manager.Object.TemplateLogic;
 using Script.UILogic;
 using UgcCore.ObjectCore.Logic;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using Script.Manager.Config;
-using Script.Manager.Data;
 using Script.Manager.Game;
 using Script.Module.Account;
 using Script.Module.Currency;

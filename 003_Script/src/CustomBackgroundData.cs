@@ -1,6 +1,6 @@
 using Script.Manager.Storage.UserStorage;
 using System.Collections.Generic;
-using static Script.Module.Stage.StageBackground;
+using Script.Module.Stage.StageBackground;
 
 public class CustomBackgroundData : UserStorageData
 {

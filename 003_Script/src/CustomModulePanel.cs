@@ -4,10 +4,8 @@ using Script.Manager.Config;
 using Script.Manager.Config.ConfigData;
 using Script.Manager.GameAudio;
 using Script.Manager.Storage;
-using Script.Manager.UI;
 using Script.Module.Account;
 using Script.UILogic.Common;
-using Script.UILogic.Panel.Common;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,7 +16,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Networking;
 using UnityEngine.UI;
-using static Script.Manager.Storage.UserStorage;
+using Script.Manager.Storage.UserStorage;
 
 public class CustomModulePanel : CommonPanel
 {

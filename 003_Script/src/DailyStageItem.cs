@@ -1,5 +1,4 @@
 using System;
-using Script.Common;
 using Script.Config.ConfigData;
 using Script.Manager.GameAudio;
 using Script.UILogic.Component;

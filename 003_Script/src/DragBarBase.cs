@@ -1,8 +1,6 @@
-using Community.UGCSDK.AppConst;
 using Script.Events;
 using Script.Manager.Game;
 using Script.UILogic.Common;
-using UgcCore.Module;
 using UgcCore.Utils;
 using UnityEngine;
 using UnityEngine.EventSystems;

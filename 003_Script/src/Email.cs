@@ -3,7 +3,6 @@ using System.Net;
 using System.Net.Mail;
 using System.Text;
 using System.Text.RegularExpressions;
-using AppInterfaceDefinition;
 using Script.Manager.Game;
 using Script.Module.Account;
 using Script.Version;

@@ -1,4 +1,3 @@
-using Script.Battle.LogicSystem.Physical.Collision;
 
 /// <summary>
 /// Callbacks an animation driver implements for each movement, attack, spring and state change it

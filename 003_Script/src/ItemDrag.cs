@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using Script.UILogic.TrackPanel;
-using Script.Module.Track;
 
 public class ItemDrag : MonoBehaviour, IDragHandler, IEndDragHandler, IBeginDragHandler
 {

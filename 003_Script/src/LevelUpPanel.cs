@@ -1,20 +1,14 @@
 using I2.Loc;
 using Script.Config.ConfigData;
 using Script.Events;
-using Script.Common.ScriptUtils;
 using Script.Manager.Config;
 using Script.Manager.Config.ConfigData;
-using Script.Module.MapModule;
-using Script.Module.UnContainer;
-using Script.Module.UnContainer.Attribute;
 using Script.Module.Resource;
 using Script.UILogic.Common;
-using Script.UILogic.Panel.Main;
-using UgcCore.Component.AssetLoad;
-using Script.ConfigData;
 using UnityEngine;
 using UnityEngine.UI;
 using UgcCore.Utils;
+using UgcCore.EventCore;
 
 /// <summary>
 /// Announces a level-up and the stamina cap it adds. It opens on the LevelUpEvent.Show event, not

@@ -1,6 +1,5 @@
 using Script.Manager.Game;
 using Script.Module.DrassingMirror;
-using UGUIDynamicScrollView.Enums;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -10,9 +10,9 @@ using Script.Manager.Level;
 using Script.UI.Photograph;
 using Script.UILogic.Common;
 using UgcCore.EventCore;
-using UgcCore.Log;
 using UnityEngine;
 using UnityEngine.UI;
+using LevelLoader = Script.Manager.Level.LevelLoader;
 
 /// <summary>
 /// Camera capture panel: a live camera view, then a crop and rotate step whose result is saved as a

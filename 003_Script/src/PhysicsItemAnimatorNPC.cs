@@ -2,12 +2,12 @@ using Script.Manager.Config;
 using Script.Manager.Config.ConfigData;
 using Script.Manager.GameAudio;
 using Script.Manager.Object.ObjectLogic;
-using Script.Utilities;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using Tmp;
 using UnityEngine;
+using BossBlockV2 = Script.Manager.Object.ObjectLogic.BossBlockV2;
 
 /// <summary>
 /// Boss character that tweens along keyframed path points, fires events at set times, shoots

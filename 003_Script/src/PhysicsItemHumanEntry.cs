@@ -3,6 +3,7 @@ using Script.Config;
 using Script.Manager.Game;
 using Script.Manager.GameAudio;
 using UnityEngine;
+using ConfigData = Script.Config.ConfigData;
 
 /// <summary>
 /// Trigger zone that puts the player in humanoid form and plays the zone's enter sound.

@@ -8,8 +8,6 @@ using UgcCore.TimerCore;
 using Script.Manager.Config.ConfigData;
 using Script.Config.ConfigData;
 using Script.Module.Effects;
-using Script.Module.Effects.Data;
-using Script.Manager.Audio;
 
 /// <summary>
 /// Plays animator states by priority. An action plays only when its priority is at least the

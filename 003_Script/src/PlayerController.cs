@@ -7,22 +7,16 @@ using DG.Tweening;
 using UnityEngine;
 using Script.Manager.Config; 
 using Script.Manager.Config.ConfigData;
-using Script.Manager.Data;
 using Script.Manager.Level;
-using Script.Manager.Audio;
-using Script.Manager.Audio.Data;
-using Script.Manager.Data.InfoData;
 using Script.Manager.Game;
 using Script.Manager.Object;
 using Script.Manager.Object.ObjectData;
 using Script.Manager.Object.ObjectLogic;
 using Script.Module.System;
-using PhysicsProject.AreaEffector;
 using PhysicsProject;
 using PhysicsProject.Scripts.Physics;
 using Script.Manager.Object.ObjectLogic.UgcBlock;
 using UgcCore.GameApplicationCore;
-using UgcCore.LevelCore;
 
 public class PlayerController : PhysicsItemBase
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using I2.Loc;
 using Newtonsoft.Json.Linq;
 using Script.Interfaces;
-using Script.Log;
 using Script.Manager.Game;
 using Script.Manager.Net;
 using UnityEngine;

@@ -6,7 +6,6 @@ using Script.Module.Account;
 using Script.Module.UI;
 using Script.Net;
 using Script.UILogic.Common;
-using Script.UILogic.Event;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.U2D;

@@ -9,7 +9,6 @@ using Script.Module.Resource;
 using Script.Net;
 using Script.UILogic.Common;
 using Script.UILogic.Component;
-using Script.UILogic.Play;
 using UgcCore.EventCore;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -10,7 +10,6 @@ using Script.Module;
 using Script.Module.Resource;
 using Script.Net;
 using Script.UILogic.Component;
-using UGUIDynamicScrollView;
 using UnityEngine;
 using UnityEngine.UI;
 using Alert = Script.UILogic.Component.Alert;

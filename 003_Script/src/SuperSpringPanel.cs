@@ -6,6 +6,7 @@ using UnityEngine.UI;
 using Script.UILogic;
 using Script.Config;
 using Script.Manager.GameAudio;
+using ConfigData = Script.Config.ConfigData;
 
 public class SuperSpringPanel : EditCommonPanel
 {

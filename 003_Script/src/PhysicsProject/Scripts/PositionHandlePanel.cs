@@ -2,7 +2,6 @@ using Script.Interfaces;
 using Script.Manager.Object;
 using Script.Module.Object.ObjectData;
 using Script.UILogic;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 

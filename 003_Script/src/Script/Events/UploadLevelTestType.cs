@@ -1,4 +1,3 @@
-using Script.GameEditor.Data;
 using Script.Manager.Level.LevelLoader;
 using Newtonsoft.Json.Linq;
 

@@ -1,5 +1,4 @@
 using Script.Module.Currency;
-using Script.Net.NetData;
 using Newtonsoft.Json.Linq;
 
 namespace Script.Interfaces

@@ -1,5 +1,4 @@
 using Script.Manager.Game.State;
-using Script.Net.NetData;
 
 namespace Script.Interfaces
 {

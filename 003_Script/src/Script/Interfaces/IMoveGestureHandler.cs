@@ -1,4 +1,3 @@
-using GoKit;
 using UgcCore.Define;
 using UnityEngine;
 

@@ -1,7 +1,4 @@
-using Script.Common;
 using Script.Events;
-using Script.LoginPlatform.Steam;
-using GoKit;
 using Newtonsoft.Json.Linq;
 
 namespace Script.LoginPlatform

@@ -1,4 +1,3 @@
-using Script.Manager.Addressables;
 using Script.Manager.Net;
 using Script.Net;
 using Script.UILogic.Common;

@@ -18,10 +18,10 @@ namespace Script.Module
 	/// </summary>
 	public class ShopModule : GameModuleBase
 	{
-		public event System.Action<ShopItemListCallbackMessage> OnBagListSuccess;
-		public event System.Action<int, string> OnBagListFail;
-		public event System.Action<ShopRoleBuyCallbackMessage> OnBuySuccess;
-		public event System.Action<int, string> OnBuyFail;
+		public event global::System.Action<ShopItemListCallbackMessage> OnBagListSuccess;
+		public event global::System.Action<int, string> OnBagListFail;
+		public event global::System.Action<ShopRoleBuyCallbackMessage> OnBuySuccess;
+		public event global::System.Action<int, string> OnBuyFail;
 
 		private NetResponseHandler<ShopItemListCallbackMessage> bagListHander = new NetResponseHandler<ShopItemListCallbackMessage>(CmdId.ShopItemList);
 		private NetResponseHandler<ShopRoleBuyCallbackMessage> buyHander = new NetResponseHandler<ShopRoleBuyCallbackMessage>(CmdId.ShopRoleBuy);

@@ -6,36 +6,20 @@ using Script.Config.ConfigData;
 using Script.Events;
 using Script.Manager.Game;
 using Script.Manager.GameAudio;
-using Script.Manager.GlobalSettings;
 using Script.Manager.Level;
 using Script.Manager.Net;
 using Script.Manager.Object;
 using Script.Module.Account;
 using Script.Module.DrassingMirror;
-using Script.Module.DressingRoom;
 using Script.Net;
-using Script.Table.config;
 using Script.UILogic;
 using Script.UILogic.Common;
 using Script.UILogic.Component;
-using Script.UILogic.DressUp;
-using Script.UILogic.DressUp.Panel;
-using Script.Core;
 using Script.UILogic.RemoteLevel;
-using Script.UILogic.Util;
-using Script.UILogic.View;
-using Script.UILogic.View.SignIn;
-using Script.UILogic.YKAchievement;
-using Script.UILogic.YKBackpack;
-using Script.UILogic.YKMall;
-using Script.UILogic.YKPropItem;
-using Script.UITools.SlidingTab;
-using Script.Util;
-using Script.Util.ExtendUtil;
-using Script.Util.YKPC;
 using UgcCore.EventCore;
 using UnityEngine;
 using UnityEngine.UI;
+using LevelLoader = Script.Manager.Level.LevelLoader;
 
 namespace Script.UI
 {

@@ -13,6 +13,7 @@ using UgcCore.EventCore;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using LevelLoader = Script.Manager.Level.LevelLoader;
 
 namespace Script.UI
 {

@@ -1,6 +1,5 @@
 using Script.Config;
 using Script.Manager.Level;
-using Script.Manager.Object.CollisionRule;
 using Script.Manager.Object.ObjectData;
 using Script.Module.GameReward;
 using Script.UILogic.MainUILogic;

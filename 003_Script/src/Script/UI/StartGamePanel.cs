@@ -1,14 +1,11 @@
 using DG.Tweening;
 using Newtonsoft.Json.Linq;
-using Script.Component;
 using Script.Config;
 using Script.Config.ConfigData;
 using Script.Events;
 using Script.Manager.Config;
 using Script.Manager.GameAudio;
-using Script.Manager.IAP;
 using Script.Manager.Level;
-using Script.Manager.Localize;
 using Script.Manager.Net;
 using Script.Module.Account;
 using Script.Module.KeywordFilter;
@@ -20,14 +17,12 @@ using Script.UILogic.AdventureLevel;
 using Script.UILogic.Account;
 using Script.UILogic.Common;
 using Script.UILogic.Component;
-using Script.UILogic.Extension;
 using Script.UILogic.PlayerShop;
 using Script.UILogic.Setting;
 using Script.UILogic.Shop;
 using UgcCore.EventCore;
 using UnityEngine;
 using UnityEngine.UI;
-using Script.Config.Sub;
 
 namespace Script.UI
 {

@@ -5,17 +5,15 @@ using Script.Module.KeywordFilter;
 using Script.UILogic;
 using Script.UILogic.Common;
 using Script.UILogic.Component;
-using Script.Component;
 using Script.Config.ConfigData;
 using Script.Interfaces;
-using Script.Manager.Localize;
 using Script.Manager.Object;
 using Script.Manager.Object.ObjectData;
-using Script.Util;
-using Script.Util.UI;
 using UgcCore.EventCore;
 using UnityEngine;
 using UnityEngine.UI;
+using Util.UI;
+using GameEditEvent = Script.Events.GameEditEvent;
 
 namespace Script.UI
 {

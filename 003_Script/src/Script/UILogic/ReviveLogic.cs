@@ -1,6 +1,5 @@
 using I2.Loc;
 using Script.Config.ConfigData;
-using Script.Logic;
 using Script.Manager.Level;
 using Script.Manager.Object;
 using Script.Module.Revive;

@@ -1,5 +1,4 @@
 using System;
-using GoKit;
 using Script.Manager.Net;
 using Script.UILogic.Common;
 using UgcCore.EventCore;

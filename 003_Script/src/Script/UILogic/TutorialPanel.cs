@@ -1,7 +1,5 @@
 using Script.Events;
 using Script.Interfaces;
-using Script.Manager.Level.SaveLoadTrick;
-using Script.Manager.Level.TriggerMoveTrick;
 using Script.Manager.Object;
 using Script.Module.Tutorial;
 using Script.UILogic.Common;

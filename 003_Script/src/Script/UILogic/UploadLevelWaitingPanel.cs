@@ -1,8 +1,6 @@
 using I2.Loc;
-using Level;
 using Script.Config.ConfigData;
 using Script.Events;
-using Script.Logic;
 using Script.Manager.Game;
 using Script.Manager.Level;
 using Script.Manager.Level.LevelPlayTrick;

@@ -1,6 +1,7 @@
 using System;
 using Newtonsoft.Json;
 using UnityEngine;
+using Script.Manager.GameAudio;
 
 namespace UgcCore.Enums
 {

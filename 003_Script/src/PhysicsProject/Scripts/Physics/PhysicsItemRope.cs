@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Script.Model;
 using UnityEngine;
 
 namespace PhysicsProject.Scripts.Physics

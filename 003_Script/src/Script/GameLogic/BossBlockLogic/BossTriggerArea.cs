@@ -2,6 +2,7 @@ using Script.Manager.Object;
 using Script.Manager.Object.ObjectLogic;
 using UgcCore.TimerCore;
 using UnityEngine;
+using Script.World.Controller.Boss.Trigger;
 
 namespace Script.GameLogic.BossBlockLogic
 {
@@ -23,7 +24,7 @@ namespace Script.GameLogic.BossBlockLogic
 
             Timer.AddFixedUpdateEvent(CheckArea);
 
-            Vector3 triggerPos = _boss.GetPosition() + _data.TriggerInfo.Position;
+            Vector3 triggerPos = _boss.GetPosition() + (Vector3)_data.TriggerInfo.Position;
             // Z is flattened on both the box and the player so only X and Y decide containment.
             triggerPos.z = 0;
             _triggerBounds = new Bounds(triggerPos, _data.TriggerInfo.Size);

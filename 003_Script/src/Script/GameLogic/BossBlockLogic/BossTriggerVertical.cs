@@ -2,6 +2,7 @@ using Script.Manager.Object;
 using Script.Manager.Object.ObjectLogic;
 using UgcCore.TimerCore;
 using UnityEngine;
+using Script.World.Controller.Boss.Trigger;
 
 namespace Script.GameLogic.BossBlockLogic
 {

@@ -7,7 +7,6 @@ using Script.Manager.Game.State;
 using Script.Manager.Level;
 using Script.Manager.Storage;
 using Script.Module.Resource;
-using UgcCore.AppCore;
 using UnityEngine;
 
 namespace Script.GameLogic.CustomSkin

@@ -13,7 +13,6 @@ using Script.Manager.Storage.UserStorage;
 using Script.Net;
 using Script.UILogic.Common;
 using Script.UILogic.Component;
-using UgcCore.UiCore;
 using UnityEngine.Networking;
 
 namespace Script.GameLogic.PlayerShop

@@ -2,7 +2,6 @@ using System.IO;
 using Script.Manager.Config.ConfigData;
 using Script.Manager.Level;
 using Script.Module.Resource;
-using UgcCore.ApplicationCore;
 using UgcCore.CameraCore;
 using UgcCore.Define;
 using UgcCore.GameApplicationCore;

@@ -23,7 +23,6 @@ using Script.Module.GameReward;
 using Script.Module.Item;
 using Script.Module.KeywordFilter;
 using Script.Module.Loading;
-using Script.Module.Mail;
 using Script.Module.Resource;
 using Script.Module.Revive;
 using Script.Module.Stage;
@@ -230,7 +229,7 @@ namespace Script.Manager.Game
         private void InitLoadingManager()
         {
             // Set before any zip is read so archive entry names use the code page chosen here.
-            ZipConstants.DefaultCodePage = 0;
+            ZipStrings.CodePage = 0;
 
             _loadingManager = new MobileResourceLoader();
             AnalysisCenter.SetLoader(_loadingManager);

@@ -1,4 +1,3 @@
-using Script.Define;
 
 namespace Script.Manager.Game
 {

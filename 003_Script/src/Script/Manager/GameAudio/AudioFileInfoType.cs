@@ -1,6 +1,5 @@
 using System;
 using Script.UILogic;
-using GoKit;
 
 namespace Script.Manager.GameAudio
 {

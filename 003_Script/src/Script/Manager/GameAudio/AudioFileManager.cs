@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
+using UgcCore.Enums;
 
 namespace Script.Manager.GameAudio
 {

@@ -1,4 +1,3 @@
-using GoKit;
 
 namespace Script.Manager.Level
 {

@@ -1,15 +1,13 @@
 using System;
 using Script.Module.GameReward;
-using Script.Module.Level;
-using Script.Module.Gesture.GestureArea;
 using Script.Module.Stage.StageBackground;
-using Script.Module.Stage.TimeReward;
 using UnityEngine;
 using Script.Interfaces;
 using Object = System.Object;
 using Script.Manager.GameAudio;
 using Script.Manager.Net;
 using static Script.Manager.Net.NetManager;
+using UgcCore.Enums;
 
 namespace Script.Manager.Level
 {

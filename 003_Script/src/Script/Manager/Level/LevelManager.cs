@@ -7,7 +7,6 @@ using System.Threading;
 using Newtonsoft.Json;
 using Script.GameEditor;
 using Script.GameEditor.EditorAction;
-using Script.GameLogic.Define;
 using Script.Interfaces;
 using Script.Manager.Config;
 using Script.Manager.Config.ConfigData;
@@ -34,6 +33,7 @@ using UgcCore.TimerCore;
 using UgcCore.Utils;
 using Script.Version;
 using UnityEngine;
+using UgcCore.Enums;
 
 #endregion
 

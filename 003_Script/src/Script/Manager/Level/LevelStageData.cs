@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Script.Module.GameReward;
-using Script.Module.Level;
-using Script.Module.Gesture.GestureArea;
 using Script.Module.Stage.StageBackground;
-using Script.Module.Stage.TimeReward;
 using UnityEngine;
 using Script.Interfaces;
 using Object = System.Object;

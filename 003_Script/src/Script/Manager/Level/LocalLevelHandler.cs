@@ -4,7 +4,6 @@ using System.IO;
 using ICSharpCode.SharpZipLib.Zip;
 using Newtonsoft.Json;
 using Script.Manager.Config;
-using Script.Manager.Level.FileModel;
 using Script.Manager.Level.LevelLoader;
 using Script.Module.Account;
 using UgcCore.Utils;

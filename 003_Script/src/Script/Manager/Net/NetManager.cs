@@ -8,10 +8,6 @@ using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
-using DataCore;
-using DataCore.MessageCore.Server;
-using GameToolKit;
-using GameToolKit.Log;
 using ICSharpCode.SharpZipLib.GZip;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -24,6 +20,7 @@ using UgcCore.Interfaces;
 using UnityEngine;
 using UnityEngine.Networking;
 using Application = UnityEngine.Application;
+using Timer = UgcCore.TimerCore.Timer;
 
 namespace Script.Manager.Net
 {

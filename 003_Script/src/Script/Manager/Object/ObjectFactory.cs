@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Module.GlobalData;
 using Script.Config.ConfigData;
 using Script.Manager.Config;
 using Script.Manager.Config.ConfigData;
@@ -69,7 +68,7 @@ namespace Script.Manager.Object
             // Only the first registration of a type counts, as AddObjectFactory skips existing
             // keys; re-adding a type here will not replace it.
             AddObjectFactory<GroupBlock, GroupBlockData>(ObjectType.GroupBlock);
-            AddObjectFactory<Block, BlockData>(ObjectType.Block);
+            AddObjectFactory<Block, Script.Module.Object.ObjectData.BlockData>(ObjectType.Block);
             AddObjectFactory<GiantBlock, GiantBlockData>(ObjectType.GiantBlock);
             AddObjectFactory<Enemy, EnemyData>(ObjectType.Enemy);
             AddObjectFactory<Platform, PlatformData>(ObjectType.Platform);

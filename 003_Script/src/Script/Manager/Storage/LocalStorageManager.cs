@@ -2,17 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
-using Policy;
 using Script.Manager.Config;
 using Script.Manager.Game;
-using Script.Manager.Game.State.GameState;
 using Script.Manager.Net;
 using Script.Manager.Storage.UserStorage;
 using Script.Module;
 using Script.Module.Account;
 using Script.Module.Stage;
 using Script.Module.Stage.StageBackground;
-using Script.UILogic.Component.MoreDialog.MoreMenu;
 using UgcCore.Utils;
 using UnityEngine;
 

@@ -12,7 +12,6 @@ using UgcCore.EventCore;
 using UnityEngine;
 using UnityEngine.Assertions;
 using Script.Module.Resource;
-using Script.UILogic.Common.Download;
 
 namespace Script.Module.Account
 {

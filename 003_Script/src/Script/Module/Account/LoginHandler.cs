@@ -1,17 +1,11 @@
-using ZALVEVEX.AppSDK;
-using GameCore.ObjectPool;
-using Policy;
 using Script.Manager;
 using Script.Manager.Config;
 using Script.Manager.Game;
 using Script.Manager.Net;
-using Script.Manager.Resource;
-using Script.Manager.Resource.Loader;
 using Script.Manager.Storage;
 using Script.UILogic.Component;
 using UgcCore;
 using UnityEngine;
-using GlobalEvent = Script.Manager.Game.GlobalEvent;
 using LocalStorageManager = Script.Manager.Storage.LocalStorageManager;
 
 namespace Script.Module.Account
@@ -53,8 +47,8 @@ namespace Script.Module.Account
             }
         }
 
-        public System.Action onSuccess;
-        public System.Action<int> onFail;
+        public global::System.Action onSuccess;
+        public global::System.Action<int> onFail;
 
         /// <summary>
         /// 登录

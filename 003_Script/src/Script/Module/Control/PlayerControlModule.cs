@@ -4,7 +4,6 @@ using Script.Manager.Level;
 using Script.Manager.Object.ObjectLogic;
 using Script.Manager.Storage;
 using Script.Manager.Storage.UserStorage;
-using Script.UILogic.Report;
 using System;
 using System.Collections.Generic;
 using UgcCore.EventCore;

@@ -2,7 +2,6 @@ using System;
 using Newtonsoft.Json.Linq;
 using Script.Interfaces;
 using Script.Manager.Net;
-using Script.Manager.UI;
 using Script.Net;
 using Script.UILogic.Common;
 using Script.UILogic.Component;

@@ -19,7 +19,7 @@ namespace Script.Module.Loading
             // "Canvas", keeping its local layout.
             if (!_panel)
             {
-                var go = Object.Instantiate(Resources.Load("UIResource/Loading/EditLoadingPanel")) as GameObject;
+                var go = UnityEngine.Object.Instantiate(Resources.Load("UIResource/Loading/EditLoadingPanel")) as GameObject;
                 _panel = go.GetComponent<EditLoadingPanel>();
                 _panel.transform.SetParent(GameObject.Find("Canvas").transform, false);
                 _panel.SetManager(this);

@@ -18,6 +18,7 @@ using Timer = UgcCore.TimerCore.Timer;
 
 namespace Script.Module.Loading
 {
+    using Debug = UnityEngine.Debug;
     public class MobileResourceLoader:LoadingManagerBase
     {
         private string _versionUrl;
@@ -79,7 +80,7 @@ namespace Script.Module.Loading
 
         private void InitPanel()
         {
-            MobileLoadingPanel panel = (Object.Instantiate(Resources.Load("UIResource/Loading/MobileLoadingPanel")) as GameObject)
+            MobileLoadingPanel panel = (UnityEngine.Object.Instantiate(Resources.Load("UIResource/Loading/MobileLoadingPanel")) as GameObject)
             .GetComponent<MobileLoadingPanel>();
             panel.transform.SetParent(GameObject.Find("Canvas").transform, false);
             panel.SetManager(this);

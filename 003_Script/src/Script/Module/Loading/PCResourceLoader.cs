@@ -18,6 +18,7 @@ using Timer = UgcCore.TimerCore.Timer;
 
 namespace Script.Module.Loading
 {
+    using Debug = UnityEngine.Debug;
     public class PCResourceLoader:LoadingManagerBase
     {
         public event Action RequestRemoteVersionEvent;
@@ -39,7 +40,7 @@ namespace Script.Module.Loading
             if (!_panel)
             {
                 GameObject panelObj =
-                    Object.Instantiate(Resources.Load("UIResource/Loading/PCLoadingPanel")) as GameObject;
+                    UnityEngine.Object.Instantiate(Resources.Load("UIResource/Loading/PCLoadingPanel")) as GameObject;
                 _panel = panelObj.GetComponent<LoadingPanel>();
                 _panel.transform.SetParent(GameObject.Find("Canvas").transform, false);
                 _panel.SetManager(this);

@@ -9,6 +9,7 @@ using UnityEngine.Networking;
 
 namespace Script.Module.Loading
 {
+    using Debug = UnityEngine.Debug;
     public class RemoteSourceLoader
     {
         public event Action<string,float> LoadProgressEvent;

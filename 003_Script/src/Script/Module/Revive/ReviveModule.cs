@@ -5,7 +5,6 @@ using Script.Manager.Object;
 using Script.Manager.Object.ObjectData;
 using Script.Manager.Object.ObjectLogic;
 using Script.Module.Account;
-using Script.Module.Player;
 
 
 namespace Script.Module.Revive

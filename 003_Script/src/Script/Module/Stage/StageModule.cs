@@ -5,15 +5,11 @@ using Script.Manager.Config.ConfigData;
 using Script.Manager.Game;
 using Script.Manager.Level;
 using Script.Manager.Level.LevelLoader;
-using Script.Manager.Network;
 using Script.Module.Account;
 using Script.Module.Effects;
 using Script.Module.Revive;
 using Script.Module.Stage.Gizmos;
 using Script.Module.Stage.StageBackground;
-using Script.Module.Stage.StageBackground.Controller;
-using Script.Module.Stage.StageBackground.IdData;
-using Script.Module.Stage.StageBackground.IdState.StateBase;
 using Script.Module.Storage.UserStorage;
 using Script.Module.System;
 using UgcCore.ResourcesCore;
@@ -22,6 +18,7 @@ using UgcCore.StageCore.Container;
 using UgcCore.StageCore.Gizmos;
 using UgcCore.StageCore.StageGizmos;
 using UnityEngine;
+using Script.Manager.Storage;
 
 namespace Script.Module.Stage
 {

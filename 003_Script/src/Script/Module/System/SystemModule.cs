@@ -1,12 +1,9 @@
-using Script.Manager.JPush;
 using Script.Manager.Net;
 using Script.Module.Account;
 using System.Diagnostics;
 using DG.Tweening;
 using Script.Interfaces;
-using Script.Module.Ad;
 using UgcCore.TimerCore;
-using UgcEditor;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 

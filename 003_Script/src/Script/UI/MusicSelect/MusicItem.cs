@@ -3,6 +3,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Util;
+using UgcCore.Enums;
 
 namespace Script.UI.MusicSelect
 {

@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Script.UI.RemoteLevelList;
 using Script.Manager.Game;
-using Script.UILogic.GameLoading;
-using Script.Manager.UI;
 using Script.UILogic.RemoteLevel;
 using Script.Module;
 using Script.Manager.GameAudio;

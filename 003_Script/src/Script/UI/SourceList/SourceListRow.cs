@@ -1,4 +1,3 @@
-using Script.UILogic.Level;
 using UgcCore.EventCore;
 using UnityEngine;
 

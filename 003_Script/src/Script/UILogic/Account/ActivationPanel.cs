@@ -8,20 +8,9 @@ using UgcCore.EventCore;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using Script.Manager.Net.HttpMessage;
-using Script.Module.LevelData;
-using Script.Net.GameConfig;
-using Script.UILogic.FruitCollect;
-using Script.UILogic.ShopWindow;
-using Script.Net.HttpEvent;
-using Script.Serializer;
-using Script.Serializer.Decode;
-using Script.Serializer.Encode;
 using Script.Config.ConfigData;
-using Script.Manager.AdClick;
 using Script.Manager.GameAudio;
 using Script.Manager.Config;
-using GoKit;
 using Script.Module.Resource;
 
 namespace Script.UILogic.Account{

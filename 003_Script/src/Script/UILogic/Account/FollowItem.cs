@@ -6,7 +6,6 @@ using Script.Manager.Game;
 using Script.Module.Account;
 using Script.Net;
 using I2.Loc;
-using GoKit;
 using Script.Manager.GameAudio;
 using Script.Config.ConfigData;
 using Script.Module.Friend;

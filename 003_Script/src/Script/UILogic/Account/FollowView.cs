@@ -3,8 +3,6 @@ using Script.Config.ConfigData;
 using UnityEngine;
 using UnityEngine.UI;
 using UgcCore;
-using GoKit;
-using Script.Config.GameEventModules;
 using Script.Manager.Game;
 using Script.Manager.GameAudio;
 using Script.Module.Account;

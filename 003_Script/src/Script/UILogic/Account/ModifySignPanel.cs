@@ -1,14 +1,9 @@
 using I2.Loc;
 using Script.Config.ConfigData;
-using Script.Config.Game;
 using Script.Manager.Game;
 using Script.Manager.GameAudio;
-using Script.Manager.Util;
 using Script.Module.Account;
 using Script.Module.KeywordFilter;
-using Script.UILogic.NewbieGuide;
-using Script.UILogic.PortraitWindow;
-using Script.UILogic.ShareData;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using Script.Manager.Game;
 using Script.Manager.Net;
-using Script.Manager.Net.HttpMessage;
 using Script.Module.Account;
 using Script.Net;
 using Script.UILogic.Component;
@@ -9,7 +8,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Script.Manager.Config;
-using Script.Net.GameConfig;
 using Script.Config.ConfigData;
 using Util.UI;
 

@@ -4,13 +4,9 @@ using Script.Net;
 using UnityEngine;
 using UnityEngine.UI;
 using UgcCore;
-using GoKit;
 using Script.Manager.Config;
 using Script.Manager.GameAudio;
-using Script.Module.LevelData;
 using I2.Loc;
-using Script.UILogic.FruitCollect;
-using Script.UILogic.Level;
 
 namespace Script.UILogic.Account
 {

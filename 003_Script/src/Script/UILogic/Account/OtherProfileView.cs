@@ -1,14 +1,11 @@
 using Script.Manager.Config;
 using Script.Manager;
-using Script.Manager.Audio;
 using Script.Manager.Game;
 using Script.Manager.GameAudio;
 using Script.Module.Account;
-using Script.Module.Chat;
 using Script.Module.Friend;
 using Script.Module.Resource;
 using Script.Net;
-using Script.Tool;
 using Script.UILogic.Common;
 using Script.Manager.Net;
 using Script.UILogic.RemoteLevel;
@@ -16,10 +13,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Script.Config.ConfigData;
 using I2.Loc;
-using Script.Module.RemoteLevelCore.Model;
 using Script.UILogic.Component;
 using UgcCore.EventCore;
-using Application = Script.Module.Application;
 using ConfigData = Script.Config.ConfigData;
 
 namespace Script.UILogic.Account

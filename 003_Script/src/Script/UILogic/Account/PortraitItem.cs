@@ -2,19 +2,12 @@ using Script.Config.ConfigData;
 using Script.Module.Resource;
 using UnityEngine;
 using UnityEngine.UI;
-using Application = Script.Module.Application;
 using Script.Manager;
 using Script.Manager.Game;
-using Script.Manager.Resource;
 using Script.Module.Account;
-using Script.Module.DataAccessLayer.Constant;
-using Script.Module.DataAccessLayer.Data;
-using Script.Module.Decorate;
 using Script.Module.Friend;
-using Script.Module.Share;
 using Script.Net;
 using Script.Module.Scene;
-using Script.Tool;
 using UgcCore.EventCore;
 
 namespace Script.UILogic.Account

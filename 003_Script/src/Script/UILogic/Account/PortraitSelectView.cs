@@ -3,20 +3,12 @@ using System.Collections.Generic;
 using Script.Config.ConfigData;
 using UnityEngine;
 using UnityEngine.UI;
-using Script.Manager.Audio;
 using Script.Manager.Config;
 using Script.Manager.Game;
 using Script.Manager.GameAudio;
-using Script.Manager.Resource;
-using Script.Module.DataAccessLayer.Constant;
-using Script.Module.DataAccessLayer.Data;
-using Script.Module.Decorate;
 using Script.Module.Resource;
-using Script.UILogic.Bag;
-using Application = Script.Module.Application;
 using Script.Manager;
 using Script.Module.Account;
-using Script.Tool;
 using ConfigData = Script.Config.ConfigData;
 
 namespace Script.UILogic.Account

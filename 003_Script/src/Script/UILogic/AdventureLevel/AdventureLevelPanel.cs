@@ -7,7 +7,6 @@ using Script.Manager.Config.ConfigData;
 using Script.Manager.GameAudio;
 using Script.Manager.Level;
 using Script.Manager.Net;
-using Script.Manager.Option;
 using Script.Module.Resource;
 using Script.Net;
 using Script.UI;
@@ -19,6 +18,8 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using LevelLoader = Script.Manager.Level.LevelLoader;
+using LevelPlayTrick = Script.Manager.Level.LevelPlayTrick;
 
 namespace Script.UILogic.AdventureLevel
 {

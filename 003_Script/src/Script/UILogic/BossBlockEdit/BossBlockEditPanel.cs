@@ -1,10 +1,7 @@
 using DG.Tweening;
 using Script.Events;
 using Script.Interfaces;
-using Script.Manager.Messaging;
 using Script.Manager.Object.ObjectData;
-using Script.UILogic.BlockEdit;
-using Script.UILogic.RightPanel;
 using UgcCore.EventCore;
 using UgcCore.ObjectCore;
 using UgcCore.ObjectCore.Logic;

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Script.Interfaces;
-using Script.Manager.Math;
-using Script.Manager.Tools;
 using Script.UILogic.BossBlockEdit.BossPropertyFieldsPanelImplements;
 using UnityEngine;
 using UnityEngine.UI;

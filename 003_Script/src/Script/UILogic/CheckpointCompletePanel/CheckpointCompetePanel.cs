@@ -1,10 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ChineseConverter;
 using Script.Config;
 using Script.Events;
-using Script.Manager.Common;
 using Script.Manager.Config;
 using Script.Manager.Game;
 using Script.Manager.GameAudio;
@@ -15,6 +13,7 @@ using Script.UILogic.RemoteLevel;
 using UgcCore.EventCore;
 using UnityEngine;
 using UnityEngine.UI;
+using LevelLoader = Script.Manager.Level.LevelLoader;
 
 namespace Script.UILogic.CheckpointCompletePanel
 {

@@ -1,5 +1,4 @@
 using Script.Events;
-using Script.Manager.Common;
 using Script.Manager.Game;
 using Script.Manager.GameAudio;
 using Script.Manager.Level;

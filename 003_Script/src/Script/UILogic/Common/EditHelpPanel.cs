@@ -1,5 +1,4 @@
 using I2.Loc;
-using Script.UILogic.PCEditPanel;
 using Script.UILogic.SourceList.PC;
 using UgcCore.EventCore;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using DG.Tweening;
-using JetBrains.Annotations;
 using Script.Events;
 using Script.Module.UI;
 using UnityEngine;

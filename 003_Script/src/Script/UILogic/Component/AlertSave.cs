@@ -1,7 +1,6 @@
 using System;
 using I2.Loc;
 using Script.Manager.GameAudio;
-using UgcCore.Tech.Components;
 using UgcCore.UICore;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using System;
 using I2.Loc;
 using Script.Manager.GameAudio;
 using Script.UILogic.Common;
-using UgcCore.Tech.Components;
 using UgcCore.UICore;
 using UnityEngine;
 using UnityEngine.UI;

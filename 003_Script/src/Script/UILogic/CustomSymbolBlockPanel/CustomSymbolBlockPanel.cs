@@ -1,14 +1,11 @@
 using PhysicsProject;
 using Script.GameLogic;
 using Script.Interfaces;
-using Script.Kits.ColorSystem;
 using Script.Manager;
 using Script.Manager.GameAudio;
 using Script.Manager.Object;
 using Script.Manager.Object.ObjectData;
 using Script.UILogic.Common;
-using Script.UILogic.Common.DragDecimalInput;
-using Script.UILogic.PCEditPanel;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Linq;
@@ -236,7 +233,7 @@ namespace Script.UILogic.CustomSymbolBlockPanel
 
             // Only Transform, Camera and Bloom stay on the copy, so scripts copied from the main
             // camera do not run twice.
-            var components = objPreviewCamera.GetComponents<Component>();
+            var components = objPreviewCamera.GetComponents<UnityEngine.Component>();
             foreach (var component in components)
                 if (component.GetType() != typeof(Transform)
                     && component.GetType() != typeof(Camera)

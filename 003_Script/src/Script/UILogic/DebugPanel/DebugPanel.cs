@@ -8,9 +8,7 @@ using Script.Manager.GameAudio;
 using Script.Manager.Level;
 using Script.Manager.Object;
 using Script.Manager.Object.ObjectLogic;
-using Script.Manager.Object.ObjectLogic.Block;
 using Script.Manager.Object.ObjectLogic.UgcBlock;
-using Script.Manager.UgcNet.Api;
 using Script.Mobile;
 using Script.UILogic.Common;
 using UnityEngine;
@@ -19,9 +17,7 @@ using UnityEngine.UI;
 using UgcCore.EventCore;
 using UgcCore.StageCore.Gizmos;
 using UgcCore.TimerCore;
-using SimpleJSON;
 using CodeStage.AdvancedFPSCounter;
-using Script.Manager.ObjectLayer;
 using Script.UILogic.Account;
 
 namespace Script.UILogic.DebugPanel

@@ -8,6 +8,7 @@ using UgcCore.EventCore;
 using UnityEngine;
 using UnityEngine.UI;
 using Util.UI;
+using LevelLoader = Script.Manager.Level.LevelLoader;
 
 namespace Script.UILogic.LevelFileListPanel {
     /// <summary>

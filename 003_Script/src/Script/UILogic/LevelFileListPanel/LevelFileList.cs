@@ -20,6 +20,7 @@ using UgcCore.EventCore;
 using UnityEngine;
 using UnityEngine.UI;
 using I2.Loc;
+using LevelLoader = Script.Manager.Level.LevelLoader;
 
 
 namespace Script.UILogic.LevelFileListPanel

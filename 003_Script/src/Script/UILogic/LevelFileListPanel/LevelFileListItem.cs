@@ -9,6 +9,8 @@ using Script.UILogic.Component;
 using UnityEngine;
 using UnityEngine.UI;
 using UgcCore.EventCore;
+using LevelLoader = Script.Manager.Level.LevelLoader;
+using LevelPlayTrick = Script.Manager.Level.LevelPlayTrick;
 namespace Script.UILogic.LevelFileListPanel
 {
     /// <summary>

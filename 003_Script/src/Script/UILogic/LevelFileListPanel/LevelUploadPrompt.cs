@@ -6,13 +6,12 @@ using Script.Manager.Level;
 using Script.Manager.Level.LevelPlayTrick;
 using Script.Manager.Object;
 using Script.Manager.Object.ObjectData;
-using Script.Manager.Object.ObjectLogic.Star;
 using Script.Module.GameReward;
-using Script.Module.Ugc;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UgcCore.EventCore;
+using LevelLoader = Script.Manager.Level.LevelLoader;
 
 namespace Script.UILogic.LevelFileListPanel
 {

@@ -17,6 +17,7 @@ using Script.UILogic.Common;
 using Script.UILogic.Component;
 using Script.Events;
 using UgcCore.Utils;
+using ConfigData = Script.Config.ConfigData;
 
 namespace Script.UILogic.Login
 {

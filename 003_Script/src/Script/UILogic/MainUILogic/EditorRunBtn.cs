@@ -1,6 +1,5 @@
 using System.Collections;
 using Script.Events;
-using Script.Manager.Coroutine;
 using Script.Manager.Game;
 using Script.Manager.GameAudio;
 using Script.Manager.Game.State;

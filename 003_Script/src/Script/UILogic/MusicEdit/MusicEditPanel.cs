@@ -1,21 +1,18 @@
 using PhysicsProject.Scripts;
 using Script.Config;
 using Script.Events;
-using Script.Manager.Account;
 using Script.Manager.GameAudio;
 using Script.Manager.Level;
 using Script.UILogic.Common;
-using Script.UILogic.CopyLevel;
 using Script.UILogic.MainUILogic;
 using Script.UILogic.MusicEdit;
 using Script.UILogic.MusicSelect;
 using Script.UILogic.SourceList.PC;
-using Script.UILogic.UIStateLogic;
-using UgcCore.Common;
 using UgcCore.EventCore;
-using UgcSDK.Patch;
 using UnityEngine;
 using UnityEngine.UI;
+using UgcCore.Enums;
+using ConfigData = Script.Config.ConfigData;
 
 namespace Script.UILogic.MusicEdit
 {

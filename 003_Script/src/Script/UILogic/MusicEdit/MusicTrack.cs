@@ -7,6 +7,7 @@ using Script.UILogic.Common;
 using UgcCore.Utils;
 using UnityEngine;
 using UnityEngine.UI;
+using UgcCore.Enums;
 
 namespace Script.UILogic.MusicEdit
 {

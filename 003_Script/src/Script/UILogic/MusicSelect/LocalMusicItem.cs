@@ -1,7 +1,6 @@
 using System;
 using Script.Config;
 using Script.Manager.GameAudio;
-using Script.Manager.JSInteractive;
 using Script.Manager.Storage;
 using Script.Module.Resource;
 using Script.UILogic.Component;

@@ -1,6 +1,5 @@
 using System;
 using Newtonsoft.Json;
-using Script.Module.LevelSharing;
 using Script.UILogic.Component;
 using UnityEngine;
 using UnityEngine.UI;

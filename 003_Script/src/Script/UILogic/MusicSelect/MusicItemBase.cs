@@ -12,6 +12,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using ConfigData = Script.Config.ConfigData;
 
 namespace Script.UILogic.MusicSelect
 {

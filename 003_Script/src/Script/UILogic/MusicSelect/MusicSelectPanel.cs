@@ -18,6 +18,8 @@ namespace Script.UILogic.MusicSelect
     using Script.Manager;
     using Script.Net;
     using UgcCore.Utils;
+    using UgcCore.Enums;
+    using ConfigData = Script.Config.ConfigData;
 
     /// <summary>
     /// Panel that lists built-in, searched, online and favourite tracks and writes the chosen one

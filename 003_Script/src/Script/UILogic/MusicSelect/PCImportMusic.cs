@@ -11,6 +11,8 @@ using UnityEngine.UI;
 using Script.UILogic.Component;
 using UgcCore.TimerCore;
 using UgcCore.Utils;
+using Timer = UgcCore.TimerCore.Timer;
+using UgcCore.Enums;
 
 namespace Script.UILogic.MusicSelect
 {

@@ -1,7 +1,6 @@
 using Script.Manager.GameAudio;
 using Script.UILogic.Tips;
 using UgcCore.EventCore;
-using UGC.GameData;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -11,6 +11,7 @@ using UgcCore.EventCore;
 using UgcCore.Utils;
 using UnityEngine;
 using UnityEngine.UI;
+using UgcCore.Enums;
 
 namespace Script.UILogic.MusicSelect
 {

@@ -1,10 +1,8 @@
 using PhysicsProject.Scripts;
 using Script.Manager.GameAudio;
-using Script.Module.PanelModule;
 using Script.UILogic.Common;
 using UgcCore.EventCore;
 using UgcCore.Utils;
-using UgcSDK.Patch;
 using UnityEngine;
 using UnityEngine.UI;
 

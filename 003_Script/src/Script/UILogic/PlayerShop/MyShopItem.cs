@@ -4,7 +4,6 @@ using Script.Module.Currency;
 using Script.Module.Resource;
 using Script.UILogic.Common;
 using Script.UILogic.Component;
-using Script.UILogic.PersonCenter;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,14 +1,12 @@
 using Script.Manager.Config;
 using Script.Manager.Config.ConfigData;
 using Script.Manager.Game;
-using Script.Manager.Language;
 using Script.Manager.Net;
 using Script.Module;
 using Script.Module.Currency;
 using Script.Module.Resource;
 using Script.UILogic.Common;
 using Script.UILogic.Component;
-using Script.UILogic.EditorRes;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;

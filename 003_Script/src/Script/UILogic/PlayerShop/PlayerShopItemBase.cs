@@ -1,12 +1,9 @@
 using Newtonsoft.Json;
 using Script.GameLogic;
 using Script.Manager.Config;
-using Script.Manager.Language;
 using Script.Manager.Net;
-using Script.Manager.Net.Http;
 using Script.Module.Resource;
 using Script.UILogic.Common;
-using Script.UILogic.EditorRes;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -8,6 +8,7 @@ using Script.Manager.Net;
 using Script.UILogic.Component;
 using UnityEngine;
 using UnityEngine.UI;
+using Script.Config.ConfigData;
 
 namespace Script.UILogic.PlayerShop
 {

@@ -10,7 +10,6 @@ using Script.Manager.Config;
 using Script.Manager.Game;
 using Script.Manager.GameAudio;
 using Script.Manager.Net;
-using Script.Manager.Override;
 using Script.Module;
 using Script.Module.Currency;
 using Script.Net;

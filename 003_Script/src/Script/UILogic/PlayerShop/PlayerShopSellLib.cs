@@ -8,10 +8,10 @@ using Script.Manager.Net;
 using Script.Manager.Storage;
 using Script.Manager.Storage.UserStorage;
 using Script.Module.Resource;
-using Script.UILogic.Component.Selector;
 using Script.Config;
 using UnityEngine;
 using UnityEngine.UI;
+using ConfigData = Script.Config.ConfigData;
 
 namespace Script.UILogic.PlayerShop
 {

@@ -21,6 +21,7 @@ using UgcCore.Utils;
 using System.IO;
 using System.Text;
 using Script.Module.KeywordFilter;
+using ConfigData = Script.Config.ConfigData;
 
 namespace Script.UILogic.PlayerShop
 {

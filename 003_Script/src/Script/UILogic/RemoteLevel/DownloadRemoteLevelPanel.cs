@@ -15,6 +15,7 @@ using Script.UILogic.Component;
 using UnityEngine;
 using UnityEngine.UI;
 using EventCore = UgcCore.EventCore;
+using LevelLoader = Script.Manager.Level.LevelLoader;
 
 namespace Script.UILogic.RemoteLevel
 {

@@ -15,6 +15,8 @@ using UgcCore.EventCore;
 using UnityEngine;
 using UnityEngine.UI;
 using Util;
+using UgcCore.Enums;
+using LevelLoader = Script.Manager.Level.LevelLoader;
 
 namespace Script.UILogic.RemoteLevel {
     /// <summary>

@@ -4,6 +4,7 @@ using Script.Manager.GameAudio;
 using Script.Manager.Level;
 using Script.Manager.Net;
 using Script.Net;
+using ConfigData = Script.Config.ConfigData;
 
 namespace Script.UILogic.RemoteLevel
 {

@@ -1,6 +1,7 @@
 using Script.Manager.Game;
 using Script.Module;
 using Script.Net;
+using Script.Manager.Net;
 namespace Script.UILogic.RemoteLevel
 {
     public class RecommList : LevelList

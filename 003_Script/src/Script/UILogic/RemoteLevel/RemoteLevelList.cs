@@ -19,6 +19,9 @@ using UgcCore.EventCore;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using ConfigData = Script.Config.ConfigData;
+using LevelLoader = Script.Manager.Level.LevelLoader;
+using LevelPlayTrick = Script.Manager.Level.LevelPlayTrick;
 
 namespace Script.UILogic.RemoteLevel
 {

@@ -8,6 +8,7 @@ using Script.Net;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using ConfigData = Script.Config.ConfigData;
 
 namespace Script.UILogic.RemoteLevel
 {

@@ -7,7 +7,6 @@ using Script.Manager.Level;
 using Script.Manager.Net;
 using Script.Module.Currency;
 using Script.Module.Resource;
-using Script.UI.Level;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Script.Manager.Config;
 using Script.Manager.GameAudio;
 using Script.Manager.Net;
-using Script.Manager.Notice;
 using Script.Module;
 using Script.UI.RemoteLevel;
 using UnityEngine;

@@ -5,12 +5,11 @@ using Script.Manager.Game;
 using Script.UI;
 using Script.UILogic.Common;
 using UnityEngine.UI;
-using TalleRo.Util;
 using Script.Module.Storage;
 using Script.Manager.Storage;
 using Script.Module.Storage.UserStorage;
 using Script.UILogic.Component;
-using Script.UILogic.Lobby;
+using ConfigData = Script.Config.ConfigData;
 
 namespace Script.UILogic.Setting
 {

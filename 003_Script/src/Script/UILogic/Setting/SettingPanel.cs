@@ -1,4 +1,3 @@
-using Module.Log;
 using Script.Events;
 using Script.GameEditor.EditorAction;
 using Script.Manager.GameAudio;
@@ -14,25 +13,21 @@ using Script.Module.Storage.UserStorage;
 using Script.Module.System;
 using Script.UILogic.Common;
 using Script.UILogic.Component;
-using Script.UILogic.Lobby;
-using Script.UILogic.PlaneCreater;
 using System.IO;
 using System.Reflection;
 using Script.Config;
 using Script.Manager.Config;
 using UnityEngine;
 using UnityEngine.UI;
-using TalleRo.Util;
-using UgcCore.AssetCore;
-using UgcCore.Common;
 using UgcCore.EventCore;
-using UgcCore.ObjectCore.Api;
 using UgcCore.ObjectCore.Logic;
 using UgcCore.TimerCore;
 using UgcCore.Utils;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI.Extensions;
 using UnityStandardAssets.ImageEffects;
+using ConfigData = Script.Config.ConfigData;
+using LevelLoader = Script.Manager.Level.LevelLoader;
 
 namespace Script.UILogic.Setting
 {

@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using I2.Loc;
 using Script.Config.ConfigData;
-using Script.Config.ConfigDataTable;
-using Script.Config.ConfigDataTable.BattleItemData;
 using Script.Manager.Config;
 using Script.Manager.Game;
 using Script.Module.Resource;

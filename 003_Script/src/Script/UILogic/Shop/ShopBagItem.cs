@@ -1,7 +1,6 @@
 using System;
 using I2.Loc;
 using Script.Config.ConfigData;
-using Script.Config.ConfigDataTable;
 using Script.Interfaces;
 using Script.Manager.Config;
 using Script.Manager.Game;

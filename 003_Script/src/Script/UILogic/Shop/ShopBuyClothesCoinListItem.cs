@@ -1,6 +1,5 @@
 using I2.Loc;
 using Script.Config.ConfigData;
-using Script.Config.ConfigDataTable;
 using Script.Interfaces;
 using Script.Manager.Config;
 using Script.Manager.Game;

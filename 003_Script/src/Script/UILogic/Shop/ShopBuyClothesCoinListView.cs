@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Script.Config.ConfigData;
-using Script.Config.ConfigDataTable;
 using Script.Events;
 using Script.Interfaces;
 using Script.Manager.Game;

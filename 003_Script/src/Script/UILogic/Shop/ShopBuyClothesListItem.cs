@@ -1,6 +1,5 @@
 using System;
 using Script.Config.ConfigData;
-using Script.Config.ConfigDataTable;
 using Script.Interfaces;
 using Script.Manager.Config;
 using Script.Manager.Game;

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Script.Interfaces;
-using Script.Manager.Audio;
-using Script.UILogic.Manager;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Script.Interfaces;
-using Script.Manager.Audio;
 using Script.Module.Resource;
 using Script.UILogic.Component;
-using Script.UILogic.Manager;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Script.Interfaces;
-using Script.Manager.Audio;
-using Script.UILogic.Manager;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,6 @@ using Script.Interfaces;
 using Script.Manager.Net;
 using Script.Module.Resource;
 using Script.UILogic.Component;
-using Script.UILogic.DataModel;
 using UgcCore.EventCore;
 using UnityEngine;
 using UnityEngine.UI;

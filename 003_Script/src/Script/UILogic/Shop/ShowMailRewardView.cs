@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Script.Config.ConfigData;
-using Script.Config.ConfigDataTable;
 using Script.Manager.Config;
 using Script.Manager.Game;
 using Script.Module.Resource;

@@ -1,13 +1,11 @@
 using UnityEngine.EventSystems;
 using UnityEngine;
-using Script.Audio;
 using Script.Events;
 using System;
 using I2.Loc;
 using Script.UILogic.Component;
 using Script.Manager.Game;
 using Newtonsoft.Json.Linq;
-using Script.Utility;
 using Newtonsoft.Json;
 using Script.Net;
 using Script.Manager.Net;
@@ -15,7 +13,6 @@ using Script.Manager;
 using Script.Manager.GameAudio;
 using Script.Manager.Config.ConfigData;
 using Script.Manager.Config;
-using Script.Core.Util;
 
 namespace Script.UILogic.SourceList
 {

@@ -5,6 +5,8 @@ using Script.Manager.Storage;
 using Script.Module.UI;
 using UgcCore.UICore;
 using UnityEngine;
+using ConfigData = Script.Manager.Config.ConfigData;
+using UserStorage = Script.Manager.Storage.UserStorage;
 
 namespace Script.UILogic.SourceList
 {

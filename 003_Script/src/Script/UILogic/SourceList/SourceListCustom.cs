@@ -11,6 +11,8 @@ using Script.UILogic.Common;
 using UgcCore.EventCore;
 using UnityEngine;
 using UnityEngine.UI;
+using ConfigData = Script.Manager.Config.ConfigData;
+using LevelLoader = Script.Manager.Level.LevelLoader;
 
 namespace Script.UILogic.SourceList
 {

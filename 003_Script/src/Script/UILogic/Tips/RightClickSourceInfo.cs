@@ -5,11 +5,9 @@ using UnityEngine.UI;
 using I2.Loc;
 using UgcCore.UICore;
 
-using Script.Core.Util;
 
 using Script.Manager.Game;
 using Script.UILogic.Component;
-using Script.Utility;
 using Script.Events;
 using Script.Manager.Config;
 using Script.Manager.Config.ConfigData;

@@ -3,7 +3,6 @@ using I2.Loc;
 using UnityEngine;
 using UnityEngine.UI;
 using UgcCore.UICore;
-using Script.Utility;
 using Script.UILogic.Common;
 using Script.Manager.Config.ConfigData;
 

@@ -7,26 +7,21 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using I2.Loc;
 using UgcCore.EventCore;
-using Script.Core.Util;
 using Script.Events;
 using Script.Manager.Game;
 using Script.Manager.Level;
 using Script.Manager.Level.LevelLoader;
 using Script.Manager.Net;
 using Script.Net;
-using Script.UILogic.Color;
 using Script.UILogic.Common;
-using Script.UILogic.Community;
 using Script.UILogic.Tips;
 using Script.UILogic.Component;
 using Script.Module.KeywordFilter;
-using Script.Utility.HotTagData;
 using UnityEngine.Events;
 using Util;
 using Util.UI;
 using Script.Manager.GameAudio;
 using Script.Config.ConfigData;
-using Script.Util;
 using Script.Manager.Config;
 
 namespace Script.UILogic.UploadLevel

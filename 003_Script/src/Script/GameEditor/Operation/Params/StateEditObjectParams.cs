@@ -1,6 +1,5 @@
 using Script.Interfaces;
 using Script.Operation;
-using UgcCore.EventCore.EventInterface;
 
 namespace Script.GameEditor.Operation.Params
 {

@@ -12,7 +12,6 @@ using Script.Module.System;
 using Script.Module.View;
 using Script.Operation;
 using Script.UILogic.Setting;
-using Script.UILogic.Setting.SubPanel;
 using UgcCore.Define;
 using UgcCore.EventCore;
 using UgcCore.GameApplicationCore;

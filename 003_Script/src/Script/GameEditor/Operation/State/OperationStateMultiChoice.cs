@@ -12,6 +12,7 @@ using UgcCore.EventCore.EventImplements;
 using UgcCore.GameApplicationCore;
 using UgcCore.StageCore.StageGizmos;
 using UnityEngine;
+using UgcCore.Define;
 
 namespace Script.GameEditor.Operation.State
 {

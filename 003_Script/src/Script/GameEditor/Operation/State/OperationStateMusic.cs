@@ -14,6 +14,7 @@ using UgcCore.StageCore.Gizmos;
 using UgcCore.StageCore.StageGizmos;
 using UgcCore.TimerCore;
 using UnityEngine;
+using UgcCore.Enums;
 
 namespace Script.GameEditor.Operation.State
 {

@@ -1,4 +1,3 @@
-using Script.Define;
 using Script.Interfaces;
 using Newtonsoft.Json.Linq;
 

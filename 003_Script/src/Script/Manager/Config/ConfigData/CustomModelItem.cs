@@ -1,8 +1,5 @@
-using Script.CustomEditor;
 using Script.Manager.Level;
-using Script.Manager.Save;
 using UnityEngine;
-using GoKit.Utils;
 
 namespace Script.Manager.Config.ConfigData {
     /// <summary>

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GoKit.Utils;
 using UnityEngine;
 
 namespace Script.Manager.Config.ConfigData {

@@ -1,13 +1,9 @@
 using System;
 using System.Collections;
-using Script.Core.InputSystem;
-using Script.Core.JsonConvert;
 using Script.Manager.Config;
-using Script.Manager.Empty;
 using Script.Manager.GameAudio;
 using Script.Manager.Object;
 using Script.Manager.Storage;
-using Script.Manager.Storage.LocalBackup;
 using Script.Module.Resource;
 using UnityEngine;
 using UnityEngine.Networking;

@@ -1,19 +1,16 @@
 using System;
 using System.Collections.Generic;
 using Script.Events;
-using Script.Events.LevelPlayEvent;
 using Script.Manager.Config;
 using Script.Manager.Config.ConfigData;
 using Script.Manager.Game;
 using Script.Manager.Level.LevelLoader;
 using Script.Manager.Net;
 using Script.Module.Account;
-using Script.Module.AdventureLevel;
 using Script.Module.Currency;
 using Script.Module.GameReward;
 using Script.Module.Revive;
 using Script.Net;
-using Script.Net.LeaderBoard;
 using UgcCore.EventCore;
 using UnityEngine;
 

@@ -7,7 +7,6 @@ using Script.Manager.Object.ObjectLogic;
 using Script.Manager.Storage;
 using Script.Manager.Storage.UserStorage;
 using Script.Module.Revive;
-using Script.Util;
 using UgcCore.Interfaces;
 using UgcCore.ObjectCore.Logic;
 using UgcCore.StageCore;

@@ -5,7 +5,6 @@ using Script.Manager.Level.LevelLoader;
 using Script.Manager.Level.LevelResult;
 using Script.Manager.Object;
 using Script.Manager.Object.ObjectLogic;
-using Script.Util;
 using Script.Manager.Storage;
 using Script.Manager.Storage.UserStorage;
 using Script.Module.Revive;

@@ -1,6 +1,5 @@
 using Script.Manager.Level.LevelLoader;
 using Script.Manager.Game;
-using Script.Manager.Level.LevelLoader.RemoteLevel;
 using Script.Manager.Object;
 using Script.Manager.Object.ObjectLogic;
 using Script.Manager.Storage;

@@ -2,10 +2,8 @@ using Script.Manager.Game;
 using Script.Manager.Level;
 using Script.Manager.Object.ObjectData;
 using Script.Manager.Object.ObjectLogic;
-using Script.Manager.UI;
 using PhysicsProject;
 using UnityEngine;
-using UnityEngine.UIKit;
 
 namespace Script.Manager.Object.ObjectCategory
 {

@@ -1,5 +1,4 @@
 using System;
-using GoKit;
 using UnityEngine;
 
 namespace Script.Manager.Object.ObjectData

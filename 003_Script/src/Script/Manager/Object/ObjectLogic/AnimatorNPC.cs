@@ -1,6 +1,5 @@
 using Script.Manager.Object.ObjectData;
 using Script.Manager.Object.ObjectLogic.BossBlockV2;
-using Script.Manager.Scene.SceneFsm;
 using Script.Manager.Storage;
 using UnityEngine;
 using Script.Module.Storage.UserStorage;

@@ -5,9 +5,7 @@ using Script.Module.Object.ObjectData;
 using Script.Module.Storage.UserStorage;
 using Script.Manager.Level;
 using Script.Manager.Storage;
-using Script.Scripts;
 using UnityEngine;
-using Script.Manager.Scene.SceneFsm;
 
 namespace Script.Manager.Object.ObjectLogic
 {

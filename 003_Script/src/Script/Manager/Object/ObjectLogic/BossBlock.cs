@@ -5,12 +5,12 @@ using Script.Manager.Game;
 using Script.Manager.Level;
 using Script.Manager.Object.ObjectData;
 using Script.Manager.Object.ObjectLogic.BossBlockV2;
-using Script.Manager.Scene.SceneFsm;
 using Script.Manager.Storage;
 using Script.Module.Storage.UserStorage;
 using PhysicsProject.Scripts.Physics;
 using Tmp;
 using UnityEngine;
+using Script.World.Controller.Boss.Trigger;
 
 namespace Script.Manager.Object.ObjectLogic
 {

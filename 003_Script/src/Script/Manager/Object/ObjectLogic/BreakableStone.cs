@@ -3,6 +3,7 @@ using Script.Interfaces;
 using Script.Manager.GameAudio;
 using Script.Manager.Object.ObjectData;
 using UnityEngine;
+using ConfigData = Script.Config.ConfigData;
 
 namespace Script.Manager.Object.ObjectLogic
 {

@@ -1,5 +1,4 @@
 using Script.Manager.Object.ObjectData;
-using Script.Utils;
 using UnityEngine;
 
 namespace Script.Manager.Object.ObjectLogic

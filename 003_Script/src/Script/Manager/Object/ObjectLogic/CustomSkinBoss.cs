@@ -6,7 +6,6 @@ using Script.Interfaces;
 using Script.Manager.Config;
 using Script.Manager.Game;
 using Script.Manager.Object.ObjectData;
-using Script.Manager.ResourceLoader;
 using Script.Manager.Object.ObjectLogic.BossBlockV2;
 using UgcCore.Interfaces;
 using UnityEngine;

@@ -2,27 +2,14 @@ using System;
 
 using UnityEngine;
 
-using Script.Configuration;
 using Script.GameLogic;
-using Script.GameLogic.Entity;
-using Script.Manager.Audio;
-using Script.Manager.File;
 using Script.Manager.Game;
 using Script.Manager.Game.State;
-using Script.Manager.Network;
-using Script.Module.Environment.Controller;
 using Script.Module.Object.ObjectLogic;
-using Script.Module.World.City;
-using Script.Util;
-using UgcProtocol;
 
 using UgcCore.ObjectCore.Data;
 using UgcCore.ObjectCore;
-using UgcCore.ObjectCore.Config;
-using UgcCore.Util;
 using Script.GameLogic.CustomSkin;
-using Script.Configuration.Inner.BlockMenu;
-using Script.Manager.NoticeManager;
 using Script.Interfaces;
 
 namespace Script.Manager.Object.ObjectLogic

@@ -2,32 +2,16 @@ using System;
 
 using UnityEngine;
 
-using Script.Configuration;
 using Script.GameLogic;
-using Script.GameLogic.Entity;
-using Script.Manager.Audio;
-using Script.Manager.File;
 using Script.Manager.Game;
 using Script.Manager.Game.State;
-using Script.Manager.Network;
 using Script.Manager.Object.ObjectData;
-using Script.Module.Environment.Controller;
 using Script.Module.Object.ObjectLogic;
-using Script.Module.World.City;
-using Script.Util;
-using UgcProtocol;
 using PhysicsProject;
 
 using UgcCore.ObjectCore.Data;
 using UgcCore.ObjectCore;
-using UgcCore.ObjectCore.Config;
-using UgcCore.Util;
 using Script.GameLogic.CustomSkin;
-using Script.Configuration.Inner.BlockMenu;
-using Script.Manager.NoticeManager;
-using Script.UI.Core.Editor;
-using Script.Manager.TrashCan;
-using Script.Util.PhysicsUtil;
 using Script.Interfaces;
 
 namespace Script.Manager.Object.ObjectLogic

@@ -3,6 +3,7 @@ using Script.Interfaces;
 using Script.Manager.GameAudio;
 using Script.Manager.Level;
 using Script.Config;
+using ConfigData = Script.Config.ConfigData;
 
 namespace Script.Manager.Object.ObjectLogic
 {

@@ -5,6 +5,7 @@ using Script.Interfaces;
 using Script.Manager.GameAudio;
 using Script.Manager.Level;
 using UgcCore.TimerCore;
+using ConfigData = Script.Config.ConfigData;
 
 namespace Script.Manager.Object.ObjectLogic
 {

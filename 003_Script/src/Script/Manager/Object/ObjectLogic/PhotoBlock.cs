@@ -2,6 +2,7 @@ using Script.Manager.Object.ObjectData;
 using UnityEngine;
 using System.Collections.Generic;
 using Script.Manager.Level;
+using LevelLoader = Script.Manager.Level.LevelLoader;
 
 namespace Script.Manager.Object.ObjectLogic
 {

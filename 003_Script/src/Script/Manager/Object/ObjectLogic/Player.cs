@@ -9,17 +9,14 @@ using Script.Manager.Game.State;
 using Script.Manager.Level;
 using Script.Manager.Object.ObjectData;
 using Script.Manager.Object.ObjectLogic;
-using Script.Manager.Asset;
 using Script.Module.Object;
 using Script.Module.Object.ObjectData;
 using UgcCore.ObjectCore.Logic;
 using Script.Module.Effects;
 using UgcCore.Effects;
-using UgcCore.Extension;
 using UgcCore.Interfaces;
 using UgcCore.TimerCore;
 using UnityEngine;
-using ResType = UgcCore.Enum.ResType;
 using Script.Module.Account;
 
 namespace Script.Manager.Object.ObjectLogic

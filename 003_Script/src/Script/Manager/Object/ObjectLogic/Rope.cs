@@ -7,8 +7,6 @@ using Script.GameEditor.EditTool;
 using Script.Interfaces;
 using Script.Manager.Object.ObjectData;
 using Script.Module.Object.ObjectData;
-using Script.ViewModel;
-using Script.ViewModel.UI.UIMain;
 using UgcCore.ObjectCore.Logic;
 using UgcCore.StageCore.Gizmos.Renderer;
 using UgcCore.StageCore.StageGizmos;

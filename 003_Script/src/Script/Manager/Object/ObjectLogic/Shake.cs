@@ -3,6 +3,7 @@ using PhysicsProject;
 using UgcCore.ObjectCore.Logic;
 using UnityEngine;
 using PhysicsProject.Scripts.Physics;
+using Script.Interfaces;
 
 namespace Script.Manager.Object.ObjectLogic
 {

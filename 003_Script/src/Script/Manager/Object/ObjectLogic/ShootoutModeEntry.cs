@@ -1,19 +1,11 @@
 using Script.GameEditor.EditorAction;
 using Script.GameEditor.EditTool;
 using Script.GameEditor;
-using Script.GameEditor.EditMenu;
 using Script.Interfaces;
 using Script.Manager;
 using Script.Manager.Object;
 using Script.Manager.Object.ObjectData;
-using Script.Manager.Selector;
-using Script.Module.Object.InfoPreview;
 using Script.Module.Object.ObjectData;
-using Script.Module.Style;
-using Script.Module.Tools;
-using Script.Utils;
-using Script.ViewModel;
-using Script.ViewModel.UI.UIMain;
 using UgcCore.ObjectCore.Logic;
 using UnityEngine;
 

@@ -1,22 +1,17 @@
 using System.Collections.Generic;
 using Script.Config.ConfigData;
 using Script.GameEditor;
-using Script.GameEditor.EditDialog;
-using Script.GameEditor.EditMenu;
 using Script.GameEditor.EditTool;
 using Script.Interfaces;
 using Script.Manager.GameAudio;
 using Script.Manager.Object;
 using Script.Manager.Object.ObjectData;
-using Script.Manager.Selector;
 using Script.Manager.Storage;
-using Script.Module.Music_Run_Game;
 using Script.Module.Object.ObjectData;
 using Script.Module.Storage.UserStorage;
-using Script.ViewModel;
-using Script.ViewModel.UI.UIMain;
 using UgcCore.ObjectCore.Logic;
 using UnityEngine;
+using PhysicsProject;
 
 
 namespace Script.Manager.Object.ObjectLogic

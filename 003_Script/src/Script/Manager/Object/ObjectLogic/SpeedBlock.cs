@@ -1,17 +1,10 @@
 using DG.Tweening;
 using PhysicsProject;
 using Script.Config.ConfigData;
-using Script.GameEditor.EditDialog;
-using Script.GameEditor.EditMenu;
 using Script.Interfaces;
 using Script.Manager.GameAudio;
 using Script.Manager.Object.ObjectData;
 using Script.Module.Object.ObjectData;
-using Script.Module.ObjectConfigGeneration;
-using Script.Module.Style;
-using Script.Utils;
-using Script.ViewModel;
-using Script.ViewModel.UI.UIMain;
 using UgcCore.ObjectCore.Logic;
 using UgcCore.StageCore;
 using UgcCore.TimerCore;

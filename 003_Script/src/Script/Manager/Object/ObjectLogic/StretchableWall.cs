@@ -4,11 +4,8 @@ using Newtonsoft.Json;
 using Script.GameEditor.EditorAction;
 using Script.GameEditor.EditTool;
 using Script.Interfaces;
-using Script.Manager.Object.ObjectConfig;
 using Script.Manager.Object.ObjectData;
-using UgcCore.ObjectCore.Config;
 using UnityEngine;
-using Script.Utils;
 
 namespace Script.Manager.Object.ObjectLogic
 {

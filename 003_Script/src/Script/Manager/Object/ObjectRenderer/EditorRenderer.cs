@@ -1,7 +1,6 @@
 using Script.Manager.Object.ObjectLogic;
 using UgcCore.GameApplicationCore;
 using UnityEngine;
-using UnityEngine.UIKit;
 
 namespace Script.Manager.Object.ObjectRenderer
 {

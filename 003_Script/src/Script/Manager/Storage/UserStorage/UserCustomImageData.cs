@@ -4,7 +4,6 @@ using System.Linq;
 using Newtonsoft.Json;
 using Script.Manager.Config;
 using Script.Manager.Config.ConfigData;
-using Script.Util;
 using UgcCore.Utils;
 using UnityEngine;
 

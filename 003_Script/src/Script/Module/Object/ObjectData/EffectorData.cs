@@ -3,7 +3,7 @@ using Script.Manager.Object.ObjectData;
 
 namespace Script.Module.Object.ObjectData
 {
-    [System.Serializable]
+    [global::System.Serializable]
     public class EffectorData : CollidableObjectData
     {
         

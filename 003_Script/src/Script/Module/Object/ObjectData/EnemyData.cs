@@ -4,7 +4,7 @@ using Script.Manager.Object.ObjectData;
 
 namespace Script.Module.Object.ObjectData
 {
-    [System.Serializable]
+    [global::System.Serializable]
     public class EnemyData : CollidableObjectData
     {
     }

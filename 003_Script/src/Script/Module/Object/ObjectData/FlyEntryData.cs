@@ -6,7 +6,7 @@ using Script.Module.Stage;
 
 namespace Script.Module.Object.ObjectData
 {
-    [System.Serializable]
+    [global::System.Serializable]
     public class FlyEntryData : CollidableObjectData
     {
     }

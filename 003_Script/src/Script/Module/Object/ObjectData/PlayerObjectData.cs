@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace Script.Module.Object.ObjectData
 {
-    [System.Serializable]
+    [global::System.Serializable]
     public class PlayerObjectData : CollidableObjectData
     {
         public PhysicsPlayerSettings PhysicsPlayerSettingsData;

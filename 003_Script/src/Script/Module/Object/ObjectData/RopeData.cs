@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace Script.Module.Object.ObjectData
 {
-    [System.Serializable]
+    [global::System.Serializable]
     public class RopeData : CollidableObjectData
     {
         public Vector2 StartPoint = new Vector3(-1, 0);

@@ -4,7 +4,7 @@ using UgcCore;
 
 namespace Script.Module.Object.ObjectData
 {
-    [System.Serializable]
+    [global::System.Serializable]
     public class SoundTriggerData : BeatData
     {
 

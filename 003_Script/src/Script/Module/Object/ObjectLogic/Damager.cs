@@ -1,24 +1,16 @@
 using System;
-using Localization;
-using Script.Define.GameEvent;
 using Script.Events;
 using Script.Interfaces;
 using Script.Manager;
-using Script.Manager.Audio;
 using Script.Manager.Game;
 using Script.Manager.Game.State;
-using Script.Manager.Game.State.GameState;
 using Script.Manager.Object;
 using Script.Manager.Object.ObjectData;
 using Script.Manager.Object.ObjectLogic;
 using Script.Manager.Object.ObjectRenderer;
 using Script.Module.Object.ObjectData;
 using Script.UILogic.Component;
-using Script.UILogic.Component.UIGameObject;
-using TMPro;
 using UgcCore;
-using UgcCore.MessageBus;
-using UgcCore.ResourceCore;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

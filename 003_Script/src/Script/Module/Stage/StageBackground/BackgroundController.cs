@@ -4,16 +4,11 @@ using Script.Manager.Game;
 using Script.Manager.Game.State;
 using Script.Manager.Level;
 using Script.Module.View;
-using Script.UILogic.LevelConfirmDialog;
-using Script.UILogic.LevelSelect;
-using Script.UILogic.PlayLevel;
-using Script.UILogic.Popup;
 using UgcCore.CameraCore;
 using UgcCore.EventCore;
 using UgcCore.ObjectCore.Data;
 using UgcCore.ObjectCore.Logic;
 using UgcCore.TimerCore;
-using UgcCore.UICore.CoreControl;
 using UgcCore.Utils;
 using UnityEngine;
 

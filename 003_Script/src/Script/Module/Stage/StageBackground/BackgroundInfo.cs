@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Script.Core.Data;
 
 namespace Script.Module.Stage.StageBackground
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Script.Manager.Config;
-using UgcCore.GizmosCore.Gizmos;
 using UgcCore.ObjectCore.Data;
 using UgcCore.ObjectCore.Logic;
 using UgcCore.ResourcesCore;

@@ -1,5 +1,3 @@
-using Script.Module.Gizmos;
-using Script.Module.Stage.Interfaces;
 using UgcCore.ObjectCore.Data;
 using UgcCore.ObjectCore.Logic;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Script.Manager.Config;
 using Script.Manager.Config.ConfigData;
 using Script.Manager.Game;
-using Script.Module.Stage.Interfaces;
 using UgcCore.ObjectCore.Data;
 using UgcCore.ObjectCore.Logic;
 using UgcCore.ResourcesCore;

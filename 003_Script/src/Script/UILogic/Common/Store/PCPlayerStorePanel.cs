@@ -3,16 +3,9 @@ using Script.Manager;
 using Script.Manager.GameAudio;
 using Script.Module.Account;
 using Script.Module.Friend;
-using Script.UILogic.Common.FriendCommon;
 using System.Collections.Generic;
 using I2.Loc;
 using Script.Config;
-using Script.Kits;
-using Script.Manager.Http;
-using Script.UILogic.LevelInfoPanel;
-using Script.UILogic.LoginMenu;
-using Script.UILogic.Profile;
-using Script.UILogic.Store;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -6,10 +6,7 @@ using UnityEngine;
 
 namespace Script.Manager.Game.State.GameStateImplement
 {
-    using Define;
-    using Gesture;
     using Module.UI;
-    using UI.Window;
     /// <summary>
     /// 移动视野的游戏状态
     /// </summary>
