@@ -91,9 +91,9 @@ namespace UgcCore.GameApplicationCore
 
         private void InitManager()
         {
-            KeyBoardExecutor.PCKeyBoardExecutor keyBoardExecutor = null;
+            IOInput.KeyBoardExecutor.PCKeyBoardExecutor keyBoardExecutor = null;
             _ioInputManager = new IOInputManager(_gameApplicationInfo.GestureExecutor ??
-                                                 new GestureExecutor.FingerGestureExecutor(), keyBoardExecutor);
+                                                 new IOInput.GestureExecutor.FingerGestureExecutor(), keyBoardExecutor);
             _ioInputManager.UpdateGestureHandler(_gameApplicationInfo.GestureHandler);
         }
 

@@ -8,6 +8,8 @@ using UgcCore.Interfaces;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using Base = UgcCore.GestureExecutor.Base;
+using Components = UgcCore.GestureExecutor.Components;
 
 namespace UgcCore.IOInput.GestureExecutor
 {
