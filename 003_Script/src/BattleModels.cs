@@ -9,6 +9,8 @@ public enum BossTriggerWay
     Vertical = 0,
     Horizontal = 1,
     Area = 2,
+    BattleStart = 3,
+    DelayFromBattleStart = 4,
 }
 
 public enum LevelDifficulty

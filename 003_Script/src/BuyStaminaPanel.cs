@@ -64,7 +64,7 @@ public class BuyStaminaPanel : CommonPanel
         AccountInfo account = GameManager.GetInstance().GetModule<AccountModule>().CurrentAccount;
         PlayerLevelConfigData play =
             DataConfigManager.GetInstance().GetConfigData<PlayerLevelConfigData>("player_level_data");
-        PlayerLevel level = play.GetPlayerLevel(account.roleData.level);
+        PlayerLevelData level = play.GetPlayerLevel(account.roleData.level);
         GlobalVarConfigData configData =
             DataConfigManager.GetInstance().GetConfigData<GlobalVarConfigData>("global_var_data");
         GlobalVarData var = configData.GetGlobalVarData(1);
@@ -77,7 +77,7 @@ public class BuyStaminaPanel : CommonPanel
 
     void OnBuyConfirm(AlertCloseType obj)
     {
-        if ((int)obj == (int)AlertCloseType.Confirm)
+        if ((int)obj == (int)AlertCloseType.OK)
         {
             _uiEventCenter.DispatchEvent(new ShareEvent("ShareEvent.ShowEvent",new ShareEventData()
                 {

@@ -12,10 +12,12 @@ public enum PC2DAddOrRemoveCameraTarget
 [Flags]
 public enum PhysicsDamageSide
 {
+    None = 0,
     Up = 1,
     Left = 2,
     Down = 4,
     Right = 8,
+    UpDownLeftRight = Up | Left | Down | Right,
 }
 
 public enum PickType

@@ -1374,7 +1374,7 @@ public class PlayerController : PhysicsItemBase
 
         if (isCollidedWithGround)
         {
-            if (this.levelMode == LevelMode.Normal)
+            if (this.levelMode == LevelMode.Parkour)
             {
                 this.boxCollider.enabled = true;
             }
@@ -1552,7 +1552,7 @@ public class PlayerController : PhysicsItemBase
             this.transform.position = pos;
         }
 
-        if (this.levelMode == LevelMode.Normal)
+        if (this.levelMode == LevelMode.Parkour)
         {
             if (this.gameApplication != null && gameApplication.AppCamera.GetIsStartMove())
             {
@@ -1772,7 +1772,7 @@ public class PlayerController : PhysicsItemBase
             if (isGrounded)
             {
                 // In Normal mode landing always restarts the run.
-                if (this.levelMode == LevelMode.Normal)
+                if (this.levelMode == LevelMode.Parkour)
                 {
                     isMove = true;
                 }
@@ -2334,7 +2334,7 @@ public class PlayerController : PhysicsItemBase
         breakableStone.Destruct();
     }
 
-    private LevelMode levelMode = LevelMode.Normal;
+    private LevelMode levelMode = LevelMode.Parkour;
 
     public void SetMode(LevelMode mode)
     {
@@ -3103,7 +3103,7 @@ public class PlayerController : PhysicsItemBase
 
         this.currentRope = hit.transform.parent.GetComponent<PhysicsItemRope>();
 
-        if (this.levelMode == LevelMode.Normal)
+        if (this.levelMode == LevelMode.Parkour)
         {
             // In Normal mode a grab within about 0.71 units of the rope end is skipped.
             if ((this.transform.position - this.currentRope.end.position).sqrMagnitude < 0.5f)

@@ -59,7 +59,7 @@ public class ShareItem : MonoBehaviour
 		{
 			Share();
 			GameManager.GetInstance().GetApplication().AppUiCanvas.GetUiEventCenter()
-				.DispatchEvent(new ShareEvent("ShareEvent.HideEvent"));
+				.DispatchEvent(new ShareEvent("ShareEvent.HideEvent", null));
 		}
 	}
 

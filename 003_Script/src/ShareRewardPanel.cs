@@ -45,7 +45,7 @@ public class ShareRewardPanel : CommonPanel
 	{
 		Hide();
 		// Closing the reward also asks SharePanel to hide.
-		_uiEventCenter.DispatchEvent(new ShareEvent("ShareEvent.HideEvent"));
+		_uiEventCenter.DispatchEvent(new ShareEvent("ShareEvent.HideEvent", null));
 	}
 
 	void OnShareReward(CoreEvent obj)

@@ -84,6 +84,12 @@ namespace UnityEngine.EventSystems
 
     public abstract class UIBehaviour : MonoBehaviour
     {
+        // The messages that UI classes override; the frame loop calls the most derived one.
+        protected virtual void Awake() { }
+        protected virtual void OnEnable() { }
+        protected virtual void Start() { }
+        protected virtual void OnDisable() { }
+        protected virtual void OnDestroy() { }
         public virtual bool IsActive() { return isActiveAndEnabled; }
         public bool IsDestroyed() { return this == null; }
     }

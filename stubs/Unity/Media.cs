@@ -109,6 +109,7 @@ namespace UnityEngine
     {
         public WebCamTexture() { }
         public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight) { this.deviceName = deviceName; width = requestedWidth; height = requestedHeight; }
+        public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight, int requestedFPS) : this(deviceName, requestedWidth, requestedHeight) { }
         public static WebCamDevice[] devices { get { return new WebCamDevice[0]; } }
         public string deviceName { get; set; }
         public bool isPlaying { get; private set; }
@@ -164,12 +165,23 @@ namespace UnityEngine
         public void Play(string stateName, int layer) { Play(StringToHash(stateName), layer, 0f); }
         public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName), layer, normalizedTime); }
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { m_State = stateNameHash; m_StateStart = Time.time - normalizedTime; }
+        /// <summary>No blending here: a cross-fade switches to the state at once.</summary>
         public void CrossFade(string stateName, float normalizedTransitionDuration) { Play(stateName); }
+        /// <summary>An offset of -Infinity (Unity's default: keep the current time) starts the state from its beginning here.</summary>
+        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer, float normalizedTimeOffset)
+        {
+            Play(stateName, layer, float.IsInfinity(normalizedTimeOffset) ? 0f : normalizedTimeOffset);
+        }
+        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration) { Play(stateName); }
+        public void PlayInFixedTime(string stateName, int layer, float fixedTime) { Play(stateName, layer, fixedTime); }
+        /// <summary>Transitions finish at once here, so there is never a next state (its hash is 0, as Unity gives outside a transition).</summary>
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
         public void Rebind() { m_Params.Clear(); }
         public void Update(float deltaTime) { }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { m_Hash = m_State, m_Time = (Time.time - m_StateStart) * speed }; }
     }
 
+    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
     public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
     public sealed class AnimationClip : Object
     {
@@ -196,6 +208,7 @@ namespace UnityEngine
         public AnimationState this[string name] { get { if (!m_States.TryGetValue(name, out AnimationState s)) m_States[name] = s = new AnimationState { name = name }; return s; } }
         public bool Play() { isPlaying = clip != null; return isPlaying; }
         public bool Play(string animation) { isPlaying = true; return true; }
+        public bool Play(string animation, PlayMode mode) { return Play(animation); }
         public void Stop() { isPlaying = false; }
         public void Stop(string name) { isPlaying = false; }
         public bool IsPlaying(string name) { return isPlaying; }

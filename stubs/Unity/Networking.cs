@@ -232,6 +232,8 @@ namespace UnityEngine
         public byte[] bytes { get { return m_Request.downloadHandler?.data ?? new byte[0]; } }
         public string text { get { return m_Request.downloadHandler?.text ?? ""; } }
         public float progress { get { return m_Request.isDone ? 1f : 0f; } }
+        public float uploadProgress { get { return m_Request.uploadProgress; } }
+        public static string EscapeURL(string s) { return Networking.UnityWebRequest.EscapeURL(s); }
         public int bytesDownloaded { get { return bytes.Length; } }
         public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
         public AudioClip GetAudioClip() { return GetAudioClip(true, false); }

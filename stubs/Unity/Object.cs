@@ -161,7 +161,7 @@ namespace UnityEngine
             bool after = activeInHierarchy;
             if (before == after) return;
             if (after) ActivateTree(transform);
-            else DeactivateTree(transform);
+            else DeactivateTree(transform, true);
         }
 
         static void ActivateTree(Transform t)
@@ -170,10 +170,11 @@ namespace UnityEngine
             foreach (Component c in t.gameObject.m_Components.ToList()) c.OnGameObjectActivated();
             foreach (Transform child in t.m_Children.ToList()) ActivateTree(child);
         }
-        static void DeactivateTree(Transform t)
+        // The root of the change is already inactive by itself when this runs; below it, children inactive by themselves were already off.
+        static void DeactivateTree(Transform t, bool root)
         {
-            if (!t.gameObject.m_ActiveSelf) return;
-            foreach (Transform child in t.m_Children.ToList()) DeactivateTree(child);
+            if (!root && !t.gameObject.m_ActiveSelf) return;
+            foreach (Transform child in t.m_Children.ToList()) DeactivateTree(child, false);
             foreach (Component c in t.gameObject.m_Components.ToList()) c.OnGameObjectDeactivated();
         }
 

@@ -208,6 +208,7 @@ namespace UnityEngine
         public TextAnchor anchor { get; set; }
         public TextAlignment alignment { get; set; }
         public FontStyle fontStyle { get; set; }
+        public float tabSize { get; set; } = 4f;
     }
     public sealed class RectOffset
     {
@@ -297,9 +298,16 @@ namespace UnityEngine.UI
         public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
         public CanvasRenderer canvasRenderer { get { return GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>(); } }
         public RectTransform rectTransform { get { return transform as RectTransform; } }
-        public virtual void SetAllDirty() { }
+        UnityAction m_OnDirtyLayoutCallback;
+        public virtual void SetAllDirty() { SetLayoutDirty(); }
         public virtual void SetVerticesDirty() { }
-        public virtual void SetLayoutDirty() { }
+        /// <summary>As in Unity, an active graphic whose layout changes calls the registered callbacks at once.</summary>
+        public virtual void SetLayoutDirty()
+        {
+            if (!IsActive()) return;
+            m_OnDirtyLayoutCallback?.Invoke();
+        }
+        public void RegisterDirtyLayoutCallback(UnityAction action) { m_OnDirtyLayoutCallback += action; }
         public virtual void SetMaterialDirty() { }
         public virtual void SetNativeSize() { }
         public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { Color c = color; c.a = alpha; color = c; }
@@ -320,16 +328,21 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         string m_Text = "";
-        public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
-        public Font font { get; set; }
-        public int fontSize { get; set; } = 14;
-        public FontStyle fontStyle { get; set; }
+        Font m_Font;
+        int m_FontSize = 14;
+        FontStyle m_FontStyle;
+        float m_LineSpacing = 1f;
+        /// <summary>The text and the properties that change its size mark the layout dirty when they change, as Unity's do.</summary>
+        public virtual string text { get { return m_Text; } set { value = value ?? ""; if (m_Text == value) return; m_Text = value; SetLayoutDirty(); } }
+        public Font font { get { return m_Font; } set { if (m_Font == value) return; m_Font = value; SetLayoutDirty(); } }
+        public int fontSize { get { return m_FontSize; } set { if (m_FontSize == value) return; m_FontSize = value; SetLayoutDirty(); } }
+        public FontStyle fontStyle { get { return m_FontStyle; } set { if (m_FontStyle == value) return; m_FontStyle = value; SetLayoutDirty(); } }
         public TextAnchor alignment { get; set; }
         public bool supportRichText { get; set; } = true;
         public bool resizeTextForBestFit { get; set; }
         public int resizeTextMinSize { get; set; }
         public int resizeTextMaxSize { get; set; }
-        public float lineSpacing { get; set; } = 1f;
+        public float lineSpacing { get { return m_LineSpacing; } set { if (m_LineSpacing == value) return; m_LineSpacing = value; SetLayoutDirty(); } }
         public HorizontalWrapMode horizontalOverflow { get; set; }
         public VerticalWrapMode verticalOverflow { get; set; }
         /// <summary>The text's width laid out on one line, each character as wide as the font gives it.</summary>

@@ -33,8 +33,8 @@ namespace PhysicsProject
 
         protected Vector3 GetDirection()
         {
-            // Default spins about +z, any other value about -z, then flipped by inverse.
-            return (direction == RotateDirection.Default ? Vector3.forward : -Vector3.forward) * inverse;
+            // Left spins about +z, Right about -z, then flipped by inverse.
+            return (direction == RotateDirection.Left ? Vector3.forward : -Vector3.forward) * inverse;
         }
 
         void Update()

@@ -8,6 +8,15 @@ namespace Script.Events
     /// </summary>
     public class DownLoadRemoteLevelEvent : CoreEvent
     {
+        /// <summary>
+        /// List type of a level item; LocalFirst is the player's uploaded list, whose levels the
+        /// player may delete.
+        /// </summary>
+        public enum ItemType
+        {
+            LocalFirst = SearchCarefullyType.UPLOAD_OVER,
+        }
+
         public        IRemoteLevelListItem RemoteLevelItem;
 
         public static string DownloadRemoteLevel = "download_remote_level";

@@ -498,7 +498,7 @@ namespace Script.UI
 			if (type == AlertCloseType.Cancel)
 				return;
 			Debug.Log("获取尝试次数！！！");
-			_uiEventCenter.DispatchEvent(new ShareEvent("ShareEvent.ShowEvent", new ShareEventData{Type = (uint)ShareEventScene.DailyStage}));
+			_uiEventCenter.DispatchEvent(new ShareEvent("ShareEvent.ShowEvent", new ShareEventData{Type = (int)ShareEventScene.DailyStage}));
 			if (gameObject.activeSelf)
 				StartCoroutine(OpenMirror());
 		}

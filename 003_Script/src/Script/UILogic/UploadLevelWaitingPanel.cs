@@ -60,7 +60,7 @@ namespace Script.UILogic
         protected override void OnShow()
         {
             var tips = "";
-            if (_testType == UploadLevelTestType.Start)
+            if (_testType == UploadLevelTestType.ThroughAll)
             {
                 tips = "请你从起始点出发";
                 if (_uploadTrick.HasReward)

@@ -46,5 +46,13 @@ namespace UgcCore.Enums
         {
             this.AudioFileType = type;
         }
+
+        /// <summary>
+        /// Every field is a value or a string, so a member-wise copy shares nothing that can change.
+        /// </summary>
+        public AudioSavedInfo DeepClone()
+        {
+            return (AudioSavedInfo)MemberwiseClone();
+        }
     }
 }

@@ -232,7 +232,7 @@ namespace Script.Manager.Config
             cameraConfigData.ZoomSizeList = _cameraData.ZoomSizeList;
             cameraConfigData.ClippingPlaneNear = _cameraData.ClippingPlaneNear;
             cameraConfigData.ClippingPlaneFar = _cameraData.ClippingPlaneFar;
-            cameraConfigData.Type = CameraType.Game;
+            cameraConfigData.Type = (int)UgcCore.Define.GameCameraType.Camera2D;
 
             cameraConfigData.LeftViewLineOffset = _cameraData.LeftViewLineOffset;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
 using UgcCore.Enums;
+using UgcCore.Utils;
 
 namespace Script.Manager.GameAudio
 {

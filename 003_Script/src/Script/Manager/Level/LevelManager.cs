@@ -892,7 +892,7 @@ namespace Script.Manager.Level
             //保存关卡文件
             GetLocalLevelHandler().Save();
             EditLevel(GetLevelHandler().LevelId);
-            LevelCreatedEvent?.Invoke(audioSavedInfo == null ? LevelCreateType.Create : LevelCreateType.CreateWithAudio);
+            LevelCreatedEvent?.Invoke(audioSavedInfo == null ? LevelCreateType.Empty : LevelCreateType.ByMusic);
         }
 
         /// <summary>

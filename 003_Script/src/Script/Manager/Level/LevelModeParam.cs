@@ -22,7 +22,12 @@ namespace Script.Manager.Level
         /// <summary>
         /// 射击模式
         /// </summary>
-        Shooter = 2
+        Shooter = 2,
+
+        /// <summary>
+        /// 外部关卡
+        /// </summary>
+        External = 3
     }
 
     /// <summary>

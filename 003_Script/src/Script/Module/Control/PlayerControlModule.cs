@@ -126,7 +126,7 @@ namespace Script.Module.Control
             userData.Mode = index;
             SetMode(index);
             //更改设置的模式
-            LocalStorageManager.GetInstance().SaveUserData<PlayerControlUserData>("player_control_data", userData);
+            LocalStorageManager.GetInstance().SaveUserData("player_control_data", userData);
         }
 
         public void ReflahMode()

@@ -91,6 +91,12 @@ namespace Script.Module.Object
         DeathFall,
         NipDeathUp,
         NipDeathDown,
+        /// <summary>
+        /// Armed states, from Aim1 to FeverRuningOnFly: AnimationControl3 shows the weapon for
+        /// every state in that range.
+        /// </summary>
+        Aim1,
+        FeverRuningOnFly,
     }
 
     public enum Death

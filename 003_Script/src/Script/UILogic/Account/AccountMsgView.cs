@@ -242,7 +242,7 @@ namespace Script.UILogic.Account
                     ids = ids.Remove(ids.Length - 1);
                 }
 
-                Alert.ShowWithKey("是否确认删除这些留言", callback: (AlertCloseType type) =>
+                Alert.ShowWithKey("是否确认删除这些留言", closeAction: (AlertCloseType type) =>
                 {
                     if (type == AlertCloseType.OK)
                     {

@@ -219,7 +219,7 @@ namespace Script.UILogic.BossBlockEdit
         private Vector2 GetUiToScreenPoint(out Vector2 point)
         {
             point = Vector2.zero;
-            _app.AppUiCanvas.ScreenPointToUIPoint(Input.mousePosition, ref point, _renderRectTransform);
+            _app.AppUiCanvas.ScreenPointToUIPoint(Input.mousePosition, out point, _renderRectTransform);
             // The result is in screen pixels relative to the render, the same space that flags
             // divide back by the ratio.
             return point * _uiToScreenScale;

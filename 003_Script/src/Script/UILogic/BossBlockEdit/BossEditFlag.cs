@@ -94,7 +94,7 @@ namespace Script.UILogic.BossBlockEdit
         public void OnDrag(PointerEventData eventData)
         {
             Vector2 screenPoint = default;
-            GameManager.GetInstance().GetApplication().AppUiCanvas.ScreenPointToUIPoint(eventData.position, ref screenPoint, _parentTransform);
+            GameManager.GetInstance().GetApplication().AppUiCanvas.ScreenPointToUIPoint(eventData.position, out screenPoint, _parentTransform);
             // The drag point is scaled to screen pixels before it is stored, the inverse of
             // Update.
             _frameData.Transform.SetPosition(screenPoint * _ratio);

@@ -335,7 +335,7 @@ namespace Script.UILogic.LevelFileListPanel
 
         private void OnCopyAlert(AlertCloseType obj)
         {
-            if (obj == AlertCloseType.Ok)
+            if (obj == AlertCloseType.OK)
             {
                 OnCopy();
             }
@@ -546,7 +546,7 @@ namespace Script.UILogic.LevelFileListPanel
 
         private void DeleteItem(AlertCloseType closeType)
         {
-            if (closeType == AlertCloseType.Ok)
+            if (closeType == AlertCloseType.OK)
             {
                 OnDeleteFile(currentItem);
             }

@@ -323,7 +323,7 @@ namespace Script.UILogic.LevelFileListPanel
                 {
                     Alert.ShowWithKey("edit_upload_level", AlertShowType.OK_Cancel, null, (type) =>
                     {
-                        if (type == AlertCloseType.Ok)
+                        if (type == AlertCloseType.OK)
                         {
                             DoEditLevel();
                         }

@@ -25,7 +25,7 @@ namespace Script.UILogic.MainUILogic
                 // Ok. Cancel keeps the editor open.
                 Alert.ShowWithKey("setting_quit_info", AlertShowType.OK_Cancel, null, (arg) =>
                 {
-                    if (arg == AlertCloseType.Ok)
+                    if (arg == AlertCloseType.OK)
                     {
                         _uiEventCenter.DispatchEvent(new LevelEditEvent("level_leave"));
                         ConfirmQuit();

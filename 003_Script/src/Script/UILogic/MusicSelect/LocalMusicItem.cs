@@ -39,7 +39,7 @@ namespace Script.UILogic.MusicSelect
 
         private void OnConfirm(AlertCloseType obj)
         {
-            if (obj == AlertCloseType.Ok)
+            if (obj == AlertCloseType.OK)
             {
                 DeleteLevelEvent?.Invoke(this);
             }

@@ -356,7 +356,7 @@ namespace Script.UILogic.MusicSelect
 
 	    private void OnCreateShow(LevelCreateType levelCreateType)
 		{
-		    if (levelCreateType == LevelCreateType.BLANK)
+		    if (levelCreateType == LevelCreateType.Empty)
 		    {
 			    this.isCreate = true;
 			    this.Show();
@@ -577,7 +577,7 @@ namespace Script.UILogic.MusicSelect
 			    ResourceId = info.AudioResourceId,
 			    Duration = info.Length,
 			    Key = info.Name + "_" + info.Md5,
-			    AudioType = info.AudioFileType == AudioFileInfoType.InValid ? infoType : info.AudioFileType,
+			    AudioType = info.AudioFileType == AudioFileInfoType.None ? infoType : info.AudioFileType,
 			    favorite = info.favorite == 1
 		    };
 	    }

@@ -41,7 +41,7 @@ namespace Script.UILogic.PlayerShop
                     IsPurchased = GameManager.GetInstance().GetModule<ShopModule>().HasBagItem(item.ItemId),
                     IsLocked = true,
                     Price =  item.DiamondPrice != 0 ? item.DiamondPrice : item.CoinPrice,
-                    BuyType = item.DiamondPrice != 0 ? CurrencyType.基础消耗品 : CurrencyType.游戏币,
+                    BuyType = item.DiamondPrice != 0 ? CurrencyType.Diamond : CurrencyType.Coin,
                     Author = "",
                     TotalPurchased = 0,
                     Desc = item.Des,

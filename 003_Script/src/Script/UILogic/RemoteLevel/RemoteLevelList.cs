@@ -73,17 +73,17 @@ namespace Script.UILogic.RemoteLevel
             base.OnInited();
             ReturnBtn.onClick.AddListener(OnReturn);
 
-            _uiEventCenter.AddEventListener<StartGamePanelEvent>(StartGamePanelEvent.StartGamePanelButtonClick,
+            _uiEventCenter.AddEventListener(StartGamePanelEvent.StartGamePanelButtonClick,
                 OnShowPanel);
-            _uiEventCenter.AddEventListener<PlayRemoteLevelEvent>(PlayRemoteLevelEvent.PlayRemoteLevel,
+            _uiEventCenter.AddEventListener(PlayRemoteLevelEvent.PlayRemoteLevel,
                 OnPlayRemoteLevel);
-            _uiEventCenter.AddEventListener<PlayRemoteLevelEvent>(PlayRemoteLevelEvent.PlayDailyLevel,
+            _uiEventCenter.AddEventListener(PlayRemoteLevelEvent.PlayDailyLevel,
                 OnPlayDailyLevel);
-            _uiEventCenter.AddEventListener<PlayRemoteLevelEvent>(PlayRemoteLevelEvent.RemoteLevelDownloaded,
+            _uiEventCenter.AddEventListener(PlayRemoteLevelEvent.RemoteLevelDownloaded,
                 OnDownloadComplete);
-            _uiEventCenter.AddEventListener<DeleteRemoteLevelEvent>(DeleteRemoteLevelEvent.DeleteRemoteLevelSuccess,
+            _uiEventCenter.AddEventListener(DeleteRemoteLevelEvent.DeleteRemoteLevelSuccess,
                 OnDeleteRemoteLevel);
-            _uiEventCenter.AddEventListener<DeleteRemoteLevelEvent>(
+            _uiEventCenter.AddEventListener(
                 DeleteRemoteLevelEvent.DeleteLocalRemoteLevelSuccess, OnDeleteLocalRemoteLevel);
 
             LevelManager.GetInstance().LevelCreatedEvent += OnLevelCreate;
@@ -240,7 +240,7 @@ namespace Script.UILogic.RemoteLevel
                     if (errorCode != 0)
                     {
                         Alert.ShowWithKey(NetError.GetErrorMessageKey(errorCode, "system_exception"),
-                            AlertShowType.Return, style: AlertStyle.Default);
+                            AlertShowType.Return, alertStyle: AlertStyle.Default);
                     }
                     return;
                 }

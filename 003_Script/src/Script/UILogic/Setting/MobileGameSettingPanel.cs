@@ -233,7 +233,7 @@ namespace Script.UILogic.Setting
         private void OnDefault()
         {
             // Defaults are only restored after the player confirms the alert.
-            AlertSetting.GetInstance().ShowWithKey("setting_confirm_info", ResetToDefault);
+            AlertSetting.GetInstance().ShowWithKey("setting_confirm_info", ResetToDefault, null, null, 15);
         }
 
         private void ResetToDefault()

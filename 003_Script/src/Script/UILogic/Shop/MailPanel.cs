@@ -101,7 +101,7 @@ namespace Script.UILogic.Shop
         /// </summary>
         private void SendGetMessage(AlertCloseType obj)
         {
-            if (obj == AlertCloseType.Confirm)
+            if (obj == AlertCloseType.OK)
             {
                 _OperateType = 1;
                 var operateMail = new UseMailMessage(_SelectedMailId, 1);

@@ -38,7 +38,7 @@ namespace Script.UILogic.SourceList
 
         private void AlertShow(AlertCloseType closeType)
         {
-            if (closeType == AlertCloseType.Ok)
+            if (closeType == AlertCloseType.OK)
             {
                 DeleteCustomBlock();
             }

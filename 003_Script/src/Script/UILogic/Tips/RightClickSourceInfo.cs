@@ -85,7 +85,7 @@ namespace Script.UILogic.Tips
 
         private void AlertShow(AlertCloseType closeType)
         {
-            if (closeType == AlertCloseType.Ok)
+            if (closeType == AlertCloseType.OK)
             {
                 // Invoked without a null check; OnDelete only opened the dialog when DeleteEvent
                 // was non-null, but it could be cleared before Ok is chosen.

@@ -346,7 +346,7 @@ namespace Script.GameEditor.Operation.State
         {
             // Only the Enduring phase counts as dragging; Start and the final phase both clear the
             // flag, and this flag gates keys and paste.
-            _isDragging = phase == GesturePhase.Enduring;
+            _isDragging = phase == GesturePhase.GesturePhaseProcess;
             if (selectionObject)
             {
                 var dragHandler = selectionObject.GetComponent<DragHandler>();

@@ -74,12 +74,12 @@ namespace Script.GameEditor.Operation.State
             Vector2 deltaPoint)
         {
             base.OnDrag(phase, selectionObject, startPoint, currentPoint,deltaPoint);
-            if (phase == GesturePhase.Start)
+            if (phase == GesturePhase.GesturePhaseStart)
             {
                 _drager.SetTarget(_editObjects.ConvertAll(x=>(IDragable)x));
                 _drager.StartDrag(startPoint);
             }
-            else if(phase==GesturePhase.Enduring)
+            else if(phase==GesturePhase.GesturePhaseProcess)
             {
                 _drager.Drag(currentPoint);
             }

@@ -49,7 +49,7 @@ namespace Script.GameEditor.Operation.State
         public override void OnDrag(GesturePhase phase, GameObject selectionObject, Vector2 startPoint, Vector2 currentPoint, Vector2 deltaPoint)
         {
             base.OnDrag(phase, selectionObject, startPoint, currentPoint, deltaPoint);
-            if (phase == GesturePhase.Start)
+            if (phase == GesturePhase.GesturePhaseStart)
             {
                 var editObject = GetObjectAtScreenPoint(startPoint);
                 if (editObject)

@@ -179,7 +179,7 @@ namespace Script.GameEditor.Operation.State
             {
                 return;
             }
-            if (phase == GesturePhase.Start)
+            if (phase == GesturePhase.GesturePhaseStart)
             {
                 if (!_isDrag)
                 {
@@ -195,7 +195,7 @@ namespace Script.GameEditor.Operation.State
                 }
                 
             }
-            else if (phase == GesturePhase.Update)
+            else if (phase == GesturePhase.GesturePhaseProcess)
             {
                 if (_isDrag)
                 {

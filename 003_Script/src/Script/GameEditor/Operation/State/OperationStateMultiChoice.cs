@@ -129,7 +129,7 @@ namespace Script.GameEditor.Operation.State
 
         public override void OnDrag(GesturePhase phase, GameObject selectionObject, Vector2 startPoint, Vector2 currentPoint, Vector2 totalPoint)
         {
-            if (phase == GesturePhase.Start)
+            if (phase == GesturePhase.GesturePhaseStart)
             {
                 if (_downObject)
                 {
@@ -150,7 +150,7 @@ namespace Script.GameEditor.Operation.State
                 _drager.StartDrag(startPoint);
                 _drag = true;
             }
-            else if(phase != GesturePhase.End)
+            else if(phase != GesturePhase.GesturePhaseEnd)
             {
                 if (_drag)
                 {

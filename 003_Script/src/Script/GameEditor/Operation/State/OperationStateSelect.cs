@@ -117,7 +117,7 @@ namespace Script.GameEditor.Operation.State
         public override void OnDrag(GesturePhase phase, GameObject selectionObject, Vector2 startPoint, Vector2 currentPoint, Vector2 totalPoint)
         {
             base.OnDrag(phase, selectionObject, startPoint, currentPoint, totalPoint);
-            if (phase == GesturePhase.Start)
+            if (phase == GesturePhase.GesturePhaseStart)
             {
                 if (_multiSelect)
                 {
@@ -143,7 +143,7 @@ namespace Script.GameEditor.Operation.State
                     _drager.StartDrag(startPoint);
                 }
             }
-            else if(phase == GesturePhase.Update)
+            else if(phase == GesturePhase.GesturePhaseProcess)
             {
                 if (_canDrag)
                 {

@@ -27,5 +27,10 @@ namespace Script.Manager.Game.State
 		/// 游戏玩法状态
 		/// </summary>
 		GamePlay = 4,
+
+		/// <summary>
+		/// 进入加载状态
+		/// </summary>
+		LoadingEnter = 5,
 	}
 }

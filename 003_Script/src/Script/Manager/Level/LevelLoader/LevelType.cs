@@ -23,6 +23,8 @@ namespace Script.Manager.Level.LevelLoader
         /// <summary>
         /// 内置游戏导航关卡
         /// </summary>
-        Internal = 2
+        Internal = 2,
+
+        Adventure = 3
     }
 }

@@ -158,7 +158,7 @@ namespace Script.Manager.Level.LevelPlayTrick
 
                     LevelUpData levelUpData = new LevelUpData
                     {
-                        Type = isProcessComplete ? LevelUpType.AdventureProcessComplete : LevelUpType.AdventureLevel,
+                        Type = isProcessComplete ? LevelUpType.Checkpoint : LevelUpType.NewProcess,
                         OldLevel = oldLevel,
                         NewLevel = level
                     };

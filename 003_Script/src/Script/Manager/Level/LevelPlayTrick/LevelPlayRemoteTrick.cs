@@ -103,7 +103,7 @@ namespace Script.Manager.Level.LevelPlayTrick
                     account.roleData.level = message.level;
                     LevelUpData levelUpData = new LevelUpData
                     {
-                        Type = isProcessComplete ? LevelUpType.AdventureProcessComplete : LevelUpType.AdventureLevel,
+                        Type = isProcessComplete ? LevelUpType.Checkpoint : LevelUpType.NewProcess,
                         OldLevel = oldLevel,
                         NewLevel = level
                     };

@@ -68,7 +68,7 @@ namespace Script.Manager.Object.ObjectData
         {
             if (useConfig == null)
             {
-                PhysicsBossSettings settings = ConfigData;
+                PhysicsBossSettings settings = (PhysicsBossSettings)ConfigData;
             }
             // A JSON round trip gives a deep copy, so editing the copy cannot change this object's
             // frames or trigger data.

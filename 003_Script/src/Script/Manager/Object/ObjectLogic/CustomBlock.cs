@@ -54,7 +54,7 @@ namespace Script.Manager.Object.ObjectLogic
             AddRotationComponent();
 
             _physicsRotate.speed = 0f; //不在编辑状态下旋转
-            _physicsRotate.direction = _customBlockData.isRight ? PhysicsProject.RotateDirection.CW : PhysicsProject.RotateDirection.CCW;
+            _physicsRotate.direction = _customBlockData.isRight ? PhysicsProject.RotateDirection.Right : PhysicsProject.RotateDirection.Left;
             _physicsRotate.SetAngle(_customBlockData.angle);
             _physicsRotate.SetMeshRenderer(_target.GetComponent<MeshRenderer>());
 
@@ -88,7 +88,7 @@ namespace Script.Manager.Object.ObjectLogic
             }
 
             _physicsRotate.speed = 0f; //不在编辑状态下旋转
-            _physicsRotate.direction = _customBlockData.isRight ? PhysicsProject.RotateDirection.CW : PhysicsProject.RotateDirection.CCW;
+            _physicsRotate.direction = _customBlockData.isRight ? PhysicsProject.RotateDirection.Right : PhysicsProject.RotateDirection.Left;
             _physicsRotate.SetAngle(_customBlockData.angle);
         }
 
@@ -109,7 +109,7 @@ namespace Script.Manager.Object.ObjectLogic
         public virtual void EditComplete(IPanelEditableData panelEditableData)
         {
             _target.GetComponent<MeshRenderer>().material.color = _customBlockData.color;
-            _physicsRotate.direction = _customBlockData.isRight ? PhysicsProject.RotateDirection.CW : PhysicsProject.RotateDirection.CCW;
+            _physicsRotate.direction = _customBlockData.isRight ? PhysicsProject.RotateDirection.Right : PhysicsProject.RotateDirection.Left;
             _physicsRotate.SetAngle(_customBlockData.angle);
         }
 
@@ -120,7 +120,7 @@ namespace Script.Manager.Object.ObjectLogic
             // Speed is zeroed when rotation is off, and the component is disabled unless the speed
             // is positive.
             _physicsRotate.speed = _customBlockData.enableRotate ? _customBlockData.rotateSpeed : 0;
-            _physicsRotate.direction = _customBlockData.isRight ? PhysicsProject.RotateDirection.CW : PhysicsProject.RotateDirection.CCW;
+            _physicsRotate.direction = _customBlockData.isRight ? PhysicsProject.RotateDirection.Right : PhysicsProject.RotateDirection.Left;
             _physicsRotate.SetAngle(_customBlockData.angle);
             _physicsRotate.enabled = _customBlockData.enableRotate && _customBlockData.rotateSpeed > 0f;
         }

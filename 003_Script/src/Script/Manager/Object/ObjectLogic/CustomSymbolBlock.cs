@@ -230,7 +230,7 @@ namespace Script.Manager.Object.ObjectLogic
         private void Rollback()
         {
             _customSymbolBlockData = _backupData.Clone() as Manager.Object.ObjectData.CustomSymbolBlockData;
-            _physicsRotate.direction = _customSymbolBlockData.isRight ? RotateDirection.ClockWise : RotateDirection.CounterClockWise;
+            _physicsRotate.direction = _customSymbolBlockData.isRight ? RotateDirection.Right : RotateDirection.Left;
             _physicsRotate.SetAngle(_customSymbolBlockData.angle);
 
             var texture = GetConfigData<PhysicsCustomSymbolBlockSettings>().textures.Find(obj => obj.name == _customSymbolBlockData.spriteName).texture;

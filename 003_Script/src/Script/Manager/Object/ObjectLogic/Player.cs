@@ -667,6 +667,23 @@ namespace Script.Manager.Object.ObjectLogic
             return GetSize();
         }
 
+        /// <summary>
+        /// Moves by the given offset in x and y, keeping z, as GameCamera.Move does.
+        /// </summary>
+        void IMove.Move(Vector2 point)
+        {
+            var position = GetPosition();
+            SetPosition(position.x + point.x, position.y + point.y);
+        }
+
+        /// <summary>
+        /// Places the player at the point, keeping z.
+        /// </summary>
+        void IMove.MoveTo(Vector2 point)
+        {
+            SetPosition(point);
+        }
+
         Vector3 IMove.GetPosition()
         {
             return GetPosition();

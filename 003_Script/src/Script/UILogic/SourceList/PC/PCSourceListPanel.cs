@@ -345,7 +345,7 @@ namespace Script.UILogic.SourceList.PC
             if (obj is OperationStateEvent evt)
             {
                 OperationStateDefine state = evt.State;
-                if (state == OperationStateDefine.Idle || state == OperationStateDefine.EditorMusic)
+                if (state == OperationStateDefine.Empty || state == OperationStateDefine.EditorMusic)
                 {
                     ResetLastClickItem();
                 }
@@ -749,9 +749,9 @@ namespace Script.UILogic.SourceList.PC
                     PickType = 0,
                     Thumb = userItem.Thumb,
                     Info = "库块",
-                    levelMode = Script.Manager.Level.LevelModeSupport.BGEditor |
-                                Script.Manager.Level.LevelModeSupport.SceneEditor |
-                                Script.Manager.Level.LevelModeSupport.RoleEditor
+                    levelMode = Script.Manager.Level.LevelModeSupport.Parkour |
+                                Script.Manager.Level.LevelModeSupport.Free |
+                                Script.Manager.Level.LevelModeSupport.Shooter
                 };
                 PCResourceDragItem dragItem = AddItem(itemData, OnLicbrariesItemClick);
                 // The drag item is mapped to its saved group, so click and delete resolve through
@@ -979,7 +979,7 @@ namespace Script.UILogic.SourceList.PC
             item.onSpecialClick = OnPlayerStoreClick;
 
             playerShopBlockDatas.Clear();
-            List<PlayerShopUserDataItem> playerShopUserDataItems = LocalStorageManager.GetInstance()
+            IEnumerable<PlayerShopUserDataItem> playerShopUserDataItems = LocalStorageManager.GetInstance()
                 .GetUserData<PlayerShopUserData>("player_shop_data").GetList();
             foreach (PlayerShopUserDataItem userItem in playerShopUserDataItems)
             {
@@ -994,9 +994,9 @@ namespace Script.UILogic.SourceList.PC
                         Thumb = userItem.Groups[i].Thumb,
                         Info = "玩家商店",
                         playerShopLock = userItem.playerShopLock,
-                        levelMode = Script.Manager.Level.LevelModeSupport.BGEditor |
-                                    Script.Manager.Level.LevelModeSupport.SceneEditor |
-                                    Script.Manager.Level.LevelModeSupport.RoleEditor
+                        levelMode = Script.Manager.Level.LevelModeSupport.Parkour |
+                                    Script.Manager.Level.LevelModeSupport.Free |
+                                    Script.Manager.Level.LevelModeSupport.Shooter
                     };
                     PCResourceDragItem dragItem = AddItem(itemData, OnPlayerShopItemClick);
                     playerShopBlockDatas.Add(dragItem, userItem.Groups[i]);
@@ -1018,7 +1018,7 @@ namespace Script.UILogic.SourceList.PC
             // A locked purchase is placed with the PlayerShopLock draw mode.
             _uiEventCenter.DispatchEvent(new PCResourceDragItemEvent(data.ItemData._srcId, data.IsSelected(), groups.BlockList, null)
             {
-                DrawMode = data.ItemData.playerShopLock ? BlockDrawMode.PlayerShopLock : BlockDrawMode.PlayerShop
+                DrawMode = data.ItemData.playerShopLock ? BlockDrawMode.Group : BlockDrawMode.Multiple
             });
         }
 
@@ -1116,9 +1116,9 @@ namespace Script.UILogic.SourceList.PC
                     Thumb = customCfg.GetCustomDataBySrcId(entry.Value.SrcId).Thumb,
                     Info = "自定义音效块",
                     type = CustomType.Voice,
-                    levelMode = Script.Manager.Level.LevelModeSupport.BGEditor |
-                                Script.Manager.Level.LevelModeSupport.SceneEditor |
-                                Script.Manager.Level.LevelModeSupport.RoleEditor
+                    levelMode = Script.Manager.Level.LevelModeSupport.Parkour |
+                                Script.Manager.Level.LevelModeSupport.Free |
+                                Script.Manager.Level.LevelModeSupport.Shooter
                 };
                 AddItem(itemData);
             }

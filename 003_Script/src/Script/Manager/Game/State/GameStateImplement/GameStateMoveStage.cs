@@ -30,12 +30,12 @@ namespace Script.Manager.Game.State.GameStateImplement
         /// </summary>
         public void OnDrag(GesturePhase phase, Vector2 startPoint, Vector2 currentPoint, Vector2 deltaPoint)
         {
-            if (phase == GesturePhase.Start)
+            if (phase == GesturePhase.GesturePhaseStart)
             {
                 _startPoint = startPoint;
                 return;
             }
-            if (phase == GesturePhase.Update)
+            if (phase == GesturePhase.GesturePhaseProcess)
             {
                 // Previous point minus current point, both converted to world units before
                 // subtracting.

@@ -8,5 +8,6 @@ namespace Script.Manager.Object.ObjectLogic.UgcBlock
         FixedTime,
         Character,
         Music,
+        Screen,
     }
 }
