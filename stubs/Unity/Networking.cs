@@ -122,9 +122,9 @@ namespace UnityEngine.Networking
             byte[] body = null; long code = 0; string err = null; bool network = false;
             try
             {
-                if (url != null && url.StartsWith("file:", StringComparison.OrdinalIgnoreCase))
+                if (url != null && (url.StartsWith("file:", StringComparison.OrdinalIgnoreCase) || Path.IsPathRooted(url)))
                 {
-                    string path = Uri.UnescapeDataString(new Uri(url).LocalPath);
+                    string path = Path.IsPathRooted(url) ? url : Uri.UnescapeDataString(new Uri(url).LocalPath);
                     if (File.Exists(path)) { body = File.ReadAllBytes(path); code = 0; }
                     else { err = "Cannot connect to destination host"; network = true; }
                 }

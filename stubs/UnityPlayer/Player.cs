@@ -1,0 +1,216 @@
+// Stand-in for the Unity player (the host program): runs the [RuntimeInitializeOnLoadMethod] hooks, lays out the
+// game's scene (a camera tagged MainCamera, "Canvas", "EventSystem", the start component), then runs the frame loop and
+// turns lines of input into what a player does:
+//   key <KeyCode>            the key is pressed for one frame
+//   click <object path>      a pointer click on that object through the EventSystem, as a mouse click would
+//   text <object path> <v>   v is typed into that InputField, then the edit ends
+//   wait <frames>            runs that many frames
+//   quit                     ends the program
+// Options: --data <folder> (persistentDataPath's root; default ~/.game-player), --assets <folder> (the Assets folder;
+// default the repository's), --fast (frames as fast as they run, not paced at 60 a second), --no-server (don't start
+// the game's server stand-in, stubs/GameServer, on 127.0.0.1:18090 beside the game; it keeps its data under
+// <data>/server and serves Assets/Server).
+// Debug.Log goes to standard output.
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace UnityPlayer
+{
+    public class Player
+    {
+        /// <summary>Full name of the scene's start component.</summary>
+        public const string StartComponent = "Script.Manager.Game.GameStart";
+        public TextWriter Output { get; set; } = Console.Out;
+        /// <summary>When set, frames run as fast as they can; otherwise they are paced at the frame step in real time.</summary>
+        public bool Fast { get; set; }
+        public bool Quit { get; private set; }
+
+        /// <summary>Prepares the player: data folder, screen, a fresh engine state.</summary>
+        public Player(string dataRoot)
+        {
+            PlayerLoop.Reset();
+            Application.DataRoot = dataRoot;
+            Directory.CreateDirectory(dataRoot);
+            Screen.width = 1920; Screen.height = 1080;
+            Application.QuitRequested += () => Quit = true;
+        }
+
+        static void RunHooks(Assembly game, params RuntimeInitializeLoadType[] types)
+        {
+            var hooks = game.GetTypes()
+                .SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                .Select(m => (m, a: m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>()))
+                .Where(x => x.a != null && types.Contains(x.a.loadType)).ToList();
+            foreach (var (m, _) in hooks)
+            {
+                try { m.Invoke(null, null); }
+                catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+            }
+        }
+
+        /// <summary>Loads the scene and runs the hooks in Unity's order.</summary>
+        public void Start()
+        {
+            Assembly game = typeof(com.zaldenex.log.DebugLog).Assembly;
+            RunHooks(game, RuntimeInitializeLoadType.SubsystemRegistration, RuntimeInitializeLoadType.AfterAssembliesLoaded,
+                RuntimeInitializeLoadType.BeforeSplashScreen, RuntimeInitializeLoadType.BeforeSceneLoad);
+
+            var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+            camera.SetActive(false);
+            camera.AddComponent<Camera>();
+            camera.AddComponent<AudioListener>();
+            Type bloom = AssetFiles.FindType("UnityStandardAssets.ImageEffects.Bloom");
+            if (bloom != null) camera.AddComponent(bloom);
+            camera.transform.position = new Vector3(0, 1, -10);
+
+            var canvas = new GameObject("Canvas", new[] { typeof(RectTransform) }) { layer = 5 };
+            canvas.SetActive(false);
+            canvas.AddComponent<Canvas>();
+            canvas.AddComponent<CanvasScaler>();
+            canvas.AddComponent<GraphicRaycaster>();
+
+            var eventSystem = new GameObject("EventSystem");
+            eventSystem.SetActive(false);
+            eventSystem.AddComponent<EventSystem>();
+            eventSystem.AddComponent<StandaloneInputModule>();
+
+            var start = new GameObject("GameStart");
+            start.SetActive(false);
+            Type startType = AssetFiles.FindType(StartComponent);
+            if (startType == null) throw new InvalidOperationException("The start component " + StartComponent + " is not in the build.");
+            start.AddComponent(startType);
+
+            foreach (GameObject go in new[] { camera, canvas, eventSystem, start }) go.SetActive(true);
+            RunHooks(game, RuntimeInitializeLoadType.AfterSceneLoad);
+        }
+
+        public void Frames(int count)
+        {
+            for (int i = 0; i < count && !Quit; i++)
+            {
+                DateTime begin = DateTime.UtcNow;
+                PlayerLoop.Frame();
+                if (!Fast)
+                {
+                    TimeSpan left = TimeSpan.FromSeconds(PlayerLoop.FrameStep) - (DateTime.UtcNow - begin);
+                    if (left > TimeSpan.Zero) Thread.Sleep(left);
+                }
+            }
+        }
+
+        static GameObject FindPath(string path)
+        {
+            GameObject go = GameObject.Find(path);
+            if (go == null) throw new ArgumentException("no active object at " + path);
+            return go;
+        }
+
+        /// <summary>Carries out one line of input.</summary>
+        public void Command(string line)
+        {
+            string[] parts = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0) return;
+            try
+            {
+                switch (parts[0])
+                {
+                    case "key":
+                        var key = (KeyCode)Enum.Parse(typeof(KeyCode), parts[1], true);
+                        Input.Press(key); Frames(1); Input.Release(key); Frames(1);
+                        break;
+                    case "click":
+                        Click(FindPath(parts[1]));
+                        break;
+                    case "text":
+                        GameObject field = FindPath(parts[1]);
+                        InputField input = field.GetComponent<InputField>();
+                        if (input == null) throw new ArgumentException(parts[1] + " is no InputField");
+                        Click(field);
+                        input.TypeAndSubmit(parts.Length > 2 ? parts[2] : "");
+                        Frames(1);
+                        break;
+                    case "wait":
+                        Frames(int.Parse(parts[1]));
+                        break;
+                    case "quit":
+                        Quit = true;
+                        break;
+                    default:
+                        Output.WriteLine("unknown command: " + parts[0]);
+                        break;
+                }
+            }
+            catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException || e is OverflowException)
+            {
+                Output.WriteLine("command failed: " + line + ": " + e.Message);
+            }
+        }
+
+        /// <summary>Moves the mouse over the object's centre and presses and releases the left button.</summary>
+        void Click(GameObject go)
+        {
+            Vector3 centre = go.transform is RectTransform rt ? rt.TransformPoint(rt.rect.center) : go.transform.position;
+            Input.mousePosition = new Vector3(centre.x, centre.y, 0f);
+            Frames(1);
+            Input.Press(KeyCode.Mouse0); Frames(1);
+            Input.Release(KeyCode.Mouse0); Frames(1);
+        }
+
+        /// <summary>Runs the player: the scene, then frames, carrying out each line of input as it comes; ends at quit or at the end of input.</summary>
+        public void Run(TextReader input)
+        {
+            var lines = new BlockingCollection<string>();
+            var reader = new Thread(() =>
+            {
+                string l;
+                while ((l = input.ReadLine()) != null) lines.Add(l);
+                lines.CompleteAdding();
+            }) { IsBackground = true };
+            reader.Start();
+            Start();
+            while (!Quit)
+            {
+                if (lines.TryTake(out string line)) Command(line);
+                else if (lines.IsCompleted) break;
+                else Frames(1);
+            }
+        }
+
+        /// <summary>Starts the game's server stand-in on the port the settings file names, unless one already answers there.</summary>
+        public static GameServerStub.GameServer StartServer(string dataRoot)
+        {
+            var server = new GameServerStub.GameServer(ServerPort, Path.Combine(dataRoot, "server"), Path.Combine(Application.AssetsRoot, "Server"));
+            try { server.Start(); return server; }
+            catch (System.Net.HttpListenerException e) { Console.WriteLine("server stand-in not started (" + e.Message + "): using the one on port " + ServerPort); return null; }
+        }
+
+        public const int ServerPort = 18090;
+
+        public static int Main(string[] args)
+        {
+            string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".game-player");
+            var player = default(Player);
+            bool fast = false, server = true;
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
+                else if (args[i] == "--assets" && i + 1 < args.Length) Application.AssetsRoot = Path.GetFullPath(args[++i]);
+                else if (args[i] == "--fast") fast = true;
+                else if (args[i] == "--no-server") server = false;
+            }
+            Debug.Output = Console.Out;
+            player = new Player(Path.GetFullPath(data)) { Fast = fast };
+            GameServerStub.GameServer stand_in = server ? StartServer(Path.GetFullPath(data)) : null;
+            player.Run(Console.In);
+            stand_in?.Stop();
+            return 0;
+        }
+    }
+}
