@@ -124,7 +124,7 @@ namespace UnityEngine.Networking
             {
                 if (url != null && (url.StartsWith("file:", StringComparison.OrdinalIgnoreCase) || Path.IsPathRooted(url)))
                 {
-                    string path = Path.IsPathRooted(url) ? url : Uri.UnescapeDataString(new Uri(url).LocalPath);
+                    string path = Path.IsPathRooted(url) ? url : Path.GetFullPath("/" + Uri.UnescapeDataString(url.Substring("file:".Length).TrimStart('/')));
                     if (File.Exists(path)) { body = File.ReadAllBytes(path); code = 0; }
                     else { err = "Cannot connect to destination host"; network = true; }
                 }

@@ -5,6 +5,7 @@
 //   click <object path>      a pointer click on that object through the EventSystem, as a mouse click would
 //   text <object path> <v>   v is typed into that InputField, then the edit ends
 //   wait <frames>            runs that many frames
+//   screen                   prints what the screen shows: the active objects under "Canvas", with their texts
 //   quit                     ends the program
 // Options: --data <folder> (persistentDataPath's root; default ~/.game-player), --assets <folder> (the Assets folder;
 // default the repository's), --fast (frames as fast as they run, not paced at 60 a second), --no-server (don't start
@@ -139,6 +140,9 @@ namespace UnityPlayer
                     case "wait":
                         Frames(int.Parse(parts[1]));
                         break;
+                    case "screen":
+                        PrintScreen(GameObject.Find("Canvas").transform, "");
+                        break;
                     case "quit":
                         Quit = true;
                         break;
@@ -151,6 +155,15 @@ namespace UnityPlayer
             {
                 Output.WriteLine("command failed: " + line + ": " + e.Message);
             }
+        }
+
+        /// <summary>The host's display: one line an active object, with the text it shows.</summary>
+        void PrintScreen(Transform t, string indent)
+        {
+            if (!t.gameObject.activeSelf) return;
+            string shown = t.GetComponent<InputField>()?.text ?? t.GetComponent<Text>()?.text;
+            Output.WriteLine(indent + t.name + (string.IsNullOrEmpty(shown) ? "" : ": " + shown.Replace("\n", " ")));
+            foreach (Transform child in t) PrintScreen(child, indent + "  ");
         }
 
         /// <summary>Moves the mouse over the object's centre and presses and releases the left button.</summary>

@@ -120,7 +120,7 @@ namespace UgcCore.ObjectCore
         {
             // Uses the object's own footprint and layer, so the object itself is included in the
             // result if it is indexed.
-            return GetCoverObjects(coreObject.GetLocationOrigin(), coreObject.GetSize(), coreObject.GetLayerIndex());
+            return GetCoverObjects(coreObject.GetCenterPoint(), coreObject.GetSize(), coreObject.GetLayerIndex());
         }
 
         /// <summary>

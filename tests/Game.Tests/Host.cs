@@ -1,0 +1,48 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+
+namespace Game.Tests
+{
+    /// <summary>Runs the game as the README starts it: the host program in its own process, fed lines of input.</summary>
+    static class Host
+    {
+        static string Root
+        {
+            get
+            {
+                for (string dir = AppContext.BaseDirectory; dir != null; dir = Path.GetDirectoryName(dir))
+                    if (File.Exists(Path.Combine(dir, "Game.csproj"))) return dir;
+                throw new InvalidOperationException("repository not found");
+            }
+        }
+
+        public static string NewDataFolder()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        /// <summary>Starts the host on a data folder, writes the input lines, and returns everything it printed.</summary>
+        public static string Run(string dataFolder, params string[] input)
+        {
+            string configuration = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)).Parent.Name;
+            string player = Path.Combine(Root, "stubs", "UnityPlayer", "bin", configuration, "net10.0", "UnityPlayer.dll");
+            var start = new ProcessStartInfo("dotnet", "\"" + player + "\" --fast --data \"" + dataFolder + "\"")
+            {
+                RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false,
+            };
+            using (Process p = Process.Start(start))
+            {
+                var output = p.StandardOutput.ReadToEndAsync();
+                var errors = p.StandardError.ReadToEndAsync();
+                foreach (string line in input.Concat(new[] { "quit" })) p.StandardInput.WriteLine(line);
+                p.StandardInput.Close();
+                if (!p.WaitForExit(120000)) { p.Kill(true); throw new TimeoutException("the host did not quit:\n" + output.Result); }
+                return output.Result + errors.Result;
+            }
+        }
+    }
+}
