@@ -2,25 +2,21 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Flip-book on a UI Image: Play shows the frames in order from the first, one every frameTime
-/// seconds, and Stop halts on the current frame. It plays once unless loop is set.
+/// Flip-book: Play shows the frames in order from the first, one every frameTime seconds, and Stop
+/// halts on the current frame. It plays once unless loop is set. Nothing advances while the
+/// component is disabled.
 /// </summary>
-[RequireComponent(typeof(Image))]
-public class FrameAnimation : MonoBehaviour
+public abstract class FrameAnimationBase : MonoBehaviour
 {
     public Sprite[] frames;
     public float frameTime = 0.05f;
     public bool loop;
 
-    private Image image;
     private int index;
     private float timer;
     private bool isPlaying;
 
-    void Awake()
-    {
-        image = GetComponent<Image>();
-    }
+    protected abstract void ShowFrame(Sprite frame);
 
     public void Play()
     {
@@ -29,7 +25,7 @@ public class FrameAnimation : MonoBehaviour
         isPlaying = frames != null && frames.Length > 0;
         if (isPlaying)
         {
-            image.sprite = frames[0];
+            ShowFrame(frames[0]);
         }
     }
 
@@ -61,7 +57,19 @@ public class FrameAnimation : MonoBehaviour
                 index = 0;
             }
 
-            image.sprite = frames[index];
+            ShowFrame(frames[index]);
         }
+    }
+}
+
+/// <summary>
+/// Flip-book on a UI Image.
+/// </summary>
+[RequireComponent(typeof(Image))]
+public class FrameAnimation : FrameAnimationBase
+{
+    protected override void ShowFrame(Sprite frame)
+    {
+        GetComponent<Image>().sprite = frame;
     }
 }
