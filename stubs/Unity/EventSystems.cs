@@ -215,7 +215,9 @@ namespace UnityEngine.EventSystems
         public bool IsPointerOverGameObject(int pointerId)
         {
             var hits = new List<RaycastResult>();
-            RaycastAll(new PointerEventData(this) { position = Input.mousePosition }, hits);
+            Vector2 position = Input.mousePosition;
+            foreach (Touch t in Input.touches) if (t.fingerId == pointerId) position = t.position;
+            RaycastAll(new PointerEventData(this) { position = position }, hits);
             return hits.Count > 0;
         }
 

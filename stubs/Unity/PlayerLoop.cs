@@ -190,6 +190,9 @@ namespace UnityEngine
             s_PendingDestroy.Clear();
         }
 
+        /// <summary>What the player does as the application quits: OnApplicationQuit to every active behaviour.</summary>
+        public static void ApplicationQuit() { Send("OnApplicationQuit"); }
+
         /// <summary>Runs frames until the predicate holds or the count runs out; returns whether it held.</summary>
         public static bool RunUntil(Func<bool> predicate, int maxFrames)
         {

@@ -833,6 +833,24 @@ namespace UnityEngine.UI
         public Axis startAxis { get; set; }
         public Constraint constraint { get; set; }
         public int constraintCount { get; set; } = 2;
+        /// <summary>Unity's layout pass for the grid, from the upper left corner row by row: each active child is
+        /// anchored at the upper left and placed in its cell.</summary>
+        void LateUpdate()
+        {
+            List<RectTransform> cells = transform.Cast<Transform>().OfType<RectTransform>().Where(c => c.gameObject.activeSelf).ToList();
+            int columns = constraint == Constraint.FixedColumnCount ? constraintCount
+                : constraint == Constraint.FixedRowCount ? Mathf.CeilToInt(cells.Count / (float)constraintCount)
+                : Mathf.FloorToInt((rectTransform.rect.width - padding.horizontal + spacing.x + 0.001f) / (cellSize.x + spacing.x));
+            columns = Mathf.Max(1, columns);
+            for (int i = 0; i < cells.Count; i++)
+            {
+                RectTransform c = cells[i];
+                c.anchorMin = c.anchorMax = new Vector2(0, 1);
+                c.sizeDelta = cellSize;
+                c.anchoredPosition = new Vector2(padding.left + i % columns * (cellSize.x + spacing.x) + cellSize.x * c.pivot.x,
+                    -(padding.top + i / columns * (cellSize.y + spacing.y) + cellSize.y * (1 - c.pivot.y)));
+            }
+        }
     }
     public class ContentSizeFitter : UIBehaviour
     {

@@ -194,6 +194,7 @@ namespace UnityPlayer
                 else if (lines.IsCompleted) break;
                 else Frames(1);
             }
+            PlayerLoop.ApplicationQuit();
         }
 
         /// <summary>Starts the game's server stand-in on the port the settings file names, unless one already answers there.</summary>

@@ -202,6 +202,7 @@ namespace Script.UI
         public void SetRoleInfo()
         {
             AccountInfo accountInfo = _gameManager.GetModule<AccountModule>().CurrentAccount;
+            if (accountInfo.roleData == null) return;
 
             PortraitConfigData portraitConfigData = DataConfigManager.GetInstance().GetConfigData<PortraitConfigData>("portrait_data");
             PortraitData data = portraitConfigData.GetPortrait(accountInfo.roleData.icon);

@@ -49,6 +49,8 @@ namespace Script.Module.Account
             NewAccountInfo.Id = callbackMessage.accName;
             NewAccountInfo.Index = callbackMessage.accId;
             NewAccountInfo.Password = pwd;
+            NewAccountInfo.phone = callbackMessage.phone;
+            NewAccountInfo.email = callbackMessage.email;
             RegisterSuccessEvent?.Invoke(NewAccountInfo);
         }
     }

@@ -273,8 +273,7 @@ namespace Script.Module.UI
         {
             if (_secondLoadList.Count == 0)
             {
-                // Registered through AddFixedUpdateEvent but removed through RemoveUpdateEvent.
-                Timer.RemoveUpdateEvent(OnSecondLoad);
+                Timer.RemoveFixedUpdateEvent(OnSecondLoad);
                 return;
             }
 

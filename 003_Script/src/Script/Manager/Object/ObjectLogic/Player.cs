@@ -123,6 +123,7 @@ namespace Script.Manager.Object.ObjectLogic
         private void OnLoginSuccess()
         {
             var accountModule = GameManager.GetInstance().GetModule<AccountModule>();
+            if (accountModule.CurrentAccount.roleData == null) return;
             var imgId = accountModule.CurrentAccount.roleData.GetRoleImg();
             var equips = accountModule.CurrentAccount.roleData.GetRoleEquip();
             playerClothes.SetClothes(imgId , equips);
