@@ -78,6 +78,10 @@ namespace Game.Tests
 
             Assert.All(Cells(3, 2), c => Assert.Same(second, holder.GetObjectAtRefGrid(c, 0)));
             Assert.All(Cells(9, 2), c => Assert.Same(first, holder.GetObjectAtRefGrid(c, 0)));
+            // An object's cover area is its own footprint: a block touching its lower-left corner is not in it.
+            Block corner = Place(8, 1);
+            Assert.Equal(new CoreObject[] { first }, holder.GetCoverObjects(first));
+            Assert.True(holder.RemoveObject(corner));
 
             // Removed, or destroyed on its own: either way out of the lists and the grid.
             var other = Place(14, 3);
