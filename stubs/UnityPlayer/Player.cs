@@ -5,6 +5,8 @@
 //   click <object path>      a pointer click on that object through the EventSystem, as a mouse click would
 //   text <object path> <v>   v is typed into that InputField, then the edit ends
 //   wait <frames>            runs that many frames
+//   until <object path> [n]  runs frames until that object is shown (at most n frames, 36000 if not given), as a
+//                            player waits for a screen
 //   screen                   prints what the screen shows: the active objects under "Canvas", with their texts
 //   quit                     ends the program
 // Options: --data <folder> (persistentDataPath's root; default ~/.game-player), --assets <folder> (the Assets folder;
@@ -139,6 +141,14 @@ namespace UnityPlayer
                         break;
                     case "wait":
                         Frames(int.Parse(parts[1]));
+                        break;
+                    case "until":
+                        int most = parts.Length > 2 ? int.Parse(parts[2]) : 36000;
+                        for (int i = 0; GameObject.Find(parts[1]) == null; i++)
+                        {
+                            if (i == most || Quit) { Output.WriteLine("until: " + parts[1] + " not shown after " + i + " frames"); break; }
+                            Frames(1);
+                        }
                         break;
                     case "screen":
                         PrintScreen(GameObject.Find("Canvas").transform, "");

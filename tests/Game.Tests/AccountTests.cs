@@ -13,7 +13,7 @@ namespace Game.Tests
     {
         /// <summary>The host's server port (Port).</summary>
         const int Port = 18090;
-        const string Start = "wait 2000", Reply = "wait 2000", Number = "13800138000";
+        const string Start = "until " + Login + "LoginBtn", Reply = "wait 2000", Number = "13800138000";
         const string Login = "Canvas/LayerWindow/LoginPanel(Clone)/", Main = "Canvas/LayerWindow/StartGamePanel(Clone)/";
         const string Phone = "Canvas/LayerWindow/RegisterPhonePanel(Clone)/registerObj/";
         const string Email = "Canvas/LayerWindow/RegisterEmailPanel(Clone)/registerObj/";
@@ -146,7 +146,7 @@ namespace Game.Tests
         {
             string data = Seed("Runner");
             Host.Run(data, TypedLogin);
-            string output = Host.Run(data, Start, "screen");
+            string output = Host.Run(data, "until " + Main + "RoleNameText", "screen");
             Assert.Contains("RoleNameText: Runner", output);
             Assert.DoesNotContain("LoginPanel(Clone)", output);
         }
