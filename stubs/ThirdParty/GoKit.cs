@@ -327,7 +327,7 @@ sealed class GoKitRunner : MonoBehaviour
 
 static class GoEase
 {
-    /// <summary>The ease by its name: a family (Sine, Quad, ...) then In, Out or InOut; Punch rises and dies back to the start.</summary>
+    /// <summary>The ease by its name: a family (Sine, Quad, ...) then In, Out or InOut, shaped as DOTween's eases are; Punch rises and dies back to the start.</summary>
     public static float Evaluate(GoEaseType type, float t)
     {
         if (type == GoEaseType.Linear) return t;
@@ -335,36 +335,6 @@ static class GoEase
         string name = type.ToString();
         int shape = name.EndsWith("InOut") ? 2 : name.EndsWith("Out") ? 1 : 0;
         string family = name.Substring(0, name.Length - (shape == 2 ? 5 : shape == 1 ? 3 : 2));
-        if (shape == 0) return In(family, t);
-        if (shape == 1) return 1f - In(family, 1f - t);
-        return t < 0.5f ? In(family, 2f * t) / 2f : 1f - In(family, 2f - 2f * t) / 2f;
-    }
-
-    static float In(string family, float t)
-    {
-        const float back = 1.70158f;
-        switch (family)
-        {
-            case "Sine": return 1f - Mathf.Cos(t * Mathf.PI / 2f);
-            case "Quad": return t * t;
-            case "Cubic": return t * t * t;
-            case "Quart": return t * t * t * t;
-            case "Quint": return t * t * t * t * t;
-            case "Expo": return t <= 0f ? 0f : Mathf.Pow(2f, 10f * t - 10f);
-            case "Circ": return 1f - Mathf.Sqrt(Mathf.Max(0f, 1f - t * t));
-            case "Elastic": return t <= 0f ? 0f : t >= 1f ? 1f : -Mathf.Pow(2f, 10f * t - 10f) * Mathf.Sin((10f * t - 10.75f) * (2f * Mathf.PI / 3f));
-            case "Back": return (back + 1f) * t * t * t - back * t * t;
-            case "Bounce": return 1f - BounceOut(1f - t);
-            default: return t;
-        }
-    }
-
-    static float BounceOut(float t)
-    {
-        const float n = 7.5625f, d = 2.75f;
-        if (t < 1f / d) return n * t * t;
-        if (t < 2f / d) { t -= 1.5f / d; return n * t * t + 0.75f; }
-        if (t < 2.5f / d) { t -= 2.25f / d; return n * t * t + 0.9375f; }
-        t -= 2.625f / d; return n * t * t + 0.984375f;
+        return DG.Tweening.DOTweenEase.Shaped(family, shape, t);
     }
 }

@@ -19,15 +19,7 @@ namespace Game.Tests
         const string Email = "Canvas/LayerWindow/RegisterEmailPanel(Clone)/registerObj/";
         const string Nick = "Canvas/LayerWindow/NickNamePanel(Clone)/", Profile = "Canvas/LayerWindow/AccountPanel(Clone)/profileView/";
 
-        static string Files
-        {
-            get
-            {
-                for (string dir = AppContext.BaseDirectory; dir != null; dir = Path.GetDirectoryName(dir))
-                    if (File.Exists(Path.Combine(dir, "Game.csproj"))) return Path.Combine(dir, "Assets", "Server");
-                throw new InvalidOperationException("repository not found");
-            }
-        }
+        static string Files { get { return Path.Combine(Host.Root, "Assets", "Server"); } }
 
         /// <summary>The server stand-in on the data folder's store (the one the host's own server reads).</summary>
         static GameServer Server(string data, int port = 0)

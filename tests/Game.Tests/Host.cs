@@ -8,7 +8,7 @@ namespace Game.Tests
     /// <summary>Runs the game as the README starts it: the host program in its own process, fed lines of input.</summary>
     static class Host
     {
-        static string Root
+        public static string Root
         {
             get
             {
