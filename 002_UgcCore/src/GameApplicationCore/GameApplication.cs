@@ -91,7 +91,7 @@ namespace UgcCore.GameApplicationCore
 
         private void InitManager()
         {
-            IOInput.KeyBoardExecutor.PCKeyBoardExecutor keyBoardExecutor = null;
+            var keyBoardExecutor = new IOInput.KeyBoardExecutor.PCKeyBoardExecutor();
             _ioInputManager = new IOInputManager(_gameApplicationInfo.GestureExecutor ??
                                                  new IOInput.GestureExecutor.FingerGestureExecutor(), keyBoardExecutor);
             _ioInputManager.UpdateGestureHandler(_gameApplicationInfo.GestureHandler);

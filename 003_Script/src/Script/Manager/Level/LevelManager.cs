@@ -46,6 +46,13 @@ namespace Script.Manager.Level
     {
         private static readonly LevelManager _instance = new LevelManager();
 
+        private LevelManager()
+        {
+            _levelLoaderDictionary.Add(LevelType.Local, new LocalLevelHandler());
+            _levelLoaderDictionary.Add(LevelType.Remote, new RemoteLevelHandler());
+            _levelLoaderDictionary.Add(LevelType.Internal, new InternalLevelHandler());
+        }
+
         #region 编辑关卡内关卡起始点相关
 
         /// <summary>
