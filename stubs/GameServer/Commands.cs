@@ -85,6 +85,9 @@ namespace GameServerStub
                 case Cmd.ShopItemList: return DoShopItemList(RequireSession(sessionId), msg);
                 case Cmd.BindPhone: return DoBind(RequireSession(sessionId), msg, false);
                 case Cmd.BindEmail: return DoBind(RequireSession(sessionId), msg, true);
+                case LevelCmd.AdventureDataList: return DoAdventureDataList(RequireSession(sessionId));
+                case LevelCmd.AdventureData: return DoAdventureData(RequireSession(sessionId), msg);
+                case LevelCmd.PlayGame: return DoPlayGame(RequireSession(sessionId), msg);
                 default:
                     throw new CommandError(ErrorCode.CMD_EXCEPTION, "unknown command " + cmd + " (not carried out by the stand-in server)");
             }
@@ -581,6 +584,9 @@ namespace GameServerStub
                 case Cmd.BindPhone: return "BindPhone";
                 case Cmd.BindEmail: return "BindEmail";
                 case Cmd.ShopItemList: return "ShopItemList";
+                case LevelCmd.AdventureDataList: return "AdventureDataList";
+                case LevelCmd.AdventureData: return "AdventureData";
+                case LevelCmd.PlayGame: return "PlayGame";
                 default: return "(unknown)";
             }
         }

@@ -2,7 +2,8 @@
 // AndroidJavaProxy, AndroidJavaException, AndroidJavaRunnable) that the code uses under UNITY_ANDROID. There is no Java
 // side here, so these stand in for the device's Java classes as plain no-ops: calls do nothing, a call for a value
 // returns its default (null, 0, false), and a call for a Java object returns a blank AndroidJavaObject that again does
-// nothing, so code that holds on to one (the current activity) runs on. No proxy is ever called back.
+// nothing, so code that holds on to one (the current activity) runs on. No proxy is ever called back. The activity's
+// music methods go to the audio output's stand-in, AndroidMusic.cs.
 using System;
 
 namespace UnityEngine
@@ -24,8 +25,11 @@ namespace UnityEngine
             return default(T);
         }
 
-        public void Call(string methodName, params object[] args) { }
-        public T Call<T>(string methodName, params object[] args) { return Result<T>(); }
+        public void Call(string methodName, params object[] args) { if (AndroidMusic.Handles(methodName)) AndroidMusic.Call(methodName, args); }
+        public T Call<T>(string methodName, params object[] args)
+        {
+            return AndroidMusic.Handles(methodName) ? (T)AndroidMusic.Call(methodName, args) : Result<T>();
+        }
         public void CallStatic(string methodName, params object[] args) { }
         public T CallStatic<T>(string methodName, params object[] args) { return Result<T>(); }
         public T GetStatic<T>(string fieldName) { return Result<T>(); }

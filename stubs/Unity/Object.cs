@@ -733,6 +733,8 @@ namespace UnityEngine
                     if (f.IsInitOnly && f.DeclaringType.Namespace == "UnityEngine") continue;
                     object v = f.GetValue(src);
                     if (v is Object o && map.TryGetValue(o, out Object mapped)) v = mapped;
+                    // A UnityEvent's listeners added at run time are not serialized: the copy starts with none of its own.
+                    else if (v is Events.UnityEventBase) v = Activator.CreateInstance(v.GetType());
                     else if (v is IList list && !(v is Array) && list.Cast<object>().Any(x => x is Object xo && map.ContainsKey(xo)))
                     {
                         var nl = (IList)Activator.CreateInstance(v.GetType());

@@ -69,7 +69,7 @@ namespace Script.UILogic.AdventureLevel
             datas = DataConfigManager.GetInstance().GetAdventureLevelConfigData();
             objItem.SetActive(false);
 
-            gridLayoutGroup = scrollRect.GetComponentInChildren<GridLayoutGroup>();
+            gridLayoutGroup = scrollRect.GetComponentInChildren<GridLayoutGroup>(true);
 
 
             // This panel receives the AdventureDataList reply through ProcessMessage once it is

@@ -1,0 +1,78 @@
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using GameServerStub;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Playing levels from the main screen, each through the host and the game's server stand-in.</summary>
+    [Collection("Player")]
+    public class PlayTests
+    {
+        const string Login = "Canvas/LayerWindow/LoginPanel(Clone)/", Main = "Canvas/LayerWindow/StartGamePanel(Clone)/";
+        const string Adventure = "Canvas/LayerWindow/AdventureLevelPanel(Clone)/", FirstItem = Adventure + "scrollRect/content/objItem(Clone)/";
+        const string Number = "13800138000";
+
+        static readonly string[] LoggedIn =
+        {
+            "until " + Login + "LoginBtn", "text " + Login + "UserName " + Number, "text " + Login + "Password secret1",
+            "click " + Login + "LoginBtn", "until " + Main + "RoleNameText", "wait 30",
+        };
+
+        /// <summary>A data folder whose server store holds a named phone account with its password.</summary>
+        static string Seed()
+        {
+            string data = Host.NewDataFolder();
+            var server = new GameServer(0, Path.Combine(data, "server"), Path.Combine(Host.Root, "Assets", "Server")) { Log = TextWriter.Null };
+            server.HandleCommand("{\"cmd\":10016,\"message\":{\"phone\":\"" + Number + "\"}}", null);
+            server.HandleCommand("{\"cmd\":10001,\"message\":{\"type\":2,\"phone\":\"" + Number + "\",\"password\":\"secret1\",\"code\":\""
+                + server.GetVerificationCode(Number) + "\"}}", null);
+            string login = server.HandleCommand("{\"cmd\":10000,\"message\":{\"type\":5,\"phone\":\"" + Number + "\",\"password\":\"secret1\"}}", null);
+            server.HandleCommand("{\"cmd\":10003,\"message\":{\"nickName\":\"Runner\"}}", (string)JsonNode.Parse(login)["message"]["jsessionid"]);
+            return data;
+        }
+
+        static string Play(string data, params string[] lines)
+        {
+            return Host.Run(data, LoggedIn.Concat(lines).ToArray());
+        }
+
+        const string Tutorial = "Canvas/LayerTop/TutorialPanel(Clone)/", Passed = "Canvas/LayerWindow/CheckpointCompetePanel(Clone)/";
+
+        /// <summary>From the main screen: the adventure list, its first level, the jump tutorial of a first play.</summary>
+        static readonly string[] FirstLevel =
+        {
+            "click " + Main + "AdventureBtn", "until " + FirstItem + "playObj", "click " + FirstItem + "playObj",
+            "until " + Tutorial + "HotArea", "screen", "click " + Tutorial + "HotArea",
+        };
+
+        static JsonNode Stored(string data, string file) { return JsonNode.Parse(File.ReadAllText(Path.Combine(data, "server", file))); }
+
+        [Fact]
+        public void TheFirstRunShowsTheJumpTutorialAndStartsWhenItIsDone()
+        {
+            string data = Seed();
+            string output = Play(data, FirstLevel.Concat(new[] { "wait 30", "screen" }).ToArray());
+            Assert.Contains("      JumpImage", output);
+            Assert.Contains("    PlayPauseBtn(Clone)", output);
+            Assert.Contains("cmd 10505 PlayGame {\"gameId\":1} -> ok", output);
+            string saved = Directory.GetFiles(Path.Combine(data, "persistent"), "used_one_time_data", SearchOption.AllDirectories).Single();
+            Assert.Contains("\"TutorialJump\":true", File.ReadAllText(saved));
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void AnAdventureLevelRunToItsEndIsPassedAndItsCoinsAndExpGranted()
+        {
+            string data = Seed();
+            string output = Play(data, FirstLevel.Concat(new[] { "until " + Passed + "backBtn", "screen" }).ToArray());
+            Assert.Contains("cmd 10503 AdventureData {\"gameLevelId\":1001,\"rareNum\":0,\"commonNum\":0,\"schedule\":100} -> ok", output);
+            Assert.Contains("coinText: +30", output);
+            Assert.Contains("expText: +60", output);
+            Assert.Equal(30, (int)Stored(data, "accounts.json")["accounts"][0]["money"]);
+            Assert.Equal(100, (int)Stored(data, "levels.json")["10000001"]["1001"]["schedule"]);
+            Assert.DoesNotContain("Exception", output);
+        }
+    }
+}
