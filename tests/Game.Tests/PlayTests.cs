@@ -66,12 +66,28 @@ namespace Game.Tests
         public void AnAdventureLevelRunToItsEndIsPassedAndItsCoinsAndExpGranted()
         {
             string data = Seed();
-            string output = Play(data, FirstLevel.Concat(new[] { "until " + Passed + "backBtn", "screen" }).ToArray());
+            string output = Play(data, FirstLevel.Concat(new[] { "until " + Passed + "backBtn", "screen", "click " + Passed + "backBtn",
+                "until " + FirstItem + "passObj", "screen" }).ToArray());
             Assert.Contains("cmd 10503 AdventureData {\"gameLevelId\":1001,\"rareNum\":0,\"commonNum\":0,\"schedule\":100} -> ok", output);
             Assert.Contains("coinText: +30", output);
             Assert.Contains("expText: +60", output);
+            Assert.Contains("textProcess: 100%", output);
+            Assert.Contains("coinText: 30/30", output);
             Assert.Equal(30, (int)Stored(data, "accounts.json")["accounts"][0]["money"]);
             Assert.Equal(100, (int)Stored(data, "levels.json")["10000001"]["1001"]["schedule"]);
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void APausedRunStandsStillUntilItIsContinued()
+        {
+            const string Pause = "Canvas/LayerWindow/PlayPauseOptionPanel(Clone)/";
+            string data = Seed();
+            string output = Play(data, FirstLevel.Concat(new[] { "wait 200", "click Canvas/LayerMain/PlayPauseBtn(Clone)", "until " + Pause + "ContinueBtn",
+                "wait 600", "screen", "click " + Pause + "ContinueBtn", "until " + Passed + "backBtn", "screen" }).ToArray());
+            int paused = output.IndexOf("      txtName: Meadow"), reported = output.IndexOf("cmd 10503 AdventureData");
+            Assert.True(paused > 0 && reported > paused, output);
+            Assert.Contains("coinText: +30", output.Substring(reported));
             Assert.DoesNotContain("Exception", output);
         }
     }
