@@ -223,6 +223,11 @@ namespace GameServerStub
                 return;
             }
 
+            if (request.HttpMethod == "GET" && ServeLevelGet(context, path, query, sessionId))
+            {
+                return;
+            }
+
             WriteLog("unhandled request: " + request.HttpMethod + " " + request.RawUrl);
             var error = new JsonObject
             {

@@ -5,6 +5,8 @@
 //   AdventureData 10503      Script.Net.AdventureLevelCallbackMessage (LevelPlayAdventureTrick.OnAdventureLevelCallback):
 //                            the run's progress; coins and exp only for the part of the level beyond the best before
 //   PlayGame 10505           no fields read (LevelPlayRequest.ProcessMessage); refused for an unknown or locked level
+//   GET app/game/playGame    NetManager.SendGetRequest of a replay (LevelPlayAdventureTrick.SendPlayToServer, whose
+//                            callback reads nothing): counts the play of the level gameId; {errCode}
 // The adventure levels, their coins, exp and the rare items that unlock them come from the game's own table
 // (Assets/SourcePackage/storage/data/config_data/adventure_level_list_data.asset), the levels of exp from
 // player_level_data.asset; each player's progress is kept in levels.json beside accounts.json.
@@ -12,6 +14,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -32,6 +35,7 @@ namespace GameServerStub
         public int rareNum;
         public int commonNum;
         public int money;
+        public int plays;
     }
 
     public partial class GameServer
@@ -149,6 +153,38 @@ namespace GameServerStub
             reply["coin"] = coin;
             reply["addExp"] = addExp;
             return reply;
+        }
+
+        /// <summary>The level GET requests; false for another path.</summary>
+        private bool ServeLevelGet(HttpListenerContext context, string path, string query, string sessionId)
+        {
+            if (path != "/app/game/playGame")
+            {
+                return false;
+            }
+            int errCode = ErrorCode.OK;
+            lock (_lock)
+            {
+                string gameId = GetQueryParam(query, "gameId");
+                if (!string.IsNullOrEmpty(sessionId) && _sessions.TryGetValue(sessionId, out var session) && !string.IsNullOrEmpty(gameId))
+                {
+                    var records = LevelRecords(_store.FindById(session.AccId));
+                    if (!records.TryGetValue(gameId, out var r))
+                    {
+                        records[gameId] = r = new LevelRecord();
+                    }
+                    r.plays++;
+                    SaveLevels();
+                    WriteLog("GET " + path + " gameId=" + gameId + " -> play " + r.plays);
+                }
+                else
+                {
+                    errCode = ErrorCode.USER_SESSION_NULL;
+                    WriteLog("GET " + path + " -> no session or gameId");
+                }
+            }
+            WriteBytes(context.Response, 200, "application/json; charset=utf-8", Encoding.UTF8.GetBytes("{\"errCode\":" + errCode + "}"));
+            return true;
         }
 
         /// <summary>Exp within the player's level: reaching the level's NextLevelExp moves to the next one, while the table

@@ -38,6 +38,7 @@ namespace Game.Tests
             return Host.Run(data, LoggedIn.Concat(lines).ToArray());
         }
 
+        const string Pause = "Canvas/LayerWindow/PlayPauseOptionPanel(Clone)/", PauseBtn = "Canvas/LayerMain/PlayPauseBtn(Clone)";
         const string Tutorial = "Canvas/LayerTop/TutorialPanel(Clone)/", Passed = "Canvas/LayerWindow/CheckpointCompetePanel(Clone)/";
 
         /// <summary>From the main screen: the adventure list, its first level, the jump tutorial of a first play.</summary>
@@ -81,13 +82,25 @@ namespace Game.Tests
         [Fact]
         public void APausedRunStandsStillUntilItIsContinued()
         {
-            const string Pause = "Canvas/LayerWindow/PlayPauseOptionPanel(Clone)/";
             string data = Seed();
-            string output = Play(data, FirstLevel.Concat(new[] { "wait 200", "click Canvas/LayerMain/PlayPauseBtn(Clone)", "until " + Pause + "ContinueBtn",
+            string output = Play(data, FirstLevel.Concat(new[] { "wait 200", "click " + PauseBtn, "until " + Pause + "ContinueBtn",
                 "wait 600", "screen", "click " + Pause + "ContinueBtn", "until " + Passed + "backBtn", "screen" }).ToArray());
             int paused = output.IndexOf("      txtName: Meadow"), reported = output.IndexOf("cmd 10503 AdventureData");
             Assert.True(paused > 0 && reported > paused, output);
             Assert.Contains("coinText: +30", output.Substring(reported));
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void ReplayFromThePauseMenuCountsAPlayAndQuitLeavesTheRunUnreported()
+        {
+            string data = Seed();
+            string output = Play(data, FirstLevel.Concat(new[] { "wait 200", "click " + PauseBtn, "until " + Pause + "ReplayBtn", "click " + Pause + "ReplayBtn",
+                "wait 100", "click " + PauseBtn, "until " + Pause + "QuitBtn", "click " + Pause + "QuitBtn", "until " + FirstItem + "playObj", "wait 30", "screen" }).ToArray());
+            Assert.Contains("GET /app/game/playGame gameId=1001 -> play 1", output);
+            Assert.Equal(1, (int)Stored(data, "levels.json")["10000001"]["1001"]["plays"]);
+            Assert.DoesNotContain("AdventureData {", output);
+            Assert.Contains("textProcess: 0%", output);
             Assert.DoesNotContain("Exception", output);
         }
     }
