@@ -64,14 +64,20 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnAdventureLevelRunToItsEndIsPassedAndItsCoinsAndExpGranted()
+        public void AnAdventureLevelRunToItsEndIsPassedWithItsCoinsAndTheExpOfALevelUp()
         {
             string data = Seed();
-            string output = Play(data, FirstLevel.Concat(new[] { "until " + Passed + "backBtn", "screen", "click " + Passed + "backBtn",
+            const string LevelUp = "Canvas/LayerTop/LevelUpPanel(Clone)/";
+            string output = Play(data, FirstLevel.Concat(new[] { "until " + LevelUp + "ConfirmBtn", "screen", "click " + LevelUp + "ConfirmBtn",
+                "until " + Passed + "backBtn", "screen", "click " + Passed + "backBtn",
                 "until " + FirstItem + "passObj", "screen" }).ToArray());
             Assert.Contains("cmd 10503 AdventureData {\"gameLevelId\":1001,\"rareNum\":0,\"commonNum\":0,\"schedule\":100} -> ok", output);
             Assert.Contains("coinText: +30", output);
-            Assert.Contains("expText: +60", output);
+            Assert.Contains("expText: +120", output);
+            Assert.Contains("LevelText: 2", output);
+            JsonNode role = Stored(data, "accounts.json")["accounts"][0]["roles"];
+            Assert.Equal(2, (int)role["level"]);
+            Assert.Equal(20, (int)role["exp"]);
             Assert.Contains("textProcess: 100%", output);
             Assert.Contains("coinText: 30/30", output);
             Assert.Equal(30, (int)Stored(data, "accounts.json")["accounts"][0]["money"]);
