@@ -39,6 +39,7 @@ namespace Game.Tests
         }
 
         const string Pause = "Canvas/LayerWindow/PlayPauseOptionPanel(Clone)/", PauseBtn = "Canvas/LayerMain/PlayPauseBtn(Clone)";
+        const string LevelUp = "Canvas/LayerTop/LevelUpPanel(Clone)/";
         const string Tutorial = "Canvas/LayerTop/TutorialPanel(Clone)/", Passed = "Canvas/LayerWindow/CheckpointCompetePanel(Clone)/";
 
         /// <summary>From the main screen: the adventure list, its first level, the jump tutorial of a first play.</summary>
@@ -67,7 +68,6 @@ namespace Game.Tests
         public void AnAdventureLevelRunToItsEndIsPassedWithItsCoinsAndTheExpOfALevelUp()
         {
             string data = Seed();
-            const string LevelUp = "Canvas/LayerTop/LevelUpPanel(Clone)/";
             string output = Play(data, FirstLevel.Concat(new[] { "until " + LevelUp + "ConfirmBtn", "screen", "click " + LevelUp + "ConfirmBtn",
                 "until " + Passed + "backBtn", "screen", "click " + Passed + "backBtn",
                 "until " + FirstItem + "passObj", "screen" }).ToArray());
@@ -90,10 +90,10 @@ namespace Game.Tests
         {
             string data = Seed();
             string output = Play(data, FirstLevel.Concat(new[] { "wait 200", "click " + PauseBtn, "until " + Pause + "ContinueBtn",
-                "wait 600", "screen", "click " + Pause + "ContinueBtn", "until " + Passed + "backBtn", "screen" }).ToArray());
+                "wait 600", "screen", "click " + Pause + "ContinueBtn", "until " + LevelUp + "ConfirmBtn", "screen" }).ToArray());
             int paused = output.IndexOf("      txtName: Meadow"), reported = output.IndexOf("cmd 10503 AdventureData");
             Assert.True(paused > 0 && reported > paused, output);
-            Assert.Contains("coinText: +30", output.Substring(reported));
+            Assert.Contains("LevelText: 2", output.Substring(reported));
             Assert.DoesNotContain("Exception", output);
         }
 
