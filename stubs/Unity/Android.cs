@@ -3,6 +3,9 @@
 // side here, so these stand in for the device's Java classes as plain no-ops: calls do nothing, a call for a value
 // returns its default (null, 0, false), and a call for a Java object returns a blank AndroidJavaObject that again does
 // nothing, so code that holds on to one (the current activity) runs on. No proxy is ever called back.
+// The one Java call answered is the activity's music player loading a track (LoadMuisc <path>): as the device's player
+// does, it answers LoadedComplete <path> to the "mobilemusic" object on the next frame when the file is there, and
+// nothing when it is not.
 using System;
 
 namespace UnityEngine
@@ -24,7 +27,11 @@ namespace UnityEngine
             return default(T);
         }
 
-        public void Call(string methodName, params object[] args) { }
+        public void Call(string methodName, params object[] args)
+        {
+            if (methodName == "LoadMuisc" && args.Length == 1 && args[0] is string path && System.IO.File.Exists(path))
+                PlayerLoop.Post(() => GameObject.Find("mobilemusic")?.SendMessage("LoadedComplete", path, SendMessageOptions.DontRequireReceiver));
+        }
         public T Call<T>(string methodName, params object[] args) { return Result<T>(); }
         public void CallStatic(string methodName, params object[] args) { }
         public T CallStatic<T>(string methodName, params object[] args) { return Result<T>(); }
