@@ -2,12 +2,17 @@
 // game's scene (a camera tagged MainCamera, "Canvas", "EventSystem", the start component), then runs the frame loop and
 // turns lines of input into what a player does:
 //   key <KeyCode>            the key is pressed for one frame
-//   click <object path>      a pointer click on that object through the EventSystem, as a mouse click would
+//   click <object path>      a pointer click on that object through the EventSystem, as a mouse click would; a last
+//                            part "name#n" is the n-th active child of that name (clones share their name)
 //   text <object path> <v>   v is typed into that InputField, then the edit ends
 //   wait <frames>            runs that many frames
 //   until <object path> [n]  runs frames until that object is shown (at most n frames, 36000 if not given), as a
 //                            player waits for a screen
 //   screen                   prints what the screen shows: the active objects under "Canvas", with their texts
+//   press <x> <y>            a finger touches the screen at that point (pixels from the lower left of the 1920x1080
+//                            screen), as on the stage; Input's first touch, which the gestures read
+//   drag <x> <y>             the finger moves on to that point, over ten frames
+//   release                  the finger is lifted where it is (a press then a release is a tap)
 //   quit                     ends the program
 // Options: --data <folder> (persistentDataPath's root; default ~/.game-player), --assets <folder> (the Assets folder;
 // default the repository's), --fast (frames as fast as they run, not paced at 60 a second), --no-server (don't start
@@ -110,7 +115,11 @@ namespace UnityPlayer
 
         static GameObject FindPath(string path)
         {
-            GameObject go = GameObject.Find(path);
+            int hash = path.LastIndexOf('#'), slash = path.LastIndexOf('/');
+            GameObject go = hash > slash && slash > 0 ? GameObject.Find(path.Substring(0, slash))?.transform.Cast<Transform>()
+                    .Where(t => t.name == path.Substring(slash + 1, hash - slash - 1) && t.gameObject.activeInHierarchy)
+                    .Skip(int.Parse(path.Substring(hash + 1)) - 1).FirstOrDefault()?.gameObject
+                : GameObject.Find(path);
             if (go == null) throw new ArgumentException("no active object at " + path);
             return go;
         }
@@ -150,6 +159,18 @@ namespace UnityPlayer
                             Frames(1);
                         }
                         break;
+                    case "press":
+                        Touch(Point(parts), TouchPhase.Began); Touch(Point(parts), TouchPhase.Stationary);
+                        break;
+                    case "drag":
+                        Vector2 from = Input.mousePosition, to = Point(parts);
+                        for (int i = 1; i <= 10; i++) Touch(Vector2.Lerp(from, to, i / 10f), TouchPhase.Moved);
+                        Touch(to, TouchPhase.Stationary);
+                        break;
+                    case "release":
+                        Touch(Input.mousePosition, TouchPhase.Ended);
+                        Input.SetTouches(new Touch[0]); Frames(1);
+                        break;
                     case "screen":
                         PrintScreen(GameObject.Find("Canvas").transform, "");
                         break;
@@ -174,6 +195,21 @@ namespace UnityPlayer
             string shown = t.GetComponent<InputField>()?.text ?? t.GetComponent<Text>()?.text;
             Output.WriteLine(indent + t.name + (string.IsNullOrEmpty(shown) ? "" : ": " + shown.Replace("\n", " ")));
             foreach (Transform child in t) PrintScreen(child, indent + "  ");
+        }
+
+        /// <summary>One frame of the first finger touching the screen at that point.</summary>
+        void Touch(Vector2 at, TouchPhase phase)
+        {
+            Vector2 last = Input.mousePosition;
+            Input.mousePosition = at;
+            Input.SetTouches(new[] { new Touch { fingerId = 0, position = at, deltaPosition = phase == TouchPhase.Began ? Vector2.zero : at - last, phase = phase, tapCount = 1, deltaTime = PlayerLoop.FrameStep } });
+            Frames(1);
+        }
+
+        static Vector3 Point(string[] parts)
+        {
+            string[] xy = (parts[1] + " " + (parts.Length > 2 ? parts[2] : "")).Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            return new Vector3(float.Parse(xy[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(xy[1], System.Globalization.CultureInfo.InvariantCulture), 0f);
         }
 
         /// <summary>Moves the mouse over the object's centre and presses and releases the left button.</summary>

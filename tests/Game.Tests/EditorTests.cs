@@ -30,6 +30,19 @@ namespace Game.Tests
 
         internal static JsonNode Read(string level, string file) { return JsonNode.Parse(File.ReadAllText(Path.Combine(level, file))); }
 
+        /// <summary>The screen point of a stage cell's centre in the new level's first view (137 pixels a cell, cell 0,0 at 672,262).</summary>
+        internal static string Cell(int column, int row) { return (672 + 137 * column + 68) + " " + (262 + 137 * row + 68); }
+
+        /// <summary>The n-th item of the PC palette's open page.</summary>
+        internal static string Item(int n) { return Bar + "PCSourceListPanel(Clone)/scrollRect/content/item(Clone)#" + n; }
+
+        /// <summary>The saved objects of the level: source id and the cells it covers, e.g. "2@4,3".</summary>
+        internal static string[] Objects(string level)
+        {
+            return Read(level, "data.uld")["ObjectDataList"].AsArray().Select(o => (int)o["SrcId"] + "@" + string.Join(" ",
+                JsonNode.Parse((string)o["ObjectData"])["LocationPoints"].AsArray().Select(p => (int)(float)p["x"] + "," + (int)(float)p["y"]))).OrderBy(x => x).ToArray();
+        }
+
         [Fact]
         public void CreatingALevelRefusesAnEmptyNameThenWritesItsFilesAndOpensTheEditor()
         {
@@ -45,6 +58,20 @@ namespace Game.Tests
             Assert.Equal("Hills", (string)Read(level, "info.uli")["Name"]);
             Assert.Contains("    Save(Clone)", screens.Last());
             Assert.DoesNotContain("LevelFileList(Clone)", screens.Last());
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void BlocksDrawnSinglyAndInARowAreSelectedDeletedMovedAndSaved()
+        {
+            string data = AccountTests.Seed("Maker");
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(CreateLevel("Hills")).Concat(new[] {
+                "click " + Item(2), "press " + Cell(2, 3), "release",
+                "press " + Cell(4, 3), "drag " + Cell(7, 3), "release",
+                "click " + Item(2), "press " + Cell(4, 3), "release", "key Delete",
+                "press " + Cell(2, 3), "drag " + Cell(2, 5), "release",
+                "click " + Bar + "Save(Clone)", "wait 5" }).ToArray());
+            Assert.Equal(new[] { "2@2,5", "2@5,3", "2@6,3", "2@7,3" }, Objects(Assert.Single(Levels(data))));
             Assert.DoesNotContain("Exception", output);
         }
     }
