@@ -3,7 +3,8 @@
 // CurrentMusicPosition, GetCurrentMusicLength, IsPlaying, SetEndTime, SetLooping, SetVolume). No sound is made: it keeps
 // the loaded track's length (read from a WAV file's header; 0 for a file it cannot read) and a playback clock on the
 // frame loop's unscaled time, which moves while playing and stops while paused. As the Java side does, it tells the
-// game through UnitySendMessage to the "mobilemusic" object: LoadedComplete(path) on the frame after a load, and
+// game through UnitySendMessage to the "mobilemusic" object: LoadedComplete(path) on the frame after a load of a file
+// that is there (nothing for a missing one), and
 // PlayComplete(path) when the clock reaches the end (or the end time set) of a track that doesn't loop.
 using System;
 using System.IO;
@@ -39,7 +40,7 @@ namespace UnityEngine
                     s_Length = WavLength(s_Path);
                     s_Playing = false; s_Position = 0f; s_End = 0f;
                     string loaded = s_Path;
-                    PlayerLoop.Post(() => Send("LoadedComplete", loaded));
+                    if (File.Exists(loaded)) PlayerLoop.Post(() => Send("LoadedComplete", loaded));
                     return null;
                 case "PlayCurrentMusic":
                     s_Position = Mathf.Clamp((int)args[0] / 1000f, 0f, s_Length);

@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The level editor's jobs from the main screen (a seeded account logged in), through the host.</summary>
+    [Collection("Player")]
+    public class EditorTests
+    {
+        internal const string Main = "Canvas/LayerWindow/StartGamePanel(Clone)/", List = "Canvas/LayerWindow/LevelFileList(Clone)/";
+        internal const string Info = "Canvas/LayerWindow/CreateLevelInfoPanel(Clone)/", Bar = "Canvas/LayerMain/";
+
+        /// <summary>From the main screen: My levels, the list's create slot, parkour mode, the name typed and confirmed; waits for the editor.</summary>
+        internal static string[] CreateLevel(string name)
+        {
+            return new[] { "click " + Main + "MyLevelBtn", "until " + List + "Content/file_item1/createLevelBtn",
+                "click " + List + "Content/file_item1/createLevelBtn", "click Canvas/LayerWindow/SelectLevelModePanel(Clone)/parkourBtn",
+                "text " + Info + "inputField " + name, "click " + Info + "confirmBtn", "until " + Bar + "Save(Clone)", "wait 30" };
+        }
+
+        /// <summary>The account's level folders under the data folder.</summary>
+        internal static string[] Levels(string data)
+        {
+            string dir = Path.Combine(data, "persistent", "level_files", "13800138000", "local");
+            return Directory.Exists(dir) ? Directory.GetDirectories(dir) : new string[0];
+        }
+
+        internal static JsonNode Read(string level, string file) { return JsonNode.Parse(File.ReadAllText(Path.Combine(level, file))); }
+
+        /// <summary>The screen point of a stage cell's centre in the new level's first view (137 pixels a cell, cell 0,0 at 672,262).</summary>
+        internal static string Cell(int column, int row) { return (672 + 137 * column + 68) + " " + (262 + 137 * row + 68); }
+
+        /// <summary>The n-th item of the PC palette's open page.</summary>
+        internal static string Item(int n) { return Bar + "PCSourceListPanel(Clone)/scrollRect/content/item(Clone)#" + n; }
+
+        /// <summary>The saved objects of the level: source id and the cells it covers, e.g. "2@4,3".</summary>
+        internal static string[] Objects(string level)
+        {
+            return Read(level, "data.uld")["ObjectDataList"].AsArray().Select(o => (int)o["SrcId"] + "@" + string.Join(" ",
+                JsonNode.Parse((string)o["ObjectData"])["LocationPoints"].AsArray().Select(p => (int)(float)p["x"] + "," + (int)(float)p["y"]))).OrderBy(x => x).ToArray();
+        }
+
+        [Fact]
+        public void CreatingALevelRefusesAnEmptyNameThenWritesItsFilesAndOpensTheEditor()
+        {
+            string data = AccountTests.Seed("Maker");
+            string[] create = CreateLevel("Hills");
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(create.Take(4))
+                .Concat(new[] { "text " + Info + "inputField", "click " + Info + "confirmBtn", "screen", "click Canvas/LayerAlert/Alert(Clone)/OkBtn" })
+                .Concat(create.Skip(4)).Concat(new[] { "screen" }).ToArray());
+            string[] screens = output.Split("Canvas\n");
+            Assert.Contains("Message: Please enter a name for the level", screens[1]);
+            string level = Assert.Single(Levels(data));
+            foreach (string file in new[] { "info.uli", "data.uld", "player.ulp", "edit.ule" }) Assert.True(File.Exists(Path.Combine(level, file)), file);
+            Assert.Equal("Hills", (string)Read(level, "info.uli")["Name"]);
+            Assert.Contains("    Save(Clone)", screens.Last());
+            Assert.DoesNotContain("LevelFileList(Clone)", screens.Last());
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void BlocksDrawnSinglyAndInARowAreSelectedDeletedMovedAndSaved()
+        {
+            string data = AccountTests.Seed("Maker");
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(CreateLevel("Hills")).Concat(new[] {
+                "click " + Item(2), "press " + Cell(2, 3), "release",
+                "press " + Cell(4, 3), "drag " + Cell(7, 3), "release",
+                "click " + Item(2), "press " + Cell(4, 3), "release", "key Delete",
+                "press " + Cell(2, 3), "drag " + Cell(2, 5), "release",
+                "click " + Bar + "Save(Clone)", "wait 5" }).ToArray());
+            Assert.Equal(new[] { "2@2,5", "2@5,3", "2@6,3", "2@7,3" }, Objects(Assert.Single(Levels(data))));
+            Assert.DoesNotContain("Exception", output);
+        }
+    }
+}
