@@ -1,7 +1,7 @@
 // Stand-in for the Unity player (the host program): runs the [RuntimeInitializeOnLoadMethod] hooks, lays out the
 // game's scene (a camera tagged MainCamera, "Canvas", "EventSystem", the start component), then runs the frame loop and
 // turns lines of input into what a player does:
-//   key <KeyCode>            the key is pressed for one frame
+//   key <KeyCode>[+<KeyCode>…] the keys are pressed together for one frame (a chord: key LeftControl+LeftShift+Home)
 //   click <object path>      a pointer click on that object through the EventSystem, as a mouse click would
 //   text <object path> <v>   v is typed into that InputField, then the edit ends
 //   wait <frames>            runs that many frames
@@ -125,8 +125,11 @@ namespace UnityPlayer
                 switch (parts[0])
                 {
                     case "key":
-                        var key = (KeyCode)Enum.Parse(typeof(KeyCode), parts[1], true);
-                        Input.Press(key); Frames(1); Input.Release(key); Frames(1);
+                        var keys = parts[1].Split('+').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k, true)).ToArray();
+                        foreach (KeyCode key in keys) Input.Press(key);
+                        Frames(1);
+                        foreach (KeyCode key in keys) Input.Release(key);
+                        Frames(1);
                         break;
                     case "click":
                         Click(FindPath(parts[1]));

@@ -16,6 +16,7 @@ using Script.Module.Account;
 using Script.Module.Ads;
 using Script.Module.Control;
 using Script.Module.Currency;
+using Script.Module.Debug;
 using Script.Module.DrassingMirror;
 using Script.Module.Effects;
 using Script.Module.Friend;
@@ -190,6 +191,7 @@ namespace Script.Manager.Game
             AddModule(new MailModule());
             AddModule(new TutorialModule());
             AddModule(new AdsModule());
+            AddModule(new DebugModule());
             DispatchEvent(GameModuleInited);
         }
 
