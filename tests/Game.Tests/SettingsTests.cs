@@ -24,5 +24,14 @@ namespace Game.Tests
             Assert.Equal(0.12, (double)Prefs(data)["audio_delay"], 3);
             Assert.DoesNotContain("Exception", output);
         }
+
+        [Fact]
+        public void TheDataFolderChordShowsTheFolderAndEscapeQuits()
+        {
+            string data = Host.NewDataFolder();
+            string output = Host.Run(data, Start, "key LeftControl+RightShift+U", "key Escape", "screen");
+            Assert.Contains("open folder: " + Path.Combine(data, "persistent"), output);
+            Assert.DoesNotContain("Canvas\n", output);
+        }
     }
 }
