@@ -237,7 +237,14 @@ namespace UnityEngine
         public static string productName { get { return "Game"; } }
         public static string companyName { get { return "Game"; } }
         public static string unityVersion { get { return "2019.4"; } }
-        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.ChineseSimplified;
+        /// <summary>As in Unity, the language of the system's user interface (its culture); Unknown when it names none.</summary>
+        public static SystemLanguage systemLanguage { get; set; } = LanguageOf(System.Globalization.CultureInfo.CurrentUICulture);
+        static SystemLanguage LanguageOf(System.Globalization.CultureInfo culture)
+        {
+            if (culture.TwoLetterISOLanguageName == "zh")
+                return culture.Name.Contains("Hant") || culture.Name.EndsWith("TW") || culture.Name.EndsWith("HK") ? SystemLanguage.ChineseTraditional : SystemLanguage.ChineseSimplified;
+            return Enum.TryParse(culture.TwoLetterISOLanguageName == "iv" ? "" : culture.EnglishName.Split(' ')[0], out SystemLanguage l) ? l : SystemLanguage.Unknown;
+        }
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static ApplicationInstallMode installMode { get { return ApplicationInstallMode.DeveloperBuild; } }
         public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); UrlOpened?.Invoke(url); }

@@ -780,9 +780,33 @@ namespace UnityEngine.UI
         public void AddOptions(List<string> list) { options.AddRange(list.Select(s => new OptionData(s))); RefreshShownValue(); }
         public void AddOptions(List<Sprite> list) { options.AddRange(list.Select(s => new OptionData(s))); RefreshShownValue(); }
         public void ClearOptions() { options.Clear(); m_Value = 0; RefreshShownValue(); }
-        public void Show() { }
-        public void Hide() { }
-        public virtual void OnPointerClick(PointerEventData eventData) { Show(); }
+        GameObject m_List;
+        /// <summary>As in Unity, opens the "Dropdown List" on top of the root canvas: an item "Item i: text" an option; a click on one selects it and closes the list.</summary>
+        public void Show()
+        {
+            Canvas canvas = GetComponentInParent<Canvas>();
+            if (m_List != null || canvas == null || !IsActive() || !IsInteractable()) return;
+            m_List = new GameObject("Dropdown List", typeof(RectTransform));
+            var list = (RectTransform)m_List.transform;
+            list.SetParent(canvas.rootCanvas.transform, false);
+            list.anchorMin = Vector2.zero; list.anchorMax = Vector2.one; list.sizeDelta = Vector2.zero;
+            for (int i = 0; i < options.Count; i++)
+            {
+                int index = i;
+                var item = new GameObject("Item " + i + ": " + options[i].text, typeof(RectTransform));
+                var rt = (RectTransform)item.transform;
+                rt.SetParent(list, false);
+                rt.anchoredPosition = new Vector2(0, -24 * i); rt.sizeDelta = new Vector2(160, 20);
+                item.AddComponent<Image>();
+                item.AddComponent<Button>().onClick.AddListener(() => { Hide(); value = index; });
+            }
+        }
+        public void Hide()
+        {
+            if (m_List != null) Destroy(m_List);
+            m_List = null;
+        }
+        public virtual void OnPointerClick(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) Show(); }
     }
 
     public interface ILayoutElement { }

@@ -2,7 +2,8 @@
 // game's scene (a camera tagged MainCamera, "Canvas", "EventSystem", the start component), then runs the frame loop and
 // turns lines of input into what a player does:
 //   key <KeyCode>[+<KeyCode>…] the keys are pressed together for one frame (a chord: key LeftControl+LeftShift+Home)
-//   click <object path>      a pointer click on that object through the EventSystem, as a mouse click would
+//   click <object path>      a pointer click on that object through the EventSystem, as a mouse click would (the path
+//                            may hold spaces: click Canvas/Dropdown List/Item 1: High)
 //   text <object path> <v>   v is typed into that InputField, then the edit ends
 //   wait <frames>            runs that many frames
 //   until <object path> [n]  runs frames until that object is shown (at most n frames, 36000 if not given), as a
@@ -132,7 +133,7 @@ namespace UnityPlayer
                         Frames(1);
                         break;
                     case "click":
-                        Click(FindPath(parts[1]));
+                        Click(FindPath(line.Trim().Substring(parts[0].Length).Trim()));
                         break;
                     case "text":
                         GameObject field = FindPath(parts[1]);

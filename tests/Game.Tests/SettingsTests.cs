@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
 
@@ -9,6 +10,12 @@ namespace Game.Tests
     public class SettingsTests
     {
         const string Start = "until Canvas/LayerWindow/LoginPanel(Clone)/LoginBtn", Debug = "Canvas/DebugPanel/";
+        const string Setting = "Canvas/LayerWindow/MobileGameSettingPanel(Clone)/", List = "click Canvas/Dropdown List/Item ";
+
+        /// <summary>Logs in as a guest and opens the settings from the main screen.</summary>
+        static readonly string[] OpenSettings = { Start, "click Canvas/LayerWindow/LoginPanel(Clone)/GuestLoginBtn",
+            "until Canvas/LayerWindow/StartGamePanel(Clone)/SettingBtn", "click Canvas/LayerWindow/StartGamePanel(Clone)/SettingBtn",
+            "until " + Setting + "closeBtn" };
 
         static JsonNode Prefs(string data) { return JsonNode.Parse(File.ReadAllText(Path.Combine(data, "playerprefs.json"))); }
 
@@ -32,6 +39,24 @@ namespace Game.Tests
             string output = Host.Run(data, Start, "key LeftControl+RightShift+U", "key Escape", "screen");
             Assert.Contains("open folder: " + Path.Combine(data, "persistent"), output);
             Assert.DoesNotContain("Canvas\n", output);
+        }
+
+        [Fact]
+        public void VolumesQualityAndLanguageSetInTheSettingsAreThereOnTheNextStart()
+        {
+            string data = Host.NewDataFolder();
+            string output = Host.Run(data, OpenSettings.Concat(new[] { "screen", "click " + Setting + "musicMinus", "click " + Setting + "soundAdd",
+                "click " + Setting + "qualityDropdown", List + "0: Low", "click " + Setting + "languageDropdown", List + "1: Chinese",
+                "click " + Setting + "closeBtn" }).ToArray());
+            Assert.Contains("title: Settings", output);
+            JsonNode prefs = Prefs(data);
+            Assert.Equal(0.4, (double)prefs["SoundVolume"], 3);
+            Assert.Equal(0.6, (double)prefs["SoundEffectVolume"], 3);
+            output = Host.Run(data, OpenSettings.Concat(new[] { "screen" }).ToArray());
+            Assert.Contains("title: 设置", output);
+            Assert.Contains("Label: 低", output);
+            Assert.Contains("Label: Chinese", output);
+            Assert.DoesNotContain("Exception", output);
         }
     }
 }

@@ -124,10 +124,7 @@ namespace Script.Manager.Game
 
         public static List<string> GetAllLanguageName() { return LocalizationManager.GetAllLanguages(true); }
 
-        /// <summary>
-        /// The index argument is not used; the first language in the list is always selected.
-        /// </summary>
-        public static void SetLanguage(int index) { SetLanguage(LocalizationManager.GetAllLanguages(true)[0]); }
+        public static void SetLanguage(int index) { SetLanguage(LocalizationManager.GetAllLanguages(true)[index]); }
 
         private static void SetLanguage(string languageName)
         {
