@@ -74,5 +74,35 @@ namespace Game.Tests
             Assert.Equal(new[] { "2@2,5", "2@5,3", "2@6,3", "2@7,3" }, Objects(Assert.Single(Levels(data))));
             Assert.DoesNotContain("Exception", output);
         }
+
+        [Fact]
+        public void LeavingWithUnsavedChangesAsksFirstAndKeepsOnlyWhatWasSaved()
+        {
+            string data = AccountTests.Seed("Maker");
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(CreateLevel("Hills")).Concat(new[] {
+                "click " + Item(1), "press " + Cell(2, 3), "release", "click " + Bar + "Save(Clone)",
+                "press " + Cell(3, 3), "release", "click " + Bar + "Return(Clone)", "screen", "click Canvas/LayerAlert/Alert(Clone)/CancelBtn",
+                "click " + Bar + "Return(Clone)", "click Canvas/LayerAlert/Alert(Clone)/OkBtn", "until " + List + "Content/file_item2/buttons/editBtn",
+                "click " + List + "closeBtn", "screen" }).ToArray());
+            string[] screens = output.Split("Canvas\n");
+            Assert.Contains("Message: Leave without saving your changes?", screens[1]);
+            Assert.Contains("    StartGamePanel(Clone)", screens[2]);
+            Assert.Equal(new[] { "1@2,3" }, Objects(Assert.Single(Levels(data))));
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void TestPlayRunsTheLevelAndReturnsToTheEditor()
+        {
+            string output = Host.Run(AccountTests.Seed("Maker"), AccountTests.TypedLogin.Concat(CreateLevel("Hills")).Concat(new[] {
+                "click " + Item(1), "press " + Cell(0, 2), "drag " + Cell(9, 2), "release",
+                "click " + Bar + "Play(Clone)", "wait 60", "screen", "click " + Bar + "Play(Clone)", "wait 30", "screen" }).ToArray());
+            string[] screens = output.Split("Canvas\n");
+            Assert.Contains("    Play(Clone)", screens[1]);
+            Assert.DoesNotContain("Save(Clone)", screens[1]);
+            Assert.Contains("    Save(Clone)", screens[2]);
+            Assert.Contains("    PCSourceListPanel(Clone)", screens[2]);
+            Assert.DoesNotContain("Exception", output);
+        }
     }
 }

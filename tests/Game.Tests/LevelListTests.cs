@@ -1,0 +1,70 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+using static Game.Tests.EditorTests;
+
+namespace Game.Tests
+{
+    /// <summary>My levels from the main screen: the list, rename, copy, delete, open for editing and play, through the host.</summary>
+    [Collection("Player")]
+    public class LevelListTests
+    {
+        const string Alert = "Canvas/LayerAlert/Alert(Clone)/";
+
+        /// <summary>Creates a level named so from the main screen and leaves the editor for the list.</summary>
+        static string[] Made(string name)
+        {
+            return CreateLevel(name).Concat(new[] { "click " + Bar + "Return(Clone)", "until " + List + "Content/file_item2/buttons/editBtn" }).ToArray();
+        }
+
+        static string Row(int n, string button) { return List + "Content/file_item" + n + "/buttons/" + button; }
+
+        [Fact]
+        public void TheListShowsTheNewestLevelFirstAndARenamedLevelByItsNewName()
+        {
+            string data = AccountTests.Seed("Maker");
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(Made("Hills")).Concat(new[] {
+                "click " + List + "Content/file_item1/createLevelBtn", "click Canvas/LayerWindow/SelectLevelModePanel(Clone)/parkourBtn",
+                "text " + Info + "inputField Dunes", "click " + Info + "confirmBtn", "until " + Bar + "Save(Clone)", "wait 30",
+                "click " + Bar + "Return(Clone)", "until " + List + "Content/file_item3/buttons/renameBtn",
+                "click " + Row(3, "renameBtn"), "text " + Info + "inputField Mesa", "click " + Info + "confirmBtn", "wait 5", "screen" }).ToArray());
+            string list = output.Split("Canvas\n").Last();
+            Assert.True(list.IndexOf("LevelNameTxt: Dunes") < list.IndexOf("LevelNameTxt: Mesa"), list);
+            Assert.DoesNotContain("Hills", list);
+            Assert.Equal(new[] { "Dunes", "Mesa" }, Levels(data).Select(l => (string)Read(l, "info.uli")["Name"]).OrderBy(n => n));
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void ACopyIsListedUnderANumberedNameAndADeletedLevelLeavesListAndDisk()
+        {
+            string data = AccountTests.Seed("Maker");
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(Made("Hills")).Concat(new[] {
+                "click " + Row(2, "copyLevelBtn"), "click " + Alert + "OkBtn", "until " + Row(3, "deleteBtn"),
+                "click " + Row(2, "deleteBtn"), "click " + Alert + "OkBtn", "wait 5", "screen" }).ToArray());
+            string list = output.Split("Canvas\n").Last();
+            Assert.Contains("LevelNameTxt: Hills (1)", list);
+            Assert.DoesNotContain("LevelNameTxt: Hills\n", list);
+            string copy = Assert.Single(Levels(data));
+            Assert.Equal("Hills (1)", (string)Read(copy, "info.uli")["Name"]);
+            Assert.True(File.Exists(Path.Combine(copy, "data.uld")));
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void AnOpenedLevelHasItsObjectsWhereTheyWereSavedAndPlaysFromTheList()
+        {
+            string data = AccountTests.Seed("Maker");
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(CreateLevel("Hills")).Concat(new[] {
+                "click " + Item(1), "press " + Cell(2, 3), "drag " + Cell(5, 3), "release", "click " + Bar + "Save(Clone)",
+                "click " + Bar + "Return(Clone)", "until " + Row(2, "editBtn"), "click " + Row(2, "editBtn"), "until " + Bar + "Save(Clone)", "wait 30",
+                "click " + Bar + "Eraser(Clone)", "press " + Cell(3, 3), "release", "click " + Bar + "Save(Clone)",
+                "click " + Bar + "Return(Clone)", "until " + Row(2, "playBtn"), "click " + Row(2, "playBtn"), "wait 120", "screen" }).ToArray());
+            Assert.Equal(new[] { "1@2,3", "1@4,3", "1@5,3" }, Objects(Assert.Single(Levels(data))));
+            string playing = output.Split("Canvas\n").Last();
+            Assert.DoesNotContain("LevelFileList(Clone)", playing);
+            Assert.DoesNotContain("Save(Clone)", playing);
+            Assert.DoesNotContain("Exception", output);
+        }
+    }
+}
