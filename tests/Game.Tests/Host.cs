@@ -26,11 +26,14 @@ namespace Game.Tests
         }
 
         /// <summary>Starts the host on a data folder, writes the input lines, and returns everything it printed.</summary>
-        public static string Run(string dataFolder, params string[] input)
+        public static string Run(string dataFolder, params string[] input) { return RunWith("", dataFolder, input); }
+
+        /// <summary>Run, with more of the host's options (e.g. --assets).</summary>
+        public static string RunWith(string options, string dataFolder, params string[] input)
         {
             string configuration = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)).Parent.Name;
             string player = Path.Combine(Root, "stubs", "UnityPlayer", "bin", configuration, "net10.0", "UnityPlayer.dll");
-            var start = new ProcessStartInfo("dotnet", "\"" + player + "\" --fast --data \"" + dataFolder + "\"")
+            var start = new ProcessStartInfo("dotnet", "\"" + player + "\" --fast --data \"" + dataFolder + "\" " + options)
             {
                 RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false,
             };

@@ -319,7 +319,6 @@ namespace Script.Module.Loading
             DispatchEvent(UnpackCompleteEvent);
             ClearOldUserData();
            
-            WriteInfo(_removeSourceInfo);
             WriteNewVersion();
             ResComplete();
         }
@@ -422,7 +421,7 @@ namespace Script.Module.Loading
 
         public void UpdateRes()
         {
-            string path = _resourceServerRoot + _remoteResVersion;
+            string path = Path.Combine(_resourceServerRoot, _remoteResVersion + "/");
             _remoteResourceLoader = new RemoteSourceLoader(path,GameConfigData.GetDataRootPath(), _coroutineExecutor);
             _remoteResourceLoader.LoadProgressEvent += OnLoadProgress;
             _remoteResourceLoader.LoadErrorEvent += OnDownloadError;

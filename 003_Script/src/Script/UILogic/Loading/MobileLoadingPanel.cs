@@ -118,8 +118,6 @@ namespace Script.UILogic.Loading {
             SetText("请求资源包信息完毕");
             // Same whole-megabyte rounding; prompts only from 31 MiB upward.
             long totalSizeM = obj.Size / (1024 * 1024);
-            // For 30 MiB and below this method never calls LoadResPackage, so the loader must
-            // start the download itself in that case.
             if (totalSizeM > 30) {
                 DataAnalysisCenter.Instance.OnShowDownLoadRes();
                 AlertPanel.Show("资源包大小为：" + totalSizeM + "M,是否下载？", AlertShowType.OK_Cancel,
@@ -131,6 +129,8 @@ namespace Script.UILogic.Loading {
                             _loadingManager.LoadResPackage(obj);
                         }
                     });
+            } else {
+                _loadingManager.LoadResPackage(obj);
             }
         }
 
