@@ -75,6 +75,30 @@ namespace Game.Tests
             Assert.DoesNotContain("Exception", output);
         }
 
+        /// <summary>Opens the palette page of that tab (all tabs shown first).</summary>
+        internal static string[] Page(int tab)
+        {
+            return new[] { "click " + Bar + "PCSourceListPanel(Clone)/modelToggle", "click " + Bar + "PCSourceListPanel(Clone)/tabs/commonXToggle(Clone)#" + tab };
+        }
+
+        static string[] Place(int item, int column, int row) { return new[] { "click " + Item(item), "press " + Cell(column, row), "release" }; }
+
+        [Fact]
+        public void EveryObjectKindOfThePaletteIsPlacedSavedTestPlayedAndReopened()
+        {
+            string data = AccountTests.Seed("Maker");
+            string[] structures = Page(2).Concat(Place(1, 2, 4)).Concat(Place(2, 2, 7)).Concat(Place(3, 7, 4)).Concat(Place(4, 10, 5)).ToArray();
+            string[] items = new[] { "click " + Bar + "PCSourceListPanel(Clone)/tabs/commonXToggle(Clone)#3" }
+                .Concat(Place(1, 13, 3)).Concat(Place(2, 14, 3)).Concat(Place(3, 15, 4)).Concat(Place(4, 16, 4)).Concat(Place(5, 18, 4)).ToArray();
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(CreateLevel("Hills")).Concat(structures).Concat(items).Concat(new[] {
+                "click " + Bar + "Save(Clone)", "click " + Bar + "Play(Clone)", "wait 60", "click " + Bar + "Play(Clone)", "wait 30",
+                "click " + Bar + "Return(Clone)", "until " + List + "Content/file_item2/buttons/editBtn", "click " + List + "Content/file_item2/buttons/editBtn",
+                "until " + Bar + "Save(Clone)", "wait 30", "click " + Bar + "Save(Clone)", "wait 5" }).ToArray());
+            Assert.Equal(new[] { "10@1,4 2,4 3,4", "11@1,7 2,7 3,7", "12@6,4 7,4 8,4", "13@9,4 10,4 11,4 9,5 10,5 11,5 9,6 10,6 11,6",
+                "139@16,4", "20@13,3", "21@14,3", "30@15,4", "40@18,3 18,4 18,5" }, Objects(Assert.Single(Levels(data))));
+            Assert.DoesNotContain("Exception", output);
+        }
+
         [Fact]
         public void LeavingWithUnsavedChangesAsksFirstAndKeepsOnlyWhatWasSaved()
         {
