@@ -30,6 +30,19 @@ namespace Game.Tests
 
         internal static JsonNode Read(string level, string file) { return JsonNode.Parse(File.ReadAllText(Path.Combine(level, file))); }
 
+        /// <summary>The screen point of a stage cell's centre in the new level's first view (137 pixels a cell, cell 0,0 at 672,262).</summary>
+        internal static string Cell(int column, int row) { return (672 + 137 * column + 68) + " " + (262 + 137 * row + 68); }
+
+        /// <summary>The n-th item of the PC palette's open page.</summary>
+        internal static string Item(int n) { return Bar + "PCSourceListPanel(Clone)/scrollRect/content/item(Clone)#" + n; }
+
+        /// <summary>The saved objects of the level: source id and the cells it covers, e.g. "2@4,3".</summary>
+        internal static string[] Objects(string level)
+        {
+            return Read(level, "data.uld")["ObjectDataList"].AsArray().Select(o => (int)o["SrcId"] + "@" + string.Join(" ",
+                JsonNode.Parse((string)o["ObjectData"])["LocationPoints"].AsArray().Select(p => (int)(float)p["x"] + "," + (int)(float)p["y"]))).OrderBy(x => x).ToArray();
+        }
+
         [Fact]
         public void CreatingALevelRefusesAnEmptyNameThenWritesItsFilesAndOpensTheEditor()
         {
@@ -45,6 +58,74 @@ namespace Game.Tests
             Assert.Equal("Hills", (string)Read(level, "info.uli")["Name"]);
             Assert.Contains("    Save(Clone)", screens.Last());
             Assert.DoesNotContain("LevelFileList(Clone)", screens.Last());
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void BlocksDrawnSinglyAndInARowAreSelectedDeletedMovedAndSaved()
+        {
+            string data = AccountTests.Seed("Maker");
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(CreateLevel("Hills")).Concat(new[] {
+                "click " + Item(2), "press " + Cell(2, 3), "release",
+                "press " + Cell(4, 3), "drag " + Cell(7, 3), "release",
+                "click " + Item(2), "press " + Cell(4, 3), "release", "key Delete",
+                "press " + Cell(2, 3), "drag " + Cell(2, 5), "release",
+                "click " + Bar + "Save(Clone)", "wait 5" }).ToArray());
+            Assert.Equal(new[] { "2@2,5", "2@5,3", "2@6,3", "2@7,3" }, Objects(Assert.Single(Levels(data))));
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        /// <summary>Opens the palette page of that tab (all tabs shown first).</summary>
+        internal static string[] Page(int tab)
+        {
+            return new[] { "click " + Bar + "PCSourceListPanel(Clone)/modelToggle", "click " + Bar + "PCSourceListPanel(Clone)/tabs/commonXToggle(Clone)#" + tab };
+        }
+
+        static string[] Place(int item, int column, int row) { return new[] { "click " + Item(item), "press " + Cell(column, row), "release" }; }
+
+        [Fact]
+        public void EveryObjectKindOfThePaletteIsPlacedSavedTestPlayedAndReopened()
+        {
+            string data = AccountTests.Seed("Maker");
+            string[] structures = Page(2).Concat(Place(1, 2, 4)).Concat(Place(2, 2, 7)).Concat(Place(3, 7, 4)).Concat(Place(4, 10, 5)).ToArray();
+            string[] items = new[] { "click " + Bar + "PCSourceListPanel(Clone)/tabs/commonXToggle(Clone)#3" }
+                .Concat(Place(1, 13, 3)).Concat(Place(2, 14, 3)).Concat(Place(3, 15, 4)).Concat(Place(4, 16, 4)).Concat(Place(5, 18, 4)).ToArray();
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(CreateLevel("Hills")).Concat(structures).Concat(items).Concat(new[] {
+                "click " + Bar + "Save(Clone)", "click " + Bar + "Play(Clone)", "wait 60", "click " + Bar + "Play(Clone)", "wait 30",
+                "click " + Bar + "Return(Clone)", "until " + List + "Content/file_item2/buttons/editBtn", "click " + List + "Content/file_item2/buttons/editBtn",
+                "until " + Bar + "Save(Clone)", "wait 30", "click " + Bar + "Save(Clone)", "wait 5" }).ToArray());
+            Assert.Equal(new[] { "10@1,4 2,4 3,4", "11@1,7 2,7 3,7", "12@6,4 7,4 8,4", "13@9,4 10,4 11,4 9,5 10,5 11,5 9,6 10,6 11,6",
+                "139@16,4", "20@13,3", "21@14,3", "30@15,4", "40@18,3 18,4 18,5" }, Objects(Assert.Single(Levels(data))));
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void LeavingWithUnsavedChangesAsksFirstAndKeepsOnlyWhatWasSaved()
+        {
+            string data = AccountTests.Seed("Maker");
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(CreateLevel("Hills")).Concat(new[] {
+                "click " + Item(1), "press " + Cell(2, 3), "release", "click " + Bar + "Save(Clone)",
+                "press " + Cell(3, 3), "release", "click " + Bar + "Return(Clone)", "screen", "click Canvas/LayerAlert/Alert(Clone)/CancelBtn",
+                "click " + Bar + "Return(Clone)", "click Canvas/LayerAlert/Alert(Clone)/OkBtn", "until " + List + "Content/file_item2/buttons/editBtn",
+                "click " + List + "closeBtn", "screen" }).ToArray());
+            string[] screens = output.Split("Canvas\n");
+            Assert.Contains("Message: Leave without saving your changes?", screens[1]);
+            Assert.Contains("    StartGamePanel(Clone)", screens[2]);
+            Assert.Equal(new[] { "1@2,3" }, Objects(Assert.Single(Levels(data))));
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void TestPlayRunsTheLevelAndReturnsToTheEditor()
+        {
+            string output = Host.Run(AccountTests.Seed("Maker"), AccountTests.TypedLogin.Concat(CreateLevel("Hills")).Concat(new[] {
+                "click " + Item(1), "press " + Cell(0, 2), "drag " + Cell(9, 2), "release",
+                "click " + Bar + "Play(Clone)", "wait 60", "screen", "click " + Bar + "Play(Clone)", "wait 30", "screen" }).ToArray());
+            string[] screens = output.Split("Canvas\n");
+            Assert.Contains("    Play(Clone)", screens[1]);
+            Assert.DoesNotContain("Save(Clone)", screens[1]);
+            Assert.Contains("    Save(Clone)", screens[2]);
+            Assert.Contains("    PCSourceListPanel(Clone)", screens[2]);
             Assert.DoesNotContain("Exception", output);
         }
     }
