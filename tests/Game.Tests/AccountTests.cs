@@ -35,7 +35,7 @@ namespace Game.Tests
         }
 
         /// <summary>Registers a phone account on the store, names it and gives it coins and diamonds.</summary>
-        static string Seed(string nickName = null, int money = 0, int cash = 0)
+        internal static string Seed(string nickName = null, int money = 0, int cash = 0)
         {
             string data = Host.NewDataFolder();
             GameServer server = Server(data);
@@ -53,7 +53,7 @@ namespace Game.Tests
             return data;
         }
 
-        static readonly string[] TypedLogin = { Start, "text " + Login + "UserName " + Number, "text " + Login + "Password secret1", "click " + Login + "LoginBtn", Reply };
+        internal static readonly string[] TypedLogin = { Start, "text " + Login + "UserName " + Number, "text " + Login + "Password secret1", "click " + Login + "LoginBtn", Reply };
 
         static string[] Then(string[] first, params string[] more) { return first.Concat(more).ToArray(); }
 

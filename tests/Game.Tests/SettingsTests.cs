@@ -58,5 +58,25 @@ namespace Game.Tests
             Assert.Contains("Label: Chinese", output);
             Assert.DoesNotContain("Exception", output);
         }
+
+        [Fact]
+        public void ANameWithABannedWordIsRefusedAndASignaturesBannedWordIsMasked()
+        {
+            string data = AccountTests.Seed("Runner");
+            const string Profile = "Canvas/LayerWindow/AccountPanel(Clone)/profileView/";
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "click Canvas/LayerWindow/StartGamePanel(Clone)/RoleInfoBtn",
+                "click " + Profile + "modifyNameBtn", "text Canvas/LayerTop/ModifyNamePanel(Clone)/input bitchy",
+                "click Canvas/LayerTop/ModifyNamePanel(Clone)/confirmButton", "screen", "click Canvas/LayerAlert/Alert(Clone)/OkBtn",
+                "click Canvas/LayerTop/ModifyNamePanel(Clone)/closeButton",
+                "click " + Profile + "signView/modifySignBtn", "text Canvas/LayerTop/ModifySignPanel(Clone)/input you shit",
+                "click Canvas/LayerTop/ModifySignPanel(Clone)/confirmButton", "wait 600", "screen" }).ToArray());
+            string[] screens = output.Split("Canvas\n");
+            Assert.Contains("Message: 昵称中包含非法字符", screens[1]);
+            Assert.Contains("input: Runner", screens[1]);
+            JsonNode roles = JsonNode.Parse(File.ReadAllText(Path.Combine(data, "server", "accounts.json")))["accounts"][0]["roles"];
+            Assert.Equal("Runner", (string)roles["nickName"]);
+            Assert.Equal("you ****", (string)roles["desc"]);
+            Assert.Contains("signText: you ****", screens[2]);
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Text;
 using Script.Manager.Config;
 using Script.Manager.Config.ConfigData;
 using UnityEngine;
@@ -49,7 +50,34 @@ namespace Script.Module.KeywordFilter
 
         public static string Filter(string keyword, string replacer = "*")
         {
-            return keyword;
+            // Each character of a banned word is replaced, so "a shit" becomes "a ****".
+            bool[] banned = new bool[keyword.Length];
+            for (int i = 0; i < keyword.Length; i++)
+            {
+                List<string> list = _keywordData.GetListByHead(keyword[i].ToString());
+                if (list == null)
+                {
+                    continue;
+                }
+
+                foreach (var s in list)
+                {
+                    if (s.Length <= keyword.Length - i - 1 && keyword.Substring(i + 1, s.Length).Equals(s))
+                    {
+                        for (int j = i; j <= i + s.Length; j++)
+                        {
+                            banned[j] = true;
+                        }
+                    }
+                }
+            }
+
+            StringBuilder result = new StringBuilder();
+            for (int i = 0; i < keyword.Length; i++)
+            {
+                result.Append(banned[i] ? replacer : keyword[i].ToString());
+            }
+            return result.ToString();
         }
         
         
