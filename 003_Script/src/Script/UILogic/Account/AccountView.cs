@@ -34,7 +34,7 @@ namespace Script.UILogic.Account{
 			base.Init();
 			// Any successful bind raises this event; the handler re-runs OnShow so the masked
 			// fields and button visibility refresh without reopening the view.
-			GameManager.GetInstance().GetApplication().AddEventListener("account_bind_event", OnBindEvent);
+			GameManager.GetInstance().GetApplication().AppUiCanvas.GetUiEventCenter().AddEventListener("account_bind_event", OnBindEvent);
 		}
 
 		private void OnBindEvent(UgcCore.EventCore.CoreEvent obj)
