@@ -2,7 +2,9 @@
 // AndroidJavaProxy, AndroidJavaException, AndroidJavaRunnable) that the code uses under UNITY_ANDROID. There is no Java
 // side here, so these stand in for the device's Java classes as plain no-ops: calls do nothing, a call for a value
 // returns its default (null, 0, false), and a call for a Java object returns a blank AndroidJavaObject that again does
-// nothing, so code that holds on to one (the current activity) runs on. No proxy is ever called back.
+// nothing, so code that holds on to one (the current activity) runs on. Two calls do their plain work: the activity's
+// runOnUiThread runs its runnable, and the social sign-in SDK's "authorize" (QQ, WeChat), whose service is not here,
+// refuses the authorisation through its listener's onError.
 using System;
 
 namespace UnityEngine
@@ -24,9 +26,17 @@ namespace UnityEngine
             return default(T);
         }
 
-        public void Call(string methodName, params object[] args) { }
+        public void Call(string methodName, params object[] args)
+        {
+            if (methodName == "runOnUiThread" && args.Length == 1 && args[0] is AndroidJavaRunnable run) run();
+        }
         public T Call<T>(string methodName, params object[] args) { return Result<T>(); }
-        public void CallStatic(string methodName, params object[] args) { }
+        public void CallStatic(string methodName, params object[] args)
+        {
+            if (methodName != "authorize") return;
+            foreach (object arg in args)
+                if (arg is AndroidJavaProxy listener) listener.Invoke("onError", new object[] { -1, "no sign-in service on this device" });
+        }
         public T CallStatic<T>(string methodName, params object[] args) { return Result<T>(); }
         public T GetStatic<T>(string fieldName) { return Result<T>(); }
         public void Dispose() { }
@@ -40,5 +50,11 @@ namespace UnityEngine
     public class AndroidJavaProxy
     {
         public AndroidJavaProxy(string javaInterface) { }
+        /// <summary>As in Unity, a call from the Java side goes to the proxy's C# method of that name.</summary>
+        public virtual AndroidJavaObject Invoke(string methodName, object[] args)
+        {
+            GetType().GetMethod(methodName)?.Invoke(this, args);
+            return null;
+        }
     }
 }

@@ -15,7 +15,7 @@ namespace Game.Tests
     public class SessionTests
     {
         const int Port = 18090;
-        const string Main = "Canvas/LayerWindow/StartGamePanel(Clone)/", Account = "Canvas/LayerWindow/AccountPanel(Clone)/";
+        const string Login = "Canvas/LayerWindow/LoginPanel(Clone)/", Main = "Canvas/LayerWindow/StartGamePanel(Clone)/", Account = "Canvas/LayerWindow/AccountPanel(Clone)/";
         const string Email = "Canvas/LayerWindow/RegisterEmailPanel(Clone)/registerObj/";
 
         static GameServer Server(string data, TextWriter log = null)
@@ -49,6 +49,28 @@ namespace Game.Tests
                 Assert.Contains("phoneText: 138****8000", output);
             }
             finally { server.Stop(); }
+        }
+
+        [Fact]
+        public void QQAndWeChatLoginAreRefusedByTheSignInServiceAndNoLoginIsSent()
+        {
+            string output = Host.Run(Host.NewDataFolder(), "until " + Login + "LoginBtn", "click " + Login + "qqLoginBtn",
+                "click " + Login + "weChatLoginBtn", "wait 10", "screen");
+            Assert.Contains("QQ >>> onError = -1", output);
+            Assert.Contains("WeiXin >>> onError = -1", output);
+            Assert.DoesNotContain("cmd 10000", output);
+            Assert.Contains("    LoginPanel(Clone)", output);
+        }
+
+        [Fact]
+        public void WithoutTheTermsAgreedNoLoginIsSentAndTheChoiceIsKept()
+        {
+            string data = AccountTests.Seed("Runner");
+            string output = Host.Run(data, "until " + Login + "LoginBtn", "click " + Login + "userAgreementToggle",
+                "text " + Login + "UserName 13800138000", "text " + Login + "Password secret1", "click " + Login + "LoginBtn", "wait 60", "screen");
+            Assert.Contains("Message: 请勾选下方的服务协议，即可登录游戏", output);
+            Assert.DoesNotContain("cmd 10000", output);
+            Assert.Contains("\"UserPrivacyAgreement\":0", File.ReadAllText(Path.Combine(data, "playerprefs.json")));
         }
     }
 }
