@@ -4,9 +4,8 @@
 // returns its default (null, 0, false), and a call for a Java object returns a blank AndroidJavaObject that again does
 // nothing, so code that holds on to one (the current activity) runs on. Two calls do their plain work: the activity's
 // runOnUiThread runs its runnable, and the social sign-in SDK's "authorize" (QQ, WeChat), whose service is not here,
-// refuses the authorisation through its listener's onError.
-// The activity's music player loading a track (LoadMuisc <path>) is answered as the device's player does: LoadedComplete
-// <path> to the "mobilemusic" object on the next frame when the file is there, and nothing when it is not.
+// refuses the authorisation through its listener's onError. The activity's music methods go to the audio output's
+// stand-in, AndroidMusic.cs.
 using System;
 
 namespace UnityEngine
@@ -30,11 +29,13 @@ namespace UnityEngine
 
         public void Call(string methodName, params object[] args)
         {
-            if (methodName == "LoadMuisc" && args.Length == 1 && args[0] is string path && System.IO.File.Exists(path))
-                PlayerLoop.Post(() => GameObject.Find("mobilemusic")?.SendMessage("LoadedComplete", path, SendMessageOptions.DontRequireReceiver));
+            if (AndroidMusic.Handles(methodName)) AndroidMusic.Call(methodName, args);
             if (methodName == "runOnUiThread" && args.Length == 1 && args[0] is AndroidJavaRunnable run) run();
         }
-        public T Call<T>(string methodName, params object[] args) { return Result<T>(); }
+        public T Call<T>(string methodName, params object[] args)
+        {
+            return AndroidMusic.Handles(methodName) ? (T)AndroidMusic.Call(methodName, args) : Result<T>();
+        }
         public void CallStatic(string methodName, params object[] args)
         {
             if (methodName != "authorize") return;
