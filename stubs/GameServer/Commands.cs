@@ -85,6 +85,17 @@ namespace GameServerStub
                 case Cmd.ShopItemList: return DoShopItemList(RequireSession(sessionId), msg);
                 case Cmd.BindPhone: return DoBind(RequireSession(sessionId), msg, false);
                 case Cmd.BindEmail: return DoBind(RequireSession(sessionId), msg, true);
+                case Cmd.RemoteLevel1: return DoRemoteLevel(RequireSession(sessionId), msg);
+                case Cmd.RemotePushLevel: return DoPushLevel(RequireSession(sessionId));
+                case Cmd.RemoteLevelAddress: RequireSession(sessionId); return DoLevelAddress(msg);
+                case Cmd.MusicResource: RequireSession(sessionId); return DoMusicResource(msg);
+                case Cmd.Praise: return DoPraise(RequireSession(sessionId), msg);
+                case Cmd.RemoteLevelTag:
+                case Cmd.DeleteLevelTag:
+                case Cmd.GetLevelTag: return DoTag(RequireSession(sessionId), msg, cmd);
+                case Cmd.RemoteLevelHotTag: RequireSession(sessionId); return DoHotTag();
+                case Cmd.PlayGame: return DoPlayGame(RequireSession(sessionId), msg);
+                case Cmd.LevelProgress: return DoLevelProgress(RequireSession(sessionId), msg);
                 default:
                     throw new CommandError(ErrorCode.CMD_EXCEPTION, "unknown command " + cmd + " (not carried out by the stand-in server)");
             }
@@ -581,6 +592,17 @@ namespace GameServerStub
                 case Cmd.BindPhone: return "BindPhone";
                 case Cmd.BindEmail: return "BindEmail";
                 case Cmd.ShopItemList: return "ShopItemList";
+                case Cmd.RemoteLevel1: return "RemoteLevel1";
+                case Cmd.RemotePushLevel: return "RemotePushLevel";
+                case Cmd.RemoteLevelAddress: return "RemoteLevelAddress";
+                case Cmd.MusicResource: return "MusicResource";
+                case Cmd.Praise: return "Praise";
+                case Cmd.RemoteLevelTag: return "RemoteLevelTag";
+                case Cmd.DeleteLevelTag: return "DeleteLevelTag";
+                case Cmd.GetLevelTag: return "GetLevelTag";
+                case Cmd.RemoteLevelHotTag: return "RemoteLevelHotTag";
+                case Cmd.PlayGame: return "PlayGame";
+                case Cmd.LevelProgress: return "LevelProgress";
                 default: return "(unknown)";
             }
         }

@@ -6,6 +6,9 @@
 //                                      reply {cmd, errCode, err, message}
 //   GET|HEAD /files/<path>             static files of the resource download site, from the files folder
 //                                      (version files, packages, downloads); 404 when missing
+//   GET|HEAD /files/upload/<path>      the files players uploaded, from <data folder>/upload (LevelCommands.cs)
+//   GET /app/game/..., POST (multipart) /app/game/addEditGame, /app/res/addEditMusic
+//                                      the level requests outside the command channel (LevelCommands.cs)
 //   anything else                      logged and answered 404 with {errCode: CMD_EXCEPTION}, so it is visible
 using System;
 using System.Collections.Generic;
@@ -216,10 +219,23 @@ namespace GameServerStub
                 return;
             }
 
+            if (path.StartsWith("/files/upload/", StringComparison.Ordinal) &&
+                (request.HttpMethod == "GET" || request.HttpMethod == "HEAD"))
+            {
+                ServeFile(context, path.Substring("/files/upload/".Length), Levels.UploadDir);
+                return;
+            }
+
             if (path.StartsWith("/files/", StringComparison.Ordinal) &&
                 (request.HttpMethod == "GET" || request.HttpMethod == "HEAD"))
             {
-                ServeFile(context, path.Substring("/files/".Length));
+                ServeFile(context, path.Substring("/files/".Length), FilesDir);
+                return;
+            }
+
+            if (path.StartsWith("/app/game/", StringComparison.Ordinal) || path.StartsWith("/app/res/", StringComparison.Ordinal))
+            {
+                ServeLevelRequest(context, path.Substring("/app".Length), query, sessionId);
                 return;
             }
 
@@ -234,7 +250,7 @@ namespace GameServerStub
             WriteBytes(context.Response, 404, "application/json; charset=utf-8", Encoding.UTF8.GetBytes(error.ToJsonString(WireJson)));
         }
 
-        private void ServeFile(HttpListenerContext context, string relative)
+        private void ServeFile(HttpListenerContext context, string relative, string filesDir)
         {
             string decoded = Uri.UnescapeDataString(relative).Replace('\\', '/');
             var parts = new List<string>();
@@ -249,8 +265,8 @@ namespace GameServerStub
                 }
                 parts.Add(part);
             }
-            string full = Path.GetFullPath(Path.Combine(FilesDir, Path.Combine(parts.ToArray())));
-            string root = FilesDir.EndsWith(Path.DirectorySeparatorChar.ToString()) ? FilesDir : FilesDir + Path.DirectorySeparatorChar;
+            string full = Path.GetFullPath(Path.Combine(filesDir, Path.Combine(parts.ToArray())));
+            string root = filesDir.EndsWith(Path.DirectorySeparatorChar.ToString()) ? filesDir : filesDir + Path.DirectorySeparatorChar;
             if (parts.Count == 0 || !full.StartsWith(root, StringComparison.Ordinal) || !File.Exists(full))
             {
                 WriteLog("file not found: /files/" + decoded);

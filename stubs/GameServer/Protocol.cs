@@ -16,6 +16,17 @@ namespace GameServerStub
         public const int BindPhone = 10040;
         public const int BindEmail = 10041;
         public const int ShopItemList = 10701;
+        public const int Praise = 10102;
+        public const int RemoteLevelAddress = 10104;
+        public const int RemoteLevel1 = 10200;
+        public const int MusicResource = 10301;
+        public const int LevelProgress = 10501;
+        public const int PlayGame = 10505;
+        public const int RemoteLevelTag = 10601;
+        public const int RemoteLevelHotTag = 10602;
+        public const int DeleteLevelTag = 10603;
+        public const int GetLevelTag = 10604;
+        public const int RemotePushLevel = 10800;
     }
 
     /// <summary>Error codes from the client's NetErrorCode enum (its names kept).</summary>
@@ -34,8 +45,11 @@ namespace GameServerStub
         public const int NICK_NAME_OVERFLOW = -10204;
         public const int NICK_NAME_TYPE_ORDER = -10205;
         public const int INTRO_COUNT_OVERFLOW = -10206;
+        public const int NOT_ALLOW_PRAISE_SELF = -10210;
         /// <summary>Unknown command, or a command this stand-in does not carry out.</summary>
         public const int CMD_EXCEPTION = -99997;
+        /// <summary>An upload without its file, or with a file that is not what it should be.</summary>
+        public const int MEDIA_EXCEPTION = -99998;
         /// <summary>A request that cannot be read, or a failure inside the stand-in.</summary>
         public const int SYSTEM_EXCEPTION = -99999;
     }

@@ -50,8 +50,9 @@ namespace Script.UILogic.RemoteLevel
 
             if(DeleteBtn)
             {
-                // Deleting is offered only for items of type LocalFirst.
-                DeleteBtn.gameObject.SetActive(LevelItemType==(int)DownLoadRemoteLevelEvent.ItemType.LocalFirst);
+                // Deleting is offered for the player's uploads (LocalFirst) and played levels.
+                DeleteBtn.gameObject.SetActive(LevelItemType==(int)DownLoadRemoteLevelEvent.ItemType.LocalFirst
+                    || LevelItemType==SearchCarefullyType.RECENT_PLAYED);
             }
         }
 
@@ -73,7 +74,9 @@ namespace Script.UILogic.RemoteLevel
         private void OnDeleteClick()
         {
             AudioManager.GetInstance().PlayUIAudioEffect(UIAudioEvent.CLICK);
-            GameManager.GetInstance().GetApplication().AppUiCanvas.GetUiEventCenter().DispatchEvent(new DeleteRemoteLevelEvent(_info));
+            // A played level is taken off the played list with its local copy; an upload is withdrawn.
+            GameManager.GetInstance().GetApplication().AppUiCanvas.GetUiEventCenter().DispatchEvent(new DeleteRemoteLevelEvent(_info,
+                LevelItemType == SearchCarefullyType.RECENT_PLAYED ? DeleteRemoteLevelEvent.ShowDeleteLocalRemoteLevel : DeleteRemoteLevelEvent.ShowDeleteRemoteLevel));
         }
     }
 }

@@ -183,6 +183,8 @@ namespace Script.UILogic.RemoteLevel
 
         public void Show()
         {
+            // RemoteLevelList's Awake hides this tab; it shows again here, so its Start binds the controls.
+            gameObject.SetActive(true);
             SearchLevelGo.SetActive(true);
             SearchGo.SetActive(true);
             SearchViewGo.SetActive(false);

@@ -1,0 +1,144 @@
+// Stand-in of the game's server (not rebuilt). What the stand-in keeps of the online levels: the uploaded levels and
+// tracks, with who liked, tagged and played each, in memory and in <data folder>/levels.json (rewritten after each
+// change, read back at start); the uploaded files themselves under <data folder>/upload/, served as /files/upload/.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Serialization;
+
+namespace GameServerStub
+{
+    /// <summary>One account's record of a level: its best progress, whether it removed the level from its played
+    /// list, and the user data the client saves (RemoteLevelInfo.commonStr).</summary>
+    public class PlayRecord
+    {
+        public int schedule;
+        public bool removed;
+        public string commonStr;
+        public DateTime lastPlayedUtc;
+    }
+
+    public class LevelRecord
+    {
+        public long id;
+        public long accId;
+        public string gameName;
+        public string description;
+        public string musicName;
+        /// <summary>The uploaded track the level plays (resStr of the upload).</summary>
+        public long resId;
+        public int levelmode;
+        public int continueTime;
+        public int difficulty;
+        /// <summary>The level's extra info (gameStr of the upload, the client's LevelExtraInfo).</summary>
+        public string gameStr;
+        /// <summary>0 published, 1 withdrawn by its author (/game/disableGame).</summary>
+        public int status;
+        public long gameNum;
+        public long passNum;
+        public DateTime createdUtc;
+        /// <summary>Paths under the upload folder: the level package and its large thumbnail (null when none).</summary>
+        public string file;
+        public string image;
+        public List<long> likes = new List<long>();
+        /// <summary>Each account's own tags (at most three), keyed by account id.</summary>
+        public Dictionary<string, List<string>> labels = new Dictionary<string, List<string>>();
+        public Dictionary<string, PlayRecord> plays = new Dictionary<string, PlayRecord>();
+    }
+
+    public class MusicRecord
+    {
+        public long id;
+        public long accId;
+        public string resourceName;
+        public string version;
+        public int duration;
+        public string file;
+        public DateTime createdUtc;
+    }
+
+    /// <summary>Layout of levels.json.</summary>
+    public class LevelStoreFile
+    {
+        public int version = 1;
+        public long nextLevelId = LevelStore.FirstLevelId;
+        public long nextMusicId = 1;
+        public List<LevelRecord> levels = new List<LevelRecord>();
+        public List<MusicRecord> musics = new List<MusicRecord>();
+    }
+
+    /// <summary>Levels and tracks in memory, saved to a JSON file; GameServer serialises access with its lock.</summary>
+    public class LevelStore
+    {
+        public const long FirstLevelId = 100001;
+
+        private static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions
+        {
+            IncludeFields = true,
+            WriteIndented = true,
+        };
+
+        private readonly string _filePath;
+        private LevelStoreFile _data;
+
+        public LevelStore(string dataDir)
+        {
+            UploadDir = Path.Combine(dataDir, "upload");
+            Directory.CreateDirectory(UploadDir);
+            _filePath = Path.Combine(dataDir, "levels.json");
+            if (File.Exists(_filePath))
+            {
+                _data = JsonSerializer.Deserialize<LevelStoreFile>(File.ReadAllText(_filePath, Encoding.UTF8), JsonOptions);
+            }
+            _data ??= new LevelStoreFile();
+        }
+
+        /// <summary>The folder of the uploaded files, served under /files/upload/.</summary>
+        public string UploadDir { get; }
+
+        public List<LevelRecord> Levels => _data.levels;
+
+        public void Save()
+        {
+            string tmp = _filePath + ".tmp";
+            File.WriteAllText(tmp, JsonSerializer.Serialize(_data, JsonOptions), new UTF8Encoding(false));
+            File.Move(tmp, _filePath, true);
+        }
+
+        public LevelRecord FindLevel(long id)
+        {
+            return _data.levels.Find(l => l.id == id);
+        }
+
+        public MusicRecord FindMusic(long id)
+        {
+            return _data.musics.Find(m => m.id == id);
+        }
+
+        /// <summary>Writes an uploaded file under the upload folder and returns its path there ("levels/100001.zip").</summary>
+        public string Keep(string folder, string name, byte[] bytes)
+        {
+            Directory.CreateDirectory(Path.Combine(UploadDir, folder));
+            File.WriteAllBytes(Path.Combine(UploadDir, folder, name), bytes);
+            return folder + "/" + name;
+        }
+
+        public LevelRecord AddLevel(LevelRecord level)
+        {
+            level.id = _data.nextLevelId++;
+            level.createdUtc = DateTime.UtcNow;
+            _data.levels.Add(level);
+            return level;
+        }
+
+        public MusicRecord AddMusic(MusicRecord music)
+        {
+            music.id = _data.nextMusicId++;
+            music.createdUtc = DateTime.UtcNow;
+            _data.musics.Add(music);
+            return music;
+        }
+    }
+}

@@ -1,0 +1,226 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using System.Text.Json.Nodes;
+using GameServerStub;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The online level jobs from the main screen's level library, through the host and the server stand-in, on
+    /// levels that another account uploaded.</summary>
+    [Collection("Player")]
+    public class OnlineLevelTests
+    {
+        const string Maker = "13800000001", Player = "13800000002", Reply = "wait 150";
+        const string Login = "Canvas/LayerWindow/LoginPanel(Clone)/", Main = "Canvas/LayerWindow/StartGamePanel(Clone)/";
+        const string Lib = "Canvas/LayerWindow/RemoteLevelList(Clone)/", Item = "Content/Item(Clone)/";
+        const string Info = "Canvas/LayerWindow/LevelInfoPanel(Clone)/LevelItemInfo/", Tag = "Canvas/LayerWindow/LevelInfoPanel(Clone)/LevelItemTag/";
+        const string Download = "Canvas/LayerTop/DownloadRemoteLevelPanel(Clone)/", Delete = "Canvas/LayerAlert/DeleteRemoteLevelPanel(Clone)/";
+
+        /// <summary>A 1×1 PNG picture, the level's thumbnail.</summary>
+        static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==");
+
+        /// <summary>A data folder whose server store holds the two accounts, and the server on it.</summary>
+        readonly string data = Host.NewDataFolder();
+        readonly GameServer server;
+        readonly Dictionary<string, string> sessions = new Dictionary<string, string>();
+
+        public OnlineLevelTests()
+        {
+            server = new GameServer(0, Path.Combine(data, "server"), Path.Combine(Host.Root, "Assets", "Server")) { Log = TextWriter.Null };
+            foreach (var (phone, nick) in new[] { (Maker, "Maker"), (Player, "Runner") })
+            {
+                server.HandleCommand("{\"cmd\":10016,\"message\":{\"phone\":\"" + phone + "\"}}", null);
+                server.HandleCommand("{\"cmd\":10001,\"message\":{\"type\":2,\"phone\":\"" + phone + "\",\"password\":\"secret1\",\"code\":\""
+                    + server.GetVerificationCode(phone) + "\"}}", null);
+                sessions[phone] = Command(null, 10000, "{\"type\":5,\"phone\":\"" + phone + "\",\"password\":\"secret1\"}")["jsessionid"].ToString();
+                Command(phone, 10003, "{\"nickName\":\"" + nick + "\"}");
+            }
+        }
+
+        JsonNode Command(string phone, int cmd, string message)
+        {
+            string reply = server.HandleCommand("{\"cmd\":" + cmd + ",\"message\":" + message + "}", phone == null ? null : sessions[phone]);
+            return JsonNode.Parse(reply)["message"];
+        }
+
+        /// <summary>Uploads a level as the client does: its track, then its package (the zip of the level's folder, as the
+        /// level export makes it). Returns the level's id.</summary>
+        long Upload(string phone, string name, string tags = "", bool image = false)
+        {
+            byte[] track = Encoding.ASCII.GetBytes("RIFF....WAVE");
+            string music = server.HandleUpload("/res/addEditMusic", sessions[phone], new Dictionary<string, string>
+                { { "resourceName", "song.wav" }, { "version", "0f343b0931126a20f133d67c2b018a3b" }, { "duration", "3000" } },
+                new Dictionary<string, byte[]> { { "file_game_asset", track } });
+            long resId = (long)JsonNode.Parse(music)["resId"];
+            var package = new MemoryStream();
+            using (var zip = new ZipArchive(package, ZipArchiveMode.Create, true))
+            {
+                var files = new Dictionary<string, string>
+                {
+                    { "info.uli", "{\"Id\":\"1\",\"Name\":\"" + name + "\",\"Mode\":0,\"Length\":300,\"AudioSavedInfoData\":{\"Name\":\"song.wav\","
+                        + "\"Md5\":\"0f343b0931126a20f133d67c2b018a3b\",\"AudioFileType\":4,\"AudioResourceId\":" + resId + "}}" },
+                    { "data.uld", "{}" }, { "player.ulp", "{}" }, { "edit.ule", "{}" },
+                };
+                foreach (var file in files)
+                    using (var writer = new StreamWriter(zip.CreateEntry(file.Key).Open())) writer.Write(file.Value);
+            }
+            string level = server.HandleUpload("/game/addEditGame", sessions[phone], new Dictionary<string, string>
+                { { "gameName", name }, { "description", "A run" }, { "musicName", "song" }, { "resStr", resId.ToString() },
+                  { "levelmode", "0" }, { "continueTime", "300" }, { "gameStr", "{\"SpecialRewardCount\":0,\"RewardCount\":0}" }, { "labelStr", tags } },
+                new Dictionary<string, byte[]> { { "file_game_asset", package.ToArray() }, { "file_game_image_l", image ? Png : new byte[0] } });
+            return (long)JsonNode.Parse(level)["gameId"];
+        }
+
+        /// <summary>An account logs in and opens the level library (it opens on the recommended list).</summary>
+        static string[] OpenLibrary(string phone, params string[] more)
+        {
+            return new[] { "until " + Login + "LoginBtn", "text " + Login + "UserName " + phone, "text " + Login + "Password secret1",
+                "click " + Login + "LoginBtn", "until " + Main + "LevelLibBtn", "click " + Main + "LevelLibBtn", "until " + Lib + "RecommList/" + Item + "ItemBtn" }
+                .Concat(more).ToArray();
+        }
+
+        /// <summary>The player's record of a level on the stand-in: played once, with this progress.</summary>
+        void Play(long id, int schedule)
+        {
+            Command(Player, 10505, "{\"gameId\":" + id + "}");
+            Command(Player, 10501, "{\"gameId\":" + id + ",\"schedule\":" + schedule + ",\"type\":0}");
+        }
+
+        JsonNode Stored(long id)
+        {
+            JsonNode store = JsonNode.Parse(File.ReadAllText(Path.Combine(data, "server", "levels.json")));
+            return store["levels"].AsArray().First(l => (long)l["id"] == id);
+        }
+
+        static string Between(string text, string from, string to)
+        {
+            int start = text.IndexOf(from, StringComparison.Ordinal);
+            int end = text.IndexOf(to, start + 1, StringComparison.Ordinal);
+            return text.Substring(start, (end < 0 ? text.Length : end) - start);
+        }
+
+        [Fact]
+        public void TheListsShowTheLevelsOthersUploaded()
+        {
+            long first = Upload(Maker, "First Run");
+            Upload(Maker, "Second Run");
+            Play(first, 10);
+            string[] screens = Host.Run(data, OpenLibrary(Player, "screen", "click " + Lib + "Menu/LatedToggle", Reply, "screen",
+                "click " + Lib + "Menu/PushToggle", Reply, "screen", "click " + Lib + "Menu/MineToggle", Reply, "screen")).Split("Canvas\n");
+            string recommended = Between(screens[1], "RecommList", "LayerAlert"), latest = Between(screens[2], "LatedList", "LayerAlert");
+            string pushed = Between(screens[3], "PushList", "LayerAlert"), played = Between(screens[4], "MineOtherList", "UploadedList");
+            Assert.Contains("LevelName: First Run", recommended);
+            Assert.Contains("LevelName: Second Run", recommended);
+            Assert.True(latest.IndexOf("Second Run") < latest.IndexOf("First Run") && latest.Contains("First Run"), latest);
+            Assert.True(pushed.IndexOf("First Run") < pushed.IndexOf("Second Run") && pushed.Contains("First Run"), pushed);
+            Assert.Contains("LevelName: First Run", played);
+            Assert.Contains("ProcessText: 10%", played);
+            Assert.DoesNotContain("Second Run", played);
+        }
+
+        [Fact]
+        public void SearchFindsLevelsByNameTagAndDifficulty()
+        {
+            long first = Upload(Maker, "First Run", "fast");
+            Upload(Maker, "Second Run");
+            Play(first, 100);
+            const string box = Lib + "SearchPanel/SearchLevel/SearchBox/", view = Lib + "SearchPanel/SearchLevel/SearchView/";
+            string output = Host.Run(data, OpenLibrary(Player, "click " + Lib + "Menu/SearchToggle",
+                "text " + box + "SearchInput Second", "click " + box + "SearchBtn", Reply, "screen", "click " + view + "ViewCloseBtn",
+                "click " + box + "TagToggle", "text " + box + "SearchInput fast", "click " + box + "SearchBtn", Reply, "screen",
+                "click " + view + "ViewCloseBtn", "click " + box + "DifficultyGrid/DifficultyItem(Clone)", Reply, "screen"));
+            string[] screens = output.Split("Canvas\n");
+            Assert.Contains("LevelName: Second Run", screens[1]);
+            Assert.DoesNotContain("First Run", screens[1]);
+            for (int i = 2; i <= 3; i++)
+            {
+                Assert.Contains("LevelName: First Run", screens[i]);
+                Assert.DoesNotContain("Second Run", screens[i]);
+            }
+        }
+
+        [Fact]
+        public void DetailsShowTheLevelAndItsThumbnailIsDownloadedOnce()
+        {
+            long id = Upload(Maker, "First Run", image: true);
+            string output = Host.Run(data, OpenLibrary(Player, Reply, "click " + Lib + "Menu/LatedToggle", Reply,
+                "click " + Lib + "LatedList/" + Item + "ItemBtn", "until " + Info + "PlayBtn1", "screen"));
+            string info = output.Split("Canvas\n").Last();
+            Assert.Contains("LevelName: First Run", info);
+            Assert.Contains("AuthorText: Maker", info);
+            Assert.Contains("IdText: ID:" + id, info);
+            Assert.Contains("DescText: A run", info);
+            Assert.Single(output.Split('\n').Where(l => l.Contains("images/" + id + ".png (")));
+        }
+
+        [Fact]
+        public void ALevelIsDownloadedWithItsMusicAndPlayed()
+        {
+            long id = Upload(Maker, "First Run");
+            string output = Host.Run(data, OpenLibrary(Player, "click " + Lib + "RecommList/" + Item + "ItemBtn", "until " + Info + "PlayBtn1",
+                "click " + Info + "PlayBtn1", "until " + Download + "Success/startGameBtn 600", "click " + Download + "Success/startGameBtn", Reply, "screen"));
+            string folder = Path.Combine(data, "persistent", "level_files", Player, "remote", id.ToString());
+            Assert.Contains("\"RemoteId\":\"" + id + "\"", File.ReadAllText(Path.Combine(folder, "info.uli")));
+            Assert.True(File.Exists(Path.Combine(folder, "data.uld")));
+            Assert.True(File.Exists(Path.Combine(data, "persistent", "temp", "audio", "0f343b0931126a20f133d67c2b018a3b.wav")));
+            Assert.Equal(1, (int)Stored(id)["gameNum"]);
+        }
+
+        [Fact]
+        public void APlayedLevelIsLiked()
+        {
+            long id = Upload(Maker, "First Run");
+            Play(id, 40);
+            string output = Host.Run(data, OpenLibrary(Player, "click " + Lib + "RecommList/" + Item + "ItemBtn", "until " + Info + "PraiseBtn",
+                "click " + Info + "PraiseBtn", Reply, "screen"));
+            Assert.Contains("PraiseNum: 1", output.Split("Canvas\n").Last());
+            Assert.Equal(1, Stored(id)["likes"].AsArray().Count);
+        }
+
+        [Fact]
+        public void TagsAreAddedUpToThreeAndRemoved()
+        {
+            long id = Upload(Maker, "First Run", "fast");
+            string[] add(string t) => new[] { "text " + Tag + "InputField " + t, "click " + Tag + "MyTagAddBtn", Reply };
+            string output = Host.Run(data, OpenLibrary(Player, new[] { "click " + Lib + "RecommList/" + Item + "ItemBtn", "until " + Info + "PlayBtn1",
+                "click " + Info + "TagGrid/TagItem(Clone)", "until " + Tag + "MyTagAddBtn", Reply, "screen" }
+                .Concat(add("jump")).Concat(add("hard")).Concat(add("long")).Concat(add("neat"))
+                .Concat(new[] { "click " + Tag + "MyTagGrid/MyTagItem(Clone)/RemoveBtn", Reply, "screen" }).ToArray()));
+            string[] screens = output.Split("Canvas\n");
+            Assert.Contains("Text: fast", Between(screens[1], "RecommendTagGrid", "SeverTagItem"));
+            var mine = Stored(id)["labels"].AsObject().First(p => p.Value.AsArray().All(t => (string)t != "fast")).Value.AsArray().Select(t => (string)t);
+            Assert.Equal(new[] { "hard", "long" }, mine);
+        }
+
+        [Fact]
+        public void RemovingAPlayedLevelTakesItOffThePlayedListWithItsLocalCopy()
+        {
+            long id = Upload(Maker, "First Run");
+            Play(id, 40);
+            string account = Stored(id)["plays"].AsObject().First().Key;
+            string copy = Path.Combine(data, "persistent", "level_files", Player, "remote", id.ToString());
+            Directory.CreateDirectory(copy);
+            File.WriteAllText(Path.Combine(copy, "info.uli"), "{\"Name\":\"First Run\",\"RemoteId\":\"" + id + "\"}");
+            string output = Host.Run(data, OpenLibrary(Player, "click " + Lib + "Menu/MineToggle", Reply,
+                "click " + Lib + "MinePanel/MineOtherList/" + Item + "DeleteBtn", "until " + Delete + "Info/btnDelete 600", "click " + Delete + "Info/btnDelete", Reply, "screen"));
+            Assert.True((bool)Stored(id)["plays"][account]["removed"]);
+            Assert.DoesNotContain("First Run", Between(output.Split("Canvas\n").Last(), "MineOtherList", "UploadedList"));
+            Assert.False(Directory.Exists(copy));
+        }
+
+        [Fact]
+        public void WithdrawingAnUploadTakesItOffTheLists()
+        {
+            long id = Upload(Maker, "First Run");
+            string output = Host.Run(data, OpenLibrary(Maker, "click " + Lib + "Menu/MineToggle", Reply, "click " + Lib + "MinePanel/UploadedToggle", Reply,
+                "click " + Lib + "MinePanel/UploadedList/" + Item + "DeleteBtn", "until " + Delete + "Info/btnDelete 600", "click " + Delete + "Info/btnDelete", Reply, "screen"));
+            Assert.Equal(1, (int)Stored(id)["status"]);
+            Assert.DoesNotContain("First Run", output.Split("Canvas\n").Last());
+        }
+    }
+}
