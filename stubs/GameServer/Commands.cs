@@ -83,6 +83,8 @@ namespace GameServerStub
                 case Cmd.UpdatePlayerData: return DoUpdatePlayer(RequireSession(sessionId), msg);
                 case Cmd.HeartSync: return DoHeartSync(RequireSession(sessionId));
                 case Cmd.ShopItemList: return DoShopItemList(RequireSession(sessionId), msg);
+                case ShopCmd.ShopRoleBuy: return DoShopRoleBuy(RequireSession(sessionId), msg);
+                case ShopCmd.ShopRoleSave: return DoShopRoleSave(RequireSession(sessionId), msg);
                 case Cmd.BindPhone: return DoBind(RequireSession(sessionId), msg, false);
                 case Cmd.BindEmail: return DoBind(RequireSession(sessionId), msg, true);
                 default:
@@ -581,6 +583,8 @@ namespace GameServerStub
                 case Cmd.BindPhone: return "BindPhone";
                 case Cmd.BindEmail: return "BindEmail";
                 case Cmd.ShopItemList: return "ShopItemList";
+                case ShopCmd.ShopRoleBuy: return "ShopRoleBuy";
+                case ShopCmd.ShopRoleSave: return "ShopRoleSave";
                 default: return "(unknown)";
             }
         }
