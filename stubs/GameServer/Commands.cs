@@ -4,7 +4,7 @@
 //   Register 10001      Script.Net.RegisterCallbackMessage (RegisterRequest.ProcessMessage)
 //   Logout 10002        no client handler; {accId}
 //   UpdatePlayerData    JObject read by AccountModule.OnUpdatePlayerSuccess: the changed keys among
-//     10003             nickName, icon, roleImg, desc, board (roleEquip too), with their stored values
+//     10003             nickName, icon, roleImg (an owned role or the default), desc, board (roleEquip too), with their stored values
 //   HeartSync 10015     ignored by SystemModule; {accId, time}
 //   PhoneCode 10016     Script.Net.TelephoneValidateCallbackMessage {phone, expire} (RegisterPhonePanel)
 //   EmailCode 10017     Script.Net.EmailValidateCallbackMessage {email, expire} (RegisterEmailPanel)
@@ -300,6 +300,8 @@ namespace GameServerStub
             {
                 roleImg = Str(msg, "roleImg");
                 if (!IsDigits(roleImg)) throw new CommandError(ErrorCode.CMD_EXCEPTION, "roleImg must be a role id");
+                if (roleImg != NewPlayerRoleImg && roleImg != DefaultRole.ToString() && !account.items.Contains(int.Parse(roleImg)))
+                    throw new CommandError(ShopError.NO_THIS_GOODS, "role " + roleImg + " is not owned");
             }
             if (msg.ContainsKey("desc"))
             {

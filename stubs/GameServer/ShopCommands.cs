@@ -35,27 +35,35 @@ namespace GameServerStub
         /// <summary>The default role (RoleData.GetRoleImg's answer for a new player), worn without buying.</summary>
         public const int DefaultRole = 510000;
 
-        private List<JsonObject> _goods;
+        private readonly Dictionary<string, List<JsonObject>> _tables = new Dictionary<string, List<JsonObject>>();
 
-        /// <summary>Every row of shop_goods, each with its "list" name added.</summary>
-        private List<JsonObject> Goods()
+        /// <summary>The rows of these lists of one of the game's config tables (storage/data/config_data, beside the
+        /// files folder), each with its "list" name added; read once.</summary>
+        private List<JsonObject> TableRows(string table, params string[] lists)
         {
-            if (_goods != null) return _goods;
-            _goods = new List<JsonObject>();
-            string file = Path.Combine(FilesDir, "..", "SourcePackage", "storage", "data", "config_data", "shop_goods.asset");
-            if (!File.Exists(file)) return _goods;
+            string key = table + ":" + string.Join(",", lists);
+            if (_tables.TryGetValue(key, out var rows)) return rows;
+            rows = _tables[key] = new List<JsonObject>();
+            string file = Path.Combine(FilesDir, "..", "SourcePackage", "storage", "data", "config_data", table + ".asset");
+            if (!File.Exists(file)) return rows;
             var fields = JsonNode.Parse(File.ReadAllText(file))["fields"] as JsonObject;
-            foreach (var list in new[] {"_shopRoleList", "_shopClothesList", "_shopCoinList", "_shopDiamondList"})
+            foreach (var list in lists)
             {
-                if (!(fields?[list] is JsonArray rows)) continue;
-                foreach (var row in rows)
+                if (!(fields?[list] is JsonArray array)) continue;
+                foreach (var row in array)
                 {
                     var copy = row.DeepClone().AsObject();
                     copy["list"] = list;
-                    _goods.Add(copy);
+                    rows.Add(copy);
                 }
             }
-            return _goods;
+            return rows;
+        }
+
+        /// <summary>Every row of shop_goods.</summary>
+        private List<JsonObject> Goods()
+        {
+            return TableRows("shop_goods", "_shopRoleList", "_shopClothesList", "_shopCoinList", "_shopDiamondList");
         }
 
         private JsonObject FindGoods(string key, int value)

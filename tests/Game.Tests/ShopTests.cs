@@ -92,5 +92,21 @@ namespace Game.Tests
             Assert.Equal(5, (int)account["cash"]);
             Assert.Equal("[]", account["items"].ToJsonString());
         }
+
+        [Fact]
+        public void AnOutfitTriedOnAndSavedAndARoleUsedFromTheBagAreKeptByTheServer()
+        {
+            string data = Seed(0, 0, 520011, 510001);
+            const string Clothes = Shop + "ShopPartView/ShopClothesRoot/", Bag = Shop + "ShopStorageView/ShopBagRoot/";
+            string output = Host.Run(data, LogIn("click " + Main + "ShopBtn", "click " + Shop + "ShopPartToggle", "until " + Clothes + "Content/item(Clone)/BgBtn",
+                "wait 30", "click " + Clothes + "Content/item(Clone)/BgBtn", "click " + Clothes + "SaveBtn", "until Canvas/LayerAlert/Alert(Clone)/ReturnBtn",
+                "screen", "click Canvas/LayerAlert/Alert(Clone)/ReturnBtn", "click " + Shop + "ShopStorageToggle", "until " + Bag + "Content/item(Clone)/BuyBtn",
+                "wait 30", "click " + Bag + "Content/item(Clone)/BuyBtn", "click " + Bag + "UseBtn", Reply, "click " + Shop + "CloseBtn", "wait 10"));
+            JsonNode roles = Stored(data)["roles"];
+            Assert.Equal("520003,520006,520004,520002,520011", (string)roles["roleEquip"]);
+            Assert.Equal("510001", (string)roles["roleImg"]);
+            Assert.Contains("Message: Outfit saved", output);
+            Assert.DoesNotContain("Exception", output);
+        }
     }
 }
