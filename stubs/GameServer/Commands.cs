@@ -85,6 +85,8 @@ namespace GameServerStub
                 case Cmd.ShopItemList: return DoShopItemList(RequireSession(sessionId), msg);
                 case ShopCmd.ShopRoleBuy: return DoShopRoleBuy(RequireSession(sessionId), msg);
                 case ShopCmd.ShopRoleSave: return DoShopRoleSave(RequireSession(sessionId), msg);
+                case MailCmd.MailList: return DoMailList(RequireSession(sessionId));
+                case MailCmd.UseMail: return DoUseMail(RequireSession(sessionId), msg);
                 case Cmd.BindPhone: return DoBind(RequireSession(sessionId), msg, false);
                 case Cmd.BindEmail: return DoBind(RequireSession(sessionId), msg, true);
                 default:
@@ -587,6 +589,8 @@ namespace GameServerStub
                 case Cmd.ShopItemList: return "ShopItemList";
                 case ShopCmd.ShopRoleBuy: return "ShopRoleBuy";
                 case ShopCmd.ShopRoleSave: return "ShopRoleSave";
+                case MailCmd.MailList: return "MailList";
+                case MailCmd.UseMail: return "UseMail";
                 default: return "(unknown)";
             }
         }

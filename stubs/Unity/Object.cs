@@ -732,8 +732,9 @@ namespace UnityEngine
                     if (f.DeclaringType.Namespace == "UnityEngine" && (f.Name == "m_GameObject" || f.Name == "m_Destroyed" || f.Name.StartsWith("m_Awoken") || f.Name == "m_Started" || f.Name == "m_StartScheduled")) continue;
                     if (f.IsInitOnly && f.DeclaringType.Namespace == "UnityEngine") continue;
                     object v = f.GetValue(src);
-                    // A clone's events start without the original's runtime listeners, as in Unity.
-                    if (v is UnityEngine.Events.UnityEventBase) v = Activator.CreateInstance(v.GetType());
+                    // Unity serializes neither delegates nor an event's runtime listeners: the copy starts without them.
+                    if (v is Delegate) v = null;
+                    else if (v is Events.UnityEventBase) v = Activator.CreateInstance(v.GetType());
                     else if (v is Object o && map.TryGetValue(o, out Object mapped)) v = mapped;
                     else if (v is IList list && !(v is Array) && list.Cast<object>().Any(x => x is Object xo && map.ContainsKey(xo)))
                     {
