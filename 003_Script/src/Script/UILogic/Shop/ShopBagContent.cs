@@ -126,8 +126,8 @@ namespace Script.UILogic.Shop
             GameManager.GetInstance().GetModule<AccountModule>().UpdatePlayerFailedEvent += OnUpdatePlayerFailed;
             var curAccountInfo = GameManager.GetInstance().GetModule<AccountModule>().CurrentAccount;
 
-            // Default model, used when the account has no role image or it is not a number.
-            // TryParse sets the value to 0 when it fails.
+            // Default model, used when the account has no role image.
+            // GetRoleImg maps a new player's "1" to the default role 510000.
             var roleModelId = 510003;
 
             var ids = new int[]
@@ -141,7 +141,7 @@ namespace Script.UILogic.Shop
             if (curAccountInfo != null && curAccountInfo.roleData != null &&
                 !string.IsNullOrEmpty(curAccountInfo.roleData.roleImg))
             {
-                int.TryParse(curAccountInfo.roleData.roleImg, out roleModelId);
+                roleModelId = curAccountInfo.roleData.GetRoleImg();
             }
 
             GameManager.GetInstance().GetModule<DrassingMirror>().OpenMirror(roleModelId, ids, "Idle");
