@@ -4,7 +4,7 @@
 //   Register 10001      Script.Net.RegisterCallbackMessage (RegisterRequest.ProcessMessage)
 //   Logout 10002        no client handler; {accId}
 //   UpdatePlayerData    JObject read by AccountModule.OnUpdatePlayerSuccess: the changed keys among
-//     10003             nickName, icon, roleImg, desc, board (roleEquip too), with their stored values
+//     10003             nickName, icon, roleImg (an owned role or the default), desc, board (roleEquip too), with their stored values
 //   HeartSync 10015     ignored by SystemModule; {accId, time}
 //   PhoneCode 10016     Script.Net.TelephoneValidateCallbackMessage {phone, expire} (RegisterPhonePanel)
 //   EmailCode 10017     Script.Net.EmailValidateCallbackMessage {email, expire} (RegisterEmailPanel)
@@ -83,6 +83,10 @@ namespace GameServerStub
                 case Cmd.UpdatePlayerData: return DoUpdatePlayer(RequireSession(sessionId), msg);
                 case Cmd.HeartSync: return DoHeartSync(RequireSession(sessionId));
                 case Cmd.ShopItemList: return DoShopItemList(RequireSession(sessionId), msg);
+                case ShopCmd.ShopRoleBuy: return DoShopRoleBuy(RequireSession(sessionId), msg);
+                case ShopCmd.ShopRoleSave: return DoShopRoleSave(RequireSession(sessionId), msg);
+                case MailCmd.MailList: return DoMailList(RequireSession(sessionId));
+                case MailCmd.UseMail: return DoUseMail(RequireSession(sessionId), msg);
                 case Cmd.BindPhone: return DoBind(RequireSession(sessionId), msg, false);
                 case Cmd.BindEmail: return DoBind(RequireSession(sessionId), msg, true);
                 case AdventureCmd.AdventureDataList: return DoAdventureDataList(RequireSession(sessionId));
@@ -312,6 +316,8 @@ namespace GameServerStub
             {
                 roleImg = Str(msg, "roleImg");
                 if (!IsDigits(roleImg)) throw new CommandError(ErrorCode.CMD_EXCEPTION, "roleImg must be a role id");
+                if (roleImg != NewPlayerRoleImg && roleImg != DefaultRole.ToString() && !account.items.Contains(int.Parse(roleImg)))
+                    throw new CommandError(ShopError.NO_THIS_GOODS, "role " + roleImg + " is not owned");
             }
             if (msg.ContainsKey("desc"))
             {
@@ -608,6 +614,10 @@ namespace GameServerStub
                 case Cmd.RemoteLevelHotTag: return "RemoteLevelHotTag";
                 case Cmd.PlayGame: return "PlayGame";
                 case Cmd.LevelProgress: return "LevelProgress";
+                case ShopCmd.ShopRoleBuy: return "ShopRoleBuy";
+                case ShopCmd.ShopRoleSave: return "ShopRoleSave";
+                case MailCmd.MailList: return "MailList";
+                case MailCmd.UseMail: return "UseMail";
                 default: return "(unknown)";
             }
         }
