@@ -231,6 +231,7 @@ namespace Script.Module.Stage
             {
                 return;
             } 
+            _currentSettingUserData = LocalStorageManager.GetInstance().GetUserData<SettingUserData>("setting_user_data");
             _currentSettingUserData.isSignToggleOn = signToggleIsOn;
             LocalStorageManager.GetInstance().SaveUserData("setting_user_data", _currentSettingUserData);
         }
@@ -244,8 +245,8 @@ namespace Script.Module.Stage
         public void GridVisible(bool isVisible, bool needSave = true)
         {
             _gridVisible = isVisible;
-            // The setting changes in memory even when needSave is false, so a later save of the
-            // settings will store it.
+            // The stored settings are read again, so a save keeps what other panels stored since.
+            _currentSettingUserData = LocalStorageManager.GetInstance().GetUserData<SettingUserData>("setting_user_data");
             _currentSettingUserData.isShowGrid = isVisible;
             GameManager.GetInstance().GetApplication().AppStage.GetGizmos<StageGizmosRefGrid>().SetRefGridVisible(isVisible);
             if (needSave)

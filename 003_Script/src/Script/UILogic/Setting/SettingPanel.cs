@@ -291,6 +291,8 @@ namespace Script.UILogic.Setting
         public void OnJumpToggleChange(bool on)
         {
             AudioManager.GetInstance().PlayUIAudioEffect(ConfigData.UIAudioEvent.SWITCH);
+            _currentSettingUserData = LocalStorageManager.GetInstance()
+                .GetUserData<SettingUserData>("setting_user_data");
             _currentSettingUserData.JumpsIsOn = on;
             LocalStorageManager.GetInstance().SaveUserData("setting_user_data",
                 _currentSettingUserData);
