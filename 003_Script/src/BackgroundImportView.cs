@@ -290,7 +290,18 @@ public class BackgroundImportView : MonoBehaviour
     }
     private void OnImport()
     {
-
+        Script.WindowsInteractive.OpenFileName ofn = new Script.WindowsInteractive.OpenFileName();
+        ofn.structSize = System.Runtime.InteropServices.Marshal.SizeOf(ofn);
+        ofn.filter = "图片文件(*.jpg*.png)\0*.jpg;*.png";
+        ofn.file = new string(new char[256]);
+        ofn.maxFile = ofn.file.Length;
+        ofn.fileTitle = new string(new char[64]);
+        ofn.maxFileTitle = ofn.fileTitle.Length;
+        ofn.initialDir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyPictures);
+        ofn.title = "选择图片";
+        ofn.defExt = "JPG";
+        ofn.flags = 0x00080000 | 0x00001000 | 0x00000800 | 0x00000200 | 0x00000008;
+        Script.WindowsInteractive.OpenFileDlg.OpenFileSelectDialog(ofn, file => LoadByReadFile(file.file));
     }
     /// <summary>
     /// Validates the file exists, is at most 1 MiB (1048576 bytes) and ends in .jpg or .png
@@ -365,6 +376,9 @@ public class BackgroundImportView : MonoBehaviour
         // filled.
         Img1.gameObject.SetActive(false);
         Img2.gameObject.SetActive(false);
+        // The picture that passed the checks is the one OnSave stores, under its file name.
+        dataPath = path;
+        TextureName.text = Path.GetFileName(path);
     }
     /// <summary>
     /// Does nothing until dataPath is set. Otherwise it copies the image into the user "background"

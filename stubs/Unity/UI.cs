@@ -516,6 +516,9 @@ namespace UnityEngine.UI
         public virtual void OnPointerClick(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) InternalToggle(); }
         public virtual void OnSubmit(BaseEventData eventData) { InternalToggle(); }
         internal override void OnDestroyed() { m_Group?.UnregisterToggle(this); base.OnDestroyed(); }
+        // As Unity's: an enabled toggle (a clone too) is a member of its group, a disabled one is not.
+        protected override void OnEnable() { base.OnEnable(); m_Group?.RegisterToggle(this); if (m_IsOn) m_Group?.NotifyToggleOn(this); }
+        protected override void OnDisable() { m_Group?.UnregisterToggle(this); base.OnDisable(); }
     }
 
     public class ToggleGroup : UIBehaviour
