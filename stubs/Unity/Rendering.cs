@@ -115,7 +115,7 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly Dictionary<string, object> m_Props = new Dictionary<string, object>();
-        public Material(Shader shader) { this.shader = shader; }
+        [Newtonsoft.Json.JsonConstructor] public Material(Shader shader) { this.shader = shader; }
         public Material(Material source) { shader = source.shader; foreach (var p in source.m_Props) m_Props[p.Key] = p.Value; renderQueue = source.renderQueue; }
         public Shader shader { get; set; }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }

@@ -79,5 +79,23 @@ namespace Game.Tests
             Assert.DoesNotContain("BackgroundSettingPanel", output.Split("Canvas\n").Last());
             Assert.DoesNotContain("Exception", output);
         }
+    
+        [Fact]
+        public void ATextSignsWordsSizeAndColourAreSetInItsPanelAndSaved()
+        {
+            string data = AccountTests.Seed("Maker");
+            string sign = Window + "TextBlockSettingPanel(Clone)/";
+            string output = Edit(data, "click " + EditorTests.Item(4), "press " + EditorTests.Cell(2, 3), "release",
+                "click " + EditorTests.Item(4), "press " + EditorTests.Cell(2, 3), "release", "click " + EditorTests.Bar + "PropertyBtn(Clone)",
+                "until " + sign + "closeBtn 300", "text " + sign + "textInputField Welcome", "click " + sign + "enlargeBtn", "click " + sign + "btnParent/colour1",
+                "screen", "click " + sign + "closeBtn", "click " + EditorTests.Bar + "Save(Clone)", "wait 5");
+            JsonNode saved = EditorTests.Read(Assert.Single(EditorTests.Levels(data)), "data.uld")["ObjectDataList"].AsArray().Single(o => (int)o["SrcId"] == 60);
+            JsonNode text = JsonNode.Parse((string)saved["ObjectData"]);
+            Assert.Equal("Welcome", (string)text["BlockText"]);
+            Assert.Equal(60, (int)text["FontSize"]);
+            Assert.Equal(new[] { 1f, 0f, 0f }, new[] { (float)text["TextColor"]["r"], (float)text["TextColor"]["g"], (float)text["TextColor"]["b"] });
+            Assert.Contains("textLevel: 4", output);
+            Assert.DoesNotContain("Exception", output);
+        }
     }
 }
