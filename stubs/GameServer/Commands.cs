@@ -85,6 +85,11 @@ namespace GameServerStub
                 case Cmd.ShopItemList: return DoShopItemList(RequireSession(sessionId), msg);
                 case Cmd.BindPhone: return DoBind(RequireSession(sessionId), msg, false);
                 case Cmd.BindEmail: return DoBind(RequireSession(sessionId), msg, true);
+                case MusicCmd.MusicResource: RequireSession(sessionId); return DoMusicResource(msg);
+                case MusicCmd.AddFavoriteRes: return DoFavorite(RequireSession(sessionId), msg, true);
+                case MusicCmd.RemoveFavoriteRes: return DoFavorite(RequireSession(sessionId), msg, false);
+                case MusicCmd.SearchMusic: return DoSearchMusic(RequireSession(sessionId), msg);
+                case MusicCmd.FavoriteResList: return DoFavoriteList(RequireSession(sessionId), msg);
                 default:
                     throw new CommandError(ErrorCode.CMD_EXCEPTION, "unknown command " + cmd + " (not carried out by the stand-in server)");
             }
@@ -581,6 +586,11 @@ namespace GameServerStub
                 case Cmd.BindPhone: return "BindPhone";
                 case Cmd.BindEmail: return "BindEmail";
                 case Cmd.ShopItemList: return "ShopItemList";
+                case MusicCmd.MusicResource: return "MusicResource";
+                case MusicCmd.AddFavoriteRes: return "AddFavoriteRes";
+                case MusicCmd.RemoveFavoriteRes: return "RemoveFavoriteRes";
+                case MusicCmd.SearchMusic: return "SearchMusic";
+                case MusicCmd.FavoriteResList: return "FavoriteResList";
                 default: return "(unknown)";
             }
         }

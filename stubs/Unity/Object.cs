@@ -732,7 +732,10 @@ namespace UnityEngine
                     if (f.DeclaringType.Namespace == "UnityEngine" && (f.Name == "m_GameObject" || f.Name == "m_Destroyed" || f.Name.StartsWith("m_Awoken") || f.Name == "m_Started" || f.Name == "m_StartScheduled")) continue;
                     if (f.IsInitOnly && f.DeclaringType.Namespace == "UnityEngine") continue;
                     object v = f.GetValue(src);
-                    if (v is Object o && map.TryGetValue(o, out Object mapped)) v = mapped;
+                    // As in Unity, a copy's events start without the original's runtime listeners.
+                    if (v is UnityEngine.Events.UnityEventBase) v = Activator.CreateInstance(v.GetType(), true);
+                    else if (v is Delegate) v = null;
+                    else if (v is Object o && map.TryGetValue(o, out Object mapped)) v = mapped;
                     else if (v is IList list && !(v is Array) && list.Cast<object>().Any(x => x is Object xo && map.ContainsKey(xo)))
                     {
                         var nl = (IList)Activator.CreateInstance(v.GetType());

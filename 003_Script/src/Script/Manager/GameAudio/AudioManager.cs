@@ -829,9 +829,53 @@ namespace Script.Manager.GameAudio
             return _audio.GetRms(2048);
         }
 
+        /// <summary>
+        /// Decodes the MP3 at input into a 16-bit PCM WAV of the same name in the output folder,
+        /// or beside the MP3 when no folder is given.
+        /// </summary>
         public void ConvertMp3ToWav(string input, string output = "")
         {
-          
+            string folder = string.IsNullOrEmpty(output) ? Path.GetDirectoryName(input) : output;
+            string wavPath = Path.Combine(folder, Path.GetFileNameWithoutExtension(input) + ".wav");
+            try
+            {
+                using (var mp3 = new NLayer.MpegFile(input))
+                using (var writer = new BinaryWriter(File.Create(wavPath)))
+                {
+                    var pcm = new MemoryStream();
+                    var samples = new float[4096];
+                    int read;
+                    while ((read = mp3.ReadSamples(samples, 0, samples.Length)) > 0)
+                    {
+                        for (int i = 0; i < read; i++)
+                        {
+                            short value = (short) (Mathf.Clamp(samples[i], -1f, 1f) * short.MaxValue);
+                            pcm.WriteByte((byte) value);
+                            pcm.WriteByte((byte) (value >> 8));
+                        }
+                    }
+
+                    int channels = mp3.Channels, rate = mp3.SampleRate;
+                    writer.Write(System.Text.Encoding.ASCII.GetBytes("RIFF"));
+                    writer.Write((int) (36 + pcm.Length));
+                    writer.Write(System.Text.Encoding.ASCII.GetBytes("WAVEfmt "));
+                    writer.Write(16);
+                    writer.Write((short) 1);
+                    writer.Write((short) channels);
+                    writer.Write(rate);
+                    writer.Write(rate * channels * 2);
+                    writer.Write((short) (channels * 2));
+                    writer.Write((short) 16);
+                    writer.Write(System.Text.Encoding.ASCII.GetBytes("data"));
+                    writer.Write((int) pcm.Length);
+                    pcm.WriteTo(writer.BaseStream);
+                }
+            }
+            catch (Exception e)
+            {
+                Debug.LogWarning("Mp3 to wav failed -> " + input + ": " + e.Message);
+                if (File.Exists(wavPath)) File.Delete(wavPath);
+            }
         }
 
         public void SetLooping(bool isLoop)

@@ -26,6 +26,8 @@ namespace Script.UILogic.MusicSelect
         {
             base.Awake();
             ImportMusic.gameObject.SetActive(false);
+            Choose.onClick.AddListener(OnSelect);
+            ImportMusic.AudioUpdatedEvent += OnUpdated;
         }
         
         private void OnUpdated(string musicName)
@@ -45,6 +47,7 @@ namespace Script.UILogic.MusicSelect
         
         private void OnSelect()
         {
+            ImportMusic.gameObject.SetActive(true);
             SelectLocalMusicEvent?.Invoke();
         }
 

@@ -55,7 +55,7 @@ namespace Script.UILogic.MusicSelect
 	        LevelManager.GetInstance().LevelCreatedEvent += this.OnCreateShow;
 
 		    this.SelectedToggle.onValueChanged.AddListener(this.OnSelected);
-		    this.LocalToggle.gameObject.SetActive(false);
+		    this.LocalToggle.onValueChanged.AddListener(this.OnSelected);
 		    this.SearchToggle.onValueChanged.AddListener(this.OnSelected);
 		    this.PlayerToggle.onValueChanged.AddListener(this.OnSelected);
 		    this.FavoriteToggle.onValueChanged.AddListener(this.OnSelected);
@@ -85,7 +85,13 @@ namespace Script.UILogic.MusicSelect
 		    FavoriteList.OnInited();
 
 
-		    LocalList.gameObject.SetActive(false);
+		    LocalList.MusicPlayEvent += this.OnPlayMusic;
+		    LocalList.MusicConfirmEvent += this.OnConfirmMusic;
+		    LocalList.MusicDeleteEvent += this.OnDeleteLocal;
+		    LocalList.MusicUpdatedEvent += this.OnSelectLocalMusic;
+		    LocalList.SelectLocalMusicEvent += this.OnSelectLocalMusic;
+		    LocalList.OnInited();
+
 		    this.UpdateList();
 
 		    this.ParseAudioList();
@@ -378,6 +384,7 @@ namespace Script.UILogic.MusicSelect
 		    // Switches back to the selected tab on every show, which also resets search input
 		    // through UpdateList.
 		    this.SelectedToggle.isOn = true;
+		    this.ParseLocalAudioList();
 		    // The first show triggers an empty search (null query) to fill the online list.
 		    if (playerListInfo == null)
 			    _gameManager.GetModule<RemoteMusicModule>().Search(0, 100,null);
@@ -449,6 +456,24 @@ namespace Script.UILogic.MusicSelect
 		    this.StopMusic();
 	    }
 
+	    /// <summary>
+	    /// After an import the imported list is read again and the new track is selected by its
+	    /// file name.
+	    /// </summary>
+	    private void OnSelectLocalMusic(string musicName)
+	    {
+		    this.ParseLocalAudioList();
+		    this.LocalList.SetSelect(musicName);
+	    }
+
+	    private void OnDeleteLocal(LocalMusicItem item)
+	    {
+		    this.StopMusic();
+		    this._currentItem = null;
+		    AudioManager.GetInstance().DeleteAudio(item.Data.Key);
+		    this.LocalList.ConfirmDelete(item);
+	    }
+
 	    private void OnLoginSuccess()
 	    {
 	    }
@@ -472,6 +497,7 @@ namespace Script.UILogic.MusicSelect
 	    private void UpdateList()
 	    {
 		    this.SelectedList.SetVisible(this.SelectedToggle.isOn);
+		    this.LocalList.SetVisible(this.LocalToggle.isOn);
 		    this.SearchList.SetVisible(this.SearchToggle.isOn);
 		    this.PlayerList.SetVisible(this.PlayerToggle.isOn);
 		    this.FavoriteList.SetVisible(this.FavoriteToggle.isOn);
@@ -518,6 +544,15 @@ namespace Script.UILogic.MusicSelect
 	    {
 		    List<AudioSavedInfo> audioInfo = AudioManager.GetInstance().GetAudioInfo(AudioFileInfoType.Internal);
 		    this.AddAudioDataToList(audioInfo, this.SelectedList, AudioFileInfoType.Internal);
+	    }
+
+	    /// <summary>
+	    /// The imported tracks belong to the logged-in account, so they are read on each show.
+	    /// </summary>
+	    private void ParseLocalAudioList()
+	    {
+		    List<AudioSavedInfo> audioInfo = AudioManager.GetInstance().GetAudioInfo(AudioFileInfoType.Custom);
+		    this.AddAudioDataToList(audioInfo, this.LocalList, AudioFileInfoType.Custom);
 	    }
 
 	    private void AddAudioDataToList(List<AudioSavedInfo> listInfo, MusicListBase selectList, AudioFileInfoType infoType)

@@ -13,6 +13,7 @@ using UgcCore.TimerCore;
 using UgcCore.Utils;
 using Timer = UgcCore.TimerCore.Timer;
 using UgcCore.Enums;
+using Script.WindowsInteractive;
 
 namespace Script.UILogic.MusicSelect
 {
@@ -41,6 +42,7 @@ namespace Script.UILogic.MusicSelect
 		private void Awake()
 		{
 			this.CloseBtn.onClick.AddListener(this.OnClose);
+			this.SelectBtn.onClick.AddListener(this.OnSelect);
 			_tempPath = Application.temporaryCachePath;
 			nameView.Hide();
 		}
@@ -229,7 +231,19 @@ namespace Script.UILogic.MusicSelect
 		
 		private void OnSelect()
 		{
-		
+			AudioManager.GetInstance().PlayUIAudioEffect(Script.Config.ConfigData.UIAudioEvent.CLICK);
+			OpenFileName ofn = new OpenFileName();
+			ofn.structSize = System.Runtime.InteropServices.Marshal.SizeOf(ofn);
+			ofn.filter = GetMusicTranslation() + "(*.mp3*.wav)\0*.mp3;*.wav";
+			ofn.file = new string(new char[256]);
+			ofn.maxFile = ofn.file.Length;
+			ofn.fileTitle = new string(new char[64]);
+			ofn.maxFileTitle = ofn.fileTitle.Length;
+			ofn.initialDir = Environment.GetFolderPath(Environment.SpecialFolder.MyMusic);
+			ofn.title = GetMusicTranslation();
+			ofn.defExt = "MP3";
+			ofn.flags = 0x00080000 | 0x00001000 | 0x00000800 | 0x00000200 | 0x00000008;
+			OpenFileDlg.OpenFileSelectDialog(ofn, file => StartImport(new List<string> { file.file }));
 		}
 	}
 }
