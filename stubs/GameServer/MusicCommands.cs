@@ -1,7 +1,5 @@
-// Stand-in of the game's server (not rebuilt): the music commands of the music select panel and the level download.
-// Each reply's "message" has the shape the client's class parses:
-//   MusicResource 10301   a Script.Net.RemoteMusicData JObject read by DownloadRemoteLevelPanel.ProcessMessage
-//                         (resourceName, resourceUrl_1); {} when the track is not kept
+// Stand-in of the game's server (not rebuilt): the music commands of the music select panel (MusicResource 10301 is in
+// LevelCommands.cs). Each reply's "message" has the shape the client's class parses:
 //   AddFavoriteRes 10303  Script.Net.FavoriteCallbackMessage {flat, resId} (RemoteMusicModule)
 //   RemoveFavoriteRes     Script.Net.FavoriteCallbackMessage {flat, resId} (RemoteMusicModule)
 //     10304
@@ -10,7 +8,8 @@
 //                         account's online favourites, type 1 its built-in ones (negative ids, known by id alone)
 // What it keeps: the online tracks are the files listed in <files folder>/music/music.json ({id, resourceName,
 // creator, accId, duration}, the file music/<resourceName> beside it, its MD5 the track's version), served under
-// /files/music/; each account's favourites in <data folder>/music.json (rewritten after each change).
+// /files/music/, and the tracks players uploaded (LevelStore's musics, served under /files/upload/); each account's
+// favourites in <data folder>/music.json (rewritten after each change).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,7 +25,6 @@ namespace GameServerStub
         /// <summary>Command ids of the music commands, from the client's CmdId enum.</summary>
         public static class MusicCmd
         {
-            public const int MusicResource = 10301;
             public const int AddFavoriteRes = 10303;
             public const int RemoveFavoriteRes = 10304;
             public const int SearchMusic = 10305;
@@ -44,6 +42,7 @@ namespace GameServerStub
             public long accId;
             public int duration;
             public string version;
+            public string url;
         }
 
         private class Favorite
@@ -75,12 +74,24 @@ namespace GameServerStub
                     {
                         track.version = BitConverter.ToString(md5.ComputeHash(File.ReadAllBytes(file))).Replace("-", "").ToLowerInvariant();
                     }
+                    track.url = "music/" + Uri.EscapeDataString(track.resourceName);
                     _tracks.Add(track);
                 }
             }
             _favorites = File.Exists(FavoritesFile)
                 ? JsonSerializer.Deserialize<Dictionary<long, List<Favorite>>>(File.ReadAllText(FavoritesFile), MusicJson)
                 : new Dictionary<long, List<Favorite>>();
+        }
+
+        /// <summary>The catalogue's tracks, then the uploaded ones.</summary>
+        private List<MusicTrack> Tracks()
+        {
+            LoadMusic();
+            return _tracks.Concat(Levels.Musics.Select(m => new MusicTrack
+            {
+                id = m.id, resourceName = m.resourceName, accId = m.accId, duration = m.duration, version = m.version,
+                creator = _store.FindById(m.accId)?.roles.nickName, url = "upload/" + m.file,
+            })).ToList();
         }
 
         private List<Favorite> FavoritesOf(AccountRecord account)
@@ -105,7 +116,7 @@ namespace GameServerStub
                 ["favorite"] = account != null && FavoritesOf(account).Any(f => f.resId == t.id) ? 1 : 0,
                 ["creator"] = t.creator,
                 ["duration"] = t.duration,
-                ["resourceUrl_1"] = BaseUrl + "files/music/" + Uri.EscapeDataString(t.resourceName),
+                ["resourceUrl_1"] = t.url,
                 ["type"] = 0,
             };
         }
@@ -120,18 +131,9 @@ namespace GameServerStub
 
         private JsonObject DoSearchMusic(AccountRecord account, JsonObject msg)
         {
-            LoadMusic();
             string q = Str(msg, "q");
-            var found = _tracks.Where(t => string.IsNullOrEmpty(q) || t.resourceName.IndexOf(q, StringComparison.OrdinalIgnoreCase) >= 0);
+            var found = Tracks().Where(t => string.IsNullOrEmpty(q) || t.resourceName.IndexOf(q, StringComparison.OrdinalIgnoreCase) >= 0);
             return Page(Int(msg, "pageNo"), Math.Max(1, Int(msg, "pageSize")), found.Select(t => TrackJson(t, account)));
-        }
-
-        private JsonObject DoMusicResource(JsonObject msg)
-        {
-            LoadMusic();
-            long id = Long(msg, "resourceId");
-            var track = _tracks.FirstOrDefault(t => t.id == id);
-            return track == null ? new JsonObject() : TrackJson(track, null);
         }
 
         /// <summary>Adds or removes a favourite: an online one must be a kept track (a built-in one, type 1, is known by
@@ -141,7 +143,7 @@ namespace GameServerStub
             long resId = Long(msg, "resId");
             int type = Int(msg, "type");
             var list = FavoritesOf(account);
-            if (add && type == 0 && _tracks.All(t => t.id != resId))
+            if (add && type == 0 && Tracks().All(t => t.id != resId))
             {
                 throw new CommandError(MediaException, "no online track " + resId);
             }
@@ -155,21 +157,13 @@ namespace GameServerStub
         {
             int type = Int(msg, "type");
             var items = new List<JsonObject>();
+            var tracks = Tracks();
             foreach (var f in FavoritesOf(account).Where(f => f.type == type))
             {
-                var track = _tracks.FirstOrDefault(t => t.id == f.resId);
+                var track = tracks.FirstOrDefault(t => t.id == f.resId);
                 items.Add(track != null ? TrackJson(track, account) : new JsonObject {["id"] = f.resId, ["favorite"] = 1, ["type"] = f.type});
             }
             return Page(0, Math.Max(1, items.Count), items);
-        }
-
-        /// <summary>A field as a long: numbers, or strings holding one; else 0.</summary>
-        private static long Long(JsonObject o, string key)
-        {
-            if (o == null || !o.TryGetPropertyValue(key, out var node) || !(node is JsonValue v)) return 0;
-            if (v.TryGetValue<long>(out var l)) return l;
-            if (v.TryGetValue<double>(out var d)) return (long) d;
-            return v.TryGetValue<string>(out var s) && long.TryParse(s, out var p) ? p : 0;
         }
     }
 }
