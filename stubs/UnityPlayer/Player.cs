@@ -8,6 +8,7 @@
 //   wait <frames>            runs that many frames
 //   until <object path> [n]  runs frames until that object is shown (at most n frames, 36000 if not given), as a
 //                            player waits for a screen
+//   dialog <path>            the next file dialog the game opens (Script.WindowsInteractive's) answers that file
 //   screen                   prints what the screen shows: the active objects under "Canvas", with their texts
 //   quit                     ends the program
 // Options: --data <folder> (persistentDataPath's root; default ~/.game-player), --assets <folder> (the Assets folder;
@@ -153,6 +154,9 @@ namespace UnityPlayer
                             if (i == most || Quit) { Output.WriteLine("until: " + parts[1] + " not shown after " + i + " frames"); break; }
                             Frames(1);
                         }
+                        break;
+                    case "dialog":
+                        Script.WindowsInteractive.Comdlg32.NextFile = line.Trim().Substring(parts[0].Length).Trim();
                         break;
                     case "screen":
                         PrintScreen(GameObject.Find("Canvas").transform, "");

@@ -40,7 +40,9 @@ namespace Script.WindowsInteractive
             if (OpenFileDlg.isOpen == true)
                 return;
             OpenFileDlg.isOpen = true;
-           
+            bool chosen = Comdlg32.GetOpenFileName(file);
+            OpenFileDlg.isOpen = false;
+            if (chosen) completeFunc?.Invoke(file);
         }
     }
 
