@@ -1,0 +1,124 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The music of a level, from the music panel that opens on a new level: choose, search and download,
+    /// favourites, import and delete, through the host and the server stand-in.</summary>
+    [Collection("Player")]
+    public class MusicTests
+    {
+        const string Panel = "Canvas/LayerWindow/MusicSelectPanel(Clone)/";
+        /// <summary>Rows are named by their track's id: built-in ones by the negative CRC32 of their key, online ones by the server's id.</summary>
+        const string Night = "-3065466155", Morning = "-3654688993", Skyline = "9001", Ocean = "9002";
+
+        /// <summary>Logs in, creates a level and waits for the music panel it opens, then the lines given.</summary>
+        static string[] OnNewLevel(params string[] more)
+        {
+            return AccountTests.TypedLogin.Concat(EditorTests.CreateLevel("Tune")).Concat(new[] { "until " + Panel + "SelectedList" }).Concat(more).ToArray();
+        }
+
+        static string[] Choose(string list, string id)
+        {
+            return new[] { "click " + Panel + list + "/Content/" + id + "/HotArea", "until " + Panel + list + "/Content/" + id + "/ConfirmBtn 600",
+                "click " + Panel + list + "/Content/" + id + "/ConfirmBtn", "wait 10" };
+        }
+
+        static JsonNode LevelMusic(string data) { return EditorTests.Read(Assert.Single(EditorTests.Levels(data)), "info.uli")["AudioSavedInfoData"]; }
+
+        static string UserAudio(string data) { return Directory.GetDirectories(Path.Combine(data, "persistent"), "audio", SearchOption.AllDirectories).Single(d => d.Contains("13800138000")); }
+
+        [Fact]
+        public void ABuiltInTrackChosenOnANewLevelIsSavedAsItsMusicAndTheLicenceLinkOpens()
+        {
+            string data = AccountTests.Seed("Maker");
+            string output = Host.Run(data, OnNewLevel(new[] { "click " + Panel + "linkBtn", "screen" }.Concat(Choose("SelectedList", Night)).Concat(new[] { "screen" }).ToArray()));
+            string[] screens = output.Split("Canvas\n");
+            Assert.Contains("NameText: Night", screens[1]);
+            Assert.Contains("OpenURL: https://creativecommons.org/licenses/by/4.0/", output);
+            JsonNode music = LevelMusic(data);
+            Assert.Equal("Night.mp3", (string)music["Name"]);
+            Assert.Equal(1, (int)music["AudioFileType"]);
+            Assert.DoesNotContain("MusicSelectPanel(Clone)\n      SelectedToggle", screens.Last());
+        }
+
+        [Fact]
+        public void AnOnlineTrackFoundBySearchIsDownloadedWithAWavCopyAndSavedAsTheLevelsOwn()
+        {
+            string data = AccountTests.Seed("Maker");
+            string output = Host.Run(data, OnNewLevel(new[] { "click " + Panel + "SearchToggle", "text " + Panel + "SearchList/searchInput sky", "until " + Panel + "SearchList/Content/9003", "screen" }
+                .Concat(Choose("SearchList", Skyline)).ToArray()));
+            string found = output.Split("Canvas\n")[1];
+            Assert.Contains("NameText: Skyline", found);
+            Assert.Contains("NameText: SkyHarbor", found);
+            Assert.DoesNotContain("NameText: Ocean", found);
+            Assert.Contains("uploader: Mira", found);
+            string md5 = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(File.ReadAllBytes(Path.Combine(Host.Root, "Assets", "Server", "music", "Skyline.mp3")))).ToLowerInvariant();
+            string cache = Path.Combine(data, "persistent", "temp", "audio");
+            Assert.True(File.Exists(Path.Combine(cache, md5 + ".mp3")));
+            byte[] wav = File.ReadAllBytes(Path.Combine(cache, md5 + ".wav"));
+            Assert.Equal("RIFFWAVE", System.Text.Encoding.ASCII.GetString(wav, 0, 4) + System.Text.Encoding.ASCII.GetString(wav, 8, 4));
+            Assert.Equal(5 * 1152 * 2 * 2, BitConverter.ToInt32(wav, 40));
+            JsonNode music = LevelMusic(data);
+            Assert.Equal("Skyline.mp3", (string)music["Name"]);
+            Assert.Equal(2, (int)music["AudioFileType"]);
+            Assert.True(File.Exists(Path.Combine(UserAudio(data), md5 + ".mp3")));
+        }
+
+        [Fact]
+        public void FavouritesOfABuiltInAndAnOnlineTrackAreKeptByTheServerAndOneIsChosenFromTheirList()
+        {
+            string data = AccountTests.Seed("Maker");
+            string output = Host.Run(data, OnNewLevel(new[] { "click " + Panel + "SelectedList/Content/" + Morning + "/favoriteToggle", "screen",
+                "click " + Panel + "PlayerToggle", "until " + Panel + "PlayerList/Content/" + Ocean, "click " + Panel + "PlayerList/Content/" + Ocean + "/favoriteToggle",
+                "click " + Panel + "FavoriteToggle", "until " + Panel + "FavoriteList/Content/" + Ocean, "screen" }.Concat(Choose("FavoriteList", Ocean)).ToArray()));
+            string[] screens = output.Split("Canvas\n");
+            Assert.Contains("Text: Added to favourites", screens[1]);
+            string favourites = screens[2].Substring(screens[2].IndexOf("FavoriteList"));
+            Assert.Contains("NameText: Morning", favourites);
+            Assert.Contains("NameText: Ocean", favourites);
+            JsonNode kept = JsonNode.Parse(File.ReadAllText(Path.Combine(data, "server", "music.json")))["10000001"];
+            Assert.Equal(new[] { long.Parse(Morning) + ":1", Ocean + ":0" }, kept.AsArray().Select(f => (long)f["resId"] + ":" + (int)f["type"]));
+            Assert.Equal("Ocean.mp3", (string)LevelMusic(data)["Name"]);
+        }
+
+        /// <summary>A music file outside the game, as a player has one to import.</summary>
+        static string SongFile(string data)
+        {
+            string file = Path.Combine(data, "my files", "song.mp3");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.Copy(Path.Combine(Host.Root, "Assets", "Server", "music", "SkyHarbor.mp3"), file);
+            return file;
+        }
+
+        static string[] Import(string file, string name)
+        {
+            const string Import = Panel + "LocalList/ImportMusic/";
+            return new[] { "click " + Panel + "LocalToggle", "click " + Panel + "LocalList/Choose", "dialog " + file, "click " + Import + "SelectBtn",
+                "until " + Import + "nameView/okBtn", "text " + Import + "nameView/input " + name, "click " + Import + "nameView/okBtn",
+                "until Canvas/LayerAlert/Alert(Clone)/ReturnBtn 300", "screen", "click Canvas/LayerAlert/Alert(Clone)/ReturnBtn" };
+        }
+
+        [Fact]
+        public void AMusicFilePickedInTheDialogIsImportedUnderTheTypedNameAndChosenForTheLevel()
+        {
+            string data = AccountTests.Seed("Maker");
+            string file = SongFile(data);
+            string md5 = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(File.ReadAllBytes(file))).ToLowerInvariant();
+            string row = Panel + "LocalList/Content/-" + UgcCore.Utils.CRC32.GetCRC32("Harbor Walk.mp3_" + md5) + "/";
+            string output = Host.Run(data, OnNewLevel(Import(file, "Harbor Walk").Concat(new[] { "screen", "click " + row + "ConfirmBtn", "wait 10" }).ToArray()));
+            string[] screens = output.Split("Canvas\n");
+            Assert.Contains("Message: The music was imported", screens[1]);
+            Assert.Contains("NameText: Harbor Walk", screens[2]);
+            JsonNode index = JsonNode.Parse(File.ReadAllText(Path.Combine(UserAudio(data), "audio_info.info")));
+            JsonNode imported = Assert.Single(index.AsObject()).Value;
+            Assert.Equal("Harbor Walk.mp3", (string)imported["Name"]);
+            Assert.True(File.Exists(Path.Combine(UserAudio(data), md5 + ".mp3")));
+            Assert.Equal("Harbor Walk.mp3", (string)LevelMusic(data)["Name"]);
+            Assert.Equal(2, (int)LevelMusic(data)["AudioFileType"]);
+        }
+    }
+}
