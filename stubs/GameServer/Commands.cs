@@ -103,6 +103,10 @@ namespace GameServerStub
                 case Cmd.PlayGame:
                     return IsAdventureLevel(Str(msg, "gameId"), false) ? DoAdventurePlayGame(RequireSession(sessionId), msg) : DoPlayGame(RequireSession(sessionId), msg);
                 case Cmd.LevelProgress: return DoLevelProgress(RequireSession(sessionId), msg);
+                case MusicCmd.AddFavoriteRes: return DoFavorite(RequireSession(sessionId), msg, true);
+                case MusicCmd.RemoveFavoriteRes: return DoFavorite(RequireSession(sessionId), msg, false);
+                case MusicCmd.SearchMusic: return DoSearchMusic(RequireSession(sessionId), msg);
+                case MusicCmd.FavoriteResList: return DoFavoriteList(RequireSession(sessionId), msg);
                 default:
                     throw new CommandError(ErrorCode.CMD_EXCEPTION, "unknown command " + cmd + " (not carried out by the stand-in server)");
             }
@@ -618,6 +622,10 @@ namespace GameServerStub
                 case ShopCmd.ShopRoleSave: return "ShopRoleSave";
                 case MailCmd.MailList: return "MailList";
                 case MailCmd.UseMail: return "UseMail";
+                case MusicCmd.AddFavoriteRes: return "AddFavoriteRes";
+                case MusicCmd.RemoveFavoriteRes: return "RemoveFavoriteRes";
+                case MusicCmd.SearchMusic: return "SearchMusic";
+                case MusicCmd.FavoriteResList: return "FavoriteResList";
                 default: return "(unknown)";
             }
         }

@@ -100,6 +100,8 @@ namespace GameServerStub
 
         public List<LevelRecord> Levels => _data.levels;
 
+        public List<MusicRecord> Musics => _data.musics;
+
         public void Save()
         {
             string tmp = _filePath + ".tmp";
