@@ -3,12 +3,13 @@
 // turns lines of input into what a player does:
 //   key <KeyCode>[+<KeyCode>…] the keys are pressed together for one frame (a chord: key LeftControl+LeftShift+Home)
 //   click <object path>      a pointer click on that object through the EventSystem, as a mouse click would (the path
-//                            may hold spaces: click Canvas/Dropdown List/Item 1: High); a last part "name#n" is the n-th
-//                            active child of that name (clones share their name)
+//                            may hold spaces: click Canvas/Dropdown List/Item 1: High); a last part "name#n" is the
+//                            n-th active child of that name (clones share their name)
 //   text <object path> <v>   v is typed into that InputField, then the edit ends
 //   wait <frames>            runs that many frames
 //   until <object path> [n]  runs frames until that object is shown (at most n frames, 36000 if not given), as a
 //                            player waits for a screen
+//   dialog <path>            the next file dialog the game opens (Script.WindowsInteractive's) answers that file
 //   screen                   prints what the screen shows: the active objects under "Canvas", with their texts
 //   press <x> <y>            a finger touches the screen at that point (pixels from the lower left of the 1920x1080
 //                            screen), as on the stage; Input's first touch, which the gestures read
@@ -162,6 +163,9 @@ namespace UnityPlayer
                             if (i == most || Quit) { Output.WriteLine("until: " + parts[1] + " not shown after " + i + " frames"); break; }
                             Frames(1);
                         }
+                        break;
+                    case "dialog":
+                        Script.WindowsInteractive.Comdlg32.NextFile = line.Trim().Substring(parts[0].Length).Trim();
                         break;
                     case "press":
                         Touch(Point(parts), TouchPhase.Began); Touch(Point(parts), TouchPhase.Stationary);

@@ -81,7 +81,7 @@ namespace Game.Tests
             Assert.Contains("textProcess: 100%", output);
             Assert.Contains("coinText: 30/30", output);
             Assert.Equal(30, (int)Stored(data, "accounts.json")["accounts"][0]["money"]);
-            Assert.Equal(100, (int)Stored(data, "levels.json")["10000001"]["1001"]["schedule"]);
+            Assert.Equal(100, (int)Stored(data, "adventure.json")["10000001"]["1001"]["schedule"]);
             Assert.DoesNotContain("Exception", output);
         }
 
@@ -104,7 +104,7 @@ namespace Game.Tests
             string output = Play(data, FirstLevel.Concat(new[] { "wait 200", "click " + PauseBtn, "until " + Pause + "ReplayBtn", "click " + Pause + "ReplayBtn",
                 "wait 100", "click " + PauseBtn, "until " + Pause + "QuitBtn", "click " + Pause + "QuitBtn", "until " + FirstItem + "playObj", "wait 30", "screen" }).ToArray());
             Assert.Contains("GET /app/game/playGame gameId=1001 -> play 1", output);
-            Assert.Equal(1, (int)Stored(data, "levels.json")["10000001"]["1001"]["plays"]);
+            Assert.Equal(1, (int)Stored(data, "adventure.json")["10000001"]["1001"]["plays"]);
             Assert.DoesNotContain("AdventureData {", output);
             Assert.Contains("textProcess: 0%", output);
             Assert.DoesNotContain("Exception", output);
