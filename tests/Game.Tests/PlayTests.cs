@@ -65,13 +65,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnAdventureLevelRunToItsEndIsPassedWithItsCoinsAndTheExpOfALevelUp()
+        public void AnAdventureLevelRunToItsEndIsPassedWithItsItemsCoinsAndTheExpOfALevelUp()
         {
             string data = Seed();
             string output = Play(data, FirstLevel.Concat(new[] { "until " + LevelUp + "ConfirmBtn", "screen", "click " + LevelUp + "ConfirmBtn",
                 "until " + Passed + "backBtn", "screen", "click " + Passed + "backBtn",
                 "until " + FirstItem + "passObj", "screen" }).ToArray());
-            Assert.Contains("cmd 10503 AdventureData {\"gameLevelId\":1001,\"rareNum\":0,\"commonNum\":0,\"schedule\":100} -> ok", output);
+            Assert.Contains("cmd 10503 AdventureData {\"gameLevelId\":1001,\"rareNum\":1,\"commonNum\":1,\"schedule\":100} -> ok", output);
+            Assert.Contains("goldCoinText: 1", output);
+            Assert.Contains("textGoldCoin: 1/2", output);
             Assert.Contains("coinText: +30", output);
             Assert.Contains("expText: +120", output);
             Assert.Contains("LevelText: 2", output);
@@ -82,6 +84,24 @@ namespace Game.Tests
             Assert.Contains("coinText: 30/30", output);
             Assert.Equal(30, (int)Stored(data, "accounts.json")["accounts"][0]["money"]);
             Assert.Equal(100, (int)Stored(data, "adventure.json")["10000001"]["1001"]["schedule"]);
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void TheFirstLevelsStarUnlocksTheSecondWhoseSpikeEndsTheRunWithTheProgressPanel()
+        {
+            const string Progress = "Canvas/LayerWindow/NewProcessPanel(Clone)/";
+            string data = Seed();
+            string output = Play(data, FirstLevel.Concat(new[] { "until " + LevelUp + "ConfirmBtn", "click " + LevelUp + "ConfirmBtn",
+                "until " + Passed + "backBtn", "click " + Passed + "backBtn", "until " + FirstItem + "passObj", "screen",
+                "click " + Adventure + "scrollRect/content/objItem(Clone)#2", "until " + Progress + "processText", "screen" }).ToArray());
+            string list = output.Split("Canvas\n")[^2], progress = output.Split("Canvas\n").Last();
+            Assert.DoesNotContain("needRewardText", list);
+            Assert.Contains("cmd 10505 PlayGame {\"gameId\":2} -> ok", output);
+            int schedule = (int)Stored(data, "adventure.json")["10000001"]["1002"]["schedule"];
+            Assert.InRange(schedule, 10, 25);
+            Assert.Contains("processText: " + schedule + "%", progress);
+            Assert.Contains("coinText: +" + 50 * schedule / 100, progress);
             Assert.DoesNotContain("Exception", output);
         }
 
