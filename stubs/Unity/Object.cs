@@ -550,7 +550,19 @@ namespace UnityEngine
             return m_Children[index];
         }
         public IEnumerator GetEnumerator() { return m_Children.ToList().GetEnumerator(); }
-        public bool hasChanged { get; set; }
+        bool m_HasChanged, m_WorldValid;
+        Matrix4x4 m_World;
+        /// <summary>Counts the changes of any transform (the physics stand-in keeps its bounds while it stays).</summary>
+        internal static int s_Version;
+        public bool hasChanged { get { return m_HasChanged; } set { m_HasChanged = value; if (value) Moved(); } }
+        /// <summary>The world matrix is kept until this transform or one above it changes.</summary>
+        void Moved() { s_Version++; Invalidate(); }
+        void Invalidate()
+        {
+            if (!m_WorldValid) return;
+            m_WorldValid = false;
+            foreach (Transform c in m_Children) c.Invalidate();
+        }
 
         public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
@@ -569,6 +581,7 @@ namespace UnityEngine
                 Vector3 ps = p != null ? p.lossyScale : Vector3.one;
                 m_LocalScale = new Vector3(ps.x != 0 ? ws.x / ps.x : ws.x, ps.y != 0 ? ws.y / ps.y : ws.y, ps.z != 0 ? ws.z / ps.z : ws.z);
             }
+            Moved();
             OnParentChanged();
             bool isActive = gameObject.activeInHierarchy;
             if (wasActive != isActive)
@@ -614,8 +627,11 @@ namespace UnityEngine
         {
             get
             {
+                if (m_WorldValid) return m_World;
                 Matrix4x4 local = Matrix4x4.TRS(m_LocalPosition, m_LocalRotation, m_LocalScale);
-                return m_Parent != null ? m_Parent.localToWorldMatrix * local : local;
+                m_World = m_Parent != null ? m_Parent.localToWorldMatrix * local : local;
+                m_WorldValid = true;
+                return m_World;
             }
         }
         public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }

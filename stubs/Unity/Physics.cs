@@ -59,7 +59,12 @@ namespace UnityEngine
         public float radius { get; set; } = 0.5f;
         public override Bounds bounds
         {
-            get { Vector3 s = transform.lossyScale; return new Bounds(transform.TransformPoint(center), Vector3.one * (2f * radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z))))); }
+            get
+            {
+                Matrix4x4 m = transform.localToWorldMatrix;
+                float scale = Mathf.Max(m.MultiplyVector(Vector3.right).magnitude, Mathf.Max(m.MultiplyVector(Vector3.up).magnitude, m.MultiplyVector(Vector3.forward).magnitude));
+                return new Bounds(m.MultiplyPoint3x4(center), Vector3.one * (2f * radius * scale));
+            }
         }
     }
     public class CapsuleCollider : Collider
@@ -210,14 +215,21 @@ namespace UnityEngine
         static Dictionary<(int, int), (Collider, Collider, bool)> s_Meeting = new Dictionary<(int, int), (Collider, Collider, bool)>();
         const float Skin = 1e-4f, Touch = 1e-3f;
 
-        class Entry { public Collider c; public Rigidbody rb; public Bounds b; }
+        class Entry { public Collider c; public Rigidbody rb; public Bounds b; public Vector3 lo, hi; }
 
         static bool Active(Component c) { return c != null && c.gameObject != null && c.gameObject.activeInHierarchy; }
-        static List<Entry> Entries()
+        /// <summary>The active colliders with their bounds; with their rigidbodies when <paramref name="bodies"/> is set.</summary>
+        static List<Entry> Entries(bool bodies)
         {
+            var owner = new Dictionary<Collider, Rigidbody>();
+            if (bodies)
+                foreach (Rigidbody rb in s_Bodies.ToList())
+                    if (Active(rb))
+                        foreach (Collider c in rb.GetComponentsInChildren<Collider>())
+                            if (c.attachedRigidbody == rb) owner[c] = rb;
             var list = new List<Entry>();
             foreach (Collider c in s_Colliders.ToList())
-                if (Active(c) && c.enabled) list.Add(new Entry { c = c, rb = c.attachedRigidbody, b = c.bounds });
+                if (Active(c) && c.enabled) list.Add(new Entry { c = c, rb = owner.TryGetValue(c, out Rigidbody rb) ? rb : null, b = c.bounds });
             return list;
         }
         static (int, int) Key(Collider a, Collider b) { int x = a.GetInstanceID(), y = b.GetInstanceID(); return x < y ? (x, y) : (y, x); }
@@ -235,7 +247,7 @@ namespace UnityEngine
         internal static void Step()
         {
             float dt = Time.fixedDeltaTime;
-            List<Entry> all = Entries();
+            List<Entry> all = Entries(true);
             foreach (Rigidbody rb in s_Bodies.ToList())
             {
                 if (!Active(rb) || rb.isKinematic) continue;
@@ -333,11 +345,23 @@ namespace UnityEngine
         }
         public static void IgnoreLayerCollision(int a, int b, bool ignore = true) { }
 
-        // Queries
-        static IEnumerable<Entry> Candidates(int layerMask, QueryTriggerInteraction q)
+        // Queries, on the bounds kept while no transform changes and no collider comes or goes
+        static Entry[] s_Bounds = new Entry[0];
+        static int s_BoundsVersion = -1, s_BoundsCount;
+        /// <summary>The colliders of the mask and trigger interaction whose bounds meet the region.</summary>
+        static IEnumerable<Entry> Candidates(int layerMask, QueryTriggerInteraction q, Bounds region)
         {
+            Vector3 rl = region.min, rh = region.max;
             bool triggers = q == QueryTriggerInteraction.Collide || (q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
-            return Entries().Where(e => (layerMask & (1 << e.c.gameObject.layer)) != 0 && (triggers || !e.c.isTrigger));
+            if (s_BoundsVersion != Transform.s_Version || s_BoundsCount != s_Colliders.Count)
+            {
+                s_Bounds = s_Colliders.Where(c => c.gameObject != null).Select(c => { Bounds b = c.bounds; return new Entry { c = c, b = b, lo = b.min, hi = b.max }; }).ToArray();
+                s_BoundsVersion = Transform.s_Version;
+                s_BoundsCount = s_Colliders.Count;
+            }
+            foreach (Entry e in s_Bounds)
+                if (e.hi.x >= rl.x && e.lo.x <= rh.x && e.hi.y >= rl.y && e.lo.y <= rh.y && e.hi.z >= rl.z && e.lo.z <= rh.z && (layerMask & (1 << e.c.gameObject.layer)) != 0 && (triggers || !e.c.isTrigger) && e.c.enabled && Active(e.c))
+                    yield return e;
         }
 
         /// <summary>The hits of a box (half extents; zero for a ray) swept from origin along direction, nearest first.
@@ -347,7 +371,9 @@ namespace UnityEngine
             Vector3 dir = direction.normalized;
             bool isRay = halfExtents == Vector3.zero;
             var hits = new List<RaycastHit>();
-            foreach (Entry e in Candidates(layerMask, q))
+            var region = new Bounds(origin, halfExtents * 2f);
+            region.Encapsulate(new Bounds(origin + dir * Mathf.Min(maxDistance, 1e6f), halfExtents * 2f));
+            foreach (Entry e in Candidates(layerMask, q, region))
             {
                 Bounds b = e.b;
                 b.Expand(halfExtents * 2f);
@@ -384,7 +410,7 @@ namespace UnityEngine
         }
         static List<Collider> Overlap(Bounds box, int layerMask, QueryTriggerInteraction q)
         {
-            return Candidates(layerMask, q).Where(e => Overlap(box, e.b)).Select(e => e.c).ToList();
+            return Candidates(layerMask, q, box).Where(e => Overlap(box, e.b)).Select(e => e.c).ToList();
         }
         static Bounds Box(Vector3 center, Vector3 halfExtents, Quaternion orientation)
         {
