@@ -29,8 +29,8 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        public Collider() { Physics.s_Colliders.Add(this); }
-        internal override void OnDestroyed() { base.OnDestroyed(); Physics.s_Colliders.Remove(this); }
+        public Collider() { Physics.s_Colliders.Add(this); Physics.s_Changes++; }
+        internal override void OnDestroyed() { base.OnDestroyed(); Physics.s_Colliders.Remove(this); Physics.s_Changes++; }
         /// <summary>The world axis-aligned box of a local box (centre, size) through the transform.</summary>
         internal Bounds WorldBox(Vector3 center, Vector3 size)
         {
@@ -49,14 +49,18 @@ namespace UnityEngine
     }
     public class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public Vector3 size { get; set; } = Vector3.one;
+        Vector3 m_Center;
+        public Vector3 center { get { return m_Center; } set { m_Center = value; Physics.s_Changes++; } }
+        Vector3 m_Size = Vector3.one;
+        public Vector3 size { get { return m_Size; } set { m_Size = value; Physics.s_Changes++; } }
         public override Bounds bounds { get { return WorldBox(center, size); } }
     }
     public class SphereCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
+        Vector3 m_Center;
+        public Vector3 center { get { return m_Center; } set { m_Center = value; Physics.s_Changes++; } }
+        float m_Radius = 0.5f;
+        public float radius { get { return m_Radius; } set { m_Radius = value; Physics.s_Changes++; } }
         public override Bounds bounds
         {
             get
@@ -69,10 +73,14 @@ namespace UnityEngine
     }
     public class CapsuleCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
-        public int direction { get; set; } = 1;
+        Vector3 m_Center;
+        public Vector3 center { get { return m_Center; } set { m_Center = value; Physics.s_Changes++; } }
+        float m_Radius = 0.5f;
+        public float radius { get { return m_Radius; } set { m_Radius = value; Physics.s_Changes++; } }
+        float m_Height = 2f;
+        public float height { get { return m_Height; } set { m_Height = value; Physics.s_Changes++; } }
+        int m_Direction = 1;
+        public int direction { get { return m_Direction; } set { m_Direction = value; Physics.s_Changes++; } }
         public override Bounds bounds
         {
             get { Vector3 size = Vector3.one * (2f * radius); size[direction] = Mathf.Max(height, 2f * radius); return WorldBox(center, size); }
@@ -80,7 +88,8 @@ namespace UnityEngine
     }
     public class MeshCollider : Collider
     {
-        public Mesh sharedMesh { get; set; }
+        Mesh m_SharedMesh;
+        public Mesh sharedMesh { get { return m_SharedMesh; } set { m_SharedMesh = value; Physics.s_Changes++; } }
         public bool convex { get; set; }
         public override Bounds bounds { get { Bounds b = sharedMesh != null ? sharedMesh.bounds : new Bounds(); return WorldBox(b.center, b.size); } }
     }
@@ -210,6 +219,8 @@ namespace UnityEngine
         public static int defaultSolverIterations { get; set; } = 6;
 
         internal static readonly List<Collider> s_Colliders = new List<Collider>();
+        /// <summary>Counts the colliders' comings, goings and shape changes.</summary>
+        internal static int s_Changes;
         internal static readonly List<Rigidbody> s_Bodies = new List<Rigidbody>();
         static readonly HashSet<(int, int)> s_Ignored = new HashSet<(int, int)>();
         static Dictionary<(int, int), (Collider, Collider, bool)> s_Meeting = new Dictionary<(int, int), (Collider, Collider, bool)>();
@@ -345,19 +356,19 @@ namespace UnityEngine
         }
         public static void IgnoreLayerCollision(int a, int b, bool ignore = true) { }
 
-        // Queries, on the bounds kept while no transform changes and no collider comes or goes
+        // Queries, on the bounds kept while no transform or collider changes
         static Entry[] s_Bounds = new Entry[0];
-        static int s_BoundsVersion = -1, s_BoundsCount;
+        static int s_BoundsVersion = -1, s_BoundsChanges;
         /// <summary>The colliders of the mask and trigger interaction whose bounds meet the region.</summary>
         static IEnumerable<Entry> Candidates(int layerMask, QueryTriggerInteraction q, Bounds region)
         {
             Vector3 rl = region.min, rh = region.max;
             bool triggers = q == QueryTriggerInteraction.Collide || (q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
-            if (s_BoundsVersion != Transform.s_Version || s_BoundsCount != s_Colliders.Count)
+            if (s_BoundsVersion != Transform.s_Version || s_BoundsChanges != s_Changes)
             {
                 s_Bounds = s_Colliders.Where(c => c.gameObject != null).Select(c => { Bounds b = c.bounds; return new Entry { c = c, b = b, lo = b.min, hi = b.max }; }).ToArray();
                 s_BoundsVersion = Transform.s_Version;
-                s_BoundsCount = s_Colliders.Count;
+                s_BoundsChanges = s_Changes;
             }
             foreach (Entry e in s_Bounds)
                 if (e.hi.x >= rl.x && e.lo.x <= rh.x && e.hi.y >= rl.y && e.lo.y <= rh.y && e.hi.z >= rl.z && e.lo.z <= rh.z && (layerMask & (1 << e.c.gameObject.layer)) != 0 && (triggers || !e.c.isTrigger) && e.c.enabled && Active(e.c))
