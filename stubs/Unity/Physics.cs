@@ -272,6 +272,26 @@ namespace UnityEngine
         {
             Vector3 v = rb.velocity;
             List<Entry> own = all.Where(e => e.rb == rb).ToList();
+            // A body sunk into a solid collider is first pushed out the shortest way its constraints leave free.
+            foreach (Entry mine in own)
+                foreach (Entry other in all)
+                {
+                    if (mine.c.isTrigger || !rb.detectCollisions || other.rb == rb || other.c.isTrigger || Ignored(mine.c, other.c) || !Overlap(mine.b, other.b)) continue;
+                    float best = float.PositiveInfinity;
+                    int side = -1;
+                    for (int k = 0; k < 3; k++)
+                    {
+                        if ((rb.constraints & (RigidbodyConstraints)(2 << k)) != 0) continue;
+                        float up = other.b.max[k] - mine.b.min[k], down = other.b.min[k] - mine.b.max[k];
+                        float push = up < -down ? up : down;
+                        if (Mathf.Abs(push) < Mathf.Abs(best)) { best = push; side = k; }
+                    }
+                    if (side < 0) continue;
+                    Vector3 at = rb.transform.position;
+                    at[side] += best;
+                    rb.transform.position = at;
+                    foreach (Entry e in own) e.b = e.c.bounds;
+                }
             for (int axis = 0; axis < 3; axis++)
             {
                 if ((rb.constraints & (RigidbodyConstraints)(2 << axis)) != 0) { v[axis] = 0f; continue; }
