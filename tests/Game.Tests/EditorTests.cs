@@ -100,6 +100,68 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ABoxSelectionIsPastedWhereDroppedAndTheStartPointIsDraggedAlong()
+        {
+            string data = AccountTests.Seed("Maker");
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(CreateLevel("Hills")).Concat(new[] {
+                "click " + Item(1), "press " + Cell(2, 3), "drag " + Cell(3, 3), "release", "click " + Item(1),
+                "click " + Bar + "MultipleSelectBtn(Clone)", "press " + Cell(1, 5), "drag " + Cell(4, 3), "release",
+                "click " + Bar + "Paste(Clone)", "press 960 540", "drag " + (960 + 137 * 4) + " " + (540 + 137 * 3), "release",
+                "press " + Cell(0, 2), "drag " + Cell(4, 2), "release", "click " + Bar + "Save(Clone)", "wait 5" }).ToArray());
+            string level = Assert.Single(Levels(data));
+            Assert.Equal(new[] { "1@2,3", "1@3,3", "1@5,5", "1@6,5" }, Objects(level));
+            Assert.Equal(4, (float)Read(level, "data.uld")["BornPoint"]["x"]);
+            Assert.Equal(4, (float)Read(level, "edit.ule")["EditBornPoint"]["x"]);
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void PanningAndZoomingMoveTheViewThatDrawingAndCentringUse()
+        {
+            string data = AccountTests.Seed("Maker");
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(CreateLevel("Hills")).Concat(new[] {
+                "click " + Bar + "MoveOperationBtn(Clone)", "press 1300 540", "drag 900 540", "release", "wait 30", "click " + Bar + "MoveOperationBtn(Clone)",
+                "click " + Item(1), "press 1300 900", "release", "click " + Item(1),
+                "click " + Bar + "ScaleGrid(Clone)/ZoomOut", "wait 60", "click " + Bar + "StartPointToCenterBtn(Clone)",
+                "click " + Item(2), "press 1300 900", "release", "click " + Bar + "Save(Clone)", "wait 5" }).ToArray());
+            string level = Assert.Single(Levels(data));
+            Assert.Equal(new[] { "1@9,2", "2@12,3" }, Objects(level));
+            Assert.Equal(8, (float)Read(level, "data.uld")["BornPoint"]["x"]);
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void ASourcePastItsPlacementLimitIsRefused()
+        {
+            string data = AccountTests.Seed("Maker");
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(CreateLevel("Hills")).Concat(Page(3)).Concat(new[] {
+                "click " + Item(5), "press " + Cell(3, 3), "release", "click " + Item(5), "click " + Item(5), "press " + Cell(6, 3), "screen", "release",
+                "click " + Bar + "Save(Clone)", "wait 5" }).ToArray());
+            Assert.Contains("ScreenText: No more of this block can be placed", output.Split("Canvas\n").Last());
+            Assert.Equal(new[] { "40@3,2 3,3 3,4" }, Objects(Assert.Single(Levels(data))));
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        /// <summary>A long press on a bar's cell, then a drag of the bar to another cell.</summary>
+        static string[] DragBar(int column, int row, int toColumn, int toRow)
+        {
+            return new[] { "press " + Cell(column, row), "wait 30", "drag " + Cell(toColumn, toRow), "release", "wait 5" };
+        }
+
+        [Fact]
+        public void TheBarsOfAPlatformARopeAndAWallResizeThem()
+        {
+            string data = AccountTests.Seed("Maker");
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(CreateLevel("Hills")).Concat(Page(2))
+                .Concat(Place(1, 2, 4)).Concat(Place(3, 7, 4)).Concat(Place(4, 15, 5)).Concat(new[] { "click " + Item(4) })
+                .Concat(DragBar(3, 4, 5, 4)).Concat(DragBar(8, 4, 11, 6)).Concat(DragBar(16, 6, 18, 8))
+                .Concat(new[] { "click " + Bar + "Save(Clone)", "wait 5" }).ToArray());
+            Assert.Equal(new[] { "10@1,4 2,4 3,4 4,4 5,4", "12@6,4 7,4 8,5 9,5 10,6 11,6",
+                "13@" + string.Join(" ", Enumerable.Range(4, 5).SelectMany(r => Enumerable.Range(14, 5).Select(c => c + "," + r))) }, Objects(Assert.Single(Levels(data))));
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
         public void LeavingWithUnsavedChangesAsksFirstAndKeepsOnlyWhatWasSaved()
         {
             string data = AccountTests.Seed("Maker");

@@ -118,8 +118,9 @@ namespace Script.GameEditor.Operation.State
         {
             base.EnterState(stateParams);
             _stageGizmosPreLocate ??= _gameApplication.AppStage.GetGizmos<StageGizmosPreLocate>();
-            // Entering this state needs StateMutiChoiceParams. Any other type fails the cast.
-            Start(((stateParams as StateMutiChoiceParams).StartPoint));
+            // A drag from empty space brings its start point; the multiple-select button brings none,
+            // and the box starts with the next drag.
+            if (stateParams is StateMutiChoiceParams choiceParams) Start(choiceParams.StartPoint);
         }
 
         private void Start(Vector2 startPoint)
@@ -140,7 +141,7 @@ namespace Script.GameEditor.Operation.State
                 var editObject = GetObjectAtScreenPoint(startPoint);
                 // _selectedObjects is null until the first box is finished. A drag that starts
                 // outside the selection draws a new box.
-                if (!_selectedObjects.Contains(editObject))
+                if (_selectedObjects == null || !_selectedObjects.Contains(editObject))
                 {
                     _drag = false;
                     Start(startPoint);
