@@ -2,10 +2,10 @@
 // AndroidJavaProxy, AndroidJavaException, AndroidJavaRunnable) that the code uses under UNITY_ANDROID. There is no Java
 // side here, so these stand in for the device's Java classes as plain no-ops: calls do nothing, a call for a value
 // returns its default (null, 0, false), and a call for a Java object returns a blank AndroidJavaObject that again does
-// nothing, so code that holds on to one (the current activity) runs on. No proxy is ever called back.
-// The one Java call answered is the activity's music player loading a track (LoadMuisc <path>): as the device's player
-// does, it answers LoadedComplete <path> to the "mobilemusic" object on the next frame when the file is there, and
-// nothing when it is not.
+// nothing, so code that holds on to one (the current activity) runs on. Two calls do their plain work: the activity's
+// runOnUiThread runs its runnable, and the social sign-in SDK's "authorize" (QQ, WeChat), whose service is not here,
+// refuses the authorisation through its listener's onError. The activity's music methods go to the audio output's
+// stand-in, AndroidMusic.cs.
 using System;
 
 namespace UnityEngine
@@ -29,11 +29,19 @@ namespace UnityEngine
 
         public void Call(string methodName, params object[] args)
         {
-            if (methodName == "LoadMuisc" && args.Length == 1 && args[0] is string path && System.IO.File.Exists(path))
-                PlayerLoop.Post(() => GameObject.Find("mobilemusic")?.SendMessage("LoadedComplete", path, SendMessageOptions.DontRequireReceiver));
+            if (AndroidMusic.Handles(methodName)) AndroidMusic.Call(methodName, args);
+            if (methodName == "runOnUiThread" && args.Length == 1 && args[0] is AndroidJavaRunnable run) run();
         }
-        public T Call<T>(string methodName, params object[] args) { return Result<T>(); }
-        public void CallStatic(string methodName, params object[] args) { }
+        public T Call<T>(string methodName, params object[] args)
+        {
+            return AndroidMusic.Handles(methodName) ? (T)AndroidMusic.Call(methodName, args) : Result<T>();
+        }
+        public void CallStatic(string methodName, params object[] args)
+        {
+            if (methodName != "authorize") return;
+            foreach (object arg in args)
+                if (arg is AndroidJavaProxy listener) listener.Invoke("onError", new object[] { -1, "no sign-in service on this device" });
+        }
         public T CallStatic<T>(string methodName, params object[] args) { return Result<T>(); }
         public T GetStatic<T>(string fieldName) { return Result<T>(); }
         public void Dispose() { }
@@ -47,5 +55,11 @@ namespace UnityEngine
     public class AndroidJavaProxy
     {
         public AndroidJavaProxy(string javaInterface) { }
+        /// <summary>As in Unity, a call from the Java side goes to the proxy's C# method of that name.</summary>
+        public virtual AndroidJavaObject Invoke(string methodName, object[] args)
+        {
+            GetType().GetMethod(methodName)?.Invoke(this, args);
+            return null;
+        }
     }
 }
