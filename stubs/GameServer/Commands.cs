@@ -85,6 +85,7 @@ namespace GameServerStub
                 case Cmd.ShopItemList: return DoShopItemList(RequireSession(sessionId), msg);
                 case Cmd.BindPhone: return DoBind(RequireSession(sessionId), msg, false);
                 case Cmd.BindEmail: return DoBind(RequireSession(sessionId), msg, true);
+                case Cmd.AccountActivity: return DoAccountActivity(RequireSession(sessionId), msg);
                 default:
                     throw new CommandError(ErrorCode.CMD_EXCEPTION, "unknown command " + cmd + " (not carried out by the stand-in server)");
             }
@@ -580,6 +581,7 @@ namespace GameServerStub
                 case Cmd.EmailCode: return "EmailCode";
                 case Cmd.BindPhone: return "BindPhone";
                 case Cmd.BindEmail: return "BindEmail";
+                case Cmd.AccountActivity: return "AccountActivity";
                 case Cmd.ShopItemList: return "ShopItemList";
                 default: return "(unknown)";
             }

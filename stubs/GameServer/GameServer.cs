@@ -223,6 +223,11 @@ namespace GameServerStub
                 return;
             }
 
+            if (RouteSession(context, path, query))
+            {
+                return;
+            }
+
             WriteLog("unhandled request: " + request.HttpMethod + " " + request.RawUrl);
             var error = new JsonObject
             {

@@ -13,6 +13,7 @@ namespace GameServerStub
         public const int HeartSync = 10015;
         public const int PhoneCode = 10016;
         public const int EmailCode = 10017;
+        public const int AccountActivity = 10018;
         public const int BindPhone = 10040;
         public const int BindEmail = 10041;
         public const int ShopItemList = 10701;

@@ -30,6 +30,43 @@ namespace Game.Tests
 
         static string[] LoggedIn(params string[] more) { return AccountTests.TypedLogin.Concat(more).ToArray(); }
 
+        /// <summary>The host fed line by line, for jobs where the server stand-in changes between the lines.</summary>
+        sealed class LiveHost : IDisposable
+        {
+            readonly System.Diagnostics.Process _p;
+            readonly StringBuilder _output = new StringBuilder();
+
+            public LiveHost(string data)
+            {
+                string configuration = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)).Parent.Name;
+                string player = Path.Combine(Host.Root, "stubs", "UnityPlayer", "bin", configuration, "net10.0", "UnityPlayer.dll");
+                _p = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("dotnet", "\"" + player + "\" --fast --data \"" + data + "\"")
+                {
+                    RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false,
+                });
+                _p.OutputDataReceived += (o, e) => { lock (_output) _output.AppendLine(e.Data); };
+                _p.BeginOutputReadLine();
+            }
+
+            public string Output { get { lock (_output) return _output.ToString(); } }
+
+            public void Send(params string[] lines) { foreach (string line in lines) _p.StandardInput.WriteLine(line); }
+
+            public void Dispose()
+            {
+                Send("quit");
+                if (!_p.WaitForExit(60000)) _p.Kill(true);
+                _p.WaitForExit();
+            }
+        }
+
+        /// <summary>Waits until the text holds the part, at most a minute.</summary>
+        static void WaitFor(Func<string> text, string part)
+        {
+            for (int i = 0; i < 600 && !text().Contains(part); i++) Thread.Sleep(100);
+            Assert.Contains(part, text());
+        }
+
         [Fact]
         public void BindingAnEmailInTheAccountViewKeepsItAndShowsItMasked()
         {
@@ -71,6 +108,65 @@ namespace Game.Tests
             Assert.Contains("Message: 请勾选下方的服务协议，即可登录游戏", output);
             Assert.DoesNotContain("cmd 10000", output);
             Assert.Contains("\"UserPrivacyAgreement\":0", File.ReadAllText(Path.Combine(data, "playerprefs.json")));
+        }
+
+        [Fact]
+        public void ALostSessionLogsInAgainAndTheNextEditReachesTheServer()
+        {
+            string data = AccountTests.Seed("Runner");
+            var log = new StringWriter();
+            GameServer server = Server(data);
+            server.Start();
+            const string Sign = "Canvas/LayerTop/ModifySignPanel(Clone)/";
+            try
+            {
+                using (var host = new LiveHost(data))
+                {
+                    host.Send(LoggedIn("wait 300", "screen"));
+                    WaitFor(() => host.Output, "RoleNameText: Runner");
+                    // A restart of the server stand-in ends every session.
+                    server.Stop();
+                    server = Server(data, TextWriter.Synchronized(log));
+                    server.Start();
+                    string[] edit = { "click " + Account + "profileView/signView/modifySignBtn", "text " + Sign + "input Hello", "click " + Sign + "confirmButton" };
+                    host.Send(new[] { "click " + Main + "RoleInfoBtn" }.Concat(edit).ToArray());
+                    WaitFor(() => log.ToString(), "cmd 10000 Login");
+                    host.Send(edit);
+                    WaitFor(() => log.ToString(), "{\"desc\":\"Hello\"} -> ok");
+                }
+                Assert.Matches("UpdatePlayerData .* -> -10004(.|\n)*cmd 10000 Login .* -> ok(.|\n)*cmd 10003 UpdatePlayerData .* -> ok", log.ToString());
+                Assert.Equal("Hello", (string)Stored(data)["roles"]["desc"]);
+            }
+            finally { server.Stop(); }
+        }
+
+        [Fact]
+        public void AServerDownNoticeBlocksTheLoginScreenAndConfirmingQuits()
+        {
+            const string Notice = "Canvas/LayerTop/ServerNoticePanel(Clone)/";
+            string data = Host.NewDataFolder();
+            Directory.CreateDirectory(Path.Combine(data, "server"));
+            File.WriteAllText(Path.Combine(data, "server", "notices.json"), "{\"2\":[{\"id\":1,\"title\":\"Maintenance\","
+                + "\"content\":\"<p>The servers are down</p><p><br>until noon</p>\",\"language\":0,\"type\":2,\"sort\":0}]}");
+            string output = Host.Run(data, "until " + Login + "GuestLoginBtn", "until " + Notice + "confirmBtn", "click " + Login + "GuestLoginBtn",
+                "wait 60", "screen", "click " + Notice + "confirmBtn", "screen");
+            string[] screens = output.Split("Canvas\n");
+            Assert.Contains("title: Maintenance", screens[1]);
+            Assert.Contains("text: The servers are down until noon", screens[1]);
+            Assert.DoesNotContain("StartGamePanel", screens[1]);
+            Assert.Equal(2, screens.Length);
+        }
+
+        [Fact]
+        public void AMenuClickIsReportedToTheAnalyticsOnceAnAccount()
+        {
+            string data = AccountTests.Seed("Runner");
+            Host.Run(data, LoggedIn("click " + Main + "RoleInfoBtn", "click " + Account + "closeBtn", "click " + Main + "RoleInfoBtn", "wait 60"));
+            string[] reports = File.ReadAllLines(Path.Combine(data, "server", "analysis.log"));
+            JsonNode report = JsonNode.Parse(Assert.Single(reports, r => r.Contains("log_main_click")))["report"];
+            Assert.Equal(10000001, (long)report["accId"]);
+            Assert.Equal(0, (int)report["step"]);
+            Assert.Contains("\"MainPanelClick_10000001_0\":1", File.ReadAllText(Path.Combine(data, "playerprefs.json")));
         }
     }
 }

@@ -14,7 +14,7 @@ namespace Game.Tests
 
         /// <summary>Logs in as a guest and opens the settings from the main screen.</summary>
         static readonly string[] OpenSettings = { Start, "click Canvas/LayerWindow/LoginPanel(Clone)/GuestLoginBtn",
-            "until Canvas/LayerWindow/StartGamePanel(Clone)/SettingBtn", "click Canvas/LayerWindow/StartGamePanel(Clone)/SettingBtn",
+            "until Canvas/LayerWindow/StartGamePanel(Clone)/SettingBtn", "wait 600", "click Canvas/LayerWindow/StartGamePanel(Clone)/SettingBtn",
             "until " + Setting + "closeBtn" };
 
         static JsonNode Prefs(string data) { return JsonNode.Parse(File.ReadAllText(Path.Combine(data, "playerprefs.json"))); }

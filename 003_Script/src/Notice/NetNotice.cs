@@ -44,7 +44,7 @@ namespace Notice
     public class NetNotice
     {
         private NoticeInput noticeInput;
-        public readonly string NoticeUrl = "http://notice.example/br/web/gameNotice?type=";
+        public readonly string NoticeUrl = Script.Manager.Config.GameConfigData.GetNoticeUrl();
         private Action<NoticeMessageCallBack> result;
         private Action<string> error;
 

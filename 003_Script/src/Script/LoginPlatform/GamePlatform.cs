@@ -40,7 +40,7 @@ namespace Script.LoginPlatform
         /// </summary>
         private static IEnumerator RequestThirdPartLoginUrl()
         {
-            UnityWebRequest request = UnityWebRequest.Get("http://www.game-site.example/br/web/login_url");
+            UnityWebRequest request = UnityWebRequest.Get(Manager.Config.GameConfigData.GetThirdPartLoginListUrl());
 
             yield return request.SendWebRequest();
 

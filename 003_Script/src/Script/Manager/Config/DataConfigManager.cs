@@ -453,6 +453,16 @@ namespace Script.Manager.Config
         /// </summary>
         public Dictionary<string, string> ThirdPartLoginUrl;
 
+        /// <summary>
+        /// 公告数据 (NetNotice)
+        /// </summary>
+        public string NoticeUrl;
+
+        /// <summary>
+        /// 第三方登录地址列表 (GamePlatform)
+        /// </summary>
+        public string ThirdPartLoginListUrl;
+
         public GameConfigInfo()
         {
             DownloadUrl = "https://s3.ap-northeast-1.amazonaws.com/";
@@ -467,6 +477,8 @@ namespace Script.Manager.Config
             AnalysisUrl = "http://203.0.113.49:8090/app/";
             HelpUrl = "http://www.levelsite.example/br/web/pages/";
             InternalNoticeUrl = "http://www.levelsite.example/br/web/gameNoticeDetail?id=";
+            NoticeUrl = "http://notice.example/br/web/gameNotice?type=";
+            ThirdPartLoginListUrl = "http://www.game-site.example/br/web/login_url";
             ThirdPartLoginUrl = new Dictionary<string, string>
             {
                 {"wx", "http://www.levelsite.example/br/web/login_tmp?type=wx"},
@@ -761,6 +773,16 @@ namespace Script.Manager.Config
         public static string GetInternalNoticeUrl()
         {
             return _currentInfo.InternalNoticeUrl;
+        }
+
+        public static string GetNoticeUrl()
+        {
+            return _currentInfo.NoticeUrl;
+        }
+
+        public static string GetThirdPartLoginListUrl()
+        {
+            return _currentInfo.ThirdPartLoginListUrl;
         }
 
         public static string GetThirdPartLoginUrl(string type)

@@ -526,8 +526,6 @@ namespace Script.Module.Account
             {
                 case AccountLoginType.WeChat:
                 case AccountLoginType.PC_WeiChat:
-                case AccountLoginType.Telephone:
-                case AccountLoginType.Email:
                     PlatformLogin(CurrentAccount.LoginType, lastLoginMsg);
                     break;
 
