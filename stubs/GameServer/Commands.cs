@@ -89,6 +89,7 @@ namespace GameServerStub
                 case MailCmd.UseMail: return DoUseMail(RequireSession(sessionId), msg);
                 case Cmd.BindPhone: return DoBind(RequireSession(sessionId), msg, false);
                 case Cmd.BindEmail: return DoBind(RequireSession(sessionId), msg, true);
+                case Cmd.AccountActivity: return DoAccountActivity(RequireSession(sessionId), msg);
                 case AdventureCmd.AdventureDataList: return DoAdventureDataList(RequireSession(sessionId));
                 case AdventureCmd.AdventureData: return DoAdventureData(RequireSession(sessionId), msg);
                 case Cmd.RemoteLevel1: return DoRemoteLevel(RequireSession(sessionId), msg);
@@ -604,6 +605,7 @@ namespace GameServerStub
                 case Cmd.EmailCode: return "EmailCode";
                 case Cmd.BindPhone: return "BindPhone";
                 case Cmd.BindEmail: return "BindEmail";
+                case Cmd.AccountActivity: return "AccountActivity";
                 case Cmd.ShopItemList: return "ShopItemList";
                 case AdventureCmd.AdventureDataList: return "AdventureDataList";
                 case AdventureCmd.AdventureData: return "AdventureData";

@@ -238,6 +238,11 @@ namespace GameServerStub
                 return;
             }
 
+            if (RouteSession(context, path, query))
+            {
+                return;
+            }
+
             if (path.StartsWith("/app/game/", StringComparison.Ordinal) || path.StartsWith("/app/res/", StringComparison.Ordinal))
             {
                 ServeLevelRequest(context, path.Substring("/app".Length), query, sessionId);
