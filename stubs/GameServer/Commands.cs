@@ -87,6 +87,17 @@ namespace GameServerStub
                 case ShopCmd.ShopRoleSave: return DoShopRoleSave(RequireSession(sessionId), msg);
                 case MailCmd.MailList: return DoMailList(RequireSession(sessionId));
                 case MailCmd.UseMail: return DoUseMail(RequireSession(sessionId), msg);
+                case SocialCmd.GetOtherPlayer: return DoGetOtherPlayer(RequireSession(sessionId), msg);
+                case SocialCmd.Like: return DoLike(RequireSession(sessionId), msg);
+                case SocialCmd.GetLike: return DoGetLike(RequireSession(sessionId));
+                case SocialCmd.Follow: return DoFollow(RequireSession(sessionId), msg, true);
+                case SocialCmd.CancelFollow: return DoFollow(RequireSession(sessionId), msg, false);
+                case SocialCmd.GetFollowList: return DoFollowList(RequireSession(sessionId), msg, false);
+                case SocialCmd.GetFuns: return DoFollowList(RequireSession(sessionId), msg, true);
+                case SocialCmd.GetBoard: return DoGetBoard(RequireSession(sessionId), msg);
+                case SocialCmd.DelBoard: return DoDelBoard(RequireSession(sessionId), msg);
+                case SocialCmd.SendBoard: return DoSendBoard(RequireSession(sessionId), msg);
+                case SocialCmd.ProducerLevel: RequireSession(sessionId); return DoProducerLevel(msg);
                 case Cmd.BindPhone: return DoBind(RequireSession(sessionId), msg, false);
                 case Cmd.BindEmail: return DoBind(RequireSession(sessionId), msg, true);
                 default:
@@ -591,6 +602,17 @@ namespace GameServerStub
                 case ShopCmd.ShopRoleSave: return "ShopRoleSave";
                 case MailCmd.MailList: return "MailList";
                 case MailCmd.UseMail: return "UseMail";
+                case SocialCmd.GetOtherPlayer: return "GetOtherPlayer";
+                case SocialCmd.Like: return "Like";
+                case SocialCmd.GetLike: return "GetLike";
+                case SocialCmd.Follow: return "Follow";
+                case SocialCmd.CancelFollow: return "CancelFollow";
+                case SocialCmd.GetFollowList: return "GetFollowList";
+                case SocialCmd.GetFuns: return "GetFuns";
+                case SocialCmd.GetBoard: return "GetBoard";
+                case SocialCmd.DelBoard: return "DelBoard";
+                case SocialCmd.SendBoard: return "SendBoard";
+                case SocialCmd.ProducerLevel: return "ProducerLevel";
                 default: return "(unknown)";
             }
         }

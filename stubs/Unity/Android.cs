@@ -5,7 +5,7 @@
 // nothing, so code that holds on to one (the current activity) runs on. No proxy is ever called back.
 // The one Java call answered is the activity's music player loading a track (LoadMuisc <path>): as the device's player
 // does, it answers LoadedComplete <path> to the "mobilemusic" object on the next frame when the file is there, and
-// nothing when it is not.
+// nothing when it is not. Text copied to the clipboard (CopyTextToClipboard <text>) is logged as "clipboard: <text>".
 using System;
 
 namespace UnityEngine
@@ -31,6 +31,7 @@ namespace UnityEngine
         {
             if (methodName == "LoadMuisc" && args.Length == 1 && args[0] is string path && System.IO.File.Exists(path))
                 PlayerLoop.Post(() => GameObject.Find("mobilemusic")?.SendMessage("LoadedComplete", path, SendMessageOptions.DontRequireReceiver));
+            if (methodName == "CopyTextToClipboard" && args.Length == 1) Debug.Log("clipboard: " + args[0]);
         }
         public T Call<T>(string methodName, params object[] args) { return Result<T>(); }
         public void CallStatic(string methodName, params object[] args) { }
