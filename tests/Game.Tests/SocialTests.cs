@@ -14,8 +14,8 @@ namespace Game.Tests
         const string Account = "Canvas/LayerWindow/AccountPanel(Clone)/";
 
         /// <summary>The shop's seeded account Runner (10000001) and a second one, Jumper (10000002, phone 13800138001,
-        /// taking board messages), who follows Runner.</summary>
-        static string Seed()
+        /// taking board messages or not), who follows Runner.</summary>
+        static string Seed(int board = 1)
         {
             string data = ShopTests.Seed(0, 0);
             var server = new GameServer(0, Path.Combine(data, "server"), Path.Combine(Host.Root, "Assets", "Server")) { Log = TextWriter.Null };
@@ -24,7 +24,7 @@ namespace Game.Tests
                 + server.GetVerificationCode("13800138001") + "\"}}", null);
             string login = server.HandleCommand("{\"cmd\":10000,\"message\":{\"type\":5,\"phone\":\"13800138001\",\"password\":\"secret1\"}}", null);
             string session = (string)JsonNode.Parse(login)["message"]["jsessionid"];
-            server.HandleCommand("{\"cmd\":10003,\"message\":{\"nickName\":\"Jumper\",\"board\":1}}", session);
+            server.HandleCommand("{\"cmd\":10003,\"message\":{\"nickName\":\"Jumper\",\"board\":" + board + "}}", session);
             server.HandleCommand("{\"cmd\":10020,\"message\":{\"accId\":10000001}}", session);
             return data;
         }
@@ -62,6 +62,20 @@ namespace Game.Tests
             Assert.Equal("[10000002]", social["follows"]["10000001"].ToJsonString());
             Assert.Equal("[10000001]", social["likes"]["10000002"].ToJsonString());
             Assert.Equal(10000001, (long)social["boards"]["10000002"][0]["accId"]);
+        }
+
+        [Fact]
+        public void ABoardWhoseOwnerTakesNoMessagesRefusesThem()
+        {
+            string data = Seed(0);
+            const string Other = "Canvas/LayerWindow/OtherPlayerPanel(Clone)/", Fans = Account + "followView/funsScroll/funsRoot/";
+            string output = Host.Run(data, ShopTests.LogIn("click " + Main + "RoleInfoBtn", "until " + Account + "followToggle",
+                "click " + Account + "followToggle", "click " + Account + "followView/funsToggle", "until " + Fans + "10000002/iconBtn",
+                "click " + Fans + "10000002/iconBtn", "until " + Other + "profileView/followBtn", "click " + Other + "msgToggle",
+                "text " + Other + "msgView/input Hello Jumper", "click " + Other + "msgView/sendBtn", "wait 60", "screen"));
+            Assert.Contains("SendBoard {\"accId\":10000002,\"msg\":\"Hello Jumper\",\"pageNo\":0,\"pageSize\":100} -> -10209", output);
+            Assert.DoesNotContain("itemGo(Clone)", output.Split("Canvas\n").Last());
+            Assert.False(Social(data)["boards"]?["10000002"]?.AsArray().Count > 0);
         }
     }
 }
