@@ -100,6 +100,24 @@ namespace GameServerStub
                 case SocialCmd.ProducerLevel: RequireSession(sessionId); return DoProducerLevel(msg);
                 case Cmd.BindPhone: return DoBind(RequireSession(sessionId), msg, false);
                 case Cmd.BindEmail: return DoBind(RequireSession(sessionId), msg, true);
+                case AdventureCmd.AdventureDataList: return DoAdventureDataList(RequireSession(sessionId));
+                case AdventureCmd.AdventureData: return DoAdventureData(RequireSession(sessionId), msg);
+                case Cmd.RemoteLevel1: return DoRemoteLevel(RequireSession(sessionId), msg);
+                case Cmd.RemotePushLevel: return DoPushLevel(RequireSession(sessionId));
+                case Cmd.RemoteLevelAddress: RequireSession(sessionId); return DoLevelAddress(msg);
+                case Cmd.MusicResource: RequireSession(sessionId); return DoMusicResource(msg);
+                case Cmd.Praise: return DoPraise(RequireSession(sessionId), msg);
+                case Cmd.RemoteLevelTag:
+                case Cmd.DeleteLevelTag:
+                case Cmd.GetLevelTag: return DoTag(RequireSession(sessionId), msg, cmd);
+                case Cmd.RemoteLevelHotTag: RequireSession(sessionId); return DoHotTag();
+                case Cmd.PlayGame:
+                    return IsAdventureLevel(Str(msg, "gameId"), false) ? DoAdventurePlayGame(RequireSession(sessionId), msg) : DoPlayGame(RequireSession(sessionId), msg);
+                case Cmd.LevelProgress: return DoLevelProgress(RequireSession(sessionId), msg);
+                case MusicCmd.AddFavoriteRes: return DoFavorite(RequireSession(sessionId), msg, true);
+                case MusicCmd.RemoveFavoriteRes: return DoFavorite(RequireSession(sessionId), msg, false);
+                case MusicCmd.SearchMusic: return DoSearchMusic(RequireSession(sessionId), msg);
+                case MusicCmd.FavoriteResList: return DoFavoriteList(RequireSession(sessionId), msg);
                 default:
                     throw new CommandError(ErrorCode.CMD_EXCEPTION, "unknown command " + cmd + " (not carried out by the stand-in server)");
             }
@@ -598,6 +616,19 @@ namespace GameServerStub
                 case Cmd.BindPhone: return "BindPhone";
                 case Cmd.BindEmail: return "BindEmail";
                 case Cmd.ShopItemList: return "ShopItemList";
+                case AdventureCmd.AdventureDataList: return "AdventureDataList";
+                case AdventureCmd.AdventureData: return "AdventureData";
+                case Cmd.RemoteLevel1: return "RemoteLevel1";
+                case Cmd.RemotePushLevel: return "RemotePushLevel";
+                case Cmd.RemoteLevelAddress: return "RemoteLevelAddress";
+                case Cmd.MusicResource: return "MusicResource";
+                case Cmd.Praise: return "Praise";
+                case Cmd.RemoteLevelTag: return "RemoteLevelTag";
+                case Cmd.DeleteLevelTag: return "DeleteLevelTag";
+                case Cmd.GetLevelTag: return "GetLevelTag";
+                case Cmd.RemoteLevelHotTag: return "RemoteLevelHotTag";
+                case Cmd.PlayGame: return "PlayGame";
+                case Cmd.LevelProgress: return "LevelProgress";
                 case ShopCmd.ShopRoleBuy: return "ShopRoleBuy";
                 case ShopCmd.ShopRoleSave: return "ShopRoleSave";
                 case MailCmd.MailList: return "MailList";
@@ -613,6 +644,10 @@ namespace GameServerStub
                 case SocialCmd.DelBoard: return "DelBoard";
                 case SocialCmd.SendBoard: return "SendBoard";
                 case SocialCmd.ProducerLevel: return "ProducerLevel";
+                case MusicCmd.AddFavoriteRes: return "AddFavoriteRes";
+                case MusicCmd.RemoveFavoriteRes: return "RemoveFavoriteRes";
+                case MusicCmd.SearchMusic: return "SearchMusic";
+                case MusicCmd.FavoriteResList: return "FavoriteResList";
                 default: return "(unknown)";
             }
         }
