@@ -94,7 +94,7 @@ namespace GameServerStub
                 case Cmd.DeleteLevelTag:
                 case Cmd.GetLevelTag: return DoTag(RequireSession(sessionId), msg, cmd);
                 case Cmd.RemoteLevelHotTag: RequireSession(sessionId); return DoHotTag();
-                case Cmd.PlayGame: return DoPlayGame(RequireSession(sessionId), msg);
+                case Cmd.PlayGame: return DoPlayOnline(RequireSession(sessionId), msg);
                 case Cmd.LevelProgress: return DoLevelProgress(RequireSession(sessionId), msg);
                 default:
                     throw new CommandError(ErrorCode.CMD_EXCEPTION, "unknown command " + cmd + " (not carried out by the stand-in server)");

@@ -6,9 +6,9 @@
 //                                      reply {cmd, errCode, err, message}
 //   GET|HEAD /files/<path>             static files of the resource download site, from the files folder
 //                                      (version files, packages, downloads); 404 when missing
-//   GET|HEAD /files/upload/<path>      the files players uploaded, from <data folder>/upload (LevelCommands.cs)
+//   GET|HEAD /files/upload/<path>      the files players uploaded, from <data folder>/upload (OnlineLevelCommands.cs)
 //   GET /app/game/..., POST (multipart) /app/game/addEditGame, /app/res/addEditMusic
-//                                      the level requests outside the command channel (LevelCommands.cs)
+//                                      the level requests outside the command channel (OnlineLevelCommands.cs)
 //   anything else                      logged and answered 404 with {errCode: CMD_EXCEPTION}, so it is visible
 using System;
 using System.Collections.Generic;
@@ -222,7 +222,7 @@ namespace GameServerStub
             if (path.StartsWith("/files/upload/", StringComparison.Ordinal) &&
                 (request.HttpMethod == "GET" || request.HttpMethod == "HEAD"))
             {
-                ServeFile(context, path.Substring("/files/upload/".Length), Levels.UploadDir);
+                ServeFile(context, path.Substring("/files/upload/".Length), Online.UploadDir);
                 return;
             }
 

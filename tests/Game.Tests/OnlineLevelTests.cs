@@ -21,6 +21,9 @@ namespace Game.Tests
         const string Info = "Canvas/LayerWindow/LevelInfoPanel(Clone)/LevelItemInfo/", Tag = "Canvas/LayerWindow/LevelInfoPanel(Clone)/LevelItemTag/";
         const string Download = "Canvas/LayerTop/DownloadRemoteLevelPanel(Clone)/", Delete = "Canvas/LayerAlert/DeleteRemoteLevelPanel(Clone)/";
 
+        /// <summary>The track's MD5, by which the client names its file.</summary>
+        const string Md5 = "0f343b0931126a20f133d67c2b018a3b";
+
         /// <summary>A 1×1 PNG picture, the level's thumbnail.</summary>
         static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==");
 
@@ -54,7 +57,7 @@ namespace Game.Tests
         {
             byte[] track = Encoding.ASCII.GetBytes("RIFF....WAVE");
             string music = server.HandleUpload("/res/addEditMusic", sessions[phone], new Dictionary<string, string>
-                { { "resourceName", "song.wav" }, { "version", "0f343b0931126a20f133d67c2b018a3b" }, { "duration", "3000" } },
+                { { "resourceName", "song.wav" }, { "version", Md5 }, { "duration", "3000" } },
                 new Dictionary<string, byte[]> { { "file_game_asset", track } });
             long resId = (long)JsonNode.Parse(music)["resId"];
             var package = new MemoryStream();
@@ -63,7 +66,7 @@ namespace Game.Tests
                 var files = new Dictionary<string, string>
                 {
                     { "info.uli", "{\"Id\":\"1\",\"Name\":\"" + name + "\",\"Mode\":0,\"Length\":300,\"AudioSavedInfoData\":{\"Name\":\"song.wav\","
-                        + "\"Md5\":\"0f343b0931126a20f133d67c2b018a3b\",\"AudioFileType\":4,\"AudioResourceId\":" + resId + "}}" },
+                        + "\"Md5\":\"" + Md5 + "\",\"AudioFileType\":4,\"AudioResourceId\":" + resId + "}}" },
                     { "data.uld", "{}" }, { "player.ulp", "{}" }, { "edit.ule", "{}" },
                 };
                 foreach (var file in files)
@@ -93,7 +96,7 @@ namespace Game.Tests
 
         JsonNode Stored(long id)
         {
-            JsonNode store = JsonNode.Parse(File.ReadAllText(Path.Combine(data, "server", "levels.json")));
+            JsonNode store = JsonNode.Parse(File.ReadAllText(Path.Combine(data, "server", "online_levels.json")));
             return store["levels"].AsArray().First(l => (long)l["id"] == id);
         }
 
@@ -167,7 +170,7 @@ namespace Game.Tests
             string folder = Path.Combine(data, "persistent", "level_files", Player, "remote", id.ToString());
             Assert.Contains("\"RemoteId\":\"" + id + "\"", File.ReadAllText(Path.Combine(folder, "info.uli")));
             Assert.True(File.Exists(Path.Combine(folder, "data.uld")));
-            Assert.True(File.Exists(Path.Combine(data, "persistent", "temp", "audio", "0f343b0931126a20f133d67c2b018a3b.wav")));
+            Assert.True(File.Exists(Path.Combine(data, "persistent", "temp", "audio", Md5 + ".wav")));
             Assert.Equal(1, (int)Stored(id)["gameNum"]);
         }
 
@@ -221,6 +224,28 @@ namespace Game.Tests
                 "click " + Lib + "MinePanel/UploadedList/" + Item + "DeleteBtn", "until " + Delete + "Info/btnDelete 600", "click " + Delete + "Info/btnDelete", Reply, "screen"));
             Assert.Equal(1, (int)Stored(id)["status"]);
             Assert.DoesNotContain("First Run", output.Split("Canvas\n").Last());
+        }
+
+        [Fact]
+        public void ALevelIsMadeWithThePlayedLevelsMusic()
+        {
+            long id = Upload(Maker, "First Run");
+            Play(id, 40);
+            // the player's copy of the level and its track, as the download leaves them
+            string persistent = Path.Combine(data, "persistent"), copy = Path.Combine(persistent, "level_files", Player, "remote", id.ToString());
+            Directory.CreateDirectory(copy);
+            using (var zip = new ZipArchive(File.OpenRead(Path.Combine(data, "server", "upload", "levels", id + ".zip")))) zip.ExtractToDirectory(copy);
+            Directory.CreateDirectory(Path.Combine(persistent, "temp", "audio"));
+            File.WriteAllText(Path.Combine(persistent, "temp", "audio", Md5 + ".wav"), "RIFF....WAVE");
+            string output = Host.Run(data, OpenLibrary(Player, "click " + Lib + "RecommList/" + Item + "ItemBtn", "until " + Info + "ShowMusicMakeBtn",
+                "click " + Info + "ShowMusicMakeBtn", "click " + Info + "MusicMakeBtn", "click Canvas/LayerAlert/Alert(Clone)/OkBtn",
+                "until Canvas/LayerMain/Save(Clone) 600", "screen"));
+            string level = Assert.Single(Directory.GetDirectories(Path.Combine(persistent, "level_files", Player, "local")));
+            JsonNode music = JsonNode.Parse(File.ReadAllText(Path.Combine(level, "info.uli")))["AudioSavedInfoData"];
+            Assert.Equal(Md5, (string)music["Md5"]);
+            Assert.Equal(4, (int)music["AudioFileType"]);
+            Assert.Equal((long)Stored(id)["resId"], (long)music["AudioResourceId"]);
+            Assert.Contains("    Save(Clone)", output.Split("Canvas\n").Last());
         }
     }
 }

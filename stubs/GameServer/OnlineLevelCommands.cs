@@ -43,9 +43,9 @@ namespace GameServerStub
         public const int MaxTagsPerAccount = 3;
         public const int MaxTagLength = 10;
 
-        private LevelStore _levels;
+        private OnlineLevelStore _online;
 
-        private LevelStore Levels => _levels ??= new LevelStore(DataDir);
+        private OnlineLevelStore Online => _online ??= new OnlineLevelStore(DataDir);
 
         // ---- commands -----------------------------------------------------------------------------------------------
 
@@ -56,8 +56,8 @@ namespace GameServerStub
             int pageNo = Math.Max(0, Int(msg, "pageNo"));
             string q = (Str(msg, "q") ?? "").Trim();
             string me = account.accId.ToString();
-            IEnumerable<LevelRecord> live = Levels.Levels.Where(l => l.status == 0);
-            IEnumerable<LevelRecord> found;
+            IEnumerable<OnlineLevel> live = Online.Levels.Where(l => l.status == 0);
+            IEnumerable<OnlineLevel> found;
             switch (type)
             {
                 case 0:
@@ -81,7 +81,7 @@ namespace GameServerStub
             }
             var all = found.ToList();
             var datas = new JsonArray();
-            foreach (var level in all.Skip(pageNo * pageSize).Take(pageSize)) datas.Add(LevelJson(level, account));
+            foreach (var level in all.Skip(pageNo * pageSize).Take(pageSize)) datas.Add(OnlineLevelJson(level, account));
             return new JsonObject
             {
                 ["pageNo"] = pageNo, ["pageSize"] = pageSize, ["totalNum"] = all.Count, ["type"] = type, ["datas"] = datas,
@@ -91,10 +91,10 @@ namespace GameServerStub
         private JsonObject DoPushLevel(AccountRecord account)
         {
             var datas = new JsonArray();
-            foreach (var level in Levels.Levels.Where(l => l.status == 0).OrderByDescending(l => l.gameNum)
+            foreach (var level in Online.Levels.Where(l => l.status == 0).OrderByDescending(l => l.gameNum)
                          .ThenByDescending(l => l.id).Take(10))
             {
-                datas.Add(LevelJson(level, account));
+                datas.Add(OnlineLevelJson(level, account));
             }
             return new JsonObject {["datas"] = datas};
         }
@@ -107,7 +107,7 @@ namespace GameServerStub
 
         private JsonObject DoMusicResource(JsonObject msg)
         {
-            var music = Levels.FindMusic(Long(msg, "resourceId"));
+            var music = Online.FindMusic(Long(msg, "resourceId"));
             if (music == null)
             {
                 throw new CommandError(ErrorCode.CMD_EXCEPTION, "no track " + Long(msg, "resourceId"));
@@ -136,7 +136,7 @@ namespace GameServerStub
             {
                 level.likes.Add(account.accId);
             }
-            Levels.Save();
+            Online.Save();
             return new JsonObject
             {
                 ["up"] = level.likes.Count, ["down"] = 0, ["voting"] = level.likes.Contains(account.accId) ? 1 : 0,
@@ -175,24 +175,24 @@ namespace GameServerStub
             if (cmd != Cmd.GetLevelTag)
             {
                 if (mine.Count > 0) level.labels[me] = mine; else level.labels.Remove(me);
-                Levels.Save();
+                Online.Save();
             }
             return new JsonObject {["labelStr"] = SortLabels(level), ["myLabelStr"] = string.Join(",", mine)};
         }
 
         private JsonObject DoHotTag()
         {
-            var hot = Levels.Levels.Where(l => l.status == 0).SelectMany(l => l.labels.Values.SelectMany(t => t))
+            var hot = Online.Levels.Where(l => l.status == 0).SelectMany(l => l.labels.Values.SelectMany(t => t))
                 .GroupBy(t => t).OrderByDescending(g => g.Count()).ThenBy(g => g.Key, StringComparer.Ordinal).Take(9)
                 .Select(g => g.Key);
             return new JsonObject {["labelStr"] = string.Join(",", hot)};
         }
 
-        private JsonObject DoPlayGame(AccountRecord account, JsonObject msg)
+        private JsonObject DoPlayOnline(AccountRecord account, JsonObject msg)
         {
             var level = RequireLevel(Long(msg, "gameId"));
             Played(level, account);
-            Levels.Save();
+            Online.Save();
             return new JsonObject {["gameId"] = level.id};
         }
 
@@ -206,7 +206,7 @@ namespace GameServerStub
                 level.passNum++;
             }
             play.schedule = Math.Max(play.schedule, schedule);
-            Levels.Save();
+            Online.Save();
             // Progress on a player's level earns nothing here: no coins, keys or experience are granted.
             return new JsonObject
             {
@@ -253,7 +253,7 @@ namespace GameServerStub
                         default:
                             throw new CommandError(ErrorCode.CMD_EXCEPTION, "no route " + path);
                     }
-                    Levels.Save();
+                    Online.Save();
                     WriteLog("GET " + path + " " + gameId + " -> ok");
                     return new JsonObject {[codeField] = 0}.ToJsonString(WireJson);
                 }
@@ -283,33 +283,33 @@ namespace GameServerStub
                     if (path == "/res/addEditMusic")
                     {
                         string name = Field(fields, "resourceName");
-                        var music = Levels.AddMusic(new MusicRecord
+                        var music = Online.AddMusic(new OnlineMusic
                         {
                             accId = account.accId, resourceName = name, version = Field(fields, "version"),
                             duration = int.TryParse(Field(fields, "duration"), out int d) ? d : 0,
                         });
-                        music.file = Levels.Keep("music", music.id + Path.GetExtension(name ?? ""), asset);
+                        music.file = Online.Keep("music", music.id + Path.GetExtension(name ?? ""), asset);
                         reply = new JsonObject {["errCode"] = 0, ["resId"] = music.id};
                     }
                     else if (path == "/game/addEditGame")
                     {
                         CheckPackage(asset);
                         long resId = long.TryParse(Field(fields, "resStr"), out long r) ? r : 0;
-                        if (resId != 0 && Levels.FindMusic(resId) == null)
+                        if (resId != 0 && Online.FindMusic(resId) == null)
                         {
                             throw new CommandError(ErrorCode.CMD_EXCEPTION, "no track " + resId);
                         }
-                        var level = Levels.AddLevel(new LevelRecord
+                        var level = Online.AddLevel(new OnlineLevel
                         {
                             accId = account.accId, gameName = Field(fields, "gameName"), description = Field(fields, "description"),
                             musicName = Field(fields, "musicName"), resId = resId, gameStr = Field(fields, "gameStr"),
                             levelmode = int.TryParse(Field(fields, "levelmode"), out int m) ? m : 0,
                             continueTime = int.TryParse(Field(fields, "continueTime"), out int c) ? c : 0,
                         });
-                        level.file = Levels.Keep("levels", level.id + ".zip", asset);
+                        level.file = Online.Keep("levels", level.id + ".zip", asset);
                         if (files.TryGetValue("file_game_image_l", out byte[] image) && image != null && image.Length > 0)
                         {
-                            level.image = Levels.Keep("images", level.id + ".png", image);
+                            level.image = Online.Keep("images", level.id + ".png", image);
                         }
                         var tags = (Field(fields, "labelStr") ?? "").Split(',').Select(t => t.Trim())
                             .Where(t => t.Length > 0 && t.Length <= MaxTagLength && t.IndexOf(':') < 0).Distinct()
@@ -321,7 +321,7 @@ namespace GameServerStub
                     {
                         throw new CommandError(ErrorCode.CMD_EXCEPTION, "no route " + path);
                     }
-                    Levels.Save();
+                    Online.Save();
                     WriteLog("upload " + path + " -> " + reply.ToJsonString(WireJson));
                     return reply.ToJsonString(WireJson);
                 }
@@ -414,9 +414,9 @@ namespace GameServerStub
 
         // ---- helpers ------------------------------------------------------------------------------------------------
 
-        private LevelRecord RequireLevel(long id)
+        private OnlineLevel RequireLevel(long id)
         {
-            var level = Levels.FindLevel(id);
+            var level = Online.FindLevel(id);
             if (level == null)
             {
                 throw new CommandError(ErrorCode.CMD_EXCEPTION, "no level " + id);
@@ -425,12 +425,12 @@ namespace GameServerStub
         }
 
         /// <summary>The account's record of the level, made on its first play (which counts one more player).</summary>
-        private static PlayRecord Played(LevelRecord level, AccountRecord account)
+        private static OnlinePlay Played(OnlineLevel level, AccountRecord account)
         {
             string me = account.accId.ToString();
             if (!level.plays.TryGetValue(me, out var play))
             {
-                play = new PlayRecord();
+                play = new OnlinePlay();
                 level.plays[me] = play;
                 level.gameNum++;
             }
@@ -453,14 +453,14 @@ namespace GameServerStub
             throw new CommandError(ErrorCode.MEDIA_EXCEPTION, "the level package is not a zip holding info.uli");
         }
 
-        private string Creator(LevelRecord level)
+        private string Creator(OnlineLevel level)
         {
             var author = _store.FindById(level.accId);
             return author == null ? null : NonEmpty(author.roles.nickName) ?? author.accName;
         }
 
         /// <summary>1 (easiest) to 7 from the share of players who passed; 0 before anyone played.</summary>
-        private static int Difficulty(LevelRecord level)
+        private static int Difficulty(OnlineLevel level)
         {
             if (level.gameNum == 0) return 0;
             double passed = Math.Min(1.0, (double) level.passNum / level.gameNum);
@@ -469,7 +469,7 @@ namespace GameServerStub
 
         /// <summary>The level's tags, most given first, each with its weight: the share (in percent) of the most given
         /// tag's count, e.g. "fast:100,hard:50".</summary>
-        private static string SortLabels(LevelRecord level)
+        private static string SortLabels(OnlineLevel level)
         {
             var counts = level.labels.Values.SelectMany(t => t).GroupBy(t => t)
                 .OrderByDescending(g => g.Count()).ThenBy(g => g.Key, StringComparer.Ordinal).ToList();
@@ -479,7 +479,7 @@ namespace GameServerStub
         }
 
         /// <summary>A level as the client's RemoteLevelInfo reads it, seen by the given account.</summary>
-        private JsonObject LevelJson(LevelRecord level, AccountRecord viewer)
+        private JsonObject OnlineLevelJson(OnlineLevel level, AccountRecord viewer)
         {
             var author = _store.FindById(level.accId);
             level.plays.TryGetValue(viewer.accId.ToString(), out var play);

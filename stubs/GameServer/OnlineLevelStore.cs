@@ -1,6 +1,6 @@
 // Stand-in of the game's server (not rebuilt). What the stand-in keeps of the online levels: the uploaded levels and
-// tracks, with who liked, tagged and played each, in memory and in <data folder>/levels.json (rewritten after each
-// change, read back at start); the uploaded files themselves under <data folder>/upload/, served as /files/upload/.
+// tracks, with who liked, tagged and played each, in memory and in <data folder>/online_levels.json (rewritten after
+// each change, read back at start); the uploaded files themselves under <data folder>/upload/, served as /files/upload/.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,7 +12,7 @@ namespace GameServerStub
 {
     /// <summary>One account's record of a level: its best progress, whether it removed the level from its played
     /// list, and the user data the client saves (RemoteLevelInfo.commonStr).</summary>
-    public class PlayRecord
+    public class OnlinePlay
     {
         public int schedule;
         public bool removed;
@@ -20,7 +20,7 @@ namespace GameServerStub
         public DateTime lastPlayedUtc;
     }
 
-    public class LevelRecord
+    public class OnlineLevel
     {
         public long id;
         public long accId;
@@ -45,10 +45,10 @@ namespace GameServerStub
         public List<long> likes = new List<long>();
         /// <summary>Each account's own tags (at most three), keyed by account id.</summary>
         public Dictionary<string, List<string>> labels = new Dictionary<string, List<string>>();
-        public Dictionary<string, PlayRecord> plays = new Dictionary<string, PlayRecord>();
+        public Dictionary<string, OnlinePlay> plays = new Dictionary<string, OnlinePlay>();
     }
 
-    public class MusicRecord
+    public class OnlineMusic
     {
         public long id;
         public long accId;
@@ -59,18 +59,18 @@ namespace GameServerStub
         public DateTime createdUtc;
     }
 
-    /// <summary>Layout of levels.json.</summary>
-    public class LevelStoreFile
+    /// <summary>Layout of online_levels.json.</summary>
+    public class OnlineStoreFile
     {
         public int version = 1;
-        public long nextLevelId = LevelStore.FirstLevelId;
+        public long nextLevelId = OnlineLevelStore.FirstLevelId;
         public long nextMusicId = 1;
-        public List<LevelRecord> levels = new List<LevelRecord>();
-        public List<MusicRecord> musics = new List<MusicRecord>();
+        public List<OnlineLevel> levels = new List<OnlineLevel>();
+        public List<OnlineMusic> musics = new List<OnlineMusic>();
     }
 
     /// <summary>Levels and tracks in memory, saved to a JSON file; GameServer serialises access with its lock.</summary>
-    public class LevelStore
+    public class OnlineLevelStore
     {
         public const long FirstLevelId = 100001;
 
@@ -81,24 +81,24 @@ namespace GameServerStub
         };
 
         private readonly string _filePath;
-        private LevelStoreFile _data;
+        private OnlineStoreFile _data;
 
-        public LevelStore(string dataDir)
+        public OnlineLevelStore(string dataDir)
         {
             UploadDir = Path.Combine(dataDir, "upload");
             Directory.CreateDirectory(UploadDir);
-            _filePath = Path.Combine(dataDir, "levels.json");
+            _filePath = Path.Combine(dataDir, "online_levels.json");
             if (File.Exists(_filePath))
             {
-                _data = JsonSerializer.Deserialize<LevelStoreFile>(File.ReadAllText(_filePath, Encoding.UTF8), JsonOptions);
+                _data = JsonSerializer.Deserialize<OnlineStoreFile>(File.ReadAllText(_filePath, Encoding.UTF8), JsonOptions);
             }
-            _data ??= new LevelStoreFile();
+            _data ??= new OnlineStoreFile();
         }
 
         /// <summary>The folder of the uploaded files, served under /files/upload/.</summary>
         public string UploadDir { get; }
 
-        public List<LevelRecord> Levels => _data.levels;
+        public List<OnlineLevel> Levels => _data.levels;
 
         public void Save()
         {
@@ -107,12 +107,12 @@ namespace GameServerStub
             File.Move(tmp, _filePath, true);
         }
 
-        public LevelRecord FindLevel(long id)
+        public OnlineLevel FindLevel(long id)
         {
             return _data.levels.Find(l => l.id == id);
         }
 
-        public MusicRecord FindMusic(long id)
+        public OnlineMusic FindMusic(long id)
         {
             return _data.musics.Find(m => m.id == id);
         }
@@ -125,7 +125,7 @@ namespace GameServerStub
             return folder + "/" + name;
         }
 
-        public LevelRecord AddLevel(LevelRecord level)
+        public OnlineLevel AddLevel(OnlineLevel level)
         {
             level.id = _data.nextLevelId++;
             level.createdUtc = DateTime.UtcNow;
@@ -133,7 +133,7 @@ namespace GameServerStub
             return level;
         }
 
-        public MusicRecord AddMusic(MusicRecord music)
+        public OnlineMusic AddMusic(OnlineMusic music)
         {
             music.id = _data.nextMusicId++;
             music.createdUtc = DateTime.UtcNow;
