@@ -38,10 +38,9 @@ public class UserAgreementPanel : CommonPanel
 
     void OnAgree()
     {
-        // The callback runs before the consent is saved, and Hide has already run, so OnHide must
-        // not clear it before this point.
-        Hide();
+        // The callback runs before the consent is saved, and before Hide, whose OnHide clears it.
         agreeAction?.Invoke();
+        Hide();
         UsedOneTimeData data = LocalStorageManager.GetInstance().GetUserData<UsedOneTimeData>("used_one_time_data");
         data.IsMusicUploadAgree = true;
         LocalStorageManager.GetInstance().SaveUserData("used_one_time_data", data);

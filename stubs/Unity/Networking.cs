@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine.Networking and WWW): web requests done for real with the machine's HTTP
 // client (http/https) or the file system (file://). The request runs on a worker thread; the coroutine that yields
-// on it resumes on a later frame once it is done.
+// on it resumes on a later frame once it is done. WWWForm sends its fields urlencoded, or as multipart/form-data once
+// it holds binary data, as Unity's does.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -186,15 +187,47 @@ namespace UnityEngine
     public sealed class WWWForm
     {
         readonly List<KeyValuePair<string, byte[]>> m_Fields = new List<KeyValuePair<string, byte[]>>();
-        public void AddField(string fieldName, string value) { m_Fields.Add(new KeyValuePair<string, byte[]>(fieldName, Encoding.UTF8.GetBytes(value ?? ""))); }
+        /// <summary>The file name of each field added as binary data (null for a text field).</summary>
+        readonly List<string> m_FileNames = new List<string>();
+        /// <summary>As Unity's form: a form holding binary data is sent as multipart/form-data, else urlencoded.</summary>
+        bool m_ContainsFiles;
+        readonly string m_Boundary = "----UnityFormBoundary" + Guid.NewGuid().ToString("N");
+        public void AddField(string fieldName, string value) { m_Fields.Add(new KeyValuePair<string, byte[]>(fieldName, Encoding.UTF8.GetBytes(value ?? ""))); m_FileNames.Add(null); }
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-        public void AddBinaryData(string fieldName, byte[] contents) { m_Fields.Add(new KeyValuePair<string, byte[]>(fieldName, contents)); }
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType = null) { AddBinaryData(fieldName, contents); }
-        public Dictionary<string, string> headers { get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; } }
+        public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, "file.dat"); }
+        public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType = null)
+        {
+            m_Fields.Add(new KeyValuePair<string, byte[]>(fieldName, contents ?? new byte[0]));
+            m_FileNames.Add(string.IsNullOrEmpty(fileName) ? "file.dat" : fileName);
+            m_ContainsFiles = true;
+        }
+        public Dictionary<string, string> headers
+        {
+            get
+            {
+                return new Dictionary<string, string> { { "Content-Type", m_ContainsFiles ? "multipart/form-data; boundary=\"" + m_Boundary + "\"" : "application/x-www-form-urlencoded" } };
+            }
+        }
         public byte[] data
         {
             get
             {
+                if (m_ContainsFiles)
+                {
+                    var body = new System.IO.MemoryStream();
+                    for (int i = 0; i < m_Fields.Count; i++)
+                    {
+                        string head = "--" + m_Boundary + "\r\nContent-Disposition: form-data; name=\"" + m_Fields[i].Key + "\""
+                            + (m_FileNames[i] != null ? "; filename=\"" + m_FileNames[i] + "\"\r\nContent-Type: application/octet-stream" : "") + "\r\n\r\n";
+                        byte[] h = Encoding.UTF8.GetBytes(head);
+                        body.Write(h, 0, h.Length);
+                        body.Write(m_Fields[i].Value, 0, m_Fields[i].Value.Length);
+                        body.Write(Encoding.ASCII.GetBytes("\r\n"), 0, 2);
+                    }
+                    byte[] end = Encoding.ASCII.GetBytes("--" + m_Boundary + "--\r\n");
+                    body.Write(end, 0, end.Length);
+                    return body.ToArray();
+                }
                 var sb = new StringBuilder();
                 foreach (var f in m_Fields)
                 {

@@ -247,5 +247,33 @@ namespace Game.Tests
             Assert.Equal((long)Stored(id)["resId"], (long)music["AudioResourceId"]);
             Assert.Contains("    Save(Clone)", output.Split("Canvas\n").Last());
         }
+
+        [Fact]
+        public void AQualifiedLevelIsUploadedFromMyLevelsWithItsMusic()
+        {
+            // the maker's level as the editor saves it once its qualification run is passed
+            string level = Path.Combine(data, "persistent", "level_files", Maker, "local", "L1");
+            Directory.CreateDirectory(level);
+            File.WriteAllText(Path.Combine(level, "info.uli"), "{\"Id\":\"L1\",\"Name\":\"Hills\",\"Mode\":0,\"Length\":300,\"CreateTime\":1}");
+            File.WriteAllText(Path.Combine(level, "data.uld"), "{}");
+            File.WriteAllText(Path.Combine(level, "player.ulp"), "{}");
+            File.WriteAllText(Path.Combine(level, "edit.ule"), "{\"CanBeUpload\":true}");
+            const string list = "Canvas/LayerWindow/LevelFileList(Clone)/", upload = "Canvas/LayerWindow/UploadLevelPanel(Clone)/";
+            string output = Host.Run(data, "until " + Login + "LoginBtn", "text " + Login + "UserName " + Maker, "text " + Login + "Password secret1",
+                "click " + Login + "LoginBtn", "until " + Main + "MyLevelBtn", "click " + Main + "MyLevelBtn", "until " + list + "Content/file_item2/buttons/uploadBtn",
+                "click " + list + "Content/file_item2/buttons/uploadBtn", "until " + upload + "UploadBtn 600", "text " + upload + "LevelDesc Up and down",
+                "text " + upload + "LevelTag hills", "click " + upload + "TagAddBtn", "click " + upload + "UploadBtn",
+                "click Canvas/LayerWindow/UserAgreementPanel(Clone)/agreeBtn", "until " + upload + "Success/txtLevelID 600", "screen");
+            JsonNode store = JsonNode.Parse(File.ReadAllText(Path.Combine(data, "server", "online_levels.json"))), stored = store["levels"][0];
+            long id = (long)stored["id"];
+            Assert.Equal("Hills", (string)stored["gameName"]);
+            Assert.Equal("Up and down", (string)stored["description"]);
+            Assert.Contains("\"RemoteId\":\"" + id + "\"", File.ReadAllText(Path.Combine(level, "info.uli")));
+            Assert.True(File.Exists(Path.Combine(data, "server", "upload", (string)stored["file"])));
+            Assert.Equal("hills", (string)stored["labels"].AsObject().Single().Value[0]);
+            Assert.Equal((long)store["musics"][0]["id"], (long)stored["resId"]);
+            Assert.True(new FileInfo(Path.Combine(data, "server", "upload", (string)store["musics"][0]["file"])).Length > 0);
+            Assert.Contains("txtLevelID: ID:  " + id, output.Split("Canvas\n").Last());
+        }
     }
 }
