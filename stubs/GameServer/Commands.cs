@@ -113,7 +113,7 @@ namespace GameServerStub
                 case Cmd.GetLevelTag: return DoTag(RequireSession(sessionId), msg, cmd);
                 case Cmd.RemoteLevelHotTag: RequireSession(sessionId); return DoHotTag();
                 case Cmd.PlayGame:
-                    return IsAdventureLevel(Str(msg, "gameId"), false) ? DoAdventurePlayGame(RequireSession(sessionId), msg) : DoPlayGame(RequireSession(sessionId), msg);
+                    return IsAdventureLevel(Str(msg, "gameId"), false) ? DoAdventurePlayGame(RequireSession(sessionId), msg) : DoPlayOnline(RequireSession(sessionId), msg);
                 case Cmd.LevelProgress: return DoLevelProgress(RequireSession(sessionId), msg);
                 case MusicCmd.AddFavoriteRes: return DoFavorite(RequireSession(sessionId), msg, true);
                 case MusicCmd.RemoveFavoriteRes: return DoFavorite(RequireSession(sessionId), msg, false);

@@ -87,7 +87,7 @@ namespace GameServerStub
         private List<MusicTrack> Tracks()
         {
             LoadMusic();
-            return _tracks.Concat(Levels.Musics.Select(m => new MusicTrack
+            return _tracks.Concat(Online.Musics.Select(m => new MusicTrack
             {
                 id = m.id, resourceName = m.resourceName, accId = m.accId, duration = m.duration, version = m.version,
                 creator = _store.FindById(m.accId)?.roles.nickName, url = "upload/" + m.file,
