@@ -65,6 +65,7 @@ namespace Game.Tests
             Assert.Equal(1009, (int)EditorTests.Read(level, "data.uld")["BackgroundSrcId"]);
             Assert.Equal("dunes.png", (string)EditorTests.Read(level, "data.uld")["BackgroundInfo"]["ImageName"][0]);
             Assert.True(File.Exists(Path.Combine(level, "image", "background", "dunes.png")));
+            Assert.True(File.Exists(Path.Combine(level, "image", "level_thumb_s")), "the snapshot made on the first save");
             Assert.DoesNotContain("Exception", output);
         }
 
@@ -85,16 +86,75 @@ namespace Game.Tests
         {
             string data = AccountTests.Seed("Maker");
             string sign = Window + "TextBlockSettingPanel(Clone)/";
-            string output = Edit(data, "click " + EditorTests.Item(4), "press " + EditorTests.Cell(2, 3), "release",
-                "click " + EditorTests.Item(4), "press " + EditorTests.Cell(2, 3), "release", "click " + EditorTests.Bar + "PropertyBtn(Clone)",
-                "until " + sign + "closeBtn 300", "text " + sign + "textInputField Welcome", "click " + sign + "enlargeBtn", "click " + sign + "btnParent/colour1",
-                "screen", "click " + sign + "closeBtn", "click " + EditorTests.Bar + "Save(Clone)", "wait 5");
-            JsonNode saved = EditorTests.Read(Assert.Single(EditorTests.Levels(data)), "data.uld")["ObjectDataList"].AsArray().Single(o => (int)o["SrcId"] == 60);
-            JsonNode text = JsonNode.Parse((string)saved["ObjectData"]);
+            string output = Edit(data, Properties(4, 2, 3).Concat(new[] { "until " + sign + "closeBtn 300", "text " + sign + "textInputField Welcome",
+                "click " + sign + "enlargeBtn", "click " + sign + "btnParent/colour1", "screen", "click " + sign + "closeBtn",
+                "click " + EditorTests.Bar + "Save(Clone)", "wait 5" }).ToArray());
+            JsonNode text = Saved(data, 60);
             Assert.Equal("Welcome", (string)text["BlockText"]);
             Assert.Equal(60, (int)text["FontSize"]);
             Assert.Equal(new[] { 1f, 0f, 0f }, new[] { (float)text["TextColor"]["r"], (float)text["TextColor"]["g"], (float)text["TextColor"]["b"] });
             Assert.Contains("textLevel: 4", output);
+            Assert.DoesNotContain("Exception", output);
+        }
+    
+        /// <summary>Draws the palette's n-th item at that cell, selects it and opens its property panel.</summary>
+        static string[] Properties(int item, int column, int row)
+        {
+            return new[] { "click " + EditorTests.Item(item), "press " + EditorTests.Cell(column, row), "release", "click " + EditorTests.Item(item),
+                "press " + EditorTests.Cell(column, row), "release", "click " + EditorTests.Bar + "PropertyBtn(Clone)" };
+        }
+
+        /// <summary>The saved data of the level's object of that source id.</summary>
+        static JsonNode Saved(string data, int srcId)
+        {
+            JsonNode saved = EditorTests.Read(Assert.Single(EditorTests.Levels(data)), "data.uld")["ObjectDataList"].AsArray().Single(o => (int)o["SrcId"] == srcId);
+            return JsonNode.Parse((string)saved["ObjectData"]);
+        }
+
+        [Fact]
+        public void ASuperSpringsHeightAndSpeedAreTypedInItsPanelWithinTheirRangesAndSaved()
+        {
+            string data = AccountTests.Seed("Maker");
+            string spring = Window + "SuperSpringPanel(Clone)/";
+            string output = Edit(data, Properties(5, 2, 3).Concat(new[] { "until " + spring + "closeBtn 300", "text " + spring + "bounceHeightInputField 80",
+                "text " + spring + "moveSpeedInputField 45", "screen", "click " + spring + "closeBtn", "click " + EditorTests.Bar + "Save(Clone)", "wait 5" }).ToArray());
+            JsonNode saved = Saved(data, 61);
+            Assert.Equal(80f, (float)saved["bounceHeight"]);
+            Assert.Equal(30, (int)saved["moveSpeed"]);
+            Assert.Contains("moveSpeedInputField: 30", output);
+            Assert.DoesNotContain("Exception", output);
+        }
+    
+        [Fact]
+        public void ABackgroundColourBlockTakesANewColourAndFadeLengthOnSaveOnly()
+        {
+            string data = AccountTests.Seed("Maker");
+            string colour = Window + "BackgroundDiscolorationBlockPanel(Clone)/";
+            string output = Edit(data, Properties(6, 2, 3).Concat(new[] { "until " + colour + "saveBtn 300", "text " + colour + "inputField 12", "screen",
+                "click " + colour + "randomBtn", "click " + colour + "closeBtn", "click " + EditorTests.Bar + "PropertyBtn(Clone)", "until " + colour + "saveBtn 300",
+                "text " + colour + "inputField 3", "click " + colour + "randomBtn", "click " + colour + "saveBtn",
+                "click " + EditorTests.Bar + "Save(Clone)", "wait 5" }).ToArray());
+            JsonNode saved = Saved(data, 62);
+            Assert.Equal(3f, (float)saved["fadeOutLength"]);
+            Assert.Equal(1f, (float)saved["prevColor"]["g"]);
+            Assert.NotEqual(new[] { 1f, 1f, 1f }, new[] { (float)saved["currentColor"]["r"], (float)saved["currentColor"]["g"], (float)saved["currentColor"]["b"] });
+            Assert.Contains("inputField: 10", output);
+            Assert.DoesNotContain("Exception", output);
+        }
+    
+        [Fact]
+        public void ACustomBlocksRotationAndBlinkAreSetInItsPanelAndSaved()
+        {
+            string data = AccountTests.Seed("Maker");
+            string custom = Window + "CustomBlockPanel(Clone)/", input = custom + "blockInput/";
+            string output = Edit(data, Properties(7, 2, 3).Concat(new[] { "until " + custom + "saveBtn 300", "click " + input + "enableRotateToggle",
+                "text " + input + "angleTextfield 400", "text " + input + "blinkDuration 0.5", "screen", "click " + custom + "saveBtn",
+                "click " + EditorTests.Bar + "Save(Clone)", "wait 5" }).ToArray());
+            JsonNode saved = Saved(data, 63);
+            Assert.True((bool)saved["enableRotate"]);
+            Assert.Equal(360f, (float)saved["angle"]);
+            Assert.Equal(0.5f, (float)saved["blinkDuration"]);
+            Assert.Contains("angleTextfield: 360.00", output);
             Assert.DoesNotContain("Exception", output);
         }
     }
