@@ -5,7 +5,7 @@
 // nothing, so code that holds on to one (the current activity) runs on. Two calls do their plain work: the activity's
 // runOnUiThread runs its runnable, and the social sign-in SDK's "authorize" (QQ, WeChat), whose service is not here,
 // refuses the authorisation through its listener's onError. The activity's music methods go to the audio output's
-// stand-in, AndroidMusic.cs.
+// stand-in, AndroidMusic.cs. Text copied to the clipboard (CopyTextToClipboard <text>) is logged as "clipboard: <text>".
 using System;
 
 namespace UnityEngine
@@ -31,6 +31,7 @@ namespace UnityEngine
         {
             if (AndroidMusic.Handles(methodName)) AndroidMusic.Call(methodName, args);
             if (methodName == "runOnUiThread" && args.Length == 1 && args[0] is AndroidJavaRunnable run) run();
+            if (methodName == "CopyTextToClipboard" && args.Length == 1) Debug.Log("clipboard: " + args[0]);
         }
         public T Call<T>(string methodName, params object[] args)
         {
