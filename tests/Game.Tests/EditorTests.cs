@@ -18,8 +18,12 @@ namespace Game.Tests
         {
             return new[] { "click " + Main + "MyLevelBtn", "until " + List + "Content/file_item1/createLevelBtn",
                 "click " + List + "Content/file_item1/createLevelBtn", "click Canvas/LayerWindow/SelectLevelModePanel(Clone)/parkourBtn",
-                "text " + Info + "inputField " + name, "click " + Info + "confirmBtn", "until " + Bar + "Save(Clone)", "wait 30" };
+                "text " + Info + "inputField " + name, "click " + Info + "confirmBtn", "until " + Bar + "Save(Clone)", "wait 30" }.Concat(DirectEdit).ToArray();
         }
+
+        /// <summary>A new level opens the music choice first; its direct-edit button goes on to the editor.</summary>
+        internal static readonly string[] DirectEdit = { "until " + Music + "DirectEditBtn", "click " + Music + "DirectEditBtn", "wait 5" };
+        const string Music = "Canvas/LayerWindow/MusicSelectPanel(Clone)/";
 
         /// <summary>The account's level folders under the data folder.</summary>
         internal static string[] Levels(string data)

@@ -25,7 +25,7 @@ namespace Game.Tests
             string data = AccountTests.Seed("Maker");
             string output = Host.Run(data, AccountTests.TypedLogin.Concat(Made("Hills")).Concat(new[] {
                 "click " + List + "Content/file_item1/createLevelBtn", "click Canvas/LayerWindow/SelectLevelModePanel(Clone)/parkourBtn",
-                "text " + Info + "inputField Dunes", "click " + Info + "confirmBtn", "until " + Bar + "Save(Clone)", "wait 30",
+                "text " + Info + "inputField Dunes", "click " + Info + "confirmBtn", "until " + Bar + "Save(Clone)", "wait 30" }).Concat(DirectEdit).Concat(new[] {
                 "click " + Bar + "Return(Clone)", "until " + List + "Content/file_item3/buttons/renameBtn",
                 "click " + Row(3, "renameBtn"), "text " + Info + "inputField Mesa", "click " + Info + "confirmBtn", "wait 5", "screen" }).ToArray());
             string list = output.Split("Canvas\n").Last();
