@@ -223,8 +223,16 @@ namespace Script.UILogic.MusicSelect
             IndexText.text = Data.Index.ToString().PadLeft(3, '0');
         }
 
+        /// <summary>
+        /// A track with an entry in the credits table shows them while the pointer is over its row.
+        /// </summary>
         public void OnPointerEnter(PointerEventData eventData)
         {
+            var copyright = Script.Manager.Config.DataConfigManager.GetInstance().GetMusicCopyrightConfigData().GetData(Data.Path);
+            if (copyright != null)
+            {
+                TipsMusic.Instance.Show(copyright, eventData.enterEventCamera, transform as RectTransform);
+            }
         }
 
         public void OnPointerExit(PointerEventData eventData)
