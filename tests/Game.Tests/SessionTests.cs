@@ -158,15 +158,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AMenuClickIsReportedToTheAnalyticsOnceAnAccount()
+        public void ACreatedLevelIsReportedToTheAnalytics()
         {
-            string data = AccountTests.Seed("Runner");
-            Host.Run(data, LoggedIn("click " + Main + "RoleInfoBtn", "click " + Account + "closeBtn", "click " + Main + "RoleInfoBtn", "wait 60"));
-            string[] reports = File.ReadAllLines(Path.Combine(data, "server", "analysis.log"));
-            JsonNode report = JsonNode.Parse(Assert.Single(reports, r => r.Contains("log_main_click")))["report"];
-            Assert.Equal(10000001, (long)report["accId"]);
-            Assert.Equal(0, (int)report["step"]);
-            Assert.Contains("\"MainPanelClick_10000001_0\":1", File.ReadAllText(Path.Combine(data, "playerprefs.json")));
+            string data = AccountTests.Seed("Maker");
+            Host.Run(data, AccountTests.TypedLogin.Concat(EditorTests.CreateLevel("Hills")).ToArray());
+            string report = Assert.Single(File.ReadAllLines(Path.Combine(data, "server", "analysis.log")), r => r.Contains("oper=creategame"));
+            Assert.Contains("accId=10000001", report);
+            Assert.Contains("gameId=0", report);
         }
     }
 }

@@ -78,5 +78,33 @@ namespace Game.Tests
             Assert.Equal("you ****", (string)roles["desc"]);
             Assert.Contains("signText: you ****", screens[2]);
         }
+
+        [Fact]
+        public void TheRunsOptionsSetTheVolumeAndAutoJumpAndCloseBackToThePause()
+        {
+            const string Main = "Canvas/LayerWindow/StartGamePanel(Clone)/", Adventure = "Canvas/LayerWindow/AdventureLevelPanel(Clone)/";
+            const string Pause = "Canvas/LayerWindow/PlayPauseOptionPanel(Clone)/", Option = "Canvas/LayerWindow/OptionPanel(Clone)/";
+            const string Item = Adventure + "scrollRect/content/objItem(Clone)/", Tutorial = "Canvas/LayerTop/TutorialPanel(Clone)/HotArea";
+            string data = AccountTests.Seed("Runner");
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "click " + Main + "AdventureBtn", "until " + Item + "playObj",
+                "click " + Item + "playObj", "until " + Tutorial, "click " + Tutorial, "wait 200", "click Canvas/LayerMain/PlayPauseBtn(Clone)",
+                "until " + Pause + "OptionBtn", "click " + Pause + "OptionBtn", "until " + Option + "closeBtn", "click " + Option + "musicMinus",
+                "click " + Option + "autoJumpToggle", "click " + Option + "closeBtn", "screen" }).ToArray());
+            Assert.Equal(0.4, (double)Prefs(data)["SoundVolume"], 3);
+            string saved = Directory.GetFiles(Path.Combine(data, "persistent"), "setting_user_data", SearchOption.AllDirectories).Single();
+            Assert.Contains("\"JumpsIsOn\":false", File.ReadAllText(saved));
+            Assert.Contains("    PlayPauseOptionPanel(Clone)", output.Split("Canvas\n").Last());
+        }
+
+        [Fact]
+        public void TheEditorsRedoButtonOpensTheDebugPanelWithTheLevelsLength()
+        {
+            string data = AccountTests.Seed("Maker");
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(EditorTests.CreateLevel("Hills"))
+                .Concat(new[] { "click Canvas/LayerMain/RedoBtn(Clone)", "screen" }).ToArray());
+            string shown = output.Split("Canvas\n").Last();
+            Assert.Contains("  DebugPanel", shown);
+            Assert.Matches("MaxRightColumn: \\d+", shown);
+        }
     }
 }

@@ -264,7 +264,7 @@ namespace Script.DataAnalysis
 		}
 
 		/// <summary>
-		/// Posts the message synchronously and returns whether it was answered. A timeout or
+		/// Posts the message synchronously and returns whether the body was written. A timeout or
 		/// any other exception is logged and gives false. It blocks the calling thread for up to
 		/// the 1000 ms timeout.
 		/// </summary>
@@ -298,8 +298,6 @@ namespace Script.DataAnalysis
 				Resultstream.Write(bs, 0, bs.Length);
 				Resultstream.Flush();
 				Resultstream.Close();
-				// The body goes out when the response is asked for.
-				request.GetResponse().Close();
 				return true;
 			}
 			catch (Exception e)
