@@ -34,11 +34,11 @@ namespace Game.Tests
             return data;
         }
 
-        /// <summary>The lines that log the seeded account in and wait for the main screen.</summary>
+        /// <summary>The lines that log the seeded account in and wait for the main screen and the views of the second load.</summary>
         internal static string[] LogIn(params string[] more)
         {
             return new[] { "until " + Login + "LoginBtn", "text " + Login + "UserName " + Number, "text " + Login + "Password secret1",
-                "click " + Login + "LoginBtn", "until " + Main + "ShopBtn" }.Concat(more).ToArray();
+                "click " + Login + "LoginBtn", "until " + Main + "ShopBtn", "wait 600" }.Concat(more).ToArray();
         }
 
         internal static JsonNode Stored(string data)
