@@ -20,7 +20,8 @@
 //                          board setting (roles.board, 1 allows) refuses others' messages
 //   ProducerLevel 10025    Script.Net.ProducerLevelDataCallbackMessage {exp, level, point, playedNum, favoritesNum,
 //                          votingNum, levelVotingNum, rank, isContractor, conDttm} (AccountModule; OtherProfileView):
-//                          {accId} that player's creator level (roles.devLevel) and likes; the level counts are 0
+//                          {accId} that player's creator level (roles.devLevel; the client counts from 1) and likes;
+//                          the level counts are 0
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -243,7 +244,7 @@ namespace GameServerStub
             var other = OtherAccount(msg);
             return new JsonObject
             {
-                ["exp"] = 0, ["level"] = other.roles.devLevel, ["point"] = 0, ["playedNum"] = 0, ["favoritesNum"] = 0,
+                ["exp"] = 0, ["level"] = Math.Max(1, other.roles.devLevel), ["point"] = 0, ["playedNum"] = 0, ["favoritesNum"] = 0,
                 ["votingNum"] = ListOf(ReadSocial().likes, other.accId).Count, ["levelVotingNum"] = 0, ["rank"] = 0,
                 ["isContractor"] = other.roles.isContractor, ["conDttm"] = other.roles.conDttm,
             };

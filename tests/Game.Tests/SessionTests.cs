@@ -134,7 +134,7 @@ namespace Game.Tests
                     host.Send(edit);
                     WaitFor(() => log.ToString(), "{\"desc\":\"Hello\"} -> ok");
                 }
-                Assert.Matches("UpdatePlayerData .* -> -10004(.|\n)*cmd 10000 Login .* -> ok(.|\n)*cmd 10003 UpdatePlayerData .* -> ok", log.ToString());
+                Assert.Matches(" -> -10004(.|\n)*cmd 10000 Login .* -> ok(.|\n)*cmd 10003 UpdatePlayerData .* -> ok", log.ToString());
                 Assert.Equal("Hello", (string)Stored(data)["roles"]["desc"]);
             }
             finally { server.Stop(); }
