@@ -4,7 +4,7 @@
 //   Register 10001      Script.Net.RegisterCallbackMessage (RegisterRequest.ProcessMessage)
 //   Logout 10002        no client handler; {accId}
 //   UpdatePlayerData    JObject read by AccountModule.OnUpdatePlayerSuccess: the changed keys among
-//     10003             nickName, icon, roleImg, desc, board (roleEquip too), with their stored values
+//     10003             nickName, icon, roleImg (an owned role or the default), desc, board (roleEquip too), with their stored values
 //   HeartSync 10015     ignored by SystemModule; {accId, time}
 //   PhoneCode 10016     Script.Net.TelephoneValidateCallbackMessage {phone, expire} (RegisterPhonePanel)
 //   EmailCode 10017     Script.Net.EmailValidateCallbackMessage {email, expire} (RegisterEmailPanel)
@@ -83,8 +83,14 @@ namespace GameServerStub
                 case Cmd.UpdatePlayerData: return DoUpdatePlayer(RequireSession(sessionId), msg);
                 case Cmd.HeartSync: return DoHeartSync(RequireSession(sessionId));
                 case Cmd.ShopItemList: return DoShopItemList(RequireSession(sessionId), msg);
+                case ShopCmd.ShopRoleBuy: return DoShopRoleBuy(RequireSession(sessionId), msg);
+                case ShopCmd.ShopRoleSave: return DoShopRoleSave(RequireSession(sessionId), msg);
+                case MailCmd.MailList: return DoMailList(RequireSession(sessionId));
+                case MailCmd.UseMail: return DoUseMail(RequireSession(sessionId), msg);
                 case Cmd.BindPhone: return DoBind(RequireSession(sessionId), msg, false);
                 case Cmd.BindEmail: return DoBind(RequireSession(sessionId), msg, true);
+                case AdventureCmd.AdventureDataList: return DoAdventureDataList(RequireSession(sessionId));
+                case AdventureCmd.AdventureData: return DoAdventureData(RequireSession(sessionId), msg);
                 case Cmd.RemoteLevel1: return DoRemoteLevel(RequireSession(sessionId), msg);
                 case Cmd.RemotePushLevel: return DoPushLevel(RequireSession(sessionId));
                 case Cmd.RemoteLevelAddress: RequireSession(sessionId); return DoLevelAddress(msg);
@@ -94,8 +100,13 @@ namespace GameServerStub
                 case Cmd.DeleteLevelTag:
                 case Cmd.GetLevelTag: return DoTag(RequireSession(sessionId), msg, cmd);
                 case Cmd.RemoteLevelHotTag: RequireSession(sessionId); return DoHotTag();
-                case Cmd.PlayGame: return DoPlayOnline(RequireSession(sessionId), msg);
+                case Cmd.PlayGame:
+                    return IsAdventureLevel(Str(msg, "gameId"), false) ? DoAdventurePlayGame(RequireSession(sessionId), msg) : DoPlayGame(RequireSession(sessionId), msg);
                 case Cmd.LevelProgress: return DoLevelProgress(RequireSession(sessionId), msg);
+                case MusicCmd.AddFavoriteRes: return DoFavorite(RequireSession(sessionId), msg, true);
+                case MusicCmd.RemoveFavoriteRes: return DoFavorite(RequireSession(sessionId), msg, false);
+                case MusicCmd.SearchMusic: return DoSearchMusic(RequireSession(sessionId), msg);
+                case MusicCmd.FavoriteResList: return DoFavoriteList(RequireSession(sessionId), msg);
                 default:
                     throw new CommandError(ErrorCode.CMD_EXCEPTION, "unknown command " + cmd + " (not carried out by the stand-in server)");
             }
@@ -309,6 +320,8 @@ namespace GameServerStub
             {
                 roleImg = Str(msg, "roleImg");
                 if (!IsDigits(roleImg)) throw new CommandError(ErrorCode.CMD_EXCEPTION, "roleImg must be a role id");
+                if (roleImg != NewPlayerRoleImg && roleImg != DefaultRole.ToString() && !account.items.Contains(int.Parse(roleImg)))
+                    throw new CommandError(ShopError.NO_THIS_GOODS, "role " + roleImg + " is not owned");
             }
             if (msg.ContainsKey("desc"))
             {
@@ -592,6 +605,8 @@ namespace GameServerStub
                 case Cmd.BindPhone: return "BindPhone";
                 case Cmd.BindEmail: return "BindEmail";
                 case Cmd.ShopItemList: return "ShopItemList";
+                case AdventureCmd.AdventureDataList: return "AdventureDataList";
+                case AdventureCmd.AdventureData: return "AdventureData";
                 case Cmd.RemoteLevel1: return "RemoteLevel1";
                 case Cmd.RemotePushLevel: return "RemotePushLevel";
                 case Cmd.RemoteLevelAddress: return "RemoteLevelAddress";
@@ -603,6 +618,14 @@ namespace GameServerStub
                 case Cmd.RemoteLevelHotTag: return "RemoteLevelHotTag";
                 case Cmd.PlayGame: return "PlayGame";
                 case Cmd.LevelProgress: return "LevelProgress";
+                case ShopCmd.ShopRoleBuy: return "ShopRoleBuy";
+                case ShopCmd.ShopRoleSave: return "ShopRoleSave";
+                case MailCmd.MailList: return "MailList";
+                case MailCmd.UseMail: return "UseMail";
+                case MusicCmd.AddFavoriteRes: return "AddFavoriteRes";
+                case MusicCmd.RemoveFavoriteRes: return "RemoveFavoriteRes";
+                case MusicCmd.SearchMusic: return "SearchMusic";
+                case MusicCmd.FavoriteResList: return "FavoriteResList";
                 default: return "(unknown)";
             }
         }
