@@ -87,8 +87,20 @@ namespace GameServerStub
                 case ShopCmd.ShopRoleSave: return DoShopRoleSave(RequireSession(sessionId), msg);
                 case MailCmd.MailList: return DoMailList(RequireSession(sessionId));
                 case MailCmd.UseMail: return DoUseMail(RequireSession(sessionId), msg);
+                case SocialCmd.GetOtherPlayer: return DoGetOtherPlayer(RequireSession(sessionId), msg);
+                case SocialCmd.Like: return DoLike(RequireSession(sessionId), msg);
+                case SocialCmd.GetLike: return DoGetLike(RequireSession(sessionId));
+                case SocialCmd.Follow: return DoFollow(RequireSession(sessionId), msg, true);
+                case SocialCmd.CancelFollow: return DoFollow(RequireSession(sessionId), msg, false);
+                case SocialCmd.GetFollowList: return DoFollowList(RequireSession(sessionId), msg, false);
+                case SocialCmd.GetFuns: return DoFollowList(RequireSession(sessionId), msg, true);
+                case SocialCmd.GetBoard: return DoGetBoard(RequireSession(sessionId), msg);
+                case SocialCmd.DelBoard: return DoDelBoard(RequireSession(sessionId), msg);
+                case SocialCmd.SendBoard: return DoSendBoard(RequireSession(sessionId), msg);
+                case SocialCmd.ProducerLevel: RequireSession(sessionId); return DoProducerLevel(msg);
                 case Cmd.BindPhone: return DoBind(RequireSession(sessionId), msg, false);
                 case Cmd.BindEmail: return DoBind(RequireSession(sessionId), msg, true);
+                case Cmd.AccountActivity: return DoAccountActivity(RequireSession(sessionId), msg);
                 case AdventureCmd.AdventureDataList: return DoAdventureDataList(RequireSession(sessionId));
                 case AdventureCmd.AdventureData: return DoAdventureData(RequireSession(sessionId), msg);
                 case Cmd.RemoteLevel1: return DoRemoteLevel(RequireSession(sessionId), msg);
@@ -101,7 +113,7 @@ namespace GameServerStub
                 case Cmd.GetLevelTag: return DoTag(RequireSession(sessionId), msg, cmd);
                 case Cmd.RemoteLevelHotTag: RequireSession(sessionId); return DoHotTag();
                 case Cmd.PlayGame:
-                    return IsAdventureLevel(Str(msg, "gameId"), false) ? DoAdventurePlayGame(RequireSession(sessionId), msg) : DoPlayGame(RequireSession(sessionId), msg);
+                    return IsAdventureLevel(Str(msg, "gameId"), false) ? DoAdventurePlayGame(RequireSession(sessionId), msg) : DoPlayOnline(RequireSession(sessionId), msg);
                 case Cmd.LevelProgress: return DoLevelProgress(RequireSession(sessionId), msg);
                 case MusicCmd.AddFavoriteRes: return DoFavorite(RequireSession(sessionId), msg, true);
                 case MusicCmd.RemoveFavoriteRes: return DoFavorite(RequireSession(sessionId), msg, false);
@@ -604,6 +616,7 @@ namespace GameServerStub
                 case Cmd.EmailCode: return "EmailCode";
                 case Cmd.BindPhone: return "BindPhone";
                 case Cmd.BindEmail: return "BindEmail";
+                case Cmd.AccountActivity: return "AccountActivity";
                 case Cmd.ShopItemList: return "ShopItemList";
                 case AdventureCmd.AdventureDataList: return "AdventureDataList";
                 case AdventureCmd.AdventureData: return "AdventureData";
@@ -622,6 +635,17 @@ namespace GameServerStub
                 case ShopCmd.ShopRoleSave: return "ShopRoleSave";
                 case MailCmd.MailList: return "MailList";
                 case MailCmd.UseMail: return "UseMail";
+                case SocialCmd.GetOtherPlayer: return "GetOtherPlayer";
+                case SocialCmd.Like: return "Like";
+                case SocialCmd.GetLike: return "GetLike";
+                case SocialCmd.Follow: return "Follow";
+                case SocialCmd.CancelFollow: return "CancelFollow";
+                case SocialCmd.GetFollowList: return "GetFollowList";
+                case SocialCmd.GetFuns: return "GetFuns";
+                case SocialCmd.GetBoard: return "GetBoard";
+                case SocialCmd.DelBoard: return "DelBoard";
+                case SocialCmd.SendBoard: return "SendBoard";
+                case SocialCmd.ProducerLevel: return "ProducerLevel";
                 case MusicCmd.AddFavoriteRes: return "AddFavoriteRes";
                 case MusicCmd.RemoveFavoriteRes: return "RemoveFavoriteRes";
                 case MusicCmd.SearchMusic: return "SearchMusic";

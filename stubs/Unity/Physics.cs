@@ -29,8 +29,8 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        public Collider() { Physics.s_Colliders.Add(this); }
-        internal override void OnDestroyed() { base.OnDestroyed(); Physics.s_Colliders.Remove(this); }
+        public Collider() { Physics.s_Colliders.Add(this); Physics.s_Changes++; }
+        internal override void OnDestroyed() { base.OnDestroyed(); Physics.s_Colliders.Remove(this); Physics.s_Changes++; }
         /// <summary>The world axis-aligned box of a local box (centre, size) through the transform.</summary>
         internal Bounds WorldBox(Vector3 center, Vector3 size)
         {
@@ -49,25 +49,38 @@ namespace UnityEngine
     }
     public class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public Vector3 size { get; set; } = Vector3.one;
+        Vector3 m_Center;
+        public Vector3 center { get { return m_Center; } set { m_Center = value; Physics.s_Changes++; } }
+        Vector3 m_Size = Vector3.one;
+        public Vector3 size { get { return m_Size; } set { m_Size = value; Physics.s_Changes++; } }
         public override Bounds bounds { get { return WorldBox(center, size); } }
     }
     public class SphereCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
+        Vector3 m_Center;
+        public Vector3 center { get { return m_Center; } set { m_Center = value; Physics.s_Changes++; } }
+        float m_Radius = 0.5f;
+        public float radius { get { return m_Radius; } set { m_Radius = value; Physics.s_Changes++; } }
         public override Bounds bounds
         {
-            get { Vector3 s = transform.lossyScale; return new Bounds(transform.TransformPoint(center), Vector3.one * (2f * radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z))))); }
+            get
+            {
+                Matrix4x4 m = transform.localToWorldMatrix;
+                float scale = Mathf.Max(m.MultiplyVector(Vector3.right).magnitude, Mathf.Max(m.MultiplyVector(Vector3.up).magnitude, m.MultiplyVector(Vector3.forward).magnitude));
+                return new Bounds(m.MultiplyPoint3x4(center), Vector3.one * (2f * radius * scale));
+            }
         }
     }
     public class CapsuleCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
-        public int direction { get; set; } = 1;
+        Vector3 m_Center;
+        public Vector3 center { get { return m_Center; } set { m_Center = value; Physics.s_Changes++; } }
+        float m_Radius = 0.5f;
+        public float radius { get { return m_Radius; } set { m_Radius = value; Physics.s_Changes++; } }
+        float m_Height = 2f;
+        public float height { get { return m_Height; } set { m_Height = value; Physics.s_Changes++; } }
+        int m_Direction = 1;
+        public int direction { get { return m_Direction; } set { m_Direction = value; Physics.s_Changes++; } }
         public override Bounds bounds
         {
             get { Vector3 size = Vector3.one * (2f * radius); size[direction] = Mathf.Max(height, 2f * radius); return WorldBox(center, size); }
@@ -75,7 +88,8 @@ namespace UnityEngine
     }
     public class MeshCollider : Collider
     {
-        public Mesh sharedMesh { get; set; }
+        Mesh m_SharedMesh;
+        public Mesh sharedMesh { get { return m_SharedMesh; } set { m_SharedMesh = value; Physics.s_Changes++; } }
         public bool convex { get; set; }
         public override Bounds bounds { get { Bounds b = sharedMesh != null ? sharedMesh.bounds : new Bounds(); return WorldBox(b.center, b.size); } }
     }
@@ -205,19 +219,28 @@ namespace UnityEngine
         public static int defaultSolverIterations { get; set; } = 6;
 
         internal static readonly List<Collider> s_Colliders = new List<Collider>();
+        /// <summary>Counts the colliders' comings, goings and shape changes.</summary>
+        internal static int s_Changes;
         internal static readonly List<Rigidbody> s_Bodies = new List<Rigidbody>();
         static readonly HashSet<(int, int)> s_Ignored = new HashSet<(int, int)>();
         static Dictionary<(int, int), (Collider, Collider, bool)> s_Meeting = new Dictionary<(int, int), (Collider, Collider, bool)>();
         const float Skin = 1e-4f, Touch = 1e-3f;
 
-        class Entry { public Collider c; public Rigidbody rb; public Bounds b; }
+        class Entry { public Collider c; public Rigidbody rb; public Bounds b; public Vector3 lo, hi; }
 
         static bool Active(Component c) { return c != null && c.gameObject != null && c.gameObject.activeInHierarchy; }
-        static List<Entry> Entries()
+        /// <summary>The active colliders with their bounds; with their rigidbodies when <paramref name="bodies"/> is set.</summary>
+        static List<Entry> Entries(bool bodies)
         {
+            var owner = new Dictionary<Collider, Rigidbody>();
+            if (bodies)
+                foreach (Rigidbody rb in s_Bodies.ToList())
+                    if (Active(rb))
+                        foreach (Collider c in rb.GetComponentsInChildren<Collider>())
+                            if (c.attachedRigidbody == rb) owner[c] = rb;
             var list = new List<Entry>();
             foreach (Collider c in s_Colliders.ToList())
-                if (Active(c) && c.enabled) list.Add(new Entry { c = c, rb = c.attachedRigidbody, b = c.bounds });
+                if (Active(c) && c.enabled) list.Add(new Entry { c = c, rb = owner.TryGetValue(c, out Rigidbody rb) ? rb : null, b = c.bounds });
             return list;
         }
         static (int, int) Key(Collider a, Collider b) { int x = a.GetInstanceID(), y = b.GetInstanceID(); return x < y ? (x, y) : (y, x); }
@@ -235,7 +258,7 @@ namespace UnityEngine
         internal static void Step()
         {
             float dt = Time.fixedDeltaTime;
-            List<Entry> all = Entries();
+            List<Entry> all = Entries(true);
             foreach (Rigidbody rb in s_Bodies.ToList())
             {
                 if (!Active(rb) || rb.isKinematic) continue;
@@ -249,6 +272,26 @@ namespace UnityEngine
         {
             Vector3 v = rb.velocity;
             List<Entry> own = all.Where(e => e.rb == rb).ToList();
+            // A body sunk into a solid collider is first pushed out the shortest way its constraints leave free.
+            foreach (Entry mine in own)
+                foreach (Entry other in all)
+                {
+                    if (mine.c.isTrigger || !rb.detectCollisions || other.rb == rb || other.c.isTrigger || Ignored(mine.c, other.c) || !Overlap(mine.b, other.b)) continue;
+                    float best = float.PositiveInfinity;
+                    int side = -1;
+                    for (int k = 0; k < 3; k++)
+                    {
+                        if ((rb.constraints & (RigidbodyConstraints)(2 << k)) != 0) continue;
+                        float up = other.b.max[k] - mine.b.min[k], down = other.b.min[k] - mine.b.max[k];
+                        float push = up < -down ? up : down;
+                        if (Mathf.Abs(push) < Mathf.Abs(best)) { best = push; side = k; }
+                    }
+                    if (side < 0) continue;
+                    Vector3 at = rb.transform.position;
+                    at[side] += best;
+                    rb.transform.position = at;
+                    foreach (Entry e in own) e.b = e.c.bounds;
+                }
             for (int axis = 0; axis < 3; axis++)
             {
                 if ((rb.constraints & (RigidbodyConstraints)(2 << axis)) != 0) { v[axis] = 0f; continue; }
@@ -333,11 +376,23 @@ namespace UnityEngine
         }
         public static void IgnoreLayerCollision(int a, int b, bool ignore = true) { }
 
-        // Queries
-        static IEnumerable<Entry> Candidates(int layerMask, QueryTriggerInteraction q)
+        // Queries, on the bounds kept while no transform or collider changes
+        static Entry[] s_Bounds = new Entry[0];
+        static int s_BoundsVersion = -1, s_BoundsChanges;
+        /// <summary>The colliders of the mask and trigger interaction whose bounds meet the region.</summary>
+        static IEnumerable<Entry> Candidates(int layerMask, QueryTriggerInteraction q, Bounds region)
         {
+            Vector3 rl = region.min, rh = region.max;
             bool triggers = q == QueryTriggerInteraction.Collide || (q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
-            return Entries().Where(e => (layerMask & (1 << e.c.gameObject.layer)) != 0 && (triggers || !e.c.isTrigger));
+            if (s_BoundsVersion != Transform.s_Version || s_BoundsChanges != s_Changes)
+            {
+                s_Bounds = s_Colliders.Where(c => c.gameObject != null).Select(c => { Bounds b = c.bounds; return new Entry { c = c, b = b, lo = b.min, hi = b.max }; }).ToArray();
+                s_BoundsVersion = Transform.s_Version;
+                s_BoundsChanges = s_Changes;
+            }
+            foreach (Entry e in s_Bounds)
+                if (e.hi.x >= rl.x && e.lo.x <= rh.x && e.hi.y >= rl.y && e.lo.y <= rh.y && e.hi.z >= rl.z && e.lo.z <= rh.z && (layerMask & (1 << e.c.gameObject.layer)) != 0 && (triggers || !e.c.isTrigger) && e.c.enabled && Active(e.c))
+                    yield return e;
         }
 
         /// <summary>The hits of a box (half extents; zero for a ray) swept from origin along direction, nearest first.
@@ -347,7 +402,9 @@ namespace UnityEngine
             Vector3 dir = direction.normalized;
             bool isRay = halfExtents == Vector3.zero;
             var hits = new List<RaycastHit>();
-            foreach (Entry e in Candidates(layerMask, q))
+            var region = new Bounds(origin, halfExtents * 2f);
+            region.Encapsulate(new Bounds(origin + dir * Mathf.Min(maxDistance, 1e6f), halfExtents * 2f));
+            foreach (Entry e in Candidates(layerMask, q, region))
             {
                 Bounds b = e.b;
                 b.Expand(halfExtents * 2f);
@@ -384,7 +441,7 @@ namespace UnityEngine
         }
         static List<Collider> Overlap(Bounds box, int layerMask, QueryTriggerInteraction q)
         {
-            return Candidates(layerMask, q).Where(e => Overlap(box, e.b)).Select(e => e.c).ToList();
+            return Candidates(layerMask, q, box).Where(e => Overlap(box, e.b)).Select(e => e.c).ToList();
         }
         static Bounds Box(Vector3 center, Vector3 halfExtents, Quaternion orientation)
         {

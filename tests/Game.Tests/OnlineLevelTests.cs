@@ -96,7 +96,7 @@ namespace Game.Tests
 
         JsonNode Stored(long id)
         {
-            JsonNode store = JsonNode.Parse(File.ReadAllText(Path.Combine(data, "server", "levels.json")));
+            JsonNode store = JsonNode.Parse(File.ReadAllText(Path.Combine(data, "server", "online_levels.json")));
             return store["levels"].AsArray().First(l => (long)l["id"] == id);
         }
 
@@ -264,7 +264,7 @@ namespace Game.Tests
                 "click " + list + "Content/file_item2/buttons/uploadBtn", "until " + upload + "UploadBtn 600", "text " + upload + "LevelDesc Up and down",
                 "text " + upload + "LevelTag hills", "click " + upload + "TagAddBtn", "click " + upload + "UploadBtn",
                 "click Canvas/LayerWindow/UserAgreementPanel(Clone)/agreeBtn", "until " + upload + "Success/txtLevelID 600", "screen");
-            JsonNode store = JsonNode.Parse(File.ReadAllText(Path.Combine(data, "server", "levels.json"))), stored = store["levels"][0];
+            JsonNode store = JsonNode.Parse(File.ReadAllText(Path.Combine(data, "server", "online_levels.json"))), stored = store["levels"][0];
             long id = (long)stored["id"];
             Assert.Equal("Hills", (string)stored["gameName"]);
             Assert.Equal("Up and down", (string)stored["description"]);
