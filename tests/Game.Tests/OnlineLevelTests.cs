@@ -261,6 +261,7 @@ namespace Game.Tests
             const string list = "Canvas/LayerWindow/LevelFileList(Clone)/", upload = "Canvas/LayerWindow/UploadLevelPanel(Clone)/";
             string output = Host.Run(data, "until " + Login + "LoginBtn", "text " + Login + "UserName " + Maker, "text " + Login + "Password secret1",
                 "click " + Login + "LoginBtn", "until " + Main + "MyLevelBtn", "click " + Main + "MyLevelBtn", "until " + list + "Content/file_item2/buttons/uploadBtn",
+                "wait 300", // the upload panel is among the last views the loader's second stage makes
                 "click " + list + "Content/file_item2/buttons/uploadBtn", "until " + upload + "UploadBtn 600", "text " + upload + "LevelDesc Up and down",
                 "text " + upload + "LevelTag hills", "click " + upload + "TagAddBtn", "click " + upload + "UploadBtn",
                 "click Canvas/LayerWindow/UserAgreementPanel(Clone)/agreeBtn", "until " + upload + "Success/txtLevelID 600", "screen");
