@@ -157,5 +157,20 @@ namespace Game.Tests
             Assert.Contains("angleTextfield: 360.00", output);
             Assert.DoesNotContain("Exception", output);
         }
+
+        [Fact]
+        public void ASelectionIsSavedAsAGroupInTheLibraryAndDrawnAgain()
+        {
+            string data = AccountTests.Seed("Maker");
+            string output = Edit(data, new[] { "click " + EditorTests.Item(1), "press " + EditorTests.Cell(2, 3), "drag " + EditorTests.Cell(4, 3), "release",
+                "click " + EditorTests.Item(1), "click " + EditorTests.Bar + "MultipleSelectBtn(Clone)", "press " + EditorTests.Cell(1, 5),
+                "drag " + EditorTests.Cell(5, 3), "release" }.Concat(EditorTests.Page(7)).Concat(new[] { "click " + EditorTests.Item(1), "wait 5",
+                "click " + EditorTests.Item(2), "press " + EditorTests.Cell(2, 6), "release", "click " + EditorTests.Bar + "Save(Clone)", "wait 5" }).ToArray());
+            JsonNode group = Assert.Single(User(data, "group_block_data")["GroupItemList"].AsArray());
+            Assert.Equal(3, group["BlockList"].AsArray().Count);
+            Assert.True(File.Exists(Path.Combine(data, "persistent", "user_data", "13800138000", "image", (string)group["Thumb"])), (string)group["Thumb"]);
+            Assert.Equal(new[] { "1@1,6", "1@2,3", "1@2,6", "1@3,3", "1@3,6", "1@4,3" }, EditorTests.Objects(Assert.Single(EditorTests.Levels(data))));
+            Assert.DoesNotContain("Exception", output);
+        }
     }
 }
