@@ -18,7 +18,7 @@ namespace Game.Tests
         /// <summary>Logs in, creates a level and waits for the music panel it opens, then the lines given.</summary>
         static string[] OnNewLevel(params string[] more)
         {
-            return AccountTests.TypedLogin.Concat(EditorTests.CreateLevel("Tune")).Concat(new[] { "until " + Panel + "SelectedList" }).Concat(more).ToArray();
+            return AccountTests.TypedLogin.Concat(EditorTests.CreateLevel("Tune").SkipLast(2)).Concat(new[] { "until " + Panel + "SelectedList" }).Concat(more).ToArray();
         }
 
         static string[] Choose(string list, string id)
