@@ -21,17 +21,7 @@ namespace Game.Tests
         };
 
         /// <summary>A data folder whose server store holds a named phone account with its password.</summary>
-        static string Seed()
-        {
-            string data = Host.NewDataFolder();
-            var server = new GameServer(0, Path.Combine(data, "server"), Path.Combine(Host.Root, "Assets", "Server")) { Log = TextWriter.Null };
-            server.HandleCommand("{\"cmd\":10016,\"message\":{\"phone\":\"" + Number + "\"}}", null);
-            server.HandleCommand("{\"cmd\":10001,\"message\":{\"type\":2,\"phone\":\"" + Number + "\",\"password\":\"secret1\",\"code\":\""
-                + server.GetVerificationCode(Number) + "\"}}", null);
-            string login = server.HandleCommand("{\"cmd\":10000,\"message\":{\"type\":5,\"phone\":\"" + Number + "\",\"password\":\"secret1\"}}", null);
-            server.HandleCommand("{\"cmd\":10003,\"message\":{\"nickName\":\"Runner\"}}", (string)JsonNode.Parse(login)["message"]["jsessionid"]);
-            return data;
-        }
+        static string Seed() { return AccountTests.Seed("Runner"); }
 
         static string Play(string data, params string[] lines)
         {
