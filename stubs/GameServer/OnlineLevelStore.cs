@@ -104,9 +104,7 @@ namespace GameServerStub
 
         public void Save()
         {
-            string tmp = _filePath + ".tmp";
-            File.WriteAllText(tmp, JsonSerializer.Serialize(_data, JsonOptions), new UTF8Encoding(false));
-            File.Move(tmp, _filePath, true);
+            AccountStore.WriteFile(_filePath, _data, JsonOptions);
         }
 
         public OnlineLevel FindLevel(long id)
