@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Game.Tests
@@ -105,6 +106,49 @@ namespace Game.Tests
             string shown = output.Split("Canvas\n").Last();
             Assert.Contains("  DebugPanel", shown);
             Assert.Matches("MaxRightColumn: \\d+", shown);
+        }
+
+        [Fact]
+        public void TheControlModeChosenInTheSettingsIsSavedDrivesTheRunAndTheRunsOptionChangesIt()
+        {
+            const string Main = "Canvas/LayerWindow/StartGamePanel(Clone)/", Adventure = "Canvas/LayerWindow/AdventureLevelPanel(Clone)/";
+            const string Pause = "Canvas/LayerWindow/PlayPauseOptionPanel(Clone)/", Option = "Canvas/LayerWindow/OptionPanel(Clone)/";
+            const string Item = Adventure + "scrollRect/content/objItem(Clone)/", Tutorial = "Canvas/LayerTop/TutorialPanel(Clone)/HotArea";
+            const string Mode = "Canvas/LayerWindow/AttackModePanel(Clone)/";
+            string data = AccountTests.Seed("Runner");
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "wait 600", "click " + Main + "SettingBtn",
+                "until " + Setting + "controlBtn", "click " + Setting + "controlBtn", "until " + Mode + "model1", "click " + Mode + "model1",
+                "click " + Mode + "closeBtn", "click " + Setting + "closeBtn", "click " + Main + "AdventureBtn", "until " + Item + "playObj",
+                "click " + Item + "playObj", "until " + Tutorial, "click " + Tutorial, "wait 100", "screen", "click Canvas/LayerMain/PlayPauseBtn(Clone)",
+                "until " + Pause + "OptionBtn", "click " + Pause + "OptionBtn", "until " + Option + "controlEditBtn", "click " + Option + "controlEditBtn",
+                "until " + Mode + "model0", "screen", "click " + Mode + "model0", "screen" }).ToArray());
+            string[] screens = output.Split("Canvas\n");
+            Assert.Contains("    ControllerBtn(Clone)\n      Parkour\n        model1\n", screens[1]);
+            Assert.Contains("AttackModePanel(Clone)\n      layout2\n", screens[2]);
+            Assert.Contains("AttackModePanel(Clone)\n      layout1\n", screens[3]);
+            Assert.Contains("    ControllerBtn(Clone)\n      Parkour\n        model0\n", screens[3]);
+            string saved = Directory.GetFiles(Path.Combine(data, "persistent"), "player_control_data", SearchOption.AllDirectories).Single();
+            Assert.Contains("\"Mode\":2", File.ReadAllText(saved));
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void TheDebugPanelsSpeedLevelSpeedsUpTheTestRunAndItsGravityAndJumpAreKeptWithTheLevel()
+        {
+            const string Bar = EditorTests.Bar;
+            string[] play = { "click " + Debug + "ClosePanel", "click " + Bar + "Play(Clone)", "wait 60", "screen", "click " + Bar + "Play(Clone)",
+                "wait 30", "click " + Bar + "RedoBtn(Clone)" };
+            string data = AccountTests.Seed("Maker");
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(EditorTests.CreateLevel("Hills")).Concat(new[] { "click " + Bar + "RedoBtn(Clone)",
+                "text " + Debug + "InputFieldSpeedLevel 0", "click " + Debug + "ShowPlayProgress", "click " + Debug + "ShowFPS" }).Concat(play)
+                .Concat(new[] { "text " + Debug + "InputFieldSpeedLevel 4" }).Concat(play).Concat(new[] { "text " + Debug + "InputFieldGravity -50",
+                "text " + Debug + "InputFieldJumpHeight 4", "click " + Debug + "ClosePanel", "click " + Bar + "Save(Clone)", "wait 30" }).ToArray());
+            double[] progress = output.Split("Canvas\n").Skip(1).Select(s => double.Parse(Regex.Match(s, "ScreenText: ([0-9.]+)").Groups[1].Value)).ToArray();
+            Assert.True(progress[1] > progress[0] + 20, string.Join(" ", progress));
+            string player = File.ReadAllText(Path.Combine(EditorTests.Levels(data).Single(), "player.ulp"));
+            Assert.Contains("\"SpeedLevel\":4,\"Gravity\":-50.0", player);
+            Assert.Contains("\"JumpHeight\":4.0", player);
+            Assert.DoesNotContain("Exception", output);
         }
     }
 }
