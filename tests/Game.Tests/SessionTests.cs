@@ -166,5 +166,19 @@ namespace Game.Tests
             Assert.Contains("accId=10000001", report);
             Assert.Contains("gameId=0", report);
         }
+
+        [Fact]
+        public void AMenuButtonsFirstClickIsReportedToTheAnalyticsOnce()
+        {
+            const string Adventure = "Canvas/LayerWindow/AdventureLevelPanel(Clone)/";
+            string data = AccountTests.Seed("Runner");
+            string output = Host.Run(data, LoggedIn("wait 600", "click " + Main + "AdventureBtn", "until " + Adventure + "closeBtn", "click " + Adventure + "closeBtn",
+                "until " + Main + "AdventureBtn", "click " + Main + "AdventureBtn", "until " + Adventure + "closeBtn"));
+            string report = Assert.Single(File.ReadAllLines(Path.Combine(data, "server", "analysis.log")), r => r.Contains("log_main_click"));
+            Assert.Contains("\"step\":1", report);
+            Assert.Contains("\"accId\":10000001", report);
+            Assert.Contains("\"MainPanelClick_10000001_1\":1", File.ReadAllText(Path.Combine(data, "playerprefs.json")));
+            Assert.DoesNotContain("Exception", output);
+        }
     }
 }

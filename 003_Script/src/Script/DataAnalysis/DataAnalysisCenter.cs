@@ -298,6 +298,8 @@ namespace Script.DataAnalysis
 				Resultstream.Write(bs, 0, bs.Length);
 				Resultstream.Flush();
 				Resultstream.Close();
+				// .NET sends a request once its response is asked for.
+				request.GetResponse().Close();
 				return true;
 			}
 			catch (Exception e)
