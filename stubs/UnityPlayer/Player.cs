@@ -274,6 +274,8 @@ namespace UnityPlayer
                 else if (args[i] == "--no-server") server = false;
             }
             Debug.Output = Console.Out;
+            // The game is built for Android (Game.csproj defines UNITY_ANDROID), so the player is Android's.
+            Application.platform = RuntimePlatform.Android;
             player = new Player(Path.GetFullPath(data)) { Fast = fast };
             GameServerStub.GameServer stand_in = server ? StartServer(Path.GetFullPath(data)) : null;
             player.Run(Console.In);

@@ -180,5 +180,16 @@ namespace Game.Tests
             Assert.Contains("\"MainPanelClick_10000001_1\":1", File.ReadAllText(Path.Combine(data, "playerprefs.json")));
             Assert.DoesNotContain("Exception", output);
         }
+
+        [Fact]
+        public void TheStartReportsItsFirstStepAndThenTheLoadedInterfaceToTheAnalytics()
+        {
+            string data = Host.NewDataFolder();
+            string output = Host.Run(data, "until " + Login + "LoginBtn");
+            string[] steps = File.ReadAllLines(Path.Combine(data, "server", "analysis.log")).Select(r => JsonNode.Parse(r)["report"])
+                .Where(r => (string)r["operId"] == "log_startup").Select(r => (int)r["step"] + " " + (string)r["platform"]).ToArray();
+            Assert.Equal(new[] { "0 android", "5 android" }, steps);
+            Assert.DoesNotContain("Send Analysis >>> Error", output);
+        }
     }
 }

@@ -273,7 +273,7 @@ namespace Script.DataAnalysis
 			string url;
 			try
 			{
-				url = GameConfigData.GetDataAnalysisServer("log/inPutLog;jsessionid=" + _gameManager.GetModule<AccountModule>().GetJSession());
+				url = GameConfigData.GetDataAnalysisServer("log/inPutLog;jsessionid=" + GameManager.GetInstance().GetModule<AccountModule>()?.GetJSession());
 
 				DeviceInfo deviceInfo = AccountModule.GetDeviceInformation();
 				// This overwrites gameId with "app" for every message, whatever the caller set.
