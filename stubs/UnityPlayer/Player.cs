@@ -19,7 +19,8 @@
 // Options: --data <folder> (persistentDataPath's root; default ~/.game-player), --assets <folder> (the Assets folder;
 // default the repository's), --fast (frames as fast as they run, not paced at 60 a second), --no-server (don't start
 // the game's server stand-in, stubs/GameServer, on 127.0.0.1:18090 beside the game; it keeps its data under
-// <data>/server and serves Assets/Server).
+// <data>/server and serves Assets/Server), --step <seconds> (a frame's length, 1/60 if not given). It plays as Android's
+// player, the game's build target.
 // Debug.Log goes to standard output.
 using System;
 using System.Collections.Concurrent;
@@ -272,6 +273,7 @@ namespace UnityPlayer
                 else if (args[i] == "--assets" && i + 1 < args.Length) Application.AssetsRoot = Path.GetFullPath(args[++i]);
                 else if (args[i] == "--fast") fast = true;
                 else if (args[i] == "--no-server") server = false;
+                else if (args[i] == "--step" && i + 1 < args.Length) PlayerLoop.FrameStep = float.Parse(args[++i], System.Globalization.CultureInfo.InvariantCulture);
             }
             Debug.Output = Console.Out;
             // The game is built for Android (Game.csproj defines UNITY_ANDROID), so the player is Android's.

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using GameServerStub;
@@ -190,6 +191,40 @@ namespace Game.Tests
                 .Where(r => (string)r["operId"] == "log_startup").Select(r => (int)r["step"] + " " + (string)r["platform"]).ToArray();
             Assert.Equal(new[] { "0 android", "5 android" }, steps);
             Assert.DoesNotContain("Send Analysis >>> Error", output);
+        }
+
+        [Fact]
+        public void ALoggedInPlayerSendsAHeartbeatEvery400Seconds()
+        {
+            // Frames of a third of a second: 1300 frames are some 433 seconds.
+            string output = Host.RunWith("--step 0.333", AccountTests.Seed("Runner"), "until " + Login + "LoginBtn", "text " + Login + "UserName 13800138000",
+                "text " + Login + "Password secret1", "click " + Login + "LoginBtn", "until " + Main + "RoleNameText", "wait 1300");
+            Assert.Single(Regex.Matches(output, "cmd 10015 HeartSync \\{\\} -> ok"));
+        }
+
+        [Fact]
+        public void ASendLostWithTheServerPromptsAndItsRetryReachesTheServerOnceItIsBack()
+        {
+            string data = AccountTests.Seed("Runner");
+            var log = new StringWriter();
+            GameServer server = Server(data, TextWriter.Synchronized(log));
+            server.Start();
+            try
+            {
+                using (var host = new LiveHost(data))
+                {
+                    host.Send(LoggedIn("wait 300", "screen"));
+                    WaitFor(() => host.Output, "RoleNameText: Runner");
+                    server.Stop();
+                    host.Send("click " + Main + "MailBtn", "wait 120", "screen");
+                    WaitFor(() => host.Output, "Message: 网络连接出错,点击确定重试，点击取消退出等待面板");
+                    int before = log.ToString().Length;
+                    server.Start();
+                    host.Send("click Canvas/LayerAlert/Alert(Clone)/OkBtn");
+                    WaitFor(() => log.ToString().Substring(before), "cmd 10901 MailList {} -> ok");
+                }
+            }
+            finally { server.Stop(); }
         }
     }
 }
