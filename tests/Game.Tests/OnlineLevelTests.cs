@@ -276,5 +276,23 @@ namespace Game.Tests
             Assert.True(new FileInfo(Path.Combine(data, "server", "upload", (string)store["musics"][0]["file"])).Length > 0);
             Assert.Contains("txtLevelID: ID:  " + id, output.Split("Canvas\n").Last());
         }
+
+        [Fact]
+        public void ANewLevelIsUploadedOnlyAfterItsQualificationRunIsPassed()
+        {
+            const string list = "Canvas/LayerWindow/LevelFileList(Clone)/", upload = "Canvas/LayerWindow/UploadLevelPanel(Clone)/";
+            const string tutorial = "Canvas/LayerTop/TutorialPanel(Clone)/HotArea", passed = "Canvas/LayerWindow/CheckpointCompetePanel(Clone)/backBtn";
+            string output = Host.Run(data, new[] { "until " + Login + "LoginBtn", "text " + Login + "UserName " + Maker, "text " + Login + "Password secret1",
+                "click " + Login + "LoginBtn", "until " + Main + "MyLevelBtn", "wait 300" }.Concat(EditorTests.CreateLevel("Hills")).Concat(new[] {
+                "click Canvas/LayerMain/Save(Clone)", "click Canvas/LayerMain/Return(Clone)", "until " + list + "Content/file_item2/buttons/uploadBtn",
+                "click " + list + "Content/file_item2/buttons/uploadBtn", "click " + list + "LevelUploadPromptPanel/OkBtn", "until " + tutorial, "screen",
+                "click " + tutorial, "until " + passed + " 2400", "click " + passed, "until " + upload + "UploadBtn 600", "click " + upload + "UploadBtn",
+                "click Canvas/LayerWindow/UserAgreementPanel(Clone)/agreeBtn", "until " + upload + "Success/txtLevelID 600" }).ToArray());
+            string level = Assert.Single(Directory.GetDirectories(Path.Combine(data, "persistent", "level_files", Maker, "local")));
+            Assert.Contains("Info: 请你从起始点出发并通关", output.Split("Canvas\n")[1]);
+            Assert.True((bool)JsonNode.Parse(File.ReadAllText(Path.Combine(level, "edit.ule")))["CanBeUpload"]);
+            long id = (long)JsonNode.Parse(File.ReadAllText(Path.Combine(data, "server", "online_levels.json")))["levels"][0]["id"];
+            Assert.Contains("\"RemoteId\":\"" + id + "\"", File.ReadAllText(Path.Combine(level, "info.uli")));
+        }
     }
 }
