@@ -248,23 +248,38 @@ namespace Game.Tests
             Assert.Contains("    Save(Clone)", output.Split("Canvas\n").Last());
         }
 
-        [Fact]
-        public void AQualifiedLevelIsUploadedFromMyLevelsWithItsMusic()
+        const string UploadPanel = "Canvas/LayerWindow/UploadLevelPanel(Clone)/";
+
+        /// <summary>The maker's level as the editor saves it once its qualification run is passed.</summary>
+        string QualifiedLevel()
         {
-            // the maker's level as the editor saves it once its qualification run is passed
             string level = Path.Combine(data, "persistent", "level_files", Maker, "local", "L1");
             Directory.CreateDirectory(level);
             File.WriteAllText(Path.Combine(level, "info.uli"), "{\"Id\":\"L1\",\"Name\":\"Hills\",\"Mode\":0,\"Length\":300,\"CreateTime\":1}");
             File.WriteAllText(Path.Combine(level, "data.uld"), "{}");
             File.WriteAllText(Path.Combine(level, "player.ulp"), "{}");
             File.WriteAllText(Path.Combine(level, "edit.ule"), "{\"CanBeUpload\":true}");
-            const string list = "Canvas/LayerWindow/LevelFileList(Clone)/", upload = "Canvas/LayerWindow/UploadLevelPanel(Clone)/";
-            string output = Host.Run(data, "until " + Login + "LoginBtn", "text " + Login + "UserName " + Maker, "text " + Login + "Password secret1",
+            return level;
+        }
+
+        /// <summary>The maker logs in and opens the upload panel of the level in My levels.</summary>
+        static string[] OpenUpload(params string[] more)
+        {
+            const string list = "Canvas/LayerWindow/LevelFileList(Clone)/";
+            return new[] { "until " + Login + "LoginBtn", "text " + Login + "UserName " + Maker, "text " + Login + "Password secret1",
                 "click " + Login + "LoginBtn", "until " + Main + "MyLevelBtn", "click " + Main + "MyLevelBtn", "until " + list + "Content/file_item2/buttons/uploadBtn",
                 "wait 300", // the upload panel is among the last views the loader's second stage makes
-                "click " + list + "Content/file_item2/buttons/uploadBtn", "until " + upload + "UploadBtn 600", "text " + upload + "LevelDesc Up and down",
+                "click " + list + "Content/file_item2/buttons/uploadBtn", "until " + UploadPanel + "UploadBtn 600" }.Concat(more).ToArray();
+        }
+
+        [Fact]
+        public void AQualifiedLevelIsUploadedFromMyLevelsWithItsMusic()
+        {
+            string level = QualifiedLevel();
+            const string upload = UploadPanel;
+            string output = Host.Run(data, OpenUpload("text " + upload + "LevelDesc Up and down",
                 "text " + upload + "LevelTag hills", "click " + upload + "TagAddBtn", "click " + upload + "UploadBtn",
-                "click Canvas/LayerWindow/UserAgreementPanel(Clone)/agreeBtn", "until " + upload + "Success/txtLevelID 600", "screen");
+                "click Canvas/LayerWindow/UserAgreementPanel(Clone)/agreeBtn", "until " + upload + "Success/txtLevelID 600", "screen"));
             JsonNode store = JsonNode.Parse(File.ReadAllText(Path.Combine(data, "server", "online_levels.json"))), stored = store["levels"][0];
             long id = (long)stored["id"];
             Assert.Equal("Hills", (string)stored["gameName"]);
@@ -275,6 +290,25 @@ namespace Game.Tests
             Assert.Equal((long)store["musics"][0]["id"], (long)stored["resId"]);
             Assert.True(new FileInfo(Path.Combine(data, "server", "upload", (string)store["musics"][0]["file"])).Length > 0);
             Assert.Contains("txtLevelID: ID:  " + id, output.Split("Canvas\n").Last());
+        }
+
+        [Fact]
+        public void ALevelPackageOverFiveMegabytesIsRefusedBeforeItIsSent()
+        {
+            // a picture of 6 MiB that does not compress, in the level's image folder
+            string image = Path.Combine(QualifiedLevel(), "image");
+            Directory.CreateDirectory(image);
+            var picture = new byte[6 << 20];
+            new Random(1).NextBytes(picture);
+            File.WriteAllBytes(Path.Combine(image, "back.ult"), picture);
+            string output = Host.Run(data, OpenUpload("click " + UploadPanel + "UploadBtn", "click Canvas/LayerWindow/UserAgreementPanel(Clone)/agreeBtn",
+                "until " + UploadPanel + "ValidatePanel/ReturnBtn 600", "screen"));
+            string refused = output.Split("Canvas\n").Last();
+            Assert.Contains("LimitSize: 5.00M", refused);
+            Assert.Contains("ImageSize: 6.00M", refused);
+            Assert.DoesNotContain("/game/addEditGame", output);
+            Assert.False(File.Exists(Path.Combine(data, "server", "online_levels.json"))
+                && JsonNode.Parse(File.ReadAllText(Path.Combine(data, "server", "online_levels.json")))["levels"].AsArray().Count > 0);
         }
 
         [Fact]
