@@ -126,6 +126,9 @@ namespace UnityEngine.EventSystems
             PointerEventData p = m_Pointer;
             p.delta = pos - m_LastPosition; m_LastPosition = pos;
             p.position = pos;
+            // a finger stands for the left button, as the module processes touches first
+            bool touched = Input.touchCount > 0, down = Input.GetMouseButtonDown(0), held = Input.GetMouseButton(0), up = Input.GetMouseButtonUp(0);
+            if (touched) { TouchPhase phase = Input.GetTouch(0).phase; down |= phase == TouchPhase.Began; up |= phase == TouchPhase.Ended; held |= !up; }
             var hits = new List<RaycastResult>();
             es.RaycastAll(p, hits);
             RaycastResult top = hits.FirstOrDefault();
@@ -139,7 +142,7 @@ namespace UnityEngine.EventSystems
                 if (over != null) ExecuteEvents.ExecuteHierarchy(over, p, ExecuteEvents.pointerEnterHandler);
             }
 
-            if (Input.GetMouseButtonDown(0))
+            if (down)
             {
                 p.button = PointerEventData.InputButton.Left;
                 p.eligibleForClick = true; p.pressPosition = pos; p.pointerPressRaycast = top; p.dragging = false;
@@ -152,12 +155,12 @@ namespace UnityEngine.EventSystems
                 p.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(over);
                 if (p.pointerDrag != null) ExecuteEvents.Execute(p.pointerDrag, p, ExecuteEvents.initializePotentialDrag);
             }
-            if (Input.GetMouseButton(0) && p.pointerDrag != null && p.delta.sqrMagnitude > 0f)
+            if (held && !down && p.pointerDrag != null && p.delta.sqrMagnitude > 0f)
             {
                 if (!p.dragging) { ExecuteEvents.Execute(p.pointerDrag, p, ExecuteEvents.beginDragHandler); p.dragging = true; p.eligibleForClick = false; }
                 ExecuteEvents.Execute(p.pointerDrag, p, ExecuteEvents.dragHandler);
             }
-            if (Input.GetMouseButtonUp(0))
+            if (up)
             {
                 ExecuteEvents.Execute(p.pointerPress, p, ExecuteEvents.pointerUpHandler);
                 GameObject clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(over);

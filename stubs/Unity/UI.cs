@@ -620,7 +620,7 @@ namespace UnityEngine.UI
                 return new Vector2(Mathf.Max(0f, content.rect.width - ViewRect.rect.width), Mathf.Max(0f, content.rect.height - ViewRect.rect.height));
             }
         }
-        /// <summary>0 at the left/bottom end of the content, 1 at the right/top end.</summary>
+        /// <summary>0 at the left/bottom end of the content, 1 at the right/top end (vertically beyond them while pulled past an end).</summary>
         public Vector2 normalizedPosition
         {
             get { return new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition); }
@@ -633,7 +633,7 @@ namespace UnityEngine.UI
         }
         public float verticalNormalizedPosition
         {
-            get { Vector2 r = Range; return r.y <= 0f || content == null ? 0f : Mathf.Clamp01(1f - content.anchoredPosition.y / r.y); }
+            get { Vector2 r = Range; return r.y <= 0f || content == null ? 0f : 1f - content.anchoredPosition.y / r.y; }
             set { if (content == null) return; Vector2 p = content.anchoredPosition; p.y = (1f - value) * Range.y; content.anchoredPosition = p; onValueChanged.Invoke(normalizedPosition); }
         }
         public void StopMovement() { velocity = Vector2.zero; }

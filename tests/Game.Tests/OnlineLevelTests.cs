@@ -127,6 +127,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APullPastTheListsEndAsksForTheNextPage()
+        {
+            for (int i = 1; i <= 12; i++) Upload(Maker, "Run " + i.ToString("00"));
+            // a finger on the latest list's sixth item drags it up past the list's end
+            string output = Host.Run(data, OpenLibrary(Player, "click " + Lib + "Menu/LatedToggle", Reply, "screen",
+                "press 930 450", "drag 930 750", "release", Reply, "screen"));
+            string[] screens = output.Split("Canvas\n");
+            Assert.Contains("\"type\":\"1\",\"pageNo\":1} -> ok", output);
+            string first = Between(screens[1], "LatedList", "LayerAlert"), pulled = Between(screens[2], "LatedList", "LayerAlert");
+            Assert.Contains("LevelName: Run 03", first);
+            Assert.DoesNotContain("Run 02", first);
+            Assert.Equal(12, pulled.Split("LevelName: Run ").Length - 1);
+            Assert.True(pulled.IndexOf("Run 03") < pulled.IndexOf("Run 02") && pulled.IndexOf("Run 02") < pulled.IndexOf("Run 01"), pulled);
+        }
+
+        [Fact]
         public void SearchFindsLevelsByNameTagAndDifficulty()
         {
             long first = Upload(Maker, "First Run", "fast");
