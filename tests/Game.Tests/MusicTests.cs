@@ -120,5 +120,21 @@ namespace Game.Tests
             Assert.Equal("Harbor Walk.mp3", (string)LevelMusic(data)["Name"]);
             Assert.Equal(2, (int)LevelMusic(data)["AudioFileType"]);
         }
+
+        [Fact]
+        public void AnImportedTrackIsDeletedWithItsFileAfterTheConfirm()
+        {
+            string data = AccountTests.Seed("Maker");
+            string file = SongFile(data);
+            string md5 = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(File.ReadAllBytes(file))).ToLowerInvariant();
+            string row = Panel + "LocalList/Content/-" + UgcCore.Utils.CRC32.GetCRC32("Harbor Walk.mp3_" + md5) + "/";
+            string output = Host.Run(data, OnNewLevel(Import(file, "Harbor Walk").Concat(new[] { "click " + row + "Delete", "screen",
+                "click Canvas/LayerAlert/Alert(Clone)/OkBtn", "wait 5", "screen" }).ToArray()));
+            string[] screens = output.Split("Canvas\n");
+            Assert.Contains("Alert(Clone)", screens[2]);
+            Assert.DoesNotContain("NameText: Harbor Walk", screens[3]);
+            Assert.False(File.Exists(Path.Combine(UserAudio(data), md5 + ".mp3")));
+            Assert.Empty(JsonNode.Parse(File.ReadAllText(Path.Combine(UserAudio(data), "audio_info.info"))).AsObject());
+        }
     }
 }
