@@ -137,9 +137,12 @@ namespace UnityEngine.EventSystems
 
             if (p.pointerEnter != over)
             {
-                if (p.pointerEnter != null) ExecuteEvents.ExecuteHierarchy(p.pointerEnter, p, ExecuteEvents.pointerExitHandler);
+                // exit and enter go to each object of the chains below the parent both share, as Unity sends them
+                Transform left = p.pointerEnter != null ? p.pointerEnter.transform : null, shared = left;
+                while (shared != null && (over == null || !over.transform.IsChildOf(shared))) shared = shared.parent;
+                for (Transform t = left; t != null && t != shared; t = t.parent) ExecuteEvents.Execute(t.gameObject, p, ExecuteEvents.pointerExitHandler);
                 p.pointerEnter = over;
-                if (over != null) ExecuteEvents.ExecuteHierarchy(over, p, ExecuteEvents.pointerEnterHandler);
+                for (Transform t = over != null ? over.transform : null; t != null && t != shared; t = t.parent) ExecuteEvents.Execute(t.gameObject, p, ExecuteEvents.pointerEnterHandler);
             }
 
             if (down)

@@ -46,6 +46,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheCreditsOfATrackShowWhileThePointerIsOverItsRow()
+        {
+            string output = Host.Run(AccountTests.Seed("Maker"), OnNewLevel("click " + Panel + "SelectedList/Content/" + Morning + "/HotArea", "screen",
+                "click " + Panel + "LocalToggle", "screen"));
+            string[] screens = output.Split("Canvas\n");
+            Assert.Contains("nameText: Song: Morning.mp3", screens[1]);
+            Assert.Contains("copyrightText: Music by : placeholder track (silence)", screens[1]);
+            Assert.DoesNotContain("TipsMusic(Clone)\n      background", screens[2]);
+        }
+
+        [Fact]
         public void AnOnlineTrackFoundBySearchIsDownloadedWithAWavCopyAndSavedAsTheLevelsOwn()
         {
             string data = AccountTests.Seed("Maker");
