@@ -46,6 +46,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheCreditsOfATrackShowWhileThePointerIsOverItsRow()
+        {
+            string output = Host.Run(AccountTests.Seed("Maker"), OnNewLevel("click " + Panel + "SelectedList/Content/" + Morning + "/HotArea", "screen",
+                "click " + Panel + "LocalToggle", "screen"));
+            string[] screens = output.Split("Canvas\n");
+            Assert.Contains("nameText: Song: Morning.mp3", screens[1]);
+            Assert.Contains("copyrightText: Music by : placeholder track (silence)", screens[1]);
+            Assert.DoesNotContain("TipsMusic(Clone)\n      background", screens[2]);
+        }
+
+        [Fact]
         public void AnOnlineTrackFoundBySearchIsDownloadedWithAWavCopyAndSavedAsTheLevelsOwn()
         {
             string data = AccountTests.Seed("Maker");
@@ -119,6 +130,22 @@ namespace Game.Tests
             Assert.True(File.Exists(Path.Combine(UserAudio(data), md5 + ".mp3")));
             Assert.Equal("Harbor Walk.mp3", (string)LevelMusic(data)["Name"]);
             Assert.Equal(2, (int)LevelMusic(data)["AudioFileType"]);
+        }
+
+        [Fact]
+        public void AnImportedTrackIsDeletedWithItsFileAfterTheConfirm()
+        {
+            string data = AccountTests.Seed("Maker");
+            string file = SongFile(data);
+            string md5 = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(File.ReadAllBytes(file))).ToLowerInvariant();
+            string row = Panel + "LocalList/Content/-" + UgcCore.Utils.CRC32.GetCRC32("Harbor Walk.mp3_" + md5) + "/";
+            string output = Host.Run(data, OnNewLevel(Import(file, "Harbor Walk").Concat(new[] { "click " + row + "Delete", "screen",
+                "click Canvas/LayerAlert/Alert(Clone)/OkBtn", "wait 5", "screen" }).ToArray()));
+            string[] screens = output.Split("Canvas\n");
+            Assert.Contains("Alert(Clone)", screens[2]);
+            Assert.DoesNotContain("NameText: Harbor Walk", screens[3]);
+            Assert.False(File.Exists(Path.Combine(UserAudio(data), md5 + ".mp3")));
+            Assert.Empty(JsonNode.Parse(File.ReadAllText(Path.Combine(UserAudio(data), "audio_info.info"))).AsObject());
         }
     }
 }
