@@ -172,5 +172,20 @@ namespace Game.Tests
             Assert.Equal(new[] { "1@1,6", "1@2,3", "1@2,6", "1@3,3", "1@3,6", "1@4,3" }, EditorTests.Objects(Assert.Single(EditorTests.Levels(data))));
             Assert.DoesNotContain("Exception", output);
         }
+    
+
+        [Fact]
+        public void ABeatBlocksOffsetIsTypedInItsHandlePanelWithinTheSlidersRangeAndSaved()
+        {
+            string data = AccountTests.Seed("Maker");
+            string handle = Window + "PositionHandlePanel(Clone)/";
+            string output = Edit(data, Properties(8, 2, 3).Concat(new[] { "until " + handle + "closeBtn 300", "text " + handle + "inputField 2.5",
+                "text " + handle + "inputFieldY 9", "screen", "click " + handle + "closeBtn", "click " + EditorTests.Bar + "Save(Clone)", "wait 5" }).ToArray());
+            JsonNode saved = Saved(data, 71);
+            Assert.Equal(2.5f, (float)saved["offset"]);
+            Assert.Equal(5f, (float)saved["offsetY"]);
+            Assert.Contains("inputFieldY: 5.00", output);
+            Assert.DoesNotContain("Exception", output);
+        }
     }
 }
