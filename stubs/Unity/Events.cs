@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine.Events): UnityEvent and UnityAction, with listeners called for real.
+// Stand-in for the Unity engine (UnityEngine.Events): UnityEvent and UnityAction, with listeners called for real, and
+// the calls that a view sets (Unity's persistent calls: a component's method, with one argument or none) called first.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,11 +14,14 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         protected readonly List<Delegate> m_Listeners = new List<Delegate>();
+        internal List<(Object target, System.Reflection.MethodInfo method, object arg)> m_Persistent = new List<(Object, System.Reflection.MethodInfo, object)>();
         public void RemoveAllListeners() { m_Listeners.Clear(); }
-        public int GetPersistentEventCount() { return 0; }
+        public int GetPersistentEventCount() { return m_Persistent.Count; }
         internal int ListenerCount { get { return m_Listeners.Count; } }
         protected void InvokeAll(Action<Delegate> call)
         {
+            foreach (var (target, method, arg) in m_Persistent.ToList())
+                if (target) method.Invoke(target, method.GetParameters().Length == 0 ? new object[0] : new[] { arg });
             foreach (Delegate d in m_Listeners.ToList()) call(d);
         }
     }

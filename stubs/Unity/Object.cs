@@ -750,7 +750,13 @@ namespace UnityEngine
                     object v = f.GetValue(src);
                     // Unity serializes neither delegates nor an event's runtime listeners: the copy starts without them.
                     if (v is Delegate) v = null;
-                    else if (v is Events.UnityEventBase) v = Activator.CreateInstance(v.GetType());
+                    else if (v is Events.UnityEventBase e)
+                    {
+                        var ne = (Events.UnityEventBase)Activator.CreateInstance(v.GetType());
+                        ne.m_Persistent = e.m_Persistent.Select(c => (c.target != null && map.TryGetValue(c.target, out Object t) ? t : c.target, c.method,
+                            c.arg is Object ao && map.TryGetValue(ao, out Object a) ? a : c.arg)).ToList();
+                        v = ne;
+                    }
                     else if (v is Object o && map.TryGetValue(o, out Object mapped)) v = mapped;
                     else if (v is IList list && !(v is Array) && list.Cast<object>().Any(x => x is Object xo && map.ContainsKey(xo)))
                     {

@@ -198,6 +198,7 @@ namespace UnityEngine
         }
         public bool HasCharacter(char c) { return true; }
     }
+    [RequireComponent(typeof(MeshRenderer))]
     public sealed class TextMesh : Component
     {
         public string text { get; set; } = "";

@@ -187,5 +187,21 @@ namespace Game.Tests
             Assert.Contains("inputFieldY: 5.00", output);
             Assert.DoesNotContain("Exception", output);
         }
+    
+        [Fact]
+        public void ACustomSymbolsPictureSizeAndLayerArePickedInItsPanelAndSaved()
+        {
+            string data = AccountTests.Seed("Maker");
+            string symbol = Window + "CustomSymbolBlockPanel(Clone)/";
+            string output = Edit(data, Properties(9, 2, 3).Concat(new[] { "until " + symbol + "saveBtn 300", "click " + symbol + "symbolPanel/symbolBtnPreset(Clone)#2",
+                "click " + symbol + "biggerBtn", "click " + symbol + "zOrderHigherBtn", "screen", "click " + symbol + "saveBtn",
+                "click " + EditorTests.Bar + "Save(Clone)", "wait 5" }).ToArray());
+            JsonNode saved = Saved(data, 72);
+            Assert.Equal("symbol_star", (string)saved["spriteName"]);
+            Assert.Equal(1.25f, (float)saved["scale"]);
+            Assert.Equal(0.001f, (float)saved["zOrder"]);
+            Assert.Contains("pageNum: 1 / 1", output);
+            Assert.DoesNotContain("Exception", output);
+        }
     }
 }

@@ -274,13 +274,16 @@ namespace Script.Manager.Object.ObjectLogic
         }
 
         /// <summary>
-        /// The snapshot handed to the panel is also the rollback copy, so the panel edits this
-        /// clone rather than the live data.
+        /// The panel edits the live data and the target; the snapshot taken here is the rollback
+        /// copy for a cancelled edit.
         /// </summary>
         public override IPanelEditableData GetEditData()
         {
             _backupData = _customSymbolBlockData.Clone() as Manager.Object.ObjectData.CustomSymbolBlockData;
-            return _backupData;
+            return new UILogic.CustomSymbolBlockPanel.CustomSymbolBlockEditData
+            {
+                Target = _target, CustomSymbolBlockData = _customSymbolBlockData, PreviewCenter = _container.transform.position
+            };
         }
 
         /// <summary>
