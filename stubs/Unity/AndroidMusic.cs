@@ -1,7 +1,7 @@
 // Stand-in for the device's audio output as the Java side of the game's activity drives it (the music methods that
 // Script.Mobile.MobileMusic calls on the activity: LoadMuisc, PlayCurrentMusic, PauseMusic, Restart, StopMusic,
 // CurrentMusicPosition, GetCurrentMusicLength, IsPlaying, SetEndTime, SetLooping, SetVolume). No sound is made: it keeps
-// the loaded track's length (read from a WAV file's header; 0 for a file it cannot read) and a playback clock on the
+// the loaded track's length (read from a WAV file's header, or an MP3's frames through NLayer; 0 for a file it cannot read) and a playback clock on the
 // frame loop's unscaled time, which moves while playing and stops while paused. As the Java side does, it tells the
 // game through UnitySendMessage to the "mobilemusic" object: LoadedComplete(path) on the frame after a load of a file
 // that is there (nothing for a missing one), and
@@ -37,7 +37,7 @@ namespace UnityEngine
             {
                 case "LoadMuisc":
                     s_Path = (string)args[0];
-                    s_Length = WavLength(s_Path);
+                    s_Length = s_Path.EndsWith(".mp3") ? Mp3Length(s_Path) : WavLength(s_Path);
                     s_Playing = false; s_Position = 0f; s_End = 0f;
                     string loaded = s_Path;
                     if (File.Exists(loaded)) PlayerLoop.Post(() => Send("LoadedComplete", loaded));
@@ -82,6 +82,13 @@ namespace UnityEngine
         {
             GameObject receiver = GameObject.Find("mobilemusic");
             if (receiver != null) receiver.SendMessage(method, path, SendMessageOptions.DontRequireReceiver);
+        }
+
+        /// <summary>Seconds of an MP3 file, as its frames give them.</summary>
+        static float Mp3Length(string path)
+        {
+            try { using (var mp3 = new NLayer.MpegFile(path)) return (float)mp3.Duration.TotalSeconds; }
+            catch (Exception) { return 0f; }
         }
 
         /// <summary>Seconds of a PCM WAV file: its data size over its byte rate.</summary>

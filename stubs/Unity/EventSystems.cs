@@ -110,7 +110,7 @@ namespace UnityEngine.EventSystems
         public abstract void Process();
     }
 
-    /// <summary>Turns the host's mouse input into pointer events, as Unity's standalone module does.</summary>
+    /// <summary>Turns the host's mouse and touch input into pointer events, as Unity's standalone module does.</summary>
     public class StandaloneInputModule : BaseInputModule
     {
         PointerEventData m_Pointer;
@@ -122,6 +122,11 @@ namespace UnityEngine.EventSystems
             EventSystem es = GetComponent<EventSystem>();
             if (es == null) return;
             Vector2 pos = Input.mousePosition;
+            // A finger on the screen stands for the left button, as Unity's module takes touches before the mouse.
+            TouchPhase? phase = Input.touchCount > 0 ? Input.GetTouch(0).phase : (TouchPhase?)null;
+            bool down = Input.GetMouseButtonDown(0) || phase == TouchPhase.Began;
+            bool held = Input.GetMouseButton(0) || phase != null && phase != TouchPhase.Ended && phase != TouchPhase.Canceled;
+            bool up = Input.GetMouseButtonUp(0) || phase == TouchPhase.Ended;
             if (m_Pointer == null) m_Pointer = new PointerEventData(es) { pointerId = -1 };
             PointerEventData p = m_Pointer;
             p.delta = pos - m_LastPosition; m_LastPosition = pos;
@@ -139,7 +144,7 @@ namespace UnityEngine.EventSystems
                 if (over != null) ExecuteEvents.ExecuteHierarchy(over, p, ExecuteEvents.pointerEnterHandler);
             }
 
-            if (Input.GetMouseButtonDown(0))
+            if (down)
             {
                 p.button = PointerEventData.InputButton.Left;
                 p.eligibleForClick = true; p.pressPosition = pos; p.pointerPressRaycast = top; p.dragging = false;
@@ -152,12 +157,12 @@ namespace UnityEngine.EventSystems
                 p.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(over);
                 if (p.pointerDrag != null) ExecuteEvents.Execute(p.pointerDrag, p, ExecuteEvents.initializePotentialDrag);
             }
-            if (Input.GetMouseButton(0) && p.pointerDrag != null && p.delta.sqrMagnitude > 0f)
+            if (held && p.pointerDrag != null && p.delta.sqrMagnitude > 0f)
             {
                 if (!p.dragging) { ExecuteEvents.Execute(p.pointerDrag, p, ExecuteEvents.beginDragHandler); p.dragging = true; p.eligibleForClick = false; }
                 ExecuteEvents.Execute(p.pointerDrag, p, ExecuteEvents.dragHandler);
             }
-            if (Input.GetMouseButtonUp(0))
+            if (up)
             {
                 ExecuteEvents.Execute(p.pointerPress, p, ExecuteEvents.pointerUpHandler);
                 GameObject clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(over);

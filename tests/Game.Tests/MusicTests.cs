@@ -11,12 +11,12 @@ namespace Game.Tests
     [Collection("Player")]
     public class MusicTests
     {
-        const string Panel = "Canvas/LayerWindow/MusicSelectPanel(Clone)/";
+        internal const string Panel = "Canvas/LayerWindow/MusicSelectPanel(Clone)/";
         /// <summary>Rows are named by their track's id: built-in ones by the negative CRC32 of their key, online ones by the server's id.</summary>
         const string Night = "-3065466155", Morning = "-3654688993", Skyline = "9001", Ocean = "9002";
 
         /// <summary>Logs in, creates a level and waits for the music panel it opens, then the lines given.</summary>
-        static string[] OnNewLevel(params string[] more)
+        internal static string[] OnNewLevel(params string[] more)
         {
             return AccountTests.TypedLogin.Concat(EditorTests.CreateLevel("Tune").SkipLast(2)).Concat(new[] { "until " + Panel + "SelectedList" }).Concat(more).ToArray();
         }
@@ -94,7 +94,7 @@ namespace Game.Tests
             return file;
         }
 
-        static string[] Import(string file, string name)
+        internal static string[] Import(string file, string name)
         {
             const string Import = Panel + "LocalList/ImportMusic/";
             return new[] { "click " + Panel + "LocalToggle", "click " + Panel + "LocalList/Choose", "dialog " + file, "click " + Import + "SelectBtn",

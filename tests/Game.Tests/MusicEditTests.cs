@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The editor's music editing on a level whose music is an imported minute-long track, through the host.</summary>
+    [Collection("Player")]
+    public class MusicEditTests
+    {
+        const string Edit = "Canvas/LayerMain/MusicEditPanel(Clone)/";
+
+        /// <summary>A minute of silence as an MP3 file: MPEG-1 layer III frames of 32 kbit/s at 44.1 kHz, mono, with empty side information.</summary>
+        static string Minute(string data)
+        {
+            string file = Path.Combine(data, "my files", "minute.mp3");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            byte[] frame = new byte[104];
+            frame[0] = 0xFF; frame[1] = 0xFB; frame[2] = 0x10; frame[3] = 0xC4;
+            File.WriteAllBytes(file, Enumerable.Range(0, (int)Math.Ceiling(60 * 44100 / 1152.0)).SelectMany(i => frame).ToArray());
+            return file;
+        }
+
+        [Fact]
+        public void TheStartOfTheLevelsMusicIsTrimmedOnTheWaveformAndSaved()
+        {
+            string data = AccountTests.Seed("Maker");
+            string file = Minute(data);
+            string md5 = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(File.ReadAllBytes(file))).ToLowerInvariant();
+            string row = MusicTests.Panel + "LocalList/Content/-" + UgcCore.Utils.CRC32.GetCRC32("Minute.mp3_" + md5) + "/";
+            string output = Host.Run(data, MusicTests.OnNewLevel(MusicTests.Import(file, "Minute").Concat(new[] { "click " + row + "ConfirmBtn",
+                "until " + EditorTests.Bar + "EditMusicBtn(Clone)", "click " + EditorTests.Bar + "EditMusicBtn(Clone)", "until " + Edit + "Confirm", "wait 10",
+                "press 660 840", "drag 760 840", "release", "screen", "click " + Edit + "Confirm", "click " + EditorTests.Bar + "Save(Clone)", "wait 5" }).ToArray()));
+            JsonNode music = EditorTests.Read(Assert.Single(EditorTests.Levels(data)), "info.uli")["AudioSavedInfoData"];
+            Assert.Equal(10f, (float)music["StartTime"], 1f);
+            Assert.Equal(60f, (float)music["EndTime"], 1f);
+            Assert.Contains("DescLabel: 00:50", output);
+            Assert.DoesNotContain("Exception", output);
+        }
+    }
+}
