@@ -39,5 +39,27 @@ namespace Game.Tests
             Assert.Contains("DescLabel: 00:50", output);
             Assert.DoesNotContain("Exception", output);
         }
+    
+        [Fact]
+        public void BeatsTappedWhileTheMusicPlaysAndTheAudioOffsetAreSavedWithTheLevel()
+        {
+            string data = AccountTests.Seed("Maker");
+            string file = Minute(data);
+            string md5 = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(File.ReadAllBytes(file))).ToLowerInvariant();
+            string row = MusicTests.Panel + "LocalList/Content/-" + UgcCore.Utils.CRC32.GetCRC32("Minute.mp3_" + md5) + "/";
+            const string Taps = "Canvas/LayerWindow/PCAudioControllerPanel(Clone)/";
+            string output = Host.Run(data, MusicTests.OnNewLevel(MusicTests.Import(file, "Minute").Concat(new[] { "click " + row + "ConfirmBtn",
+                "until " + EditorTests.Bar + "EditMusicBtn(Clone)", "click " + EditorTests.Bar + "EditMusicBtn(Clone)", "until " + Edit + "Confirm", "wait 10",
+                "click " + Edit + "MusicControlBtn", "until " + Taps + "recordBtn", "text " + Taps + "offsetInputField 20000", "click " + Taps + "recordBtn",
+                "wait 60", "click " + Taps + "recordLineBtn", "wait 60", "click " + Taps + "recordLineBtn", "screen", "click " + Taps + "recordBtn",
+                "click " + Taps + "closeBtn", "click " + Edit + "Confirm", "click " + EditorTests.Bar + "Save(Clone)", "wait 5" }).ToArray()));
+            JsonNode level = EditorTests.Read(Assert.Single(EditorTests.Levels(data)), "data.uld");
+            float[] taps = level["AudioProcesserList"].AsArray().Select(t => (float)t).ToArray();
+            Assert.Equal(2, taps.Length);
+            Assert.InRange(taps[1] - taps[0], 0.5f, 1.5f);
+            Assert.Equal(10000, (long)level["AudioTapOffset"]);
+            Assert.Contains("offsetInputField: 10000", output);
+            Assert.DoesNotContain("Exception", output);
+        }
     }
 }
