@@ -110,7 +110,7 @@ namespace UnityEngine.EventSystems
         public abstract void Process();
     }
 
-    /// <summary>Turns the host's mouse and touch input into pointer events, as Unity's standalone module does.</summary>
+    /// <summary>Turns the host's mouse input into pointer events, as Unity's standalone module does.</summary>
     public class StandaloneInputModule : BaseInputModule
     {
         PointerEventData m_Pointer;
@@ -122,15 +122,13 @@ namespace UnityEngine.EventSystems
             EventSystem es = GetComponent<EventSystem>();
             if (es == null) return;
             Vector2 pos = Input.mousePosition;
-            // A finger on the screen stands for the left button, as Unity's module takes touches before the mouse.
-            TouchPhase? phase = Input.touchCount > 0 ? Input.GetTouch(0).phase : (TouchPhase?)null;
-            bool down = Input.GetMouseButtonDown(0) || phase == TouchPhase.Began;
-            bool held = Input.GetMouseButton(0) || phase != null && phase != TouchPhase.Ended && phase != TouchPhase.Canceled;
-            bool up = Input.GetMouseButtonUp(0) || phase == TouchPhase.Ended;
             if (m_Pointer == null) m_Pointer = new PointerEventData(es) { pointerId = -1 };
             PointerEventData p = m_Pointer;
             p.delta = pos - m_LastPosition; m_LastPosition = pos;
             p.position = pos;
+            // a finger stands for the left button, as the module processes touches first
+            bool touched = Input.touchCount > 0, down = Input.GetMouseButtonDown(0), held = Input.GetMouseButton(0), up = Input.GetMouseButtonUp(0);
+            if (touched) { TouchPhase phase = Input.GetTouch(0).phase; down |= phase == TouchPhase.Began; up |= phase == TouchPhase.Ended; held |= !up; }
             var hits = new List<RaycastResult>();
             es.RaycastAll(p, hits);
             RaycastResult top = hits.FirstOrDefault();
@@ -139,9 +137,12 @@ namespace UnityEngine.EventSystems
 
             if (p.pointerEnter != over)
             {
-                if (p.pointerEnter != null) ExecuteEvents.ExecuteHierarchy(p.pointerEnter, p, ExecuteEvents.pointerExitHandler);
+                // exit and enter go to each object of the chains below the parent both share, as Unity sends them
+                Transform left = p.pointerEnter != null ? p.pointerEnter.transform : null, shared = left;
+                while (shared != null && (over == null || !over.transform.IsChildOf(shared))) shared = shared.parent;
+                for (Transform t = left; t != null && t != shared; t = t.parent) ExecuteEvents.Execute(t.gameObject, p, ExecuteEvents.pointerExitHandler);
                 p.pointerEnter = over;
-                if (over != null) ExecuteEvents.ExecuteHierarchy(over, p, ExecuteEvents.pointerEnterHandler);
+                for (Transform t = over != null ? over.transform : null; t != null && t != shared; t = t.parent) ExecuteEvents.Execute(t.gameObject, p, ExecuteEvents.pointerEnterHandler);
             }
 
             if (down)
@@ -157,7 +158,7 @@ namespace UnityEngine.EventSystems
                 p.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(over);
                 if (p.pointerDrag != null) ExecuteEvents.Execute(p.pointerDrag, p, ExecuteEvents.initializePotentialDrag);
             }
-            if (held && p.pointerDrag != null && p.delta.sqrMagnitude > 0f)
+            if (held && !down && p.pointerDrag != null && p.delta.sqrMagnitude > 0f)
             {
                 if (!p.dragging) { ExecuteEvents.Execute(p.pointerDrag, p, ExecuteEvents.beginDragHandler); p.dragging = true; p.eligibleForClick = false; }
                 ExecuteEvents.Execute(p.pointerDrag, p, ExecuteEvents.dragHandler);
