@@ -61,5 +61,22 @@ namespace Game.Tests
             Assert.Contains("offsetInputField: 10000", output);
             Assert.DoesNotContain("Exception", output);
         }
+    
+        [Fact]
+        public void TheMusicPreviewPlaysOnTheStageWithOnlyItsButtonShownUntilItIsTurnedOff()
+        {
+            string data = AccountTests.Seed("Maker");
+            string file = Minute(data);
+            string md5 = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(File.ReadAllBytes(file))).ToLowerInvariant();
+            string row = MusicTests.Panel + "LocalList/Content/-" + UgcCore.Utils.CRC32.GetCRC32("Minute.mp3_" + md5) + "/";
+            string output = Host.Run(data, MusicTests.OnNewLevel(MusicTests.Import(file, "Minute").Concat(new[] { "click " + row + "ConfirmBtn",
+                "until " + EditorTests.Bar + "MusicBtn(Clone)", "click " + EditorTests.Bar + "MusicBtn(Clone)", "wait 60", "screen",
+                "click " + EditorTests.Bar + "MusicBtn(Clone)", "wait 5", "screen" }).ToArray()));
+            string[] screens = output.Split("Canvas\n");
+            Assert.Contains("MusicBtn(Clone)", screens[^2]);
+            Assert.DoesNotContain("Save(Clone)", screens[^2]);
+            Assert.Contains("Save(Clone)", screens[^1]);
+            Assert.DoesNotContain("Exception", output);
+        }
     }
 }
