@@ -119,6 +119,10 @@ namespace GameServerStub
                 case MusicCmd.RemoveFavoriteRes: return DoFavorite(RequireSession(sessionId), msg, false);
                 case MusicCmd.SearchMusic: return DoSearchMusic(RequireSession(sessionId), msg);
                 case MusicCmd.FavoriteResList: return DoFavoriteList(RequireSession(sessionId), msg);
+                case PlayerShopCmd.PlayerShopItemList: return DoPlayerShopItemList(RequireSession(sessionId), msg);
+                case PlayerShopCmd.PlayerShopMineList: return DoPlayerShopMineList(RequireSession(sessionId));
+                case PlayerShopCmd.PlayerShopBuy: return DoPlayerShopBuy(RequireSession(sessionId), msg);
+                case PlayerShopCmd.PlayerShopWithdraw: return DoPlayerShopWithdraw(RequireSession(sessionId), msg);
                 default:
                     throw new CommandError(ErrorCode.CMD_EXCEPTION, "unknown command " + cmd + " (not carried out by the stand-in server)");
             }
@@ -633,6 +637,10 @@ namespace GameServerStub
                 case Cmd.LevelProgress: return "LevelProgress";
                 case ShopCmd.ShopRoleBuy: return "ShopRoleBuy";
                 case ShopCmd.ShopRoleSave: return "ShopRoleSave";
+                case PlayerShopCmd.PlayerShopItemList: return "PlayerShopItemList";
+                case PlayerShopCmd.PlayerShopMineList: return "PlayerShopMineList";
+                case PlayerShopCmd.PlayerShopBuy: return "PlayerShopBuy";
+                case PlayerShopCmd.PlayerShopWithdraw: return "PlayerShopWithdraw";
                 case MailCmd.MailList: return "MailList";
                 case MailCmd.UseMail: return "UseMail";
                 case SocialCmd.GetOtherPlayer: return "GetOtherPlayer";

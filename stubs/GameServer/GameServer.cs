@@ -9,6 +9,7 @@
 //   GET|HEAD /files/upload/<path>      the files players uploaded, from <data folder>/upload (OnlineLevelCommands.cs)
 //   GET /app/game/..., POST (multipart) /app/game/addEditGame, /app/res/addEditMusic
 //                                      the level requests outside the command channel (OnlineLevelCommands.cs)
+//   POST (multipart) /app/res/addPlayerShopResource, GET /app/res/download  the player shop's (PlayerShopCommands.cs)
 //   anything else                      logged and answered 404 with {errCode: CMD_EXCEPTION}, so it is visible
 using System;
 using System.Collections.Generic;
@@ -234,6 +235,11 @@ namespace GameServerStub
             }
 
             if (request.HttpMethod == "GET" && ServeAdventureGet(context, path, query, sessionId))
+            {
+                return;
+            }
+
+            if (ServePlayerShop(context, path, query, sessionId))
             {
                 return;
             }

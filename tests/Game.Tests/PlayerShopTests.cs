@@ -1,0 +1,88 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using System.Text.Json.Nodes;
+using GameServerStub;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The player shop from the main screen: sets of library groups sold, bought, drawn and withdrawn, through the host and the server stand-in.</summary>
+    [Collection("Player")]
+    public class PlayerShopTests
+    {
+        const string Shop = "Canvas/LayerWindow/PlayerShopPanel(Clone)/", Alert = "Canvas/LayerAlert/Alert(Clone)/";
+        const string Open = "click " + EditorTests.Main + "DealBtn", Thumb = "1797170353809.ult";
+
+        /// <summary>A library group of two blocks of source 1 side by side, as the editor saves it.</summary>
+        static JsonObject Group()
+        {
+            var blocks = new JsonArray();
+            for (int x = 0; x < 2; x++)
+            {
+                string block = "{\"LocationRelativeCenter\":[{\"y\":-0.5,\"x\":-0.5}],\"LocationPoints\":[{\"y\":3.0,\"x\":" + (2 + x) + ".0}],\"ConfigData\":null,"
+                    + "\"Rotation\":{\"z\":0.0,\"y\":0.0,\"x\":0.0},\"Position\":{\"z\":0.0,\"y\":3.5,\"x\":" + (2.5 + x) + "},\"SrcId\":1,\"OriId\":" + (3 + x)
+                    + ",\"IsBinding\":false,\"ColliderCenter\":{\"z\":0.0,\"y\":0.0,\"x\":0.0},\"ColliderSize\":{\"z\":1.0,\"y\":1.0,\"x\":1.0}}";
+                blocks.Add(new JsonObject { ["Item1"] = 1, ["Item2"] = block });
+            }
+            return new JsonObject { ["BlockList"] = blocks, ["Thumb"] = Thumb };
+        }
+
+        static readonly byte[] Png = { 137, 80, 78, 71, 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82, 0, 0, 0, 8, 0, 0, 0, 8, 8, 6, 0, 0, 0, 0, 0, 0, 0 };
+
+        static string UserDir(string data)
+        {
+            string dir = Path.Combine(data, "persistent", "user_data", "13800138000");
+            Directory.CreateDirectory(Path.Combine(dir, "image"));
+            return dir;
+        }
+
+        static JsonNode Store(string data) { return JsonNode.Parse(File.ReadAllText(Path.Combine(data, "server", "player_shop.json"))); }
+
+        /// <summary>A set of one group listed in the stand-in's store by the account of that index, for that many coins.</summary>
+        static void List(string data, int seller, int coins)
+        {
+            JsonNode accounts = JsonNode.Parse(File.ReadAllText(Path.Combine(data, "server", "accounts.json")))["accounts"];
+            string dir = Path.Combine(data, "server", "upload", "playershop");
+            Directory.CreateDirectory(dir);
+            using (var zip = new GZipStream(File.Create(Path.Combine(dir, "1.gz")), CompressionLevel.Fastest))
+            {
+                byte[] json = Encoding.UTF8.GetBytes(new JsonArray(Group()).ToJsonString());
+                zip.Write(json, 0, json.Length);
+            }
+            File.WriteAllText(Path.Combine(dir, "1_icons.json"), "[{\"Item1\":\"" + Thumb + "\",\"Item2\":\"" + Convert.ToBase64String(Png) + "\"}]");
+            File.WriteAllText(Path.Combine(data, "server", "player_shop.json"), new JsonObject { ["nextId"] = 2, ["sets"] = new JsonArray(new JsonObject {
+                ["id"] = 1, ["accId"] = (long)accounts[seller]["accId"], ["resourceName"] = "Bridges", ["description"] = "Two blocks", ["price"] = coins,
+                ["priceType"] = 2, ["locked"] = false, ["status"] = 0, ["buyers"] = new JsonArray(), ["asset"] = "playershop/1.gz",
+                ["icons"] = "upload/playershop/1_icons.json" }) }.ToJsonString());
+        }
+
+        [Fact]
+        public void LibraryGroupsAreSoldAsASetThatTheServerLists()
+        {
+            string data = AccountTests.Seed("Seller");
+            string user = UserDir(data);
+            File.WriteAllText(Path.Combine(user, "group_block_data"), new JsonObject { ["GroupItemList"] = new JsonArray(Group()) }.ToJsonString());
+            File.WriteAllBytes(Path.Combine(user, "image", Thumb), Png);
+            const string Sell = Shop + "SellSetting/";
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "wait 600", Open, "until " + Shop + "MineToggle", "click " + Shop + "MineToggle",
+                "click " + Shop + "MineView/Content/AddItem/AddBtn", "click " + Sell + "SellLib/AddItemBtn", "click " + Sell + "AddLibView/ItemContent/item(Clone)/toggle",
+                "click " + Sell + "AddLibView/OkBtn", "text " + Sell + "NameText Bridges", "text " + Sell + "PriceText 30", "text " + Sell + "DescText Two blocks",
+                "click " + Sell + "OkBtn", "until " + Alert + "ReturnBtn", "screen" }).ToArray());
+            JsonNode set = Assert.Single(Store(data)["sets"].AsArray());
+            Assert.Equal("Bridges", (string)set["resourceName"]);
+            Assert.Equal(30, (int)set["price"]);
+            Assert.Equal(2, (int)set["priceType"]);
+            Assert.True((bool)set["locked"]);
+            string groups;
+            using (var zip = new GZipStream(File.OpenRead(Path.Combine(data, "server", "upload", (string)set["asset"])), CompressionMode.Decompress))
+            using (var reader = new StreamReader(zip)) groups = reader.ReadToEnd();
+            Assert.Equal(2, JsonNode.Parse(groups)[0]["BlockList"].AsArray().Count);
+            Assert.Contains("Message: The set is on sale", output);
+            Assert.Contains("MineView\n", output.Split("Canvas\n").Last());
+            Assert.DoesNotContain("Exception", output);
+        }
+    }
+}
