@@ -81,7 +81,60 @@ namespace Game.Tests
             using (var reader = new StreamReader(zip)) groups = reader.ReadToEnd();
             Assert.Equal(2, JsonNode.Parse(groups)[0]["BlockList"].AsArray().Count);
             Assert.Contains("Message: The set is on sale", output);
-            Assert.Contains("MineView\n", output.Split("Canvas\n").Last());
+            Assert.Contains("MineView\n        Content\n          1\n            Icon\n            Name: Bridges", output.Split("Canvas\n").Last());
+            Assert.DoesNotContain("Exception", output);
+        }
+        /// <summary>A second account, "Maker", on the seeded data folder's store.</summary>
+        static void Maker(string data)
+        {
+            var server = new GameServer(0, Path.Combine(data, "server"), Path.Combine(Host.Root, "Assets", "Server")) { Log = TextWriter.Null };
+            server.HandleCommand("{\"cmd\":10016,\"message\":{\"phone\":\"13900139000\"}}", null);
+            server.HandleCommand("{\"cmd\":10001,\"message\":{\"type\":2,\"phone\":\"13900139000\",\"password\":\"secret1\",\"code\":\""
+                + server.GetVerificationCode("13900139000") + "\"}}", null);
+            string login = server.HandleCommand("{\"cmd\":10000,\"message\":{\"type\":5,\"phone\":\"13900139000\",\"password\":\"secret1\"}}", null);
+            server.HandleCommand("{\"cmd\":10003,\"message\":{\"nickName\":\"Maker\"}}", (string)JsonNode.Parse(login)["message"]["jsessionid"]);
+        }
+
+        [Fact]
+        public void ASetSoldByAnotherAccountIsBoughtDownloadedAndDrawnFromThePalettesStorePage()
+        {
+            string data = AccountTests.Seed("Runner", 100);
+            Maker(data);
+            List(data, 1, 30);
+            const string Item = Shop + "ShopView/Content/1/";
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "wait 600", Open, "until " + Item + "BuyBtn 900", "wait 10",
+                "click " + Item + "BuyBtn", "click " + Alert + "OkBtn", "until " + Alert + "ReturnBtn 900", "wait 30", "screen", "click " + Alert + "ReturnBtn",
+                "click " + Shop + "PurchasedToggle", "until " + Shop + "PurchasedView/Content/1/Purchased 300", "screen", "click " + Shop + "CloseBtn" }).Concat(EditorTests.CreateLevel("Hills")).Concat(EditorTests.Page(8)).Concat(new[] { "click " + EditorTests.Item(2),
+                "press " + EditorTests.Cell(6, 4), "release", "click " + EditorTests.Bar + "Save(Clone)", "wait 5" }).ToArray());
+            Assert.Equal(70, (int)ShopTests.Stored(data)["money"]);
+            Assert.Equal("[" + ShopTests.Stored(data)["accId"] + "]", Store(data)["sets"][0]["buyers"].ToJsonString());
+            JsonNode bought = JsonNode.Parse(File.ReadAllText(Path.Combine(UserDir(data), "player_shop_data")));
+            Assert.Contains(Thumb, bought.ToJsonString());
+            Assert.Contains("Message: Bought", output);
+            string[] screens = output.Split("Canvas\n");
+            Assert.DoesNotContain("BuyBtn", screens[1]);
+            Assert.Contains("            Purchased\n", screens[1]);
+            Assert.Contains("PurchasedView\n        Content\n          1\n", screens[2]);
+            Assert.Equal(new[] { "1@6,4", "1@7,4" }, EditorTests.Objects(Assert.Single(EditorTests.Levels(data))));
+            Assert.DoesNotContain("Exception", output);
+        }
+        [Fact]
+        public void AnOwnSetsDetailsShowAndItIsWithdrawnFromThem()
+        {
+            string data = AccountTests.Seed("Seller");
+            List(data, 0, 30);
+            const string Detail = Shop + "detailView/";
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "wait 600", Open, "until " + Shop + "MineToggle", "click " + Shop + "MineToggle",
+                "until " + Shop + "MineView/Content/1/ItemButton 600", "wait 10", "click " + Shop + "MineView/Content/1/ItemButton", "screen",
+                "click " + Detail + "OfflineBtn", "click " + Alert + "OkBtn", "until " + Alert + "ReturnBtn 600", "screen" }).ToArray());
+            string[] screens = output.Split("Canvas\n");
+            Assert.Contains("NameText: Bridges", screens[1]);
+            Assert.Contains("DescText: Two blocks", screens[1]);
+            Assert.Contains("OfflineBtn", screens[1]);
+            Assert.DoesNotContain("BuyBtn", screens[1].Substring(screens[1].IndexOf("detailView")));
+            Assert.Equal(1, (int)Store(data)["sets"][0]["status"]);
+            Assert.Contains("Message: The set is taken off the shop", screens[2]);
+            Assert.DoesNotContain("MineView\n        Content\n          1\n", screens[2]);
             Assert.DoesNotContain("Exception", output);
         }
     }
