@@ -123,6 +123,8 @@ namespace GameServerStub
                 case PlayerShopCmd.PlayerShopMineList: return DoPlayerShopMineList(RequireSession(sessionId));
                 case PlayerShopCmd.PlayerShopBuy: return DoPlayerShopBuy(RequireSession(sessionId), msg);
                 case PlayerShopCmd.PlayerShopWithdraw: return DoPlayerShopWithdraw(RequireSession(sessionId), msg);
+                case ShareCmd.ShareMessage: return DoShareMessage(RequireSession(sessionId), msg);
+                case ShareCmd.GetPowerMessage: return DoGetPower(RequireSession(sessionId));
                 default:
                     throw new CommandError(ErrorCode.CMD_EXCEPTION, "unknown command " + cmd + " (not carried out by the stand-in server)");
             }
@@ -203,7 +205,7 @@ namespace GameServerStub
                 ["email"] = account.email,
                 ["cert"] = Cert(account),
                 ["activity"] = 0, // AccountActivityType.Activated
-                ["roles"] = RolesJson(account.roles),
+                ["roles"] = RolesJson(WithSharesOfToday(account)),
                 ["refresh_token"] = null,
                 ["expires_in"] = 0,
             };
@@ -641,6 +643,8 @@ namespace GameServerStub
                 case PlayerShopCmd.PlayerShopMineList: return "PlayerShopMineList";
                 case PlayerShopCmd.PlayerShopBuy: return "PlayerShopBuy";
                 case PlayerShopCmd.PlayerShopWithdraw: return "PlayerShopWithdraw";
+                case ShareCmd.ShareMessage: return "ShareMessage";
+                case ShareCmd.GetPowerMessage: return "GetPowerMessage";
                 case MailCmd.MailList: return "MailList";
                 case MailCmd.UseMail: return "UseMail";
                 case SocialCmd.GetOtherPlayer: return "GetOtherPlayer";

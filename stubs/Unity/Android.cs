@@ -2,9 +2,10 @@
 // AndroidJavaProxy, AndroidJavaException, AndroidJavaRunnable) that the code uses under UNITY_ANDROID. There is no Java
 // side here, so these stand in for the device's Java classes as plain no-ops: calls do nothing, a call for a value
 // returns its default (null, 0, false), and a call for a Java object returns a blank AndroidJavaObject that again does
-// nothing, so code that holds on to one (the current activity) runs on. Two calls do their plain work: the activity's
+// nothing, so code that holds on to one (the current activity) runs on. Three calls do their plain work: the activity's
 // runOnUiThread runs its runnable, and the social sign-in SDK's "authorize" (QQ, WeChat), whose service is not here,
-// refuses the authorisation through its listener's onError. The activity's music methods go to the audio output's
+// refuses the authorisation through its listener's onError, and its "share" (QQ, WeChat) is cancelled through the
+// listener's onCancel. The activity's music methods go to the audio output's
 // stand-in, AndroidMusic.cs. Text copied to the clipboard (CopyTextToClipboard <text>) is logged as "clipboard: <text>".
 using System;
 
@@ -39,9 +40,11 @@ namespace UnityEngine
         }
         public void CallStatic(string methodName, params object[] args)
         {
-            if (methodName != "authorize") return;
+            if (methodName != "authorize" && methodName != "share") return;
             foreach (object arg in args)
-                if (arg is AndroidJavaProxy listener) listener.Invoke("onError", new object[] { -1, "no sign-in service on this device" });
+                if (arg is AndroidJavaProxy listener)
+                    if (methodName == "share") listener.Invoke("onCancel", new object[0]);
+                    else listener.Invoke("onError", new object[] { -1, "no sign-in service on this device" });
         }
         public T CallStatic<T>(string methodName, params object[] args) { return Result<T>(); }
         public T GetStatic<T>(string fieldName) { return Result<T>(); }
