@@ -125,6 +125,11 @@ namespace GameServerStub
                 case PlayerShopCmd.PlayerShopWithdraw: return DoPlayerShopWithdraw(RequireSession(sessionId), msg);
                 case ShareCmd.ShareMessage: return DoShareMessage(RequireSession(sessionId), msg);
                 case ShareCmd.GetPowerMessage: return DoGetPower(RequireSession(sessionId));
+                case ActivityCmd.ActivityList:
+                case ActivityCmd.LoginActivityData:
+                case ActivityCmd.MysticalActivityData:
+                case ActivityCmd.LoginActivityReceive:
+                case ActivityCmd.MysticalActivityReceive: return DoActivity(RequireSession(sessionId), cmd);
                 default:
                     throw new CommandError(ErrorCode.CMD_EXCEPTION, "unknown command " + cmd + " (not carried out by the stand-in server)");
             }
@@ -645,6 +650,11 @@ namespace GameServerStub
                 case PlayerShopCmd.PlayerShopWithdraw: return "PlayerShopWithdraw";
                 case ShareCmd.ShareMessage: return "ShareMessage";
                 case ShareCmd.GetPowerMessage: return "GetPowerMessage";
+                case ActivityCmd.ActivityList: return "ActivityList";
+                case ActivityCmd.LoginActivityData: return "LoginActivityData";
+                case ActivityCmd.MysticalActivityData: return "MysticalActivityData";
+                case ActivityCmd.LoginActivityReceive: return "LoginActivityReceive";
+                case ActivityCmd.MysticalActivityReceive: return "MysticalActivityReceive";
                 case MailCmd.MailList: return "MailList";
                 case MailCmd.UseMail: return "UseMail";
                 case SocialCmd.GetOtherPlayer: return "GetOtherPlayer";

@@ -1,0 +1,34 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The announcements and the activities behind the main screen's present button, through the host and the server stand-in.</summary>
+    [Collection("Player")]
+    public class ActivityTests
+    {
+        const string Panel = "Canvas/LayerWindow/AnnouncementPanel(Clone)/", Activity = Panel + "activityPanel/";
+        const string Reward = "Canvas/LayerTop/ActivityRewardPanel(Clone)/", Open = "click " + EditorTests.Main + "PresentBtn";
+
+        [Fact]
+        public void TheMysticalPackAndTheFirstDaysLoginRewardAreClaimedAndPaidByTheServer()
+        {
+            string data = AccountTests.Seed("Runner", 10);
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "wait 600", Open, "until " + Activity + "MysticalReward/ReceiveBtn 300",
+                "click " + Activity + "MysticalReward/ReceiveBtn", "until " + Reward + "ConfirmBtn 300", "screen", "click " + Reward + "ConfirmBtn",
+                "click " + Activity + "LoginActivity", "until " + Activity + "LoginReward/Grid/item(Clone)/Button2 300", "click " + Activity + "LoginReward/Grid/item(Clone)/Button2",
+                "until " + Reward + "ConfirmBtn 300", "click " + Reward + "ConfirmBtn", "wait 30", "screen" }).ToArray());
+            string[] screens = output.Split("Canvas\n");
+            Assert.Contains("Name: Coins  X20", screens[1]);
+            Assert.Contains("Time: 0", screens[1]);
+            Assert.Equal(80, (int)ShopTests.Stored(data)["money"]);
+            Assert.Contains("Title: 第1天", screens[2]);
+            Assert.DoesNotContain("Button2", screens[2]);
+            Assert.Contains("coinText: 80", screens[2]);
+            Assert.DoesNotContain("Exception", output);
+        }
+    }
+}
