@@ -30,5 +30,22 @@ namespace Game.Tests
             Assert.Contains("coinText: 80", screens[2]);
             Assert.DoesNotContain("Exception", output);
         }
+        [Fact]
+        public void AnnouncementsAreListedWithTheMainScreensBadgeAndTheOneReadIsKept()
+        {
+            string data = AccountTests.Seed("Runner");
+            File.WriteAllText(Path.Combine(data, "server", "notices.json"), "{\"1\":[{\"id\":1,\"title\":\"New levels\",\"content\":\"<p>Ten new levels</p><p>Try them<br>now</p>\","
+                + "\"language\":0,\"type\":1,\"sort\":1},{\"id\":2,\"title\":\"Double coins\",\"content\":\"<p>All week</p>\",\"language\":0,\"type\":1,\"sort\":2}]}");
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "wait 600", "screen", Open, "until " + Panel + "notice 300", "click " + Panel + "notice",
+                "until " + Panel + "AnnouncementGo/parent/item(Clone) 300", "wait 30", "screen" }).ToArray());
+            string[] screens = output.Split("Canvas\n");
+            Assert.Contains("annoumentNewIcon", screens[1]);
+            Assert.Contains("tilte: New levels", screens[2]);
+            Assert.Contains("context: Ten new levelsTry them now", screens[2]);
+            Assert.Contains("text: New levels\n          item(Clone)\n            text: Double coins\n            newIcon", screens[2]);
+            JsonNode read = JsonNode.Parse(File.ReadAllText(Path.Combine(data, "persistent", "user_data", "13800138000", "notice_message_read_data")));
+            Assert.Equal("New levels", (string)Assert.Single(read["noticeMessages"].AsArray())["title"]);
+            Assert.DoesNotContain("Exception", output);
+        }
     }
 }
