@@ -13,7 +13,7 @@ namespace Game.Tests
         const string Panel = "Canvas/LayerWindow/ProducerLevelPanel(Clone)/";
 
         [Fact]
-        public void TheCreatorLevelPanelShowsTheServersLevelWithItsTableRow()
+        public void ARisenCreatorLevelIsAnnouncedOnMyLevelsAndItsPanelShowsItsTableRow()
         {
             string data = AccountTests.Seed("Maker");
             string file = Path.Combine(data, "server", "accounts.json");
@@ -23,6 +23,7 @@ namespace Game.Tests
             string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "wait 600", "click " + EditorTests.Main + "MyLevelBtn",
                 "until " + EditorTests.List + "ProducerLevelBtn 300", "wait 30", "click " + EditorTests.List + "ProducerLevelBtn", "until " + Panel + "CloseBtn 300",
                 "wait 30", "screen" }).ToArray());
+            Assert.Contains("ProducerLevelUpPanel(Clone)\n      OkBtn\n      LevelText: 2", output);
             Assert.Contains("\n        LevelNum: Lv  2", output);
             Assert.Contains("UploadLevelAllowNum: 8", output);
             Assert.Contains("ExpNum: 0/600", output);
