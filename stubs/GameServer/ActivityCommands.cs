@@ -85,7 +85,7 @@ namespace GameServerStub
                 if (Int(item, "TypeID") == 101) account.money += reward[1];
                 if (Int(item, "TypeID") == 201) account.cash += reward[1];
                 _store.Save();
-                File.WriteAllText(ActivityPath, JsonSerializer.Serialize(file, SocialJson), new UTF8Encoding(false));
+                AccountStore.WriteFile(ActivityPath, file, SocialJson);
             }
             var list = reward == null ? new JsonArray() : new JsonArray(new JsonArray(reward[0], reward[1]));
             switch (cmd)

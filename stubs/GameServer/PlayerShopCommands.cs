@@ -76,7 +76,7 @@ namespace GameServerStub
 
         private void WritePlayerShop(PlayerShopFile shop)
         {
-            File.WriteAllText(PlayerShopPath, JsonSerializer.Serialize(shop, SocialJson), new UTF8Encoding(false));
+            AccountStore.WriteFile(PlayerShopPath, shop, SocialJson);
         }
 
         private JsonObject PlayerShopList(AccountRecord account, int type, IEnumerable<PlayerShopSet> sets)

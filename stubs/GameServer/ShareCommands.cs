@@ -82,7 +82,7 @@ namespace GameServerStub
             }
             WithSharesOfToday(account, record);
             _store.Save();
-            File.WriteAllText(SharePath, JsonSerializer.Serialize(shares, SocialJson), new UTF8Encoding(false));
+            AccountStore.WriteFile(SharePath, shares, SocialJson);
             return new JsonObject {["id"] = id, ["hp"] = record.hp, ["point"] = account.roles.relivePoint, ["count"] = count};
         }
 
