@@ -137,5 +137,18 @@ namespace Game.Tests
             Assert.DoesNotContain("MineView\n        Content\n          1\n", screens[2]);
             Assert.DoesNotContain("Exception", output);
         }
+        [Fact]
+        public void APurchaseShortOfTheBalanceIsRefusedBeforeItIsSent()
+        {
+            string data = AccountTests.Seed("Runner", 20);
+            Maker(data);
+            List(data, 1, 30);
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "wait 600", Open, "until " + Shop + "ShopView/Content/1/BuyBtn 900", "wait 10",
+                "click " + Shop + "ShopView/Content/1/BuyBtn", "wait 30", "screen" }).ToArray());
+            Assert.Contains("Message: Not enough to pay for it", output);
+            Assert.DoesNotContain("PlayerShopBuy", output);
+            Assert.Equal(20, (int)ShopTests.Stored(data)["money"]);
+            Assert.Equal("[]", Store(data)["sets"][0]["buyers"].ToJsonString());
+        }
     }
 }
