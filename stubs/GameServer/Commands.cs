@@ -119,6 +119,17 @@ namespace GameServerStub
                 case MusicCmd.RemoveFavoriteRes: return DoFavorite(RequireSession(sessionId), msg, false);
                 case MusicCmd.SearchMusic: return DoSearchMusic(RequireSession(sessionId), msg);
                 case MusicCmd.FavoriteResList: return DoFavoriteList(RequireSession(sessionId), msg);
+                case PlayerShopCmd.PlayerShopItemList: return DoPlayerShopItemList(RequireSession(sessionId), msg);
+                case PlayerShopCmd.PlayerShopMineList: return DoPlayerShopMineList(RequireSession(sessionId));
+                case PlayerShopCmd.PlayerShopBuy: return DoPlayerShopBuy(RequireSession(sessionId), msg);
+                case PlayerShopCmd.PlayerShopWithdraw: return DoPlayerShopWithdraw(RequireSession(sessionId), msg);
+                case ShareCmd.ShareMessage: return DoShareMessage(RequireSession(sessionId), msg);
+                case ShareCmd.GetPowerMessage: return DoGetPower(RequireSession(sessionId));
+                case ActivityCmd.ActivityList:
+                case ActivityCmd.LoginActivityData:
+                case ActivityCmd.MysticalActivityData:
+                case ActivityCmd.LoginActivityReceive:
+                case ActivityCmd.MysticalActivityReceive: return DoActivity(RequireSession(sessionId), cmd);
                 default:
                     throw new CommandError(ErrorCode.CMD_EXCEPTION, "unknown command " + cmd + " (not carried out by the stand-in server)");
             }
@@ -199,7 +210,7 @@ namespace GameServerStub
                 ["email"] = account.email,
                 ["cert"] = Cert(account),
                 ["activity"] = 0, // AccountActivityType.Activated
-                ["roles"] = RolesJson(account.roles),
+                ["roles"] = RolesJson(WithSharesOfToday(account)),
                 ["refresh_token"] = null,
                 ["expires_in"] = 0,
             };
@@ -633,6 +644,17 @@ namespace GameServerStub
                 case Cmd.LevelProgress: return "LevelProgress";
                 case ShopCmd.ShopRoleBuy: return "ShopRoleBuy";
                 case ShopCmd.ShopRoleSave: return "ShopRoleSave";
+                case PlayerShopCmd.PlayerShopItemList: return "PlayerShopItemList";
+                case PlayerShopCmd.PlayerShopMineList: return "PlayerShopMineList";
+                case PlayerShopCmd.PlayerShopBuy: return "PlayerShopBuy";
+                case PlayerShopCmd.PlayerShopWithdraw: return "PlayerShopWithdraw";
+                case ShareCmd.ShareMessage: return "ShareMessage";
+                case ShareCmd.GetPowerMessage: return "GetPowerMessage";
+                case ActivityCmd.ActivityList: return "ActivityList";
+                case ActivityCmd.LoginActivityData: return "LoginActivityData";
+                case ActivityCmd.MysticalActivityData: return "MysticalActivityData";
+                case ActivityCmd.LoginActivityReceive: return "LoginActivityReceive";
+                case ActivityCmd.MysticalActivityReceive: return "MysticalActivityReceive";
                 case MailCmd.MailList: return "MailList";
                 case MailCmd.UseMail: return "UseMail";
                 case SocialCmd.GetOtherPlayer: return "GetOtherPlayer";
