@@ -194,5 +194,17 @@ namespace Game.Tests
             Assert.Contains("    PCSourceListPanel(Clone)", screens[2]);
             Assert.DoesNotContain("Exception", output);
         }
+
+        [Fact]
+        public void APlayerKilledOnASpikeInTestPlayIsBackInTheEditor()
+        {
+            string output = Host.Run(AccountTests.Seed("Maker"), AccountTests.TypedLogin.Concat(CreateLevel("Hills")).Concat(Page(3)).Concat(Place(1, 3, 2))
+                .Concat(new[] { "click " + Bar + "Play(Clone)", "wait 30", "screen", "until " + Bar + "Save(Clone) 1500", "screen" }).ToArray());
+            string[] screens = output.Split("Canvas\n");
+            Assert.DoesNotContain("Save(Clone)", screens[1]);
+            Assert.DoesNotContain("not shown", output);
+            Assert.Contains("    PCSourceListPanel(Clone)", screens[2]);
+            Assert.DoesNotContain("Exception", output);
+        }
     }
 }
