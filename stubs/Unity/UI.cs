@@ -552,7 +552,7 @@ namespace UnityEngine.UI
         public float maxValue { get { return m_Max; } set { m_Max = value; Set(m_Value, true); } }
         public bool wholeNumbers { get { return m_Whole; } set { m_Whole = value; Set(m_Value, true); } }
         public float value { get { return m_Whole ? Mathf.Round(m_Value) : m_Value; } set { Set(value, true); } }
-        public float normalizedValue { get { return Mathf.Approximately(m_Min, m_Max) ? 0f : Mathf.InverseLerp(m_Min, m_Max, value); } set { value = Mathf.Lerp(m_Min, m_Max, value); } }
+        public float normalizedValue { get { return Mathf.Approximately(m_Min, m_Max) ? 0f : Mathf.InverseLerp(m_Min, m_Max, value); } set { this.value = Mathf.Lerp(m_Min, m_Max, value); } }
         public void SetValueWithoutNotify(float input) { Set(input, false); }
         void Set(float input, bool sendCallback)
         {

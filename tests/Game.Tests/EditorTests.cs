@@ -135,6 +135,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheStageSliderPansTheViewToWhereItIsClicked()
+        {
+            string data = AccountTests.Seed("Maker");
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(CreateLevel("Hills")).Concat(new[] {
+                "click " + Bar + "MoveStage(Clone)/MoveSlider", "wait 5", "click " + Item(1), "press 960 540", "release",
+                "click " + Bar + "Save(Clone)", "wait 5" }).ToArray());
+            // The slider's middle is the middle of the 200 columns' stage.
+            Assert.Equal(new[] { "1@100,2" }, Objects(Assert.Single(Levels(data))));
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
         public void ASourcePastItsPlacementLimitIsRefused()
         {
             string data = AccountTests.Seed("Maker");
