@@ -172,5 +172,52 @@ namespace Game.Tests
             Assert.Equal(new[] { "1@1,6", "1@2,3", "1@2,6", "1@3,3", "1@3,6", "1@4,3" }, EditorTests.Objects(Assert.Single(EditorTests.Levels(data))));
             Assert.DoesNotContain("Exception", output);
         }
+    
+
+        [Fact]
+        public void ABeatBlocksOffsetIsTypedInItsHandlePanelWithinTheSlidersRangeAndSaved()
+        {
+            string data = AccountTests.Seed("Maker");
+            string handle = Window + "PositionHandlePanel(Clone)/";
+            string output = Edit(data, Properties(8, 2, 3).Concat(new[] { "until " + handle + "closeBtn 300", "text " + handle + "inputField 2.5",
+                "text " + handle + "inputFieldY 9", "screen", "click " + handle + "closeBtn", "click " + EditorTests.Bar + "Save(Clone)", "wait 5" }).ToArray());
+            JsonNode saved = Saved(data, 71);
+            Assert.Equal(2.5f, (float)saved["offset"]);
+            Assert.Equal(5f, (float)saved["offsetY"]);
+            Assert.Contains("inputFieldY: 5.00", output);
+            Assert.DoesNotContain("Exception", output);
+        }
+    
+        [Fact]
+        public void ACustomSymbolsPictureSizeAndLayerArePickedInItsPanelAndSaved()
+        {
+            string data = AccountTests.Seed("Maker");
+            string symbol = Window + "CustomSymbolBlockPanel(Clone)/";
+            string output = Edit(data, Properties(9, 2, 3).Concat(new[] { "until " + symbol + "saveBtn 300", "click " + symbol + "symbolPanel/symbolBtnPreset(Clone)#2",
+                "click " + symbol + "biggerBtn", "click " + symbol + "zOrderHigherBtn", "screen", "click " + symbol + "saveBtn",
+                "click " + EditorTests.Bar + "Save(Clone)", "wait 5" }).ToArray());
+            JsonNode saved = Saved(data, 72);
+            Assert.Equal("symbol_star", (string)saved["spriteName"]);
+            Assert.Equal(1.25f, (float)saved["scale"]);
+            Assert.Equal(0.001f, (float)saved["zOrder"]);
+            Assert.Contains("pageNum: 1 / 1", output);
+            Assert.DoesNotContain("Exception", output);
+        }
+    
+        [Fact]
+        public void ASuperContinuousBlinkTakesABlockKindOnTheStageAndItsBlinkSettingsInItsPanel()
+        {
+            string data = AccountTests.Seed("Maker");
+            string blink = Window + "SuperContinuousBlockPanel(Clone)/";
+            string output = Edit(data, new[] { "click " + EditorTests.Item(10), "press " + EditorTests.Cell(4, 3), "release" }.Concat(Properties(11, 2, 3))
+                .Concat(new[] { "until " + blink + "saveBtn 300", "click " + blink + "sourceIdDropdown",
+                "click Canvas/Dropdown List/Item 0: Super continuous block", "click " + blink + "enableBackgroundBlinkToggle", "text " + blink + "borderBlinkDuration 7", "screen",
+                "click " + blink + "saveBtn", "click " + EditorTests.Bar + "Save(Clone)", "wait 5" }).ToArray());
+            JsonNode saved = Saved(data, 74);
+            Assert.Equal(73, (int)saved["sourceId"]);
+            Assert.False((bool)saved["enableBgBlink"]);
+            Assert.Equal(5f, (float)saved["borderBlinkDuration"]);
+            Assert.DoesNotContain("Exception", output);
+        }
     }
 }
