@@ -110,7 +110,7 @@ namespace UnityEngine.EventSystems
         public abstract void Process();
     }
 
-    /// <summary>Turns the host's mouse and touch input into pointer events, as Unity's standalone module does.</summary>
+    /// <summary>Turns the host's mouse (left or right button) and touch input into pointer events, as Unity's standalone module does.</summary>
     public class StandaloneInputModule : BaseInputModule
     {
         PointerEventData m_Pointer;
@@ -124,9 +124,10 @@ namespace UnityEngine.EventSystems
             Vector2 pos = Input.mousePosition;
             // A finger on the screen stands for the left button, as Unity's module takes touches before the mouse.
             TouchPhase? phase = Input.touchCount > 0 ? Input.GetTouch(0).phase : (TouchPhase?)null;
-            bool down = Input.GetMouseButtonDown(0) || phase == TouchPhase.Began;
-            bool held = Input.GetMouseButton(0) || phase != null && phase != TouchPhase.Ended && phase != TouchPhase.Canceled;
-            bool up = Input.GetMouseButtonUp(0) || phase == TouchPhase.Ended;
+            int button = Input.GetMouseButton(1) || Input.GetMouseButtonUp(1) ? 1 : 0;
+            bool down = Input.GetMouseButtonDown(button) || phase == TouchPhase.Began;
+            bool held = Input.GetMouseButton(button) || phase != null && phase != TouchPhase.Ended && phase != TouchPhase.Canceled;
+            bool up = Input.GetMouseButtonUp(button) || phase == TouchPhase.Ended;
             if (m_Pointer == null) m_Pointer = new PointerEventData(es) { pointerId = -1 };
             PointerEventData p = m_Pointer;
             p.delta = pos - m_LastPosition; m_LastPosition = pos;
@@ -146,7 +147,7 @@ namespace UnityEngine.EventSystems
 
             if (down)
             {
-                p.button = PointerEventData.InputButton.Left;
+                p.button = (PointerEventData.InputButton)button;
                 p.eligibleForClick = true; p.pressPosition = pos; p.pointerPressRaycast = top; p.dragging = false;
                 GameObject pressed = ExecuteEvents.ExecuteHierarchy(over, p, ExecuteEvents.pointerDownHandler);
                 if (pressed == null) pressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(over);

@@ -5,6 +5,7 @@
 //   click <object path>      a pointer click on that object through the EventSystem, as a mouse click would (the path
 //                            may hold spaces: click Canvas/Dropdown List/Item 1: High); a last part "name#n" is the
 //                            n-th active child of that name (clones share their name)
+//   rightclick <object path> the same with the right mouse button
 //   text <object path> <v>   v is typed into that InputField, then the edit ends
 //   wait <frames>            runs that many frames
 //   until <object path> [n]  runs frames until that object is shown (at most n frames, 36000 if not given), as a
@@ -145,6 +146,9 @@ namespace UnityPlayer
                     case "click":
                         Click(FindPath(line.Trim().Substring(parts[0].Length).Trim()));
                         break;
+                    case "rightclick":
+                        Click(FindPath(line.Trim().Substring(parts[0].Length).Trim()), KeyCode.Mouse1);
+                        break;
                     case "text":
                         GameObject field = FindPath(parts[1]);
                         InputField input = field.GetComponent<InputField>();
@@ -220,14 +224,14 @@ namespace UnityPlayer
             return new Vector3(float.Parse(xy[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(xy[1], System.Globalization.CultureInfo.InvariantCulture), 0f);
         }
 
-        /// <summary>Moves the mouse over the object's centre and presses and releases the left button.</summary>
-        void Click(GameObject go)
+        /// <summary>Moves the mouse over the object's centre and presses and releases that button (the left one if none is named).</summary>
+        void Click(GameObject go, KeyCode button = KeyCode.Mouse0)
         {
             Vector3 centre = go.transform is RectTransform rt ? rt.TransformPoint(rt.rect.center) : go.transform.position;
             Input.mousePosition = new Vector3(centre.x, centre.y, 0f);
             Frames(1);
-            Input.Press(KeyCode.Mouse0); Frames(1);
-            Input.Release(KeyCode.Mouse0); Frames(1);
+            Input.Press(button); Frames(1);
+            Input.Release(button); Frames(1);
         }
 
         /// <summary>Runs the player: the scene, then frames, carrying out each line of input as it comes; ends at quit or at the end of input.</summary>
