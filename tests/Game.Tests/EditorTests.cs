@@ -135,6 +135,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheStageSliderPansTheViewToWhereItIsClicked()
+        {
+            string data = AccountTests.Seed("Maker");
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(CreateLevel("Hills")).Concat(new[] {
+                "click " + Bar + "MoveStage(Clone)/MoveSlider", "wait 5", "click " + Item(1), "press 960 540", "release",
+                "click " + Bar + "Save(Clone)", "wait 5" }).ToArray());
+            // The slider's middle is the middle of the 200 columns' stage.
+            Assert.Equal(new[] { "1@100,2" }, Objects(Assert.Single(Levels(data))));
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
         public void ASourcePastItsPlacementLimitIsRefused()
         {
             string data = AccountTests.Seed("Maker");
@@ -191,6 +203,18 @@ namespace Game.Tests
             Assert.Contains("    Play(Clone)", screens[1]);
             Assert.DoesNotContain("Save(Clone)", screens[1]);
             Assert.Contains("    Save(Clone)", screens[2]);
+            Assert.Contains("    PCSourceListPanel(Clone)", screens[2]);
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void APlayerKilledOnASpikeInTestPlayIsBackInTheEditor()
+        {
+            string output = Host.Run(AccountTests.Seed("Maker"), AccountTests.TypedLogin.Concat(CreateLevel("Hills")).Concat(Page(3)).Concat(Place(1, 3, 2))
+                .Concat(new[] { "click " + Bar + "Play(Clone)", "wait 30", "screen", "until " + Bar + "Save(Clone) 1500", "screen" }).ToArray());
+            string[] screens = output.Split("Canvas\n");
+            Assert.DoesNotContain("Save(Clone)", screens[1]);
+            Assert.DoesNotContain("not shown", output);
             Assert.Contains("    PCSourceListPanel(Clone)", screens[2]);
             Assert.DoesNotContain("Exception", output);
         }
