@@ -41,6 +41,65 @@ namespace Game.Tests
 
         static JsonNode Stored(string data, string file) { return JsonNode.Parse(File.ReadAllText(Path.Combine(data, "server", file))); }
 
+        /// <summary>A seeded account that has passed the first level with its star: the second level, its spike at x 12, is open.</summary>
+        static string SeedPastTheFirst()
+        {
+            string data = Seed();
+            File.WriteAllText(Path.Combine(data, "server", "adventure.json"),
+                "{\"10000001\":{\"1001\":{\"schedule\":100,\"rareNum\":1,\"commonNum\":1,\"money\":30,\"plays\":1}}}");
+            return data;
+        }
+
+        const string Controls = "Canvas/LayerMain/ControllerBtn(Clone)/Parkour/", Progress = "Canvas/LayerWindow/NewProcessPanel(Clone)/";
+
+        /// <summary>From the main screen (its late views loaded): the second level and its first-play tutorial; the run starts.</summary>
+        static readonly string[] SecondLevel =
+        {
+            "wait 600", "click " + Main + "AdventureBtn", "until " + FirstItem + "playObj", "click " + Adventure + "scrollRect/content/objItem(Clone)#2",
+            "until " + Tutorial + "HotArea", "click " + Tutorial + "HotArea",
+        };
+
+        static string Reported(int schedule) { return "cmd 10503 AdventureData {\"gameLevelId\":1002,\"rareNum\":0,\"commonNum\":0,\"schedule\":" + schedule + "} -> ok"; }
+
+        [Fact]
+        public void ATapOnTheScreensRightHalfJumpsTheSpikeOneOnTheLeftHalfDoesNot()
+        {
+            string data = SeedPastTheFirst();
+            string output = Play(data, SecondLevel.Concat(new[] { "wait 160", "click " + Controls + "model0/FullScreen/attack", "wait 12",
+                "click " + Controls + "model0/FullScreen/jump", "until " + LevelUp + "ConfirmBtn" }).ToArray());
+            Assert.Contains(Reported(100), output);
+            Assert.DoesNotContain("schedule\":19", output);
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void TheControlsPanelSwitchesToTheButtonsWhoseJumpClearsTheSpike()
+        {
+            const string Option = "Canvas/LayerWindow/OptionPanel(Clone)/", Modes = "Canvas/LayerWindow/AttackModePanel(Clone)/";
+            string data = SeedPastTheFirst();
+            string output = Play(data, SecondLevel.Concat(new[] { "wait 150", "click " + PauseBtn, "until " + Pause + "OptionBtn", "click " + Pause + "OptionBtn",
+                "until " + Option + "controlEditBtn", "click " + Option + "controlEditBtn", "until " + Modes + "model1", "click " + Modes + "model1",
+                "click " + Modes + "closeBtn", "click " + Option + "closeBtn", "click " + Pause + "ContinueBtn", "screen", "wait 203",
+                "click " + Controls + "model1/JumpBtn", "until " + LevelUp + "ConfirmBtn" }).ToArray());
+            string saved = Directory.GetFiles(Path.Combine(data, "persistent"), "player_control_data", SearchOption.AllDirectories).Single();
+            Assert.Contains("\"Mode\":1", File.ReadAllText(saved));
+            Assert.Contains("        model1\n          AttackBtn\n          JumpBtn", output.Split("Canvas\n").Last());
+            Assert.Contains(Reported(100), output);
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void InTheScreenHalvesModeTheSpaceKeyJumpsAndTheAttackKeyDoesNot()
+        {
+            string data = SeedPastTheFirst();
+            string user = Path.Combine(data, "persistent", "user_data", Number);
+            Directory.CreateDirectory(user);
+            File.WriteAllText(Path.Combine(user, "player_control_data"), "{\"Mode\":0}");
+            string output = Play(data, SecondLevel.Concat(new[] { "wait 160", "key J", "wait 12", "key Space", "until " + LevelUp + "ConfirmBtn" }).ToArray());
+            Assert.Contains(Reported(100), output);
+            Assert.DoesNotContain("Exception", output);
+        }
+
         [Fact]
         public void TheFirstRunShowsTheJumpTutorialAndStartsWhenItIsDone()
         {
