@@ -103,6 +103,7 @@ namespace GameServerStub
                 case Cmd.AccountActivity: return DoAccountActivity(RequireSession(sessionId), msg);
                 case AdventureCmd.AdventureDataList: return DoAdventureDataList(RequireSession(sessionId));
                 case AdventureCmd.AdventureData: return DoAdventureData(RequireSession(sessionId), msg);
+                case ReviveCmd.ReviveMessage: return DoRevive(RequireSession(sessionId), msg);
                 case Cmd.RemoteLevel1: return DoRemoteLevel(RequireSession(sessionId), msg);
                 case Cmd.RemotePushLevel: return DoPushLevel(RequireSession(sessionId));
                 case Cmd.RemoteLevelAddress: RequireSession(sessionId); return DoLevelAddress(msg);
@@ -620,6 +621,7 @@ namespace GameServerStub
                 case Cmd.ShopItemList: return "ShopItemList";
                 case AdventureCmd.AdventureDataList: return "AdventureDataList";
                 case AdventureCmd.AdventureData: return "AdventureData";
+                case ReviveCmd.ReviveMessage: return "ReviveMessage";
                 case Cmd.RemoteLevel1: return "RemoteLevel1";
                 case Cmd.RemotePushLevel: return "RemotePushLevel";
                 case Cmd.RemoteLevelAddress: return "RemoteLevelAddress";

@@ -101,6 +101,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ReviveAtTheCheckpointSpendsTheServersPointAndWithNoneLeftOnlyRetryIsOffered()
+        {
+            string data = SeedPastTheFirst();
+            string accounts = Path.Combine(data, "server", "accounts.json");
+            JsonNode store = JsonNode.Parse(File.ReadAllText(accounts));
+            store["accounts"][0]["roles"]["relivePoint"] = 1;
+            File.WriteAllText(accounts, store.ToJsonString());
+            string output = Play(data, SecondLevel.Concat(new[] { "until " + Progress + "ReviveBtn", "wait 10", "screen", "click " + Progress + "ReviveBtn",
+                "until " + Progress + "AgainBtn", "screen" }).ToArray());
+            string first = output.Split("Canvas\n")[^2], second = output.Split("Canvas\n").Last();
+            Assert.Contains("ReviveTitleText: 从上一个复活点（10%）复活吗？", first);
+            Assert.Contains("ReviveText: 1", first);
+            Assert.Contains("cmd 10029 ReviveMessage {\"point\":1} -> ok", output);
+            Assert.Equal(0, (int)Stored(data, "accounts.json")["accounts"][0]["roles"]["relivePoint"]);
+            Assert.Equal(2, output.Split(Reported(19)).Length - 1);
+            Assert.Contains("ReviveText: 0", second);
+            Assert.DoesNotContain("ReviveBtn", second);
+            Assert.Contains("pcShare", second);
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
         public void TheFirstRunShowsTheJumpTutorialAndStartsWhenItIsDone()
         {
             string data = Seed();
