@@ -119,7 +119,7 @@ public class DailyStageRewardView : MonoBehaviour
         }
 
         anim = true;
-        coinTf.GetComponentInChildren<Text>().text = "x" + coin;
+        coinTf.GetComponentInChildren<Text>(true).text = "x" + coin;
         coinTf.gameObject.SetActive(true);
         coinTf.DOScale(1, 0.5f).SetEase(Ease.OutBounce).SetAutoKill().OnComplete(OnCoinAnimComplete);
     }
@@ -151,7 +151,7 @@ public class DailyStageRewardView : MonoBehaviour
 
             var imagePath = GameConfigData.GetImageRootPath(Path.Combine("shop", item.ImgPath));
             clothTf.GetComponent<Image>().sprite = ResourceModule.CreateUISprite(imagePath, clothTf.rect);
-            clothTf.GetComponentInChildren<Text>().text = LocalizationManager.GetTranslation(item.ItemName);
+            clothTf.GetComponentInChildren<Text>(true).text = LocalizationManager.GetTranslation(item.ItemName);
             anim = true;
 
             clothTf.gameObject.SetActive(true);

@@ -104,6 +104,10 @@ namespace GameServerStub
                 case AdventureCmd.AdventureDataList: return DoAdventureDataList(RequireSession(sessionId));
                 case AdventureCmd.AdventureData: return DoAdventureData(RequireSession(sessionId), msg);
                 case ReviveCmd.ReviveMessage: return DoRevive(RequireSession(sessionId), msg);
+                case DailyStageCmd.DailyStageList: return DoDailyStageList(RequireSession(sessionId));
+                case DailyStageCmd.DailyStageStart: return DoDailyStageStart(RequireSession(sessionId));
+                case DailyStageCmd.DailyStageComplete: return DoDailyStageComplete(RequireSession(sessionId), msg);
+                case DailyStageCmd.DailyStageReward: return DoDailyStageReward(RequireSession(sessionId));
                 case Cmd.RemoteLevel1: return DoRemoteLevel(RequireSession(sessionId), msg);
                 case Cmd.RemotePushLevel: return DoPushLevel(RequireSession(sessionId));
                 case Cmd.RemoteLevelAddress: RequireSession(sessionId); return DoLevelAddress(msg);
@@ -622,6 +626,10 @@ namespace GameServerStub
                 case AdventureCmd.AdventureDataList: return "AdventureDataList";
                 case AdventureCmd.AdventureData: return "AdventureData";
                 case ReviveCmd.ReviveMessage: return "ReviveMessage";
+                case DailyStageCmd.DailyStageList: return "DailyStageList";
+                case DailyStageCmd.DailyStageStart: return "DailyStageStart";
+                case DailyStageCmd.DailyStageComplete: return "DailyStageComplete";
+                case DailyStageCmd.DailyStageReward: return "DailyStageReward";
                 case Cmd.RemoteLevel1: return "RemoteLevel1";
                 case Cmd.RemotePushLevel: return "RemotePushLevel";
                 case Cmd.RemoteLevelAddress: return "RemoteLevelAddress";
