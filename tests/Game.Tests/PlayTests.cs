@@ -123,6 +123,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnEnemyOnTheWayKillsTheRunner()
+        {
+            string data = SeedPastTheFirst();
+            string output = Play(data, "wait 600", "click " + Main + "AdventureBtn", "until " + FirstItem + "playObj",
+                "click " + Adventure + "scrollRect/content/objItem(Clone)#3", "until " + Tutorial + "HotArea", "click " + Tutorial + "HotArea",
+                "until " + Progress + "processText", "screen");
+            Assert.Contains("cmd 10503 AdventureData {\"gameLevelId\":1003,\"rareNum\":0,\"commonNum\":0,\"schedule\":24} -> ok", output);
+            Assert.Contains("processText: 24%", output.Split("Canvas\n").Last());
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
         public void TheFirstRunShowsTheJumpTutorialAndStartsWhenItIsDone()
         {
             string data = Seed();
