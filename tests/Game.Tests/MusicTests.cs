@@ -11,12 +11,12 @@ namespace Game.Tests
     [Collection("Player")]
     public class MusicTests
     {
-        const string Panel = "Canvas/LayerWindow/MusicSelectPanel(Clone)/";
+        internal const string Panel = "Canvas/LayerWindow/MusicSelectPanel(Clone)/";
         /// <summary>Rows are named by their track's id: built-in ones by the negative CRC32 of their key, online ones by the server's id.</summary>
         const string Night = "-3065466155", Morning = "-3654688993", Skyline = "9001", Ocean = "9002";
 
         /// <summary>Logs in, creates a level and waits for the music panel it opens, then the lines given.</summary>
-        static string[] OnNewLevel(params string[] more)
+        internal static string[] OnNewLevel(params string[] more)
         {
             return AccountTests.TypedLogin.Concat(EditorTests.CreateLevel("Tune").SkipLast(2)).Concat(new[] { "until " + Panel + "SelectedList" }).Concat(more).ToArray();
         }
@@ -43,6 +43,17 @@ namespace Game.Tests
             Assert.Equal("Night.mp3", (string)music["Name"]);
             Assert.Equal(1, (int)music["AudioFileType"]);
             Assert.DoesNotContain("MusicSelectPanel(Clone)\n      SelectedToggle", screens.Last());
+        }
+
+        [Fact]
+        public void TheCreditsOfATrackShowWhileThePointerIsOverItsRow()
+        {
+            string output = Host.Run(AccountTests.Seed("Maker"), OnNewLevel("click " + Panel + "SelectedList/Content/" + Morning + "/HotArea", "screen",
+                "click " + Panel + "LocalToggle", "screen"));
+            string[] screens = output.Split("Canvas\n");
+            Assert.Contains("nameText: Song: Morning.mp3", screens[1]);
+            Assert.Contains("copyrightText: Music by : placeholder track (silence)", screens[1]);
+            Assert.DoesNotContain("TipsMusic(Clone)\n      background", screens[2]);
         }
 
         [Fact]
@@ -94,7 +105,7 @@ namespace Game.Tests
             return file;
         }
 
-        static string[] Import(string file, string name)
+        internal static string[] Import(string file, string name)
         {
             const string Import = Panel + "LocalList/ImportMusic/";
             return new[] { "click " + Panel + "LocalToggle", "click " + Panel + "LocalList/Choose", "dialog " + file, "click " + Import + "SelectBtn",
@@ -119,6 +130,22 @@ namespace Game.Tests
             Assert.True(File.Exists(Path.Combine(UserAudio(data), md5 + ".mp3")));
             Assert.Equal("Harbor Walk.mp3", (string)LevelMusic(data)["Name"]);
             Assert.Equal(2, (int)LevelMusic(data)["AudioFileType"]);
+        }
+
+        [Fact]
+        public void AnImportedTrackIsDeletedWithItsFileAfterTheConfirm()
+        {
+            string data = AccountTests.Seed("Maker");
+            string file = SongFile(data);
+            string md5 = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(File.ReadAllBytes(file))).ToLowerInvariant();
+            string row = Panel + "LocalList/Content/-" + UgcCore.Utils.CRC32.GetCRC32("Harbor Walk.mp3_" + md5) + "/";
+            string output = Host.Run(data, OnNewLevel(Import(file, "Harbor Walk").Concat(new[] { "click " + row + "Delete", "screen",
+                "click Canvas/LayerAlert/Alert(Clone)/OkBtn", "wait 5", "screen" }).ToArray()));
+            string[] screens = output.Split("Canvas\n");
+            Assert.Contains("Alert(Clone)", screens[2]);
+            Assert.DoesNotContain("NameText: Harbor Walk", screens[3]);
+            Assert.False(File.Exists(Path.Combine(UserAudio(data), md5 + ".mp3")));
+            Assert.Empty(JsonNode.Parse(File.ReadAllText(Path.Combine(UserAudio(data), "audio_info.info"))).AsObject());
         }
     }
 }

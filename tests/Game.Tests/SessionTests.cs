@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using GameServerStub;
@@ -165,6 +166,65 @@ namespace Game.Tests
             string report = Assert.Single(File.ReadAllLines(Path.Combine(data, "server", "analysis.log")), r => r.Contains("oper=creategame"));
             Assert.Contains("accId=10000001", report);
             Assert.Contains("gameId=0", report);
+        }
+
+        [Fact]
+        public void AMenuButtonsFirstClickIsReportedToTheAnalyticsOnce()
+        {
+            const string Adventure = "Canvas/LayerWindow/AdventureLevelPanel(Clone)/";
+            string data = AccountTests.Seed("Runner");
+            string output = Host.Run(data, LoggedIn("wait 600", "click " + Main + "AdventureBtn", "until " + Adventure + "closeBtn", "click " + Adventure + "closeBtn",
+                "until " + Main + "AdventureBtn", "click " + Main + "AdventureBtn", "until " + Adventure + "closeBtn"));
+            string report = Assert.Single(File.ReadAllLines(Path.Combine(data, "server", "analysis.log")), r => r.Contains("log_main_click"));
+            Assert.Contains("\"step\":1", report);
+            Assert.Contains("\"accId\":10000001", report);
+            Assert.Contains("\"MainPanelClick_10000001_1\":1", File.ReadAllText(Path.Combine(data, "playerprefs.json")));
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void TheStartReportsItsFirstStepAndThenTheLoadedInterfaceToTheAnalytics()
+        {
+            string data = Host.NewDataFolder();
+            string output = Host.Run(data, "until " + Login + "LoginBtn");
+            string[] steps = File.ReadAllLines(Path.Combine(data, "server", "analysis.log")).Select(r => JsonNode.Parse(r)["report"])
+                .Where(r => (string)r["operId"] == "log_startup").Select(r => (int)r["step"] + " " + (string)r["platform"]).ToArray();
+            Assert.Equal(new[] { "0 android", "5 android" }, steps);
+            Assert.DoesNotContain("Send Analysis >>> Error", output);
+        }
+
+        [Fact]
+        public void ALoggedInPlayerSendsAHeartbeatEvery400Seconds()
+        {
+            // Frames of a third of a second: 1300 frames are some 433 seconds.
+            string output = Host.RunWith("--step 0.333", AccountTests.Seed("Runner"), "until " + Login + "LoginBtn", "text " + Login + "UserName 13800138000",
+                "text " + Login + "Password secret1", "click " + Login + "LoginBtn", "until " + Main + "RoleNameText", "wait 1300");
+            Assert.Single(Regex.Matches(output, "cmd 10015 HeartSync \\{\\} -> ok"));
+        }
+
+        [Fact]
+        public void ASendLostWithTheServerPromptsAndItsRetryReachesTheServerOnceItIsBack()
+        {
+            string data = AccountTests.Seed("Runner");
+            var log = new StringWriter();
+            GameServer server = Server(data, TextWriter.Synchronized(log));
+            server.Start();
+            try
+            {
+                using (var host = new LiveHost(data))
+                {
+                    host.Send(LoggedIn("wait 300", "screen"));
+                    WaitFor(() => host.Output, "RoleNameText: Runner");
+                    server.Stop();
+                    host.Send("click " + Main + "MailBtn", "wait 120", "screen");
+                    WaitFor(() => host.Output, "Message: 网络连接出错,点击确定重试，点击取消退出等待面板");
+                    int before = log.ToString().Length;
+                    server.Start();
+                    host.Send("click Canvas/LayerAlert/Alert(Clone)/OkBtn");
+                    WaitFor(() => log.ToString().Substring(before), "cmd 10901 MailList {} -> ok");
+                }
+            }
+            finally { server.Stop(); }
         }
     }
 }

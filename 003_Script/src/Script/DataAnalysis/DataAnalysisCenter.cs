@@ -273,7 +273,7 @@ namespace Script.DataAnalysis
 			string url;
 			try
 			{
-				url = GameConfigData.GetDataAnalysisServer("log/inPutLog;jsessionid=" + _gameManager.GetModule<AccountModule>().GetJSession());
+				url = GameConfigData.GetDataAnalysisServer("log/inPutLog;jsessionid=" + GameManager.GetInstance().GetModule<AccountModule>()?.GetJSession());
 
 				DeviceInfo deviceInfo = AccountModule.GetDeviceInformation();
 				// This overwrites gameId with "app" for every message, whatever the caller set.
@@ -298,6 +298,8 @@ namespace Script.DataAnalysis
 				Resultstream.Write(bs, 0, bs.Length);
 				Resultstream.Flush();
 				Resultstream.Close();
+				// .NET sends a request once its response is asked for.
+				request.GetResponse().Close();
 				return true;
 			}
 			catch (Exception e)
