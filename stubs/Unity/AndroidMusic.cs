@@ -63,6 +63,13 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>What the host's `music` line prints: the track's file, its clock in ms, playing or paused.</summary>
+        public static string State()
+        {
+            Advance();
+            return Path.GetFileName(s_Path) + " at " + (int)(s_Position * 1000) + (s_Playing ? " playing" : " paused");
+        }
+
         /// <summary>Moves the clock to now: to the end of the track (or its end time), then round again when looping.</summary>
         static void Advance()
         {

@@ -187,6 +187,9 @@ namespace UnityPlayer
                     case "screen":
                         PrintScreen(GameObject.Find("Canvas").transform, "");
                         break;
+                    case "music":
+                        Output.WriteLine("music: " + AndroidMusic.State());
+                        break;
                     case "quit":
                         Quit = true;
                         break;

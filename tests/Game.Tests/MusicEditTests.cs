@@ -13,7 +13,7 @@ namespace Game.Tests
         const string Edit = "Canvas/LayerMain/MusicEditPanel(Clone)/";
 
         /// <summary>A minute of silence as an MP3 file: MPEG-1 layer III frames of 32 kbit/s at 44.1 kHz, mono, with empty side information.</summary>
-        static string Minute(string data)
+        internal static string Minute(string data)
         {
             string file = Path.Combine(data, "my files", "minute.mp3");
             Directory.CreateDirectory(Path.GetDirectoryName(file));

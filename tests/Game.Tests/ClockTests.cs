@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+using static Game.Tests.EditorTests;
+
+namespace Game.Tests
+{
+    /// <summary>The level's music in a run and what follows its clock, through the host and the audio output's stand-in.</summary>
+    [Collection("Player")]
+    public class ClockTests
+    {
+        const string Edit = "Canvas/LayerMain/MusicEditPanel(Clone)/";
+        const string Pause = "Canvas/LayerWindow/PlayPauseOptionPanel(Clone)/", PauseBtn = "Canvas/LayerMain/PlayPauseBtn(Clone)";
+        const string Tutorial = "Canvas/LayerTop/TutorialPanel(Clone)/HotArea";
+
+        static string Row(int n, string button) { return List + "Content/file_item" + n + "/buttons/" + button; }
+
+        /// <summary>Logs in, makes a level whose music is an imported minute of silence trimmed to start at 10 s, with a row of
+        /// ground, and plays it from My levels past its first-play tutorial.</summary>
+        static string[] Played(string data, params string[] lines)
+        {
+            string file = MusicEditTests.Minute(data);
+            string md5 = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(File.ReadAllBytes(file))).ToLowerInvariant();
+            string row = MusicTests.Panel + "LocalList/Content/-" + UgcCore.Utils.CRC32.GetCRC32("Minute.mp3_" + md5) + "/";
+            return MusicTests.OnNewLevel(MusicTests.Import(file, "Minute").Concat(new[] { "click " + row + "ConfirmBtn",
+                "until " + Bar + "EditMusicBtn(Clone)", "click " + Bar + "EditMusicBtn(Clone)", "until " + Edit + "Confirm", "wait 10",
+                "press 660 840", "drag 760 840", "release", "click " + Edit + "Confirm",
+                "click " + Item(1), "press " + Cell(0, 1), "drag " + Cell(9, 1), "release", "click " + Bar + "Save(Clone)",
+                "click " + Bar + "Return(Clone)", "until " + Row(2, "playBtn"), "click " + Row(2, "playBtn"), "until " + Tutorial, "click " + Tutorial })
+                .Concat(lines).ToArray());
+        }
+
+        /// <summary>The stand-in's clock of each `music` line: its position in ms and whether it plays.</summary>
+        static (int At, bool Playing)[] Clock(string output)
+        {
+            return output.Split('\n').Where(l => l.StartsWith("music: ")).Select(l => l.Split(' '))
+                .Select(w => (int.Parse(w[3]), w[4] == "playing")).ToArray();
+        }
+
+        [Fact]
+        public void TheLevelsTrackPlaysFromItsRangeStartAndStandsStillWhileTheRunIsPaused()
+        {
+            string data = AccountTests.Seed("Maker");
+            string output = Host.Run(data, Played(data, "wait 200", "music", "click " + PauseBtn, "until " + Pause + "ContinueBtn", "music", "wait 120", "music",
+                "click " + Pause + "ContinueBtn", "wait 200", "music"));
+            // Continue counts down 3 s (180 frames) before the run and its track go on.
+            var clock = Clock(output);
+            Assert.Contains("music: " + Path.GetFileName(Directory.GetFiles(Path.Combine(data, "persistent"), "*.mp3", SearchOption.AllDirectories)
+                .Single(f => f.Contains("13800138000"))) + " at", output);
+            Assert.True(clock[0].Playing);
+            Assert.InRange(clock[0].At, 10000, 12500);
+            Assert.False(clock[1].Playing);
+            Assert.Equal(clock[1], clock[2]);
+            Assert.True(clock[3].Playing);
+            Assert.InRange(clock[3].At, clock[2].At + 1, clock[2].At + 1000);
+            Assert.DoesNotContain("Exception", output);
+        }
+    }
+}
