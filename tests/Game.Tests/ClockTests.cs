@@ -12,14 +12,17 @@ namespace Game.Tests
     {
         const string Edit = "Canvas/LayerMain/MusicEditPanel(Clone)/";
         const string Pause = "Canvas/LayerWindow/PlayPauseOptionPanel(Clone)/", PauseBtn = "Canvas/LayerMain/PlayPauseBtn(Clone)";
-        const string Tutorial = "Canvas/LayerTop/TutorialPanel(Clone)/HotArea";
 
         static string Row(int n, string button) { return List + "Content/file_item" + n + "/buttons/" + button; }
 
         /// <summary>Logs in, makes a level whose music is an imported minute of silence trimmed to start at 10 s, with a row of
-        /// ground, and plays it from My levels past its first-play tutorial.</summary>
+        /// ground, and plays it from My levels (its jump
+        /// tutorial seen before).</summary>
         static string[] Played(string data, params string[] lines)
         {
+            string user = Path.Combine(data, "persistent", "user_data", "13800138000");
+            Directory.CreateDirectory(user);
+            File.WriteAllText(Path.Combine(user, "used_one_time_data"), "{\"TutorialJump\":true}");
             string file = MusicEditTests.Minute(data);
             string md5 = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(File.ReadAllBytes(file))).ToLowerInvariant();
             string row = MusicTests.Panel + "LocalList/Content/-" + UgcCore.Utils.CRC32.GetCRC32("Minute.mp3_" + md5) + "/";
@@ -27,7 +30,7 @@ namespace Game.Tests
                 "until " + Bar + "EditMusicBtn(Clone)", "click " + Bar + "EditMusicBtn(Clone)", "until " + Edit + "Confirm", "wait 10",
                 "press 660 840", "drag 760 840", "release", "click " + Edit + "Confirm",
                 "click " + Item(1), "press " + Cell(0, 1), "drag " + Cell(9, 1), "release", "click " + Bar + "Save(Clone)",
-                "click " + Bar + "Return(Clone)", "until " + Row(2, "playBtn"), "click " + Row(2, "playBtn"), "until " + Tutorial, "click " + Tutorial })
+                "click " + Bar + "Return(Clone)", "until " + Row(2, "playBtn"), "click " + Row(2, "playBtn") })
                 .Concat(lines).ToArray());
         }
 
@@ -54,6 +57,21 @@ namespace Game.Tests
             Assert.Equal(clock[1], clock[2]);
             Assert.True(clock[3].Playing);
             Assert.InRange(clock[3].At, clock[2].At + 1, clock[2].At + 1000);
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void ReplayFromThePauseMenuSeeksTheTrackBackToItsRangeStart()
+        {
+            string data = AccountTests.Seed("Maker");
+            string output = Host.Run(data, Played(data, "wait 200", "music", "click " + PauseBtn, "until " + Pause + "ReplayBtn", "wait 60",
+                "click " + Pause + "ReplayBtn", "music", "wait 200", "music"));
+            var clock = Clock(output);
+            Assert.True(clock[0].Playing);
+            Assert.Equal((0, false), clock[1]);
+            // As far into the new run as the first was: the track went back to 10 s, not on from where it stood.
+            Assert.True(clock[2].Playing);
+            Assert.InRange(clock[2].At, clock[0].At - 300, clock[0].At + 300);
             Assert.DoesNotContain("Exception", output);
         }
     }
