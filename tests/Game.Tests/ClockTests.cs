@@ -18,7 +18,10 @@ namespace Game.Tests
         /// <summary>Logs in, makes a level whose music is an imported minute of silence trimmed to start at 10 s, with a row of
         /// ground, and plays it from My levels (its jump
         /// tutorial seen before).</summary>
-        static string[] Played(string data, params string[] lines)
+        static string[] Played(string data, params string[] lines) { return Played(data, new string[0], lines); }
+
+        /// <summary>Played, with the objects that the lines given place after the ground.</summary>
+        static string[] Played(string data, string[] objects, params string[] lines)
         {
             string user = Path.Combine(data, "persistent", "user_data", "13800138000");
             Directory.CreateDirectory(user);
@@ -29,7 +32,7 @@ namespace Game.Tests
             return MusicTests.OnNewLevel(MusicTests.Import(file, "Minute").Concat(new[] { "click " + row + "ConfirmBtn",
                 "until " + Bar + "EditMusicBtn(Clone)", "click " + Bar + "EditMusicBtn(Clone)", "until " + Edit + "Confirm", "wait 10",
                 "press 660 840", "drag 760 840", "release", "click " + Edit + "Confirm",
-                "click " + Item(1), "press " + Cell(0, 1), "drag " + Cell(9, 1), "release", "click " + Bar + "Save(Clone)",
+                "click " + Item(1), "press " + Cell(0, 1), "drag " + Cell(9, 1), "release" }).Concat(objects).Concat(new[] { "click " + Bar + "Save(Clone)",
                 "click " + Bar + "Return(Clone)", "until " + Row(2, "playBtn"), "click " + Row(2, "playBtn") })
                 .Concat(lines).ToArray());
         }
@@ -72,6 +75,17 @@ namespace Game.Tests
             // As far into the new run as the first was: the track went back to 10 s, not on from where it stood.
             Assert.True(clock[2].Playing);
             Assert.InRange(clock[2].At, clock[0].At - 300, clock[0].At + 300);
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void ABeatBlockOnTheWayFollowsTheRunWhileTheTrackPlays()
+        {
+            string data = AccountTests.Seed("Maker");
+            string output = Host.Run(data, Played(data, new[] { "click " + Item(8), "press " + Cell(6, 2), "release" }, "wait 200", "music"));
+            Assert.Equal(71, (int)Read(Assert.Single(Levels(data)), "data.uld")["ObjectDataList"][0]["SrcId"]);
+            Assert.True(Clock(output).Single().Playing);
+            // Its grade effects are in its block, which it looks up and checks each frame of the run.
             Assert.DoesNotContain("Exception", output);
         }
     }
