@@ -16,8 +16,7 @@ namespace Game.Tests
         static string Row(int n, string button) { return List + "Content/file_item" + n + "/buttons/" + button; }
 
         /// <summary>Logs in, makes a level whose music is an imported minute of silence trimmed to start at 10 s, with a row of
-        /// ground, and plays it from My levels (its jump
-        /// tutorial seen before).</summary>
+        /// ground, and plays it from My levels (its jump tutorial seen before).</summary>
         static string[] Played(string data, params string[] lines) { return Played(data, new string[0], lines); }
 
         /// <summary>Played, with the objects that the lines given place after the ground.</summary>
