@@ -10,11 +10,15 @@ public static class GameObjectExtension
     /// <summary>
     /// Adds a component of source's type and copies what a duplicate would carry over: the
     /// type's own public and [SerializeField] fields and its public read-write properties.
-    /// Returns the new component.
+    /// Returns the new component (a plain one when there is no source).
     /// </summary>
     public static T AddComponent<T>(this GameObject gameObject, T source) where T : Component
     {
         T component = gameObject.AddComponent<T>();
+        if (source == null)
+        {
+            return component;
+        }
         const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         foreach (FieldInfo field in typeof(T).GetFields(flags))
         {

@@ -750,7 +750,8 @@ namespace UnityEngine.UI
             public OptionData(string text) { this.text = text; }
             public OptionData(Sprite image) { this.image = image; }
             public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
-            public string text { get; set; }
+            [SerializeField] string m_Text;
+            public string text { get { return m_Text; } set { m_Text = value; } }
             public Sprite image { get; set; }
         }
         [Serializable] public class DropdownEvent : UnityEvent<int> { }

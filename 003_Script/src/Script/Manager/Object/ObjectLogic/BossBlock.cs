@@ -18,7 +18,7 @@ namespace Script.Manager.Object.ObjectLogic
     /// Boss that stays hidden in play until its trigger check fires. Then it shows and starts its
     /// animator.
     /// </summary>
-    public class BossBlock : CollidableObject,IRestorable, IReviveRestore
+    public class BossBlock : CollidableObject,IRestorable, IReviveRestore, IPanelEditableObject
     {
 
         public event Action<BossBlock> BossDiedEvent;
