@@ -129,13 +129,13 @@ public class BossPresetsPanel : EditCommonPanel
             // old-clone cleanup above finds it on the next opening.
             newBtnGO.transform.SetParent(bulletBtnSample.transform.parent);
             newBtnGO.transform.localScale = Vector3.one;
-            var image = newBtnGO.GetComponentInChildren<Image>();
+            var image = newBtnGO.GetComponentInChildren<Image>(true);
             image.sprite = physicsBossPresetSetting.bulletPresetItems[i].image;
             image.SetNativeSize();
             // A copy of the loop variable, so that each listener captures its own index and not
             // the final value of i.
             int idx = i;
-            newBtnGO.GetComponentInChildren<Button>().onClick.AddListener(delegate
+            newBtnGO.GetComponentInChildren<Button>(true).onClick.AddListener(delegate
             {
                 bulletImage.sprite = image.sprite;
                 bulletModelIndex = idx;
@@ -170,11 +170,11 @@ public class BossPresetsPanel : EditCommonPanel
             var newBtnGO = Instantiate(buttonListBtnSample);
             newBtnGO.transform.SetParent(buttonListBtnSample.transform.parent);
             newBtnGO.transform.localScale = Vector3.one;
-            var image = newBtnGO.GetComponentInChildren<Image>();
+            var image = newBtnGO.GetComponentInChildren<Image>(true);
             image.sprite = physicsBossPresetSetting.bossPresetItems[i].avatar;
             image.SetNativeSize();
             int idx = i;
-            newBtnGO.GetComponentInChildren<Button>().onClick.AddListener(delegate
+            newBtnGO.GetComponentInChildren<Button>(true).onClick.AddListener(delegate
             {
                 avatarImage.sprite = image.sprite;
                 bossIndex = idx;

@@ -18,10 +18,11 @@ namespace UnityEngine.Events
         public void RemoveAllListeners() { m_Listeners.Clear(); }
         public int GetPersistentEventCount() { return m_Persistent.Count; }
         internal int ListenerCount { get { return m_Listeners.Count; } }
-        protected void InvokeAll(Action<Delegate> call)
+        protected void InvokeAll(Action<Delegate> call, object dynamicArg = null)
         {
+            // A call the view sets with no argument of its own takes the event's (Unity's dynamic call).
             foreach (var (target, method, arg) in m_Persistent.ToList())
-                if (target) method.Invoke(target, method.GetParameters().Length == 0 ? new object[0] : new[] { arg });
+                if (target) method.Invoke(target, method.GetParameters().Length == 0 ? new object[0] : new[] { arg ?? dynamicArg });
             foreach (Delegate d in m_Listeners.ToList()) call(d);
         }
     }
@@ -38,7 +39,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0> call) { m_Listeners.Add(call); }
         public void RemoveListener(UnityAction<T0> call) { m_Listeners.Remove(call); }
-        public void Invoke(T0 arg0) { InvokeAll(d => ((UnityAction<T0>)d)(arg0)); }
+        public void Invoke(T0 arg0) { InvokeAll(d => ((UnityAction<T0>)d)(arg0), arg0); }
     }
     [Serializable]
     public class UnityEvent<T0, T1> : UnityEventBase
