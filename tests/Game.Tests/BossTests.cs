@@ -42,6 +42,27 @@ namespace Game.Tests
             Assert.DoesNotContain("Exception", output);
         }
     
+        [Fact]
+        public void ASavedBossReopensWithItsKeyFramesActionsAndHp()
+        {
+            string data = AccountTests.Seed("Maker");
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(EditorTests.CreateLevel("Hills")).Concat(new[] {
+                "click " + EditorTests.Item(12), "press " + EditorTests.Cell(2, 3), "release", "click " + EditorTests.Item(12),
+                "press " + EditorTests.Cell(2, 3), "release", "click " + EditorTests.Bar + "PropertyBtn(Clone)", "until " + Setup + "okBtn 300",
+                "text " + Setup + "hpInputField 0", "click " + Setup + "okBtn", "click " + Panel + "addPathBtn", "press 1200 800", "release",
+                "click " + Panel + "addEventBtn", "press 1060 230", "release", "wait 2", "click " + Panel + "saveBtn",
+                "click " + EditorTests.Bar + "PropertyBtn(Clone)", "until " + Panel + "saveBtn 300", "wait 2", "screen",
+                "click " + Panel + "addPathBtn", "press 800 600", "release", "wait 2", "click " + Panel + "saveBtn", "click " + EditorTests.Bar + "Save(Clone)", "wait 5" }).ToArray());
+            JsonNode boss = Boss(data);
+            Assert.Equal(1, (int)boss["hp"]);
+            Assert.Equal(3, boss["animationPathPoints"].AsArray().Count);
+            Assert.Equal(0.5f, (float)boss["eventPoints"][0]["time"]);
+            string reopened = output.Split("Canvas\n").Last();
+            Assert.Contains("P0\n              Text: 1.00s", reopened);
+            Assert.Contains("eventTagSample(Clone)\n              tag\n                Text: default", reopened);
+            Assert.DoesNotContain("Exception", output);
+        }
+
         /// <summary>A level of the account holding a boss made from a picture (a custom-skin boss, source 91, no preset yet), as its editor saves it.</summary>
         static void PictureBossLevel(string data)
         {
