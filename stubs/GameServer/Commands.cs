@@ -103,6 +103,11 @@ namespace GameServerStub
                 case Cmd.AccountActivity: return DoAccountActivity(RequireSession(sessionId), msg);
                 case AdventureCmd.AdventureDataList: return DoAdventureDataList(RequireSession(sessionId));
                 case AdventureCmd.AdventureData: return DoAdventureData(RequireSession(sessionId), msg);
+                case ReviveCmd.ReviveMessage: return DoRevive(RequireSession(sessionId), msg);
+                case DailyStageCmd.DailyStageList: return DoDailyStageList(RequireSession(sessionId));
+                case DailyStageCmd.DailyStageStart: return DoDailyStageStart(RequireSession(sessionId));
+                case DailyStageCmd.DailyStageComplete: return DoDailyStageComplete(RequireSession(sessionId), msg);
+                case DailyStageCmd.DailyStageReward: return DoDailyStageReward(RequireSession(sessionId));
                 case Cmd.RemoteLevel1: return DoRemoteLevel(RequireSession(sessionId), msg);
                 case Cmd.RemotePushLevel: return DoPushLevel(RequireSession(sessionId));
                 case Cmd.RemoteLevelAddress: RequireSession(sessionId); return DoLevelAddress(msg);
@@ -119,6 +124,17 @@ namespace GameServerStub
                 case MusicCmd.RemoveFavoriteRes: return DoFavorite(RequireSession(sessionId), msg, false);
                 case MusicCmd.SearchMusic: return DoSearchMusic(RequireSession(sessionId), msg);
                 case MusicCmd.FavoriteResList: return DoFavoriteList(RequireSession(sessionId), msg);
+                case PlayerShopCmd.PlayerShopItemList: return DoPlayerShopItemList(RequireSession(sessionId), msg);
+                case PlayerShopCmd.PlayerShopMineList: return DoPlayerShopMineList(RequireSession(sessionId));
+                case PlayerShopCmd.PlayerShopBuy: return DoPlayerShopBuy(RequireSession(sessionId), msg);
+                case PlayerShopCmd.PlayerShopWithdraw: return DoPlayerShopWithdraw(RequireSession(sessionId), msg);
+                case ShareCmd.ShareMessage: return DoShareMessage(RequireSession(sessionId), msg);
+                case ShareCmd.GetPowerMessage: return DoGetPower(RequireSession(sessionId));
+                case ActivityCmd.ActivityList:
+                case ActivityCmd.LoginActivityData:
+                case ActivityCmd.MysticalActivityData:
+                case ActivityCmd.LoginActivityReceive:
+                case ActivityCmd.MysticalActivityReceive: return DoActivity(RequireSession(sessionId), cmd);
                 default:
                     throw new CommandError(ErrorCode.CMD_EXCEPTION, "unknown command " + cmd + " (not carried out by the stand-in server)");
             }
@@ -199,7 +215,7 @@ namespace GameServerStub
                 ["email"] = account.email,
                 ["cert"] = Cert(account),
                 ["activity"] = 0, // AccountActivityType.Activated
-                ["roles"] = RolesJson(account.roles),
+                ["roles"] = RolesJson(WithSharesOfToday(account)),
                 ["refresh_token"] = null,
                 ["expires_in"] = 0,
             };
@@ -620,6 +636,11 @@ namespace GameServerStub
                 case Cmd.ShopItemList: return "ShopItemList";
                 case AdventureCmd.AdventureDataList: return "AdventureDataList";
                 case AdventureCmd.AdventureData: return "AdventureData";
+                case ReviveCmd.ReviveMessage: return "ReviveMessage";
+                case DailyStageCmd.DailyStageList: return "DailyStageList";
+                case DailyStageCmd.DailyStageStart: return "DailyStageStart";
+                case DailyStageCmd.DailyStageComplete: return "DailyStageComplete";
+                case DailyStageCmd.DailyStageReward: return "DailyStageReward";
                 case Cmd.RemoteLevel1: return "RemoteLevel1";
                 case Cmd.RemotePushLevel: return "RemotePushLevel";
                 case Cmd.RemoteLevelAddress: return "RemoteLevelAddress";
@@ -633,6 +654,17 @@ namespace GameServerStub
                 case Cmd.LevelProgress: return "LevelProgress";
                 case ShopCmd.ShopRoleBuy: return "ShopRoleBuy";
                 case ShopCmd.ShopRoleSave: return "ShopRoleSave";
+                case PlayerShopCmd.PlayerShopItemList: return "PlayerShopItemList";
+                case PlayerShopCmd.PlayerShopMineList: return "PlayerShopMineList";
+                case PlayerShopCmd.PlayerShopBuy: return "PlayerShopBuy";
+                case PlayerShopCmd.PlayerShopWithdraw: return "PlayerShopWithdraw";
+                case ShareCmd.ShareMessage: return "ShareMessage";
+                case ShareCmd.GetPowerMessage: return "GetPowerMessage";
+                case ActivityCmd.ActivityList: return "ActivityList";
+                case ActivityCmd.LoginActivityData: return "LoginActivityData";
+                case ActivityCmd.MysticalActivityData: return "MysticalActivityData";
+                case ActivityCmd.LoginActivityReceive: return "LoginActivityReceive";
+                case ActivityCmd.MysticalActivityReceive: return "MysticalActivityReceive";
                 case MailCmd.MailList: return "MailList";
                 case MailCmd.UseMail: return "UseMail";
                 case SocialCmd.GetOtherPlayer: return "GetOtherPlayer";

@@ -110,7 +110,7 @@ namespace UnityEngine.EventSystems
         public abstract void Process();
     }
 
-    /// <summary>Turns the host's mouse input into pointer events, as Unity's standalone module does.</summary>
+    /// <summary>Turns the host's mouse (left or right button) and touch input into pointer events, as Unity's standalone module does.</summary>
     public class StandaloneInputModule : BaseInputModule
     {
         PointerEventData m_Pointer;
@@ -127,7 +127,8 @@ namespace UnityEngine.EventSystems
             p.delta = pos - m_LastPosition; m_LastPosition = pos;
             p.position = pos;
             // a finger stands for the left button, as the module processes touches first
-            bool touched = Input.touchCount > 0, down = Input.GetMouseButtonDown(0), held = Input.GetMouseButton(0), up = Input.GetMouseButtonUp(0);
+            int button = Input.GetMouseButton(1) || Input.GetMouseButtonUp(1) ? 1 : 0;
+            bool touched = Input.touchCount > 0, down = Input.GetMouseButtonDown(button), held = Input.GetMouseButton(button), up = Input.GetMouseButtonUp(button);
             if (touched) { TouchPhase phase = Input.GetTouch(0).phase; down |= phase == TouchPhase.Began; up |= phase == TouchPhase.Ended; held |= !up; }
             var hits = new List<RaycastResult>();
             es.RaycastAll(p, hits);
@@ -147,7 +148,7 @@ namespace UnityEngine.EventSystems
 
             if (down)
             {
-                p.button = PointerEventData.InputButton.Left;
+                p.button = (PointerEventData.InputButton)button;
                 p.eligibleForClick = true; p.pressPosition = pos; p.pointerPressRaycast = top; p.dragging = false;
                 GameObject pressed = ExecuteEvents.ExecuteHierarchy(over, p, ExecuteEvents.pointerDownHandler);
                 if (pressed == null) pressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(over);
