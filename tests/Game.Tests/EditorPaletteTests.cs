@@ -45,6 +45,37 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheFavouritesPageListsTheFavouritesInTheOrderAdded()
+        {
+            string output = Run(AccountTests.Seed("Maker"), Favourite(3).Concat(Favourite(2)).Concat(FavouritesPage)
+                .Concat(new[] { "click " + EditorTests.Item(1), "screen", "click " + EditorTests.Item(2), "screen" }).ToArray());
+            string[] screens = output.Split("Canvas\n");
+            Assert.Contains("        content\n          item(Clone)\n            DragImage\n          item(Clone)\n            DragImage\n      tabs", screens[1]);
+            Assert.Contains("uNameText: Brick block", screens[1]);
+            Assert.Contains("uNameText: Stone block", screens[2]);
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void AFavouriteRemovedOnTheFavouritesPageLeavesTheFavouritesData()
+        {
+            string data = AccountTests.Seed("Maker");
+            string output = Run(data, Favourite(3).Concat(Favourite(2)).Concat(FavouritesPage).Concat(new[] { "rightclick " + EditorTests.Item(1),
+                "screen", "click " + Menu + "delete", "click Canvas/LayerAlert/Alert(Clone)/OkBtn", "screen" }).ToArray());
+            string[] screens = output.Split("Canvas\n");
+            Assert.Contains("    RightClickSourceInfo(Clone)\n      parentRectTransform\n        delete\n  LayerTop", screens[1]);
+            Assert.Contains("        content\n          item(Clone)\n            DragImage\n      tabs", screens[2]);
+            JsonNode favourites = JsonNode.Parse(File.ReadAllText(Path.Combine(data, "persistent", "user_data", "13800138000", "favorites_data")));
+            Assert.Equal(new[] { 2 }, favourites["datas"].AsArray().Select(f => (int)f["SrcId"]));
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        static string[] Favourite(int item) { return new[] { "rightclick " + EditorTests.Item(item), "click " + Menu + "favorites" }; }
+
+        static readonly string[] FavouritesPage = { "click " + Bar + "PCSourceListPanel(Clone)/modelToggle",
+            "click " + Bar + "PCSourceListPanel(Clone)/tabs/commonXToggle(Clone)#5" };
+
+        [Fact]
         public void TheHelpOverlayOpensItsLinkAndClosesOnItsBackground()
         {
             string output = Run(AccountTests.Seed("Maker"), "click " + Bar + "HelpBtn(Clone)", "screen", "click " + Help + "button",
