@@ -1,0 +1,44 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The level's objects during a run, each in a built-in adventure level played from the main screen through the host.</summary>
+    [Collection("Player")]
+    public class RunObjectTests
+    {
+        const string Login = "Canvas/LayerWindow/LoginPanel(Clone)/", Main = "Canvas/LayerWindow/StartGamePanel(Clone)/";
+        const string Adventure = "Canvas/LayerWindow/AdventureLevelPanel(Clone)/", Tutorial = "Canvas/LayerTop/TutorialPanel(Clone)/";
+        const string Progress = "Canvas/LayerWindow/NewProcessPanel(Clone)/", LevelUp = "Canvas/LayerTop/LevelUpPanel(Clone)/";
+
+        /// <summary>A seeded account past the first level, logged in, its n-th adventure level started after the first-play tutorial.</summary>
+        static string Play(string data, int level, string[] lines)
+        {
+            File.WriteAllText(Path.Combine(data, "server", "adventure.json"),
+                "{\"10000001\":{\"1001\":{\"schedule\":100,\"rareNum\":1,\"commonNum\":1,\"money\":30,\"plays\":1}}}");
+            return Host.Run(data, new[] { "until " + Login + "LoginBtn", "text " + Login + "UserName 13800138000", "text " + Login + "Password secret1",
+                "click " + Login + "LoginBtn", "until " + Main + "RoleNameText", "wait 600", "click " + Main + "AdventureBtn",
+                "until " + Adventure + "scrollRect/content/objItem(Clone)/playObj", "click " + Adventure + "scrollRect/content/objItem(Clone)#" + level,
+                "until " + Tutorial + "HotArea", "click " + Tutorial + "HotArea" }.Concat(lines).ToArray());
+        }
+
+        const string Attack = "Canvas/LayerMain/ControllerBtn(Clone)/Parkour/model0/FullScreen/attack";
+
+        static string Reported(int level, int schedule) { return "AdventureData {\"gameLevelId\":" + level + ",\"rareNum\":0,\"commonNum\":0,\"schedule\":" + schedule + "} -> ok"; }
+
+        /// <summary>Fort: the shoot-out entry at x 3, a turret at x 10; the run that dies is replayed by itself after the progress panel.</summary>
+        [Fact]
+        public void ARunnerThatDoesNotShootDiesAtTheTurretOneWithTheShootOutEntrysGunShootsItDownAndPasses()
+        {
+            string data = AccountTests.Seed("Runner");
+            string output = Play(data, 4, new[] { "until " + Progress + "processText", "screen", "wait 180" }
+                .Concat(Enumerable.Repeat(new[] { "click " + Attack, "wait 10" }, 12).SelectMany(x => x)).Concat(new[] { "until " + LevelUp + "ConfirmBtn" }).ToArray());
+            string replay = output.Split(Reported(1004, 24))[1];
+            Assert.Contains("processText: 24%", replay);
+            Assert.Contains(Reported(1004, 100), replay);
+            Assert.Equal(2, output.Split("AdventureData {").Length - 1);
+            Assert.DoesNotContain("Exception", output);
+        }
+    }
+}
