@@ -40,5 +40,16 @@ namespace Game.Tests
             Assert.Equal(2, output.Split("AdventureData {").Length - 1);
             Assert.DoesNotContain("Exception", output);
         }
+
+        /// <summary>Quarry: a breakable stone, as high as the runner's front, stands on the way at x 10.</summary>
+        [Fact]
+        public void ABreakableStoneOnTheWayBreaksAsTheRunnerMeetsItAndTheLevelIsPassed()
+        {
+            string data = AccountTests.Seed("Runner");
+            string output = Play(data, 5, new[] { "until " + LevelUp + "ConfirmBtn" });
+            Assert.Contains(Reported(1005, 100), output);
+            Assert.Equal(1, output.Split("AdventureData {").Length - 1);
+            Assert.DoesNotContain("Exception", output);
+        }
     }
 }
