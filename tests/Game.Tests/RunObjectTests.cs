@@ -27,18 +27,29 @@ namespace Game.Tests
 
         static string Reported(int level, int schedule) { return "AdventureData {\"gameLevelId\":" + level + ",\"rareNum\":0,\"commonNum\":0,\"schedule\":" + schedule + "} -> ok"; }
 
-        /// <summary>Fort: the shoot-out entry at x 3, a turret at x 10; the run that dies is replayed by itself after the progress panel.</summary>
-        [Fact]
-        public void ARunnerThatDoesNotShootDiesAtTheTurretOneWithTheShootOutEntrysGunShootsItDownAndPasses()
+        /// <summary>Plays the level with no input (but the given lines) until the progress panel shows, then attacks on its replay,
+        /// which starts by itself; checks that the first run died at 24% and the replay was passed.</summary>
+        static void DiesThenPassesWithAttacks(int level, params string[] first)
         {
             string data = AccountTests.Seed("Runner");
-            string output = Play(data, 4, new[] { "until " + Progress + "processText", "screen", "wait 180" }
-                .Concat(Enumerable.Repeat(new[] { "click " + Attack, "wait 10" }, 12).SelectMany(x => x)).Concat(new[] { "until " + LevelUp + "ConfirmBtn" }).ToArray());
-            string replay = output.Split(Reported(1004, 24))[1];
+            string output = Play(data, level, first.Concat(new[] { "until " + Progress + "processText", "screen", "wait 120" })
+                .Concat(Enumerable.Repeat(new[] { "click " + Attack, "wait 10" }, 20).SelectMany(x => x)).Concat(new[] { "until " + LevelUp + "ConfirmBtn" }).ToArray());
+            string replay = output.Split(Reported(1000 + level, 24))[1];
             Assert.Contains("processText: 24%", replay);
-            Assert.Contains(Reported(1004, 100), replay);
+            Assert.Contains(Reported(1000 + level, 100), replay);
             Assert.Equal(2, output.Split("AdventureData {").Length - 1);
             Assert.DoesNotContain("Exception", output);
+        }
+
+        /// <summary>Fort: the shoot-out entry at x 3, a turret at x 10.</summary>
+        [Fact]
+        public void ARunnerThatDoesNotShootDiesAtTheTurretOneWithTheShootOutEntrysGunShootsItDownAndPasses() { DiesThenPassesWithAttacks(4); }
+
+        /// <summary>Arena: the combat entry at x 3, where the attack tutorial of a first combat shows, an enemy at x 10.</summary>
+        [Fact]
+        public void ARunnerThatDoesNotStrikeDiesAtTheEnemyOneWithTheCombatEntrysSwordStrikesItDownAndPasses()
+        {
+            DiesThenPassesWithAttacks(6, "until " + Tutorial + "AttackImage", "click " + Tutorial + "HotArea");
         }
 
         /// <summary>Quarry: a breakable stone, as high as the runner's front, stands on the way at x 10.</summary>
