@@ -62,5 +62,17 @@ namespace Game.Tests
             Assert.Equal(1, output.Split("AdventureData {").Length - 1);
             Assert.DoesNotContain("Exception", output);
         }
+
+        /// <summary>Forest: an enemy at x 10 and a coin at x 14 high above the ground, out of a jump's reach; the stomp's bounce
+        /// (the enemy's bounce distance) carries the runner up to it.</summary>
+        [Fact]
+        public void AJumpOntoTheEnemyStompsItAndItsBounceReachesTheHighCoin()
+        {
+            string data = AccountTests.Seed("Runner");
+            string output = Play(data, 3, new[] { "wait 148", "click Canvas/LayerMain/ControllerBtn(Clone)/Parkour/model0/FullScreen/jump", "until " + LevelUp + "ConfirmBtn" });
+            Assert.Contains("AdventureData {\"gameLevelId\":1003,\"rareNum\":0,\"commonNum\":1,\"schedule\":100} -> ok", output);
+            Assert.Equal(1, output.Split("AdventureData {").Length - 1);
+            Assert.DoesNotContain("Exception", output);
+        }
     }
 }
