@@ -52,13 +52,16 @@ namespace Game.Tests
             DiesThenPassesWithAttacks(6, "until " + Tutorial + "AttackImage", "click " + Tutorial + "HotArea");
         }
 
-        /// <summary>Quarry: a breakable stone, as high as the runner's front, stands on the way at x 10.</summary>
+        /// <summary>Quarry: a breakable stone, as high as the runner's front, on the way at x 10; a speed block at x 13 raises the
+        /// speed from the level's 10 to the fifth level's 14 a second, which brings the runner to the end about 45 frames sooner
+        /// (at 10 the report comes some 380 frames after the tutorial).</summary>
         [Fact]
-        public void ABreakableStoneOnTheWayBreaksAsTheRunnerMeetsItAndTheLevelIsPassed()
+        public void ABreakableStoneBreaksAsTheRunnerMeetsItAndASpeedBlockBringsItToTheEndSooner()
         {
             string data = AccountTests.Seed("Runner");
-            string output = Play(data, 5, new[] { "until " + LevelUp + "ConfirmBtn" });
-            Assert.Contains(Reported(1005, 100), output);
+            string output = Play(data, 5, new[] { "wait 355", "screen" });
+            int reported = output.IndexOf(Reported(1005, 100));
+            Assert.InRange(reported, 0, output.LastIndexOf("Canvas\n"));
             Assert.Equal(1, output.Split("AdventureData {").Length - 1);
             Assert.DoesNotContain("Exception", output);
         }
