@@ -1,0 +1,81 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The level's objects during a run, each in a built-in adventure level played from the main screen through the host.</summary>
+    [Collection("Player")]
+    public class RunObjectTests
+    {
+        const string Login = "Canvas/LayerWindow/LoginPanel(Clone)/", Main = "Canvas/LayerWindow/StartGamePanel(Clone)/";
+        const string Adventure = "Canvas/LayerWindow/AdventureLevelPanel(Clone)/", Tutorial = "Canvas/LayerTop/TutorialPanel(Clone)/";
+        const string Progress = "Canvas/LayerWindow/NewProcessPanel(Clone)/", LevelUp = "Canvas/LayerTop/LevelUpPanel(Clone)/";
+
+        /// <summary>A seeded account past the first level, logged in, its n-th adventure level started after the first-play tutorial.</summary>
+        static string Play(string data, int level, string[] lines)
+        {
+            File.WriteAllText(Path.Combine(data, "server", "adventure.json"),
+                "{\"10000001\":{\"1001\":{\"schedule\":100,\"rareNum\":1,\"commonNum\":1,\"money\":30,\"plays\":1}}}");
+            return Host.Run(data, new[] { "until " + Login + "LoginBtn", "text " + Login + "UserName 13800138000", "text " + Login + "Password secret1",
+                "click " + Login + "LoginBtn", "until " + Main + "RoleNameText", "wait 600", "click " + Main + "AdventureBtn",
+                "until " + Adventure + "scrollRect/content/objItem(Clone)/playObj", "click " + Adventure + "scrollRect/content/objItem(Clone)#" + level,
+                "until " + Tutorial + "HotArea", "click " + Tutorial + "HotArea" }.Concat(lines).ToArray());
+        }
+
+        const string Attack = "Canvas/LayerMain/ControllerBtn(Clone)/Parkour/model0/FullScreen/attack";
+
+        static string Reported(int level, int schedule) { return "AdventureData {\"gameLevelId\":" + level + ",\"rareNum\":0,\"commonNum\":0,\"schedule\":" + schedule + "} -> ok"; }
+
+        /// <summary>Plays the level with no input (but the given lines) until the progress panel shows, then attacks on its replay,
+        /// which starts by itself; checks that the first run died at 24% and the replay was passed.</summary>
+        static void DiesThenPassesWithAttacks(int level, params string[] first)
+        {
+            string data = AccountTests.Seed("Runner");
+            string output = Play(data, level, first.Concat(new[] { "until " + Progress + "processText", "screen", "wait 120" })
+                .Concat(Enumerable.Repeat(new[] { "click " + Attack, "wait 10" }, 20).SelectMany(x => x)).Concat(new[] { "until " + LevelUp + "ConfirmBtn" }).ToArray());
+            string replay = output.Split(Reported(1000 + level, 24))[1];
+            Assert.Contains("processText: 24%", replay);
+            Assert.Contains(Reported(1000 + level, 100), replay);
+            Assert.Equal(2, output.Split("AdventureData {").Length - 1);
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        /// <summary>Fort: the shoot-out entry at x 3, a turret at x 10.</summary>
+        [Fact]
+        public void ARunnerThatDoesNotShootDiesAtTheTurretOneWithTheShootOutEntrysGunShootsItDownAndPasses() { DiesThenPassesWithAttacks(4); }
+
+        /// <summary>Arena: the combat entry at x 3, where the attack tutorial of a first combat shows, an enemy at x 10.</summary>
+        [Fact]
+        public void ARunnerThatDoesNotStrikeDiesAtTheEnemyOneWithTheCombatEntrysSwordStrikesItDownAndPasses()
+        {
+            DiesThenPassesWithAttacks(6, "until " + Tutorial + "AttackImage", "click " + Tutorial + "HotArea");
+        }
+
+        /// <summary>Quarry: a breakable stone, as high as the runner's front, on the way at x 10; a speed block at x 13 raises the
+        /// speed from the level's 10 to the fifth level's 14 a second, which brings the runner to the end about 45 frames sooner
+        /// (at 10 the report comes some 380 frames after the tutorial).</summary>
+        [Fact]
+        public void ABreakableStoneBreaksAsTheRunnerMeetsItAndASpeedBlockBringsItToTheEndSooner()
+        {
+            string data = AccountTests.Seed("Runner");
+            string output = Play(data, 5, new[] { "wait 355", "screen" });
+            int reported = output.IndexOf(Reported(1005, 100));
+            Assert.InRange(reported, 0, output.LastIndexOf("Canvas\n"));
+            Assert.Equal(1, output.Split("AdventureData {").Length - 1);
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        /// <summary>Forest: an enemy at x 10 and a coin at x 14 high above the ground, out of a jump's reach; the stomp's bounce
+        /// (the enemy's bounce distance) carries the runner up to it.</summary>
+        [Fact]
+        public void AJumpOntoTheEnemyStompsItAndItsBounceReachesTheHighCoin()
+        {
+            string data = AccountTests.Seed("Runner");
+            string output = Play(data, 3, new[] { "wait 148", "click Canvas/LayerMain/ControllerBtn(Clone)/Parkour/model0/FullScreen/jump", "until " + LevelUp + "ConfirmBtn" });
+            Assert.Contains("AdventureData {\"gameLevelId\":1003,\"rareNum\":0,\"commonNum\":1,\"schedule\":100} -> ok", output);
+            Assert.Equal(1, output.Split("AdventureData {").Length - 1);
+            Assert.DoesNotContain("Exception", output);
+        }
+    }
+}
