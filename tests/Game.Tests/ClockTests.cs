@@ -26,8 +26,7 @@ namespace Game.Tests
             Directory.CreateDirectory(user);
             File.WriteAllText(Path.Combine(user, "used_one_time_data"), "{\"TutorialJump\":true}");
             string file = MusicEditTests.Minute(data);
-            string md5 = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(File.ReadAllBytes(file))).ToLowerInvariant();
-            string row = MusicTests.Panel + "LocalList/Content/-" + UgcCore.Utils.CRC32.GetCRC32("Minute.mp3_" + md5) + "/";
+            string row = MusicEditTests.MinuteRow(file);
             return MusicTests.OnNewLevel(MusicTests.Import(file, "Minute").Concat(new[] { "click " + row + "ConfirmBtn",
                 "until " + Bar + "EditMusicBtn(Clone)", "click " + Bar + "EditMusicBtn(Clone)", "until " + Edit + "Confirm", "wait 10",
                 "press 660 840", "drag 760 840", "release", "click " + Edit + "Confirm",

@@ -13,6 +13,13 @@ namespace Game.Tests
         const string Edit = "Canvas/LayerMain/MusicEditPanel(Clone)/";
 
         /// <summary>A minute of silence as an MP3 file: MPEG-1 layer III frames of 32 kbit/s at 44.1 kHz, mono, with empty side information.</summary>
+        /// <summary>The music panel's row of the minute-long track imported as "Minute".</summary>
+        internal static string MinuteRow(string file)
+        {
+            string md5 = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(File.ReadAllBytes(file))).ToLowerInvariant();
+            return MusicTests.Panel + "LocalList/Content/-" + UgcCore.Utils.CRC32.GetCRC32("Minute.mp3_" + md5) + "/";
+        }
+
         internal static string Minute(string data)
         {
             string file = Path.Combine(data, "my files", "minute.mp3");
@@ -28,8 +35,7 @@ namespace Game.Tests
         {
             string data = AccountTests.Seed("Maker");
             string file = Minute(data);
-            string md5 = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(File.ReadAllBytes(file))).ToLowerInvariant();
-            string row = MusicTests.Panel + "LocalList/Content/-" + UgcCore.Utils.CRC32.GetCRC32("Minute.mp3_" + md5) + "/";
+            string row = MinuteRow(file);
             string output = Host.Run(data, MusicTests.OnNewLevel(MusicTests.Import(file, "Minute").Concat(new[] { "click " + row + "ConfirmBtn",
                 "until " + EditorTests.Bar + "EditMusicBtn(Clone)", "click " + EditorTests.Bar + "EditMusicBtn(Clone)", "until " + Edit + "Confirm", "wait 10",
                 "press 660 840", "drag 760 840", "release", "screen", "click " + Edit + "Confirm", "click " + EditorTests.Bar + "Save(Clone)", "wait 5" }).ToArray()));
@@ -45,8 +51,7 @@ namespace Game.Tests
         {
             string data = AccountTests.Seed("Maker");
             string file = Minute(data);
-            string md5 = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(File.ReadAllBytes(file))).ToLowerInvariant();
-            string row = MusicTests.Panel + "LocalList/Content/-" + UgcCore.Utils.CRC32.GetCRC32("Minute.mp3_" + md5) + "/";
+            string row = MinuteRow(file);
             const string Taps = "Canvas/LayerWindow/PCAudioControllerPanel(Clone)/";
             string output = Host.Run(data, MusicTests.OnNewLevel(MusicTests.Import(file, "Minute").Concat(new[] { "click " + row + "ConfirmBtn",
                 "until " + EditorTests.Bar + "EditMusicBtn(Clone)", "click " + EditorTests.Bar + "EditMusicBtn(Clone)", "until " + Edit + "Confirm", "wait 10",
@@ -67,8 +72,7 @@ namespace Game.Tests
         {
             string data = AccountTests.Seed("Maker");
             string file = Minute(data);
-            string md5 = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(File.ReadAllBytes(file))).ToLowerInvariant();
-            string row = MusicTests.Panel + "LocalList/Content/-" + UgcCore.Utils.CRC32.GetCRC32("Minute.mp3_" + md5) + "/";
+            string row = MinuteRow(file);
             string output = Host.Run(data, MusicTests.OnNewLevel(MusicTests.Import(file, "Minute").Concat(new[] { "click " + row + "ConfirmBtn",
                 "until " + EditorTests.Bar + "MusicBtn(Clone)", "click " + EditorTests.Bar + "MusicBtn(Clone)", "wait 60", "screen",
                 "click " + EditorTests.Bar + "MusicBtn(Clone)", "wait 5", "screen" }).ToArray()));
