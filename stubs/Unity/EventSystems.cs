@@ -96,6 +96,10 @@ namespace UnityEngine.EventSystems
 
     public abstract class BaseRaycaster : UIBehaviour
     {
+        /// <summary>The raycasters that exist, in the order they were added (the event system asks the live ones).</summary>
+        internal static readonly List<BaseRaycaster> s_All = new List<BaseRaycaster>();
+        internal override void OnAdded() { s_All.Add(this); base.OnAdded(); }
+        internal override void OnDestroyed() { s_All.Remove(this); base.OnDestroyed(); }
         public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
         public virtual Camera eventCamera { get { return null; } }
         public virtual int sortOrderPriority { get { return int.MinValue; } }
@@ -215,7 +219,7 @@ namespace UnityEngine.EventSystems
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             raycastResults.Clear();
-            foreach (BaseRaycaster r in FindObjectsOfType<BaseRaycaster>()) r.Raycast(eventData, raycastResults);
+            foreach (BaseRaycaster r in BaseRaycaster.s_All.ToList()) if (r != null && r.gameObject.activeInHierarchy) r.Raycast(eventData, raycastResults);
             raycastResults.Sort((a, b) => b.sortingOrder != a.sortingOrder ? b.sortingOrder.CompareTo(a.sortingOrder) : b.depth.CompareTo(a.depth));
         }
         public bool IsPointerOverGameObject() { return IsPointerOverGameObject(-1); }

@@ -3,6 +3,7 @@
 // their plain work for real; the frame loop that drives them is in PlayerLoop.cs.
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -483,22 +484,19 @@ namespace UnityEngine
 
     static class MessageCache
     {
-        static readonly Dictionary<(Type, string), MethodInfo> s_Cache = new Dictionary<(Type, string), MethodInfo>();
+        static readonly ConcurrentDictionary<(Type, string), MethodInfo> s_Cache = new ConcurrentDictionary<(Type, string), MethodInfo>();
         public static MethodInfo Find(Type type, string name)
         {
-            lock (s_Cache)
+            if (s_Cache.TryGetValue((type, name), out MethodInfo m)) return m;
+            for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
-                if (s_Cache.TryGetValue((type, name), out MethodInfo m)) return m;
-                for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                {
-                    m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                        .Where(x => x.Name == name && x.GetParameters().Length <= 1 && !x.IsGenericMethodDefinition)
-                        .OrderBy(x => x.GetParameters().Length).FirstOrDefault();
-                    if (m != null) break;
-                }
-                s_Cache[(type, name)] = m;
-                return m;
+                m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .Where(x => x.Name == name && x.GetParameters().Length <= 1 && !x.IsGenericMethodDefinition)
+                    .OrderBy(x => x.GetParameters().Length).FirstOrDefault();
+                if (m != null) break;
             }
+            s_Cache[(type, name)] = m;
+            return m;
         }
     }
 
@@ -535,11 +533,19 @@ namespace UnityEngine
             m_LocalPosition = other.m_LocalPosition; m_LocalRotation = other.m_LocalRotation; m_LocalScale = other.m_LocalScale;
         }
 
+        /// <summary>This transform and all below it, parents before children, as the hierarchy stands now.</summary>
         internal IEnumerable<Transform> SelfAndDescendants()
         {
-            yield return this;
-            foreach (Transform c in m_Children.ToList())
-                foreach (Transform d in c.SelfAndDescendants()) yield return d;
+            var all = new List<Transform>();
+            var pending = new Stack<Transform>();
+            pending.Push(this);
+            while (pending.Count > 0)
+            {
+                Transform t = pending.Pop();
+                all.Add(t);
+                for (int i = t.m_Children.Count - 1; i >= 0; i--) pending.Push(t.m_Children[i]);
+            }
+            return all;
         }
 
         public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }

@@ -214,6 +214,7 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour mb in s_Behaviours.ToList())
             {
+                if (mb.started && !mb.HasMessage(message)) continue;
                 if (!Alive(mb)) continue;
                 if (!mb.started) mb.RunStart();
                 if (!Alive(mb)) continue;

@@ -265,12 +265,17 @@ namespace UnityEngine.UI
             GetComponent<CanvasScaler>()?.Handle();
             int order = 0;
             var found = new List<RaycastResult>();
-            foreach (Transform t in transform.SelfAndDescendants())
+            // parents before children; an inactive object's children are inactive too, so they are passed by
+            var pending = new Stack<Transform>();
+            pending.Push(transform);
+            while (pending.Count > 0)
             {
+                Transform t = pending.Pop();
                 order++;
-                if (!t.gameObject.activeInHierarchy) continue;
+                if (!t.gameObject.activeSelf) continue;
+                for (int i = t.childCount - 1; i >= 0; i--) pending.Push(t.GetChild(i));
                 Graphic g = t.GetComponent<Graphic>();
-                if (g == null || !g.isActiveAndEnabled || !g.raycastTarget || !(t is RectTransform rt)) continue;
+                if (g == null || !g.enabled || !g.raycastTarget || !(t is RectTransform rt)) continue;
                 if (!RectTransformUtility.RectangleContainsScreenPoint(rt, eventData.position, null)) continue;
                 if (BlockedByGroup(t)) continue;
                 found.Add(new RaycastResult { gameObject = t.gameObject, module = this, depth = order, sortingOrder = canvas.sortingOrder, screenPosition = eventData.position, worldPosition = eventData.position });
