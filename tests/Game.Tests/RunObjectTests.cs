@@ -13,7 +13,7 @@ namespace Game.Tests
         const string Progress = "Canvas/LayerWindow/NewProcessPanel(Clone)/", LevelUp = "Canvas/LayerTop/LevelUpPanel(Clone)/";
 
         /// <summary>A seeded account past the first level, logged in, its n-th adventure level started after the first-play tutorial.</summary>
-        static string Play(string data, int level, string[] lines)
+        internal static string Play(string data, int level, string[] lines)
         {
             File.WriteAllText(Path.Combine(data, "server", "adventure.json"),
                 "{\"10000001\":{\"1001\":{\"schedule\":100,\"rareNum\":1,\"commonNum\":1,\"money\":30,\"plays\":1}}}");
