@@ -53,6 +53,8 @@ namespace Script.Manager.Level
             _updateCount = 0;
             _usedTime = 0;
             _usedTotalTime = 0;
+            Timer.RemoveUpdateEvent(OnUpdate);
+            Timer.RemoveFixedUpdateEvent(OnFixedUpdate);
             Timer.AddUpdateEvent(OnUpdate);
             Timer.AddFixedUpdateEvent(OnFixedUpdate);
         }
