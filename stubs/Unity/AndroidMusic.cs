@@ -5,7 +5,8 @@
 // frame loop's unscaled time, which moves while playing and stops while paused. As the Java side does, it tells the
 // game through UnitySendMessage to the "mobilemusic" object: LoadedComplete(path) on the frame after a load of a file
 // that is there (nothing for a missing one), and
-// PlayComplete(path) when the clock reaches the end (or the end time set) of a track that doesn't loop.
+// PlayComplete(path) when the clock reaches the end (or the end time set) of a track that doesn't loop; a looping one goes
+// back to the start it was played from.
 using System;
 using System.IO;
 
@@ -14,7 +15,7 @@ namespace UnityEngine
     static class AndroidMusic
     {
         static string s_Path;
-        static float s_Length, s_Position, s_StartedAt, s_End, s_Volume = 1f;
+        static float s_Length, s_Position, s_StartedAt, s_Start, s_End, s_Volume = 1f;
         static bool s_Playing, s_Loop;
 
         /// <summary>Whether the activity's method is one of the music player's.</summary>
@@ -43,7 +44,7 @@ namespace UnityEngine
                     if (File.Exists(loaded)) PlayerLoop.Post(() => Send("LoadedComplete", loaded));
                     return null;
                 case "PlayCurrentMusic":
-                    s_Position = Mathf.Clamp((int)args[0] / 1000f, 0f, s_Length);
+                    s_Position = s_Start = Mathf.Clamp((int)args[0] / 1000f, 0f, s_Length);
                     s_End = (int)args[1] / 1000f;
                     if (args.Length > 2) s_Loop = (bool)args[2];
                     s_Playing = s_Path != null;
@@ -63,14 +64,14 @@ namespace UnityEngine
             return null;
         }
 
-        /// <summary>What the host's `music` line prints: the track's file, its clock in ms, playing or paused.</summary>
+        /// <summary>What the host's `music` line prints: the track's file, its clock in ms, playing or paused, its volume.</summary>
         public static string State()
         {
             Advance();
-            return Path.GetFileName(s_Path) + " at " + (int)(s_Position * 1000) + (s_Playing ? " playing" : " paused");
+            return Path.GetFileName(s_Path) + " at " + (int)(s_Position * 1000) + (s_Playing ? " playing" : " paused") + " volume " + s_Volume.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture);
         }
 
-        /// <summary>Moves the clock to now: to the end of the track (or its end time), then round again when looping.</summary>
+        /// <summary>Moves the clock to now: to the end of the track (or its end time), then round again from the start when looping.</summary>
         static void Advance()
         {
             if (!s_Playing) return;
@@ -78,7 +79,7 @@ namespace UnityEngine
             s_StartedAt = Time.unscaledTime;
             float end = s_End > 0f ? Mathf.Min(s_End, s_Length) : s_Length;
             if (s_Position < end) return;
-            if (s_Loop && end > 0f) { s_Position %= end; return; }
+            if (s_Loop && end > s_Start) { s_Position = s_Start + (s_Position - s_Start) % (end - s_Start); return; }
             s_Position = end;
             s_Playing = false;
             string path = s_Path;

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): audio, animation, particles, microphone and webcam. No sound is played
 // and nothing is animated on screen: an AudioSource keeps its clip and advances its playback time while playing (the
-// game reads it), the others keep the values set on them.
+// game reads it) and notes each clip it starts with its volume (the host's `sounds` line), the others keep the values
+// set on them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -40,6 +41,7 @@ namespace UnityEngine
     public sealed class AudioSource : Behaviour
     {
         static readonly List<AudioSource> s_Playing = new List<AudioSource>();
+        static readonly List<string> s_Started = new List<string>();
         float m_Time;
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
@@ -57,17 +59,22 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
         public float time { get { return m_Time; } set { m_Time = clip != null ? Mathf.Clamp(value, 0f, clip.length) : 0f; } }
         public int timeSamples { get { return clip != null ? (int)(m_Time * clip.frequency) : 0; } set { if (clip != null) m_Time = (float)value / clip.frequency; } }
-        public void Play() { if (clip == null) return; isPlaying = true; if (!s_Playing.Contains(this)) s_Playing.Add(this); }
+        public void Play() { if (clip == null) return; Started(clip, volume); isPlaying = true; if (!s_Playing.Contains(this)) s_Playing.Add(this); }
         public void Play(ulong delay) { Play(); }
         public void PlayDelayed(float delay) { Play(); }
-        public void PlayOneShot(AudioClip c) { }
-        public void PlayOneShot(AudioClip c, float volumeScale) { }
+        public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
+        public void PlayOneShot(AudioClip c, float volumeScale) { if (c != null) Started(c, volume * volumeScale); }
         public void Stop() { isPlaying = false; m_Time = 0f; s_Playing.Remove(this); }
         public void Pause() { isPlaying = false; s_Playing.Remove(this); }
         public void UnPause() { if (clip != null) { isPlaying = true; if (!s_Playing.Contains(this)) s_Playing.Add(this); } }
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
         public void GetOutputData(float[] samples, int channel) { Array.Clear(samples, 0, samples.Length); }
         public void GetSpectrumData(float[] samples, int channel, FFTWindow window) { Array.Clear(samples, 0, samples.Length); }
+
+        static void Started(AudioClip c, float v) { s_Started.Add(c.name + " volume " + v.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture)); }
+
+        /// <summary>The clips started since the last call, each with its volume.</summary>
+        internal static string[] TakeStarted() { string[] started = s_Started.ToArray(); s_Started.Clear(); return started; }
 
         internal static void TickAll(float deltaTime)
         {

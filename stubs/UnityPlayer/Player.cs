@@ -16,6 +16,8 @@
 //                            screen), as on the stage; Input's first touch, which the gestures read
 //   drag <x> <y>             the finger moves on to that point, over ten frames
 //   release                  the finger is lifted where it is (a press then a release is a tap)
+//   music                    prints the audio output's track, its clock in ms, whether it plays and its volume
+//   sounds                   prints each clip the game's audio sources started since the last `sounds`, with its volume
 //   quit                     ends the program
 // Options: --data <folder> (persistentDataPath's root; default ~/.game-player), --assets <folder> (the Assets folder;
 // default the repository's), --fast (frames as fast as they run, not paced at 60 a second), --no-server (don't start
@@ -189,6 +191,9 @@ namespace UnityPlayer
                         break;
                     case "music":
                         Output.WriteLine("music: " + AndroidMusic.State());
+                        break;
+                    case "sounds":
+                        foreach (string started in AudioSource.TakeStarted()) Output.WriteLine("sound: " + started);
                         break;
                     case "quit":
                         Quit = true;
