@@ -36,7 +36,7 @@ namespace Game.Tests
         }
 
         /// <summary>The stand-in's clock of each `music` line: its position in ms and whether it plays.</summary>
-        static (int At, bool Playing)[] Clock(string output)
+        internal static (int At, bool Playing)[] Clock(string output)
         {
             return output.Split('\n').Where(l => l.StartsWith("music: ")).Select(l => l.Split(' '))
                 .Select(w => (int.Parse(w[3]), w[4] == "playing")).ToArray();
