@@ -14,7 +14,7 @@ namespace Game.Tests
         const string Main = "Canvas/LayerWindow/StartGamePanel(Clone)/", Setting = "Canvas/LayerWindow/MobileGameSettingPanel(Clone)/";
         const string Adventure = "Canvas/LayerWindow/AdventureLevelPanel(Clone)/", FirstItem = Adventure + "scrollRect/content/objItem(Clone)/";
         const string Tutorial = "Canvas/LayerTop/TutorialPanel(Clone)/", LevelUp = "Canvas/LayerTop/LevelUpPanel(Clone)/";
-        const string Progress = "Canvas/LayerWindow/NewProcessPanel(Clone)/";
+        const string Progress = "Canvas/LayerWindow/NewProcessPanel(Clone)/", Passed = "Canvas/LayerWindow/CheckpointCompetePanel(Clone)/";
 
         /// <summary>A level of the account with open ground to column 60, whose music is the minute-long track from start to end
         /// seconds, kept in the account's audio folder as an import leaves it (its jump tutorial seen before).</summary>
@@ -74,10 +74,11 @@ namespace Game.Tests
             // The second adventure level (its track 10 s long): the checkpoint at x 6, the spike at x 12; each frame's clock is printed.
             string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "wait 600", "click " + Main + "AdventureBtn", "until " + FirstItem + "playObj",
                 "click " + Adventure + "scrollRect/content/objItem(Clone)#2", "until " + Tutorial + "HotArea", "click " + Tutorial + "HotArea" }).Concat(Music(240, 1))
-                .Concat(new[] { "until " + Progress + "ReviveBtn", "screen", "click " + Progress + "ReviveBtn" }).Concat(Music(150, 1)).ToArray());
+                .Concat(new[] { "until " + Progress + "ReviveBtn", "sounds", "screen", "click " + Progress + "ReviveBtn" }).Concat(Music(150, 1)).ToArray());
             string[] runs = output.Split("Canvas\n");
             int died = ClockTests.Clock(runs[0]).Last(c => c.Playing).At, resumed = ClockTests.Clock(runs[1]).First(c => c.Playing).At;
             Assert.Contains("cmd 10029 ReviveMessage {\"point\":1} -> ok", output);
+            Assert.Contains("sound: die volume 0.5\n", runs[0]);
             // The run meets the checkpoint half a second in and the spike some 0.6 s later; the track goes on from the first, not from
             // its start as a replay would, nor from where the runner died.
             Assert.InRange(died, 1000, 1300);
@@ -86,7 +87,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheSettingsVolumesReachTheOutputAndItsClicksAndTheRunsJumpAndCoinAreHeard()
+        public void TheSettingsVolumesReachTheOutputAndTheClicksTheRunsJumpAndCoinAndTheWelcomeTrackAreHeard()
         {
             const string Jump = "Canvas/LayerMain/ControllerBtn(Clone)/Parkour/model0/FullScreen/jump";
             string data = AccountTests.Seed("Runner");
@@ -94,7 +95,8 @@ namespace Game.Tests
                 "until " + Setting + "closeBtn", "click " + Setting + "musicMinus", "wait 5", "sounds", "music", "click " + Setting + "soundAdd", "wait 5",
                 "sounds", "music", "click " + Setting + "closeBtn", "wait 5", "sounds", "click " + Main + "AdventureBtn", "until " + FirstItem + "playObj",
                 "click " + FirstItem + "playObj", "until " + Tutorial + "HotArea", "click " + Tutorial + "HotArea", "wait 140", "click " + Jump,
-                "until " + LevelUp + "ConfirmBtn", "sounds", "music" }).ToArray());
+                "until " + LevelUp + "ConfirmBtn", "sounds", "music", "click " + LevelUp + "ConfirmBtn", "until " + Passed + "backBtn",
+                "click " + Passed + "backBtn", "until " + FirstItem + "passObj", "sounds" }).ToArray());
             // The settings button's and the music minus' clicks at the effects' 0.5, then the track's volume is 0.4; the clicks after
             // the effects' plus are at 0.6.
             Assert.Contains("sound: click volume 0.5\nsound: click volume 0.5\nmusic:  at 0 paused volume 0.4\nsound: click volume 0.6\nmusic:", output);
@@ -103,6 +105,8 @@ namespace Game.Tests
             Assert.Contains("sound: jump volume 0.6\n", run);
             Assert.Contains("sound: coin volume 0.6\n", run);
             Assert.Contains(".mp3 at 0 paused volume 0.4\n", run);
+            // Back on the main screen its looping welcome track plays again, at the music's volume.
+            Assert.Contains("sound: welcome volume 0.4\n", output.Substring(output.LastIndexOf("music: ")));
             JsonNode prefs = JsonNode.Parse(File.ReadAllText(Path.Combine(data, "playerprefs.json")));
             Assert.Equal(0.4, (double)prefs["SoundVolume"], 3);
             Assert.Equal(0.6, (double)prefs["SoundEffectVolume"], 3);
