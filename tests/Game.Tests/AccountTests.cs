@@ -53,7 +53,13 @@ namespace Game.Tests
             return data;
         }
 
-        internal static readonly string[] TypedLogin = { Start, "text " + Login + "UserName " + Number, "text " + Login + "Password secret1", "click " + Login + "LoginBtn", Reply };
+        /// <summary>The wait for the views not preloaded: they load one a fixed tick, two a frame at the player's 120 Hz, from the
+        /// login screen on, so the 79 of them are there 40 frames after it; the main screen comes later, and 60 frames after it
+        /// leave room for views added to the table.</summary>
+        internal const string Views = "wait 60";
+
+        /// <summary>The seeded account's login typed in; then the main screen of a named account, with all views loaded.</summary>
+        internal static readonly string[] TypedLogin = { Start, "text " + Login + "UserName " + Number, "text " + Login + "Password secret1", "click " + Login + "LoginBtn", "until " + Main + "RoleNameText", Views };
 
         static string[] Then(string[] first, params string[] more) { return first.Concat(more).ToArray(); }
 
@@ -67,11 +73,11 @@ namespace Game.Tests
             server.Start();
             try
             {
-                Host.Run(data, Start, "click " + Login + "RegisterBtn", "text " + Phone + "UserText " + Number, "click " + Phone + "CodeBtn", Reply);
+                Host.Run(data, Start, "click " + Login + "RegisterBtn", "text " + Phone + "UserText " + Number, "click " + Phone + "CodeBtn", "until Canvas/LayerWindow/RegisterPhonePanel(Clone)/ReceiveCodeText");
                 string code = server.GetVerificationCode(Number);
                 Assert.NotNull(code);
                 string output = Host.Run(data, Start, "click " + Login + "RegisterBtn", "text " + Phone + "UserText " + Number,
-                    "text " + Phone + "CodeText " + code, "text " + Phone + "PasswordText secret1", "click " + Phone + "ConfirmBtn", Reply, "screen");
+                    "text " + Phone + "CodeText " + code, "text " + Phone + "PasswordText secret1", "click " + Phone + "ConfirmBtn", "until " + Nick + "inputField", "screen");
                 Assert.Equal(Number, (string)Stored(data, Number)["phone"]);
                 Assert.Contains("    NickNamePanel(Clone)", output);
                 Assert.DoesNotContain("Exception", output);
@@ -88,11 +94,11 @@ namespace Game.Tests
             try
             {
                 string[] open = { Start, "click " + Login + "emailLoginBtn", "click " + Login + "RegisterBtn", "click " + Phone + "SwitchBtn", "text " + Email + "UserText ann@mail.com" };
-                Host.Run(data, Then(open, "click " + Email + "CodeBtn", Reply));
+                Host.Run(data, Then(open, "click " + Email + "CodeBtn", "until Canvas/LayerWindow/RegisterEmailPanel(Clone)/ReceiveCodeText"));
                 string code = server.GetVerificationCode("ann@mail.com");
                 Assert.NotNull(code);
                 string output = Host.Run(data, Then(open, "text " + Email + "CodeText " + code, "text " + Email + "PasswordText secret2",
-                    "click " + Email + "ConfirmBtn", Reply, "screen"));
+                    "click " + Email + "ConfirmBtn", "until " + Nick + "inputField", "screen"));
                 Assert.Equal("ann@mail.com", (string)Stored(data, "ann@mail.com")["email"]);
                 Assert.Contains("    NickNamePanel(Clone)", output);
                 Assert.Contains("\"lastType\":6", File.ReadAllText(Path.Combine(data, "playerprefs.json")));
@@ -117,7 +123,7 @@ namespace Game.Tests
         public void LoginRefusesAnEmptyFieldItselfAndShowsTheServersErrorForAWrongPassword()
         {
             string output = Host.Run(Seed("Runner"), Start, "text " + Login + "UserName " + Number, "click " + Login + "LoginBtn", "screen",
-                "click Canvas/LayerAlert/Alert(Clone)/ReturnBtn", "text " + Login + "Password wrong1", "click " + Login + "LoginBtn", Reply, "screen");
+                "click Canvas/LayerAlert/Alert(Clone)/ReturnBtn", "text " + Login + "Password wrong1", "click " + Login + "LoginBtn", "until Canvas/LayerAlert/Alert(Clone)/ReturnBtn", "screen");
             string[] screens = output.Split("Canvas\n");
             Assert.Contains("Message: 用户名或者密码是空", screens[1]);
             Assert.Contains("Message: Wrong password", screens[2]);
@@ -128,7 +134,7 @@ namespace Game.Tests
         public void FirstLoginAsksForANicknameAndTheServerKeepsIt()
         {
             string data = Seed();
-            string output = Host.Run(data, Then(TypedLogin, "text " + Nick + "inputField Jumper", "click " + Nick + "comfirm", Reply, "screen"));
+            string output = Host.Run(data, Then(TypedLogin.SkipLast(2).ToArray(), "until " + Nick + "inputField", "text " + Nick + "inputField Jumper", "click " + Nick + "comfirm", "until " + Main + "RoleNameText", "screen"));
             Assert.Contains("RoleNameText: Jumper", output);
             Assert.Equal("Jumper", (string)Stored(data, Number)["roles"]["nickName"]);
         }
@@ -146,7 +152,7 @@ namespace Game.Tests
         [Fact]
         public void GuestLoginShowsTheMainScreen()
         {
-            string output = Host.Run(Host.NewDataFolder(), Start, "click " + Login + "GuestLoginBtn", Reply, "screen");
+            string output = Host.Run(Host.NewDataFolder(), Start, "click " + Login + "GuestLoginBtn", "until " + Main + "RoleNameText", Views, "screen");
             Assert.Contains("    StartGamePanel(Clone)", output);
             Assert.DoesNotContain("Exception", output);
         }
@@ -159,9 +165,9 @@ namespace Game.Tests
             string data = Seed("Runner");
             string output = Host.Run(data, Then(TypedLogin, "click " + Main + "RoleInfoBtn",
                 "click " + Profile + "modifyNameBtn", "text Canvas/LayerTop/ModifyNamePanel(Clone)/input Swift",
-                "click Canvas/LayerTop/ModifyNamePanel(Clone)/confirmButton", Reply,
+                "click Canvas/LayerTop/ModifyNamePanel(Clone)/confirmButton",
                 "click " + Profile + "signView/modifySignBtn", "text Canvas/LayerTop/ModifySignPanel(Clone)/input Hello there",
-                "click Canvas/LayerTop/ModifySignPanel(Clone)/confirmButton", Reply,
+                "click Canvas/LayerTop/ModifySignPanel(Clone)/confirmButton",
                 "click " + Profile + "icon", "click " + Profile + "portraitSelect/itemRoot/2", "click " + Profile + "portraitSelect/confirmBtn", Reply, "screen"));
             JsonNode roles = Stored(data, Number)["roles"];
             Assert.Equal("Swift", (string)roles["nickName"]);
