@@ -17,7 +17,7 @@ namespace Game.Tests
         public void TheMysticalPackAndTheFirstDaysLoginRewardAreClaimedAndPaidByTheServer()
         {
             string data = AccountTests.Seed("Runner", 10);
-            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "wait 600", Open, "until " + Activity + "MysticalReward/ReceiveBtn 300",
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { Open, "until " + Activity + "MysticalReward/ReceiveBtn 300",
                 "click " + Activity + "MysticalReward/ReceiveBtn", "until " + Reward + "ConfirmBtn 300", "screen", "click " + Reward + "ConfirmBtn",
                 "click " + Activity + "LoginActivity", "until " + Activity + "LoginReward/Grid/item(Clone)/Button2 300", "click " + Activity + "LoginReward/Grid/item(Clone)/Button2",
                 "until " + Reward + "ConfirmBtn 300", "click " + Reward + "ConfirmBtn", "wait 30", "screen" }).ToArray());
@@ -36,7 +36,7 @@ namespace Game.Tests
             string data = AccountTests.Seed("Runner");
             File.WriteAllText(Path.Combine(data, "server", "notices.json"), "{\"1\":[{\"id\":1,\"title\":\"New levels\",\"content\":\"<p>Ten new levels</p><p>Try them<br>now</p>\","
                 + "\"language\":0,\"type\":1,\"sort\":1},{\"id\":2,\"title\":\"Double coins\",\"content\":\"<p>All week</p>\",\"language\":0,\"type\":1,\"sort\":2}]}");
-            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "wait 600", "screen", Open, "until " + Panel + "notice 300", "click " + Panel + "notice",
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "screen", Open, "until " + Panel + "notice 300", "click " + Panel + "notice",
                 "until " + Panel + "AnnouncementGo/parent/item(Clone) 300", "wait 30", "screen" }).ToArray());
             string[] screens = output.Split("Canvas\n");
             Assert.Contains("annoumentNewIcon", screens[1]);

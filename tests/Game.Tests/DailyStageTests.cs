@@ -52,7 +52,7 @@ namespace Game.Tests
         {
             var (data, id) = SeedWithALevel();
             string item = Daily + "scroller/itemRoot/" + id + "/";
-            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "wait 600", "click " + Main + "DailyStageBtn", "until " + item + "ItemBtn", "screen",
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "click " + Main + "DailyStageBtn", "until " + item + "ItemBtn", "screen",
                 "click " + item + "ItemBtn", "until " + Info + "PlayBtn1", "click " + Info + "PlayBtn1", "until " + Download + "Success/startGameBtn 600",
                 "click " + Download + "Success/startGameBtn", "until " + Tutorial, "click " + Tutorial, "until " + Passed + "backBtn", "screen", "click " + Passed + "backBtn",
                 "until " + Daily + "awardBtn1", "screen", "click " + Daily + "awardBtn1", "until " + Daily + "rewardView/coin", "wait 60", "screen" }).ToArray());

@@ -284,7 +284,7 @@ namespace Game.Tests
             const string list = "Canvas/LayerWindow/LevelFileList(Clone)/";
             return new[] { "until " + Login + "LoginBtn", "text " + Login + "UserName " + Maker, "text " + Login + "Password secret1",
                 "click " + Login + "LoginBtn", "until " + Main + "MyLevelBtn", "click " + Main + "MyLevelBtn", "until " + list + "Content/file_item2/buttons/uploadBtn",
-                "wait 300", // the upload panel is among the last views the loader's second stage makes
+                AccountTests.Views, // the upload panel is among the last views the loader's second stage makes
                 "click " + list + "Content/file_item2/buttons/uploadBtn", "until " + UploadPanel + "UploadBtn 600" }.Concat(more).ToArray();
         }
 
@@ -333,7 +333,7 @@ namespace Game.Tests
             const string list = "Canvas/LayerWindow/LevelFileList(Clone)/", upload = "Canvas/LayerWindow/UploadLevelPanel(Clone)/";
             const string tutorial = "Canvas/LayerTop/TutorialPanel(Clone)/HotArea", passed = "Canvas/LayerWindow/CheckpointCompetePanel(Clone)/backBtn";
             string output = Host.Run(data, new[] { "until " + Login + "LoginBtn", "text " + Login + "UserName " + Maker, "text " + Login + "Password secret1",
-                "click " + Login + "LoginBtn", "until " + Main + "MyLevelBtn", "wait 300" }.Concat(EditorTests.CreateLevel("Hills")).Concat(new[] {
+                "click " + Login + "LoginBtn", "until " + Main + "MyLevelBtn", AccountTests.Views }.Concat(EditorTests.CreateLevel("Hills")).Concat(new[] {
                 "click Canvas/LayerMain/Save(Clone)", "click Canvas/LayerMain/Return(Clone)", "until " + list + "Content/file_item2/buttons/uploadBtn",
                 "click " + list + "Content/file_item2/buttons/uploadBtn", "click " + list + "LevelUploadPromptPanel/OkBtn", "until " + tutorial, "screen",
                 "click " + tutorial, "until " + passed + " 2400", "click " + passed, "until " + upload + "UploadBtn 600", "click " + upload + "UploadBtn",

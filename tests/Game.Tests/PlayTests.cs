@@ -17,7 +17,7 @@ namespace Game.Tests
         static readonly string[] LoggedIn =
         {
             "until " + Login + "LoginBtn", "text " + Login + "UserName " + Number, "text " + Login + "Password secret1",
-            "click " + Login + "LoginBtn", "until " + Main + "RoleNameText", "wait 30",
+            "click " + Login + "LoginBtn", "until " + Main + "RoleNameText", AccountTests.Views,
         };
 
         /// <summary>A data folder whose server store holds a named phone account with its password.</summary>
@@ -55,7 +55,7 @@ namespace Game.Tests
         /// <summary>From the main screen (its late views loaded): the second level and its first-play tutorial; the run starts.</summary>
         static readonly string[] SecondLevel =
         {
-            "wait 600", "click " + Main + "AdventureBtn", "until " + FirstItem + "playObj", "click " + Adventure + "scrollRect/content/objItem(Clone)#2",
+            "click " + Main + "AdventureBtn", "until " + FirstItem + "playObj", "click " + Adventure + "scrollRect/content/objItem(Clone)#2",
             "until " + Tutorial + "HotArea", "click " + Tutorial + "HotArea",
         };
 
@@ -126,7 +126,7 @@ namespace Game.Tests
         public void AnEnemyOnTheWayKillsTheRunner()
         {
             string data = SeedPastTheFirst();
-            string output = Play(data, "wait 600", "click " + Main + "AdventureBtn", "until " + FirstItem + "playObj",
+            string output = Play(data, "click " + Main + "AdventureBtn", "until " + FirstItem + "playObj",
                 "click " + Adventure + "scrollRect/content/objItem(Clone)#3", "until " + Tutorial + "HotArea", "click " + Tutorial + "HotArea",
                 "until " + Progress + "processText", "screen");
             Assert.Contains("cmd 10503 AdventureData {\"gameLevelId\":1003,\"rareNum\":0,\"commonNum\":0,\"schedule\":24} -> ok", output);

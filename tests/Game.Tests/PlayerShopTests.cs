@@ -67,7 +67,7 @@ namespace Game.Tests
             File.WriteAllText(Path.Combine(user, "group_block_data"), new JsonObject { ["GroupItemList"] = new JsonArray(Group()) }.ToJsonString());
             File.WriteAllBytes(Path.Combine(user, "image", Thumb), Png);
             const string Sell = Shop + "SellSetting/";
-            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "wait 600", Open, "until " + Shop + "MineToggle", "click " + Shop + "MineToggle",
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { Open, "until " + Shop + "MineToggle", "click " + Shop + "MineToggle",
                 "click " + Shop + "MineView/Content/AddItem/AddBtn", "click " + Sell + "SellLib/AddItemBtn", "click " + Sell + "AddLibView/ItemContent/item(Clone)/toggle",
                 "click " + Sell + "AddLibView/OkBtn", "text " + Sell + "NameText Bridges", "text " + Sell + "PriceText 30", "text " + Sell + "DescText Two blocks",
                 "click " + Sell + "OkBtn", "until " + Alert + "ReturnBtn", "screen" }).ToArray());
@@ -102,7 +102,7 @@ namespace Game.Tests
             Maker(data);
             List(data, 1, 30);
             const string Item = Shop + "ShopView/Content/1/";
-            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "wait 600", Open, "until " + Item + "BuyBtn 900", "wait 10",
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { Open, "until " + Item + "BuyBtn 900", "wait 10",
                 "click " + Item + "BuyBtn", "click " + Alert + "OkBtn", "until " + Alert + "ReturnBtn 900", "wait 30", "screen", "click " + Alert + "ReturnBtn",
                 "click " + Shop + "PurchasedToggle", "until " + Shop + "PurchasedView/Content/1/Purchased 300", "screen", "click " + Shop + "CloseBtn" }).Concat(EditorTests.CreateLevel("Hills")).Concat(EditorTests.Page(8)).Concat(new[] { "click " + EditorTests.Item(2),
                 "press " + EditorTests.Cell(6, 4), "release", "click " + EditorTests.Bar + "Save(Clone)", "wait 5" }).ToArray());
@@ -124,7 +124,7 @@ namespace Game.Tests
             string data = AccountTests.Seed("Seller");
             List(data, 0, 30);
             const string Detail = Shop + "detailView/";
-            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "wait 600", Open, "until " + Shop + "MineToggle", "click " + Shop + "MineToggle",
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { Open, "until " + Shop + "MineToggle", "click " + Shop + "MineToggle",
                 "until " + Shop + "MineView/Content/1/ItemButton 600", "wait 10", "click " + Shop + "MineView/Content/1/ItemButton", "screen",
                 "click " + Detail + "OfflineBtn", "click " + Alert + "OkBtn", "until " + Alert + "ReturnBtn 600", "screen" }).ToArray());
             string[] screens = output.Split("Canvas\n");
@@ -143,7 +143,7 @@ namespace Game.Tests
             string data = AccountTests.Seed("Runner", 20);
             Maker(data);
             List(data, 1, 30);
-            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "wait 600", Open, "until " + Shop + "ShopView/Content/1/BuyBtn 900", "wait 10",
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { Open, "until " + Shop + "ShopView/Content/1/BuyBtn 900", "wait 10",
                 "click " + Shop + "ShopView/Content/1/BuyBtn", "wait 30", "screen" }).ToArray());
             Assert.Contains("Message: Not enough to pay for it", output);
             Assert.DoesNotContain("PlayerShopBuy", output);

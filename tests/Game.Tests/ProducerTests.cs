@@ -20,7 +20,7 @@ namespace Game.Tests
             JsonNode store = JsonNode.Parse(File.ReadAllText(file));
             store["accounts"][0]["roles"]["devLevel"] = 2;
             File.WriteAllText(file, store.ToJsonString());
-            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "wait 600", "click " + EditorTests.Main + "MyLevelBtn",
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "click " + EditorTests.Main + "MyLevelBtn",
                 "until " + EditorTests.List + "ProducerLevelBtn 300", "wait 30", "click " + EditorTests.List + "ProducerLevelBtn", "until " + Panel + "CloseBtn 300",
                 "wait 30", "screen" }).ToArray());
             Assert.Contains("ProducerLevelUpPanel(Clone)\n      OkBtn\n      LevelText: 2", output);

@@ -18,7 +18,7 @@ namespace Game.Tests
             File.WriteAllText(Path.Combine(data, "server", "adventure.json"),
                 "{\"10000001\":{\"1001\":{\"schedule\":100,\"rareNum\":1,\"commonNum\":1,\"money\":30,\"plays\":1}}}");
             return Host.Run(data, new[] { "until " + Login + "LoginBtn", "text " + Login + "UserName 13800138000", "text " + Login + "Password secret1",
-                "click " + Login + "LoginBtn", "until " + Main + "RoleNameText", "wait 600", "click " + Main + "AdventureBtn",
+                "click " + Login + "LoginBtn", "until " + Main + "RoleNameText", AccountTests.Views, "click " + Main + "AdventureBtn",
                 "until " + Adventure + "scrollRect/content/objItem(Clone)/playObj", "click " + Adventure + "scrollRect/content/objItem(Clone)#" + level,
                 "until " + Tutorial + "HotArea", "click " + Tutorial + "HotArea" }.Concat(lines).ToArray());
         }

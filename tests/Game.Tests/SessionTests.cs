@@ -173,7 +173,7 @@ namespace Game.Tests
         {
             const string Adventure = "Canvas/LayerWindow/AdventureLevelPanel(Clone)/";
             string data = AccountTests.Seed("Runner");
-            string output = Host.Run(data, LoggedIn("wait 600", "click " + Main + "AdventureBtn", "until " + Adventure + "closeBtn", "click " + Adventure + "closeBtn",
+            string output = Host.Run(data, LoggedIn("click " + Main + "AdventureBtn", "until " + Adventure + "closeBtn", "click " + Adventure + "closeBtn",
                 "until " + Main + "AdventureBtn", "click " + Main + "AdventureBtn", "until " + Adventure + "closeBtn"));
             string report = Assert.Single(File.ReadAllLines(Path.Combine(data, "server", "analysis.log")), r => r.Contains("log_main_click"));
             Assert.Contains("\"step\":1", report);

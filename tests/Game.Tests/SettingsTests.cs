@@ -15,7 +15,7 @@ namespace Game.Tests
 
         /// <summary>Logs in as a guest and opens the settings from the main screen.</summary>
         static readonly string[] OpenSettings = { Start, "click Canvas/LayerWindow/LoginPanel(Clone)/GuestLoginBtn",
-            "until Canvas/LayerWindow/StartGamePanel(Clone)/SettingBtn", "wait 600", "click Canvas/LayerWindow/StartGamePanel(Clone)/SettingBtn",
+            "until Canvas/LayerWindow/StartGamePanel(Clone)/SettingBtn", AccountTests.Views, "click Canvas/LayerWindow/StartGamePanel(Clone)/SettingBtn",
             "until " + Setting + "closeBtn" };
 
         static JsonNode Prefs(string data) { return JsonNode.Parse(File.ReadAllText(Path.Combine(data, "playerprefs.json"))); }
@@ -116,7 +116,7 @@ namespace Game.Tests
             const string Item = Adventure + "scrollRect/content/objItem(Clone)/", Tutorial = "Canvas/LayerTop/TutorialPanel(Clone)/HotArea";
             const string Mode = "Canvas/LayerWindow/AttackModePanel(Clone)/";
             string data = AccountTests.Seed("Runner");
-            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "wait 600", "click " + Main + "SettingBtn",
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "click " + Main + "SettingBtn",
                 "until " + Setting + "controlBtn", "click " + Setting + "controlBtn", "until " + Mode + "model1", "click " + Mode + "model1",
                 "click " + Mode + "closeBtn", "click " + Setting + "closeBtn", "click " + Main + "AdventureBtn", "until " + Item + "playObj",
                 "click " + Item + "playObj", "until " + Tutorial, "click " + Tutorial, "wait 100", "screen", "click Canvas/LayerMain/PlayPauseBtn(Clone)",

@@ -18,7 +18,7 @@ namespace Game.Tests
             string data = AccountTests.Seed("Runner");
             string[] once = { "click " + EditorTests.Main + "ShareBtn", "until " + Share + "ShareItem0/ItemBtn 300", "click " + Share + "ShareItem0/ItemBtn",
                 "until " + Reward + "CloseBtn 300", "wait 30", "screen", "click " + Reward + "CloseBtn" };
-            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "wait 600" }).Concat(once).Concat(once)
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(once).Concat(once)
                 .Concat(new[] { "click " + EditorTests.Main + "ShareBtn", "until " + Share + "ShareItem0/ItemBtn 300", "click " + Share + "ShareItem0/ItemBtn", "screen" }).ToArray());
             string[] screens = output.Split("Canvas\n");
             Assert.Contains("TitleText: Share the game with friends (0/2)", screens[1]);

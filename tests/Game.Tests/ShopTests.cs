@@ -38,7 +38,7 @@ namespace Game.Tests
         internal static string[] LogIn(params string[] more)
         {
             return new[] { "until " + Login + "LoginBtn", "text " + Login + "UserName " + Number, "text " + Login + "Password secret1",
-                "click " + Login + "LoginBtn", "until " + Main + "ShopBtn", "wait 600" }.Concat(more).ToArray();
+                "click " + Login + "LoginBtn", "until " + Main + "ShopBtn", AccountTests.Views }.Concat(more).ToArray();
         }
 
         internal static JsonNode Stored(string data)
@@ -81,8 +81,8 @@ namespace Game.Tests
         {
             string data = Seed(100, 5);
             string output = Host.Run(data, LogIn("click " + Main + "ShopBtn", "until " + Role + "BuyBtn", "wait 30", "click " + Role + "BuyBtn",
-                "click " + Shop + "buyRoleView/ConfirmBtn", Reply, "screen", "click Canvas/LayerAlert/Alert(Clone)/ReturnBtn", "click " + Shop + "buyRoleView/CloseBtn",
-                "click " + Shop + "ShopCoinToggle", "wait 2", "click " + Coin + "BuyBtn", "click " + Shop + "buyCoinView/ConfirmBtn", Reply, "screen"));
+                "click " + Shop + "buyRoleView/ConfirmBtn", "until Canvas/LayerAlert/Alert(Clone)/ReturnBtn", "screen", "click Canvas/LayerAlert/Alert(Clone)/ReturnBtn", "click " + Shop + "buyRoleView/CloseBtn",
+                "click " + Shop + "ShopCoinToggle", "wait 2", "click " + Coin + "BuyBtn", "click " + Shop + "buyCoinView/ConfirmBtn", "until Canvas/LayerAlert/Alert(Clone)/ReturnBtn", "screen"));
             string[] screens = output.Split("Canvas\n");
             Assert.Contains("Message: coins 100 short of 300", screens[1]);
             Assert.Contains("Message: diamonds 5 short of 10", screens[2]);
