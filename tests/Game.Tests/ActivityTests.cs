@@ -36,7 +36,7 @@ namespace Game.Tests
             string data = AccountTests.Seed("Runner");
             File.WriteAllText(Path.Combine(data, "server", "notices.json"), "{\"1\":[{\"id\":1,\"title\":\"New levels\",\"content\":\"<p>Ten new levels</p><p>Try them<br>now</p>\","
                 + "\"language\":0,\"type\":1,\"sort\":1},{\"id\":2,\"title\":\"Double coins\",\"content\":\"<p>All week</p>\",\"language\":0,\"type\":1,\"sort\":2}]}");
-            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "screen", Open, "until " + Panel + "notice 300", "click " + Panel + "notice",
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "until " + EditorTests.Main + "annoumentNewIcon 300", "screen", Open, "until " + Panel + "notice 300", "click " + Panel + "notice",
                 "until " + Panel + "AnnouncementGo/parent/item(Clone) 300", "wait 30", "screen" }).ToArray());
             string[] screens = output.Split("Canvas\n");
             Assert.Contains("annoumentNewIcon", screens[1]);
