@@ -78,10 +78,10 @@ namespace Game.Tests
             {
                 string[] open = { "click " + Main + "RoleInfoBtn", "click " + Account + "accountToggle", "click " + Account + "accountView/emailBtn",
                     "text " + Email + "UserText ann@mail.com" };
-                Host.Run(data, LoggedIn(open).Concat(new[] { "click " + Email + "CodeBtn", "wait 300" }).ToArray());
+                Host.Run(data, LoggedIn(open).Concat(new[] { "click " + Email + "CodeBtn", "until Canvas/LayerWindow/RegisterEmailPanel(Clone)/ReceiveCodeText" }).ToArray());
                 string code = server.GetVerificationCode("ann@mail.com");
                 string output = Host.Run(data, new[] { "until " + Main + "RoleInfoBtn" }.Concat(open).Concat(new[] { "text " + Email + "CodeText " + code, "text " + Email + "PasswordText secret1",
-                    "text " + Email + "ConfirmText secret1", "click " + Email + "ConfirmBtn", "wait 300", "screen" }).ToArray());
+                    "text " + Email + "ConfirmText secret1", "click " + Email + "ConfirmBtn", "until Canvas/LayerWindow/RegisterEmailPanel(Clone)/bindSuccess", "screen" }).ToArray());
                 Assert.Equal("ann@mail.com", (string)Stored(data)["email"]);
                 Assert.Contains("emailText: a****n@mail.com", output);
                 Assert.Contains("phoneText: 138****8000", output);
