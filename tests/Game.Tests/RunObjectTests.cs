@@ -28,14 +28,14 @@ namespace Game.Tests
         static string Reported(int level, int schedule) { return "AdventureData {\"gameLevelId\":" + level + ",\"rareNum\":0,\"commonNum\":0,\"schedule\":" + schedule + "} -> ok"; }
 
         /// <summary>Plays the level with no input (but the given lines) until the progress panel shows, then attacks on its replay,
-        /// which starts by itself; checks that the first run died at 24% and the replay was passed.</summary>
-        static void DiesThenPassesWithAttacks(int level, params string[] first)
+        /// which starts by itself; checks that the first run died at the given progress and the replay was passed.</summary>
+        static void DiesThenPassesWithAttacks(int level, int diesAt, params string[] first)
         {
             string data = AccountTests.Seed("Runner");
             string output = Play(data, level, first.Concat(new[] { "until " + Progress + "processText", "screen", "wait 120" })
                 .Concat(Enumerable.Repeat(new[] { "click " + Attack, "wait 10" }, 20).SelectMany(x => x)).Concat(new[] { "until " + LevelUp + "ConfirmBtn" }).ToArray());
-            string replay = output.Split(Reported(1000 + level, 24))[1];
-            Assert.Contains("processText: 24%", replay);
+            string replay = output.Split(Reported(1000 + level, diesAt))[1];
+            Assert.Contains("processText: " + diesAt + "%", replay);
             Assert.Contains(Reported(1000 + level, 100), replay);
             Assert.Equal(2, output.Split("AdventureData {").Length - 1);
             Assert.DoesNotContain("Exception", output);
@@ -43,13 +43,19 @@ namespace Game.Tests
 
         /// <summary>Fort: the shoot-out entry at x 3, a turret at x 10.</summary>
         [Fact]
-        public void ARunnerThatDoesNotShootDiesAtTheTurretOneWithTheShootOutEntrysGunShootsItDownAndPasses() { DiesThenPassesWithAttacks(4); }
+        public void ARunnerThatDoesNotShootDiesAtTheTurretOneWithTheShootOutEntrysGunShootsItDownAndPasses() { DiesThenPassesWithAttacks(4, 24); }
+
+        /// <summary>Lair: the shoot-out entry at x 3, a boss (3 hp) at x 12 whose trigger fires as the runner passes it; it shows ahead
+        /// of the runner, plays its attack action and comes back along its key frames onto the runner, which it kills at 55% unless
+        /// the gun's bullets bring its hp to zero first.</summary>
+        [Fact]
+        public void ABossKillsARunnerThatDoesNotShootOneThatShootsItDownPasses() { DiesThenPassesWithAttacks(7, 55); }
 
         /// <summary>Arena: the combat entry at x 3, where the attack tutorial of a first combat shows, an enemy at x 10.</summary>
         [Fact]
         public void ARunnerThatDoesNotStrikeDiesAtTheEnemyOneWithTheCombatEntrysSwordStrikesItDownAndPasses()
         {
-            DiesThenPassesWithAttacks(6, "until " + Tutorial + "AttackImage", "click " + Tutorial + "HotArea");
+            DiesThenPassesWithAttacks(6, 24, "until " + Tutorial + "AttackImage", "click " + Tutorial + "HotArea");
         }
 
         /// <summary>Quarry: a breakable stone, as high as the runner's front, on the way at x 10; a speed block at x 13 raises the
