@@ -45,11 +45,11 @@ namespace Game.Tests
         [Fact]
         public void ARunnerThatDoesNotShootDiesAtTheTurretOneWithTheShootOutEntrysGunShootsItDownAndPasses() { DiesThenPassesWithAttacks(4, 24); }
 
-        /// <summary>Lair: the shoot-out entry at x 3, a boss (3 hp) at x 12 whose trigger fires as the runner passes it; it shows ahead
-        /// of the runner, plays its attack action and comes back along its key frames onto the runner, which it kills at 55% unless
-        /// the gun's bullets bring its hp to zero first.</summary>
+        /// <summary>Lair: the shoot-out entry at x 3, a boss (3 hp) at x 12 whose area trigger, its own cell, fires as the runner passes
+        /// through; it shows ahead of the runner, plays its attack action and comes back along its key frames onto the runner, which it
+        /// kills at 53% unless the gun's bullets bring its hp to zero first.</summary>
         [Fact]
-        public void ABossKillsARunnerThatDoesNotShootOneThatShootsItDownPasses() { DiesThenPassesWithAttacks(7, 55); }
+        public void ABossKillsARunnerThatDoesNotShootOneThatShootsItDownPasses() { DiesThenPassesWithAttacks(7, 53); }
 
         /// <summary>Arena: the combat entry at x 3, where the attack tutorial of a first combat shows, an enemy at x 10.</summary>
         [Fact]

@@ -155,6 +155,11 @@ namespace Script.Manager.Object.ObjectLogic
             _triggerCheck?.Stop();
         }
 
+        public BossBlockData GetBossBlockData()
+        {
+            return _bossData;
+        }
+
         public int GetTriggeredFrame()
         {
             return 0;

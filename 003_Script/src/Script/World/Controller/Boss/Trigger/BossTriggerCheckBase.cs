@@ -14,8 +14,7 @@ namespace Script.World.Controller.Boss.Trigger
         protected BossTriggerCheckBase(BossBlock boss)
         {
             _boss = boss;
-            // The as cast leaves _data null when the boss data is not BossBlockData.
-            _data = boss.GetData() as BossBlockData;
+            _data = boss.GetBossBlockData();
         }
 
         /// <summary>
