@@ -72,6 +72,20 @@ namespace Game.Tests
             Assert.DoesNotContain("Exception", output);
         }
 
+        /// <summary>Quarry: a sound trigger at x 6, before the stone, which the runner reaches some 155 frames after the tutorial;
+        /// its clip is heard once, after the sounds of the first 120 frames (a music line marks their end).</summary>
+        [Fact]
+        public void ASoundTriggerOnTheWayPlaysItsClipAsTheRunnerPassesThroughIt()
+        {
+            string data = AccountTests.Seed("Runner");
+            string output = Play(data, 5, new[] { "wait 120", "sounds", "music", "until " + LevelUp + "ConfirmBtn", "sounds" });
+            string[] heard = output.Split("sound: sound_trigger volume 1\n");
+            Assert.Equal(2, heard.Length);
+            Assert.Contains("\nmusic: ", heard[0]);
+            Assert.Contains(Reported(1005, 100), output);
+            Assert.DoesNotContain("Exception", output);
+        }
+
         /// <summary>Forest: an enemy at x 10 and a coin at x 14 high above the ground, out of a jump's reach; the stomp's bounce
         /// (the enemy's bounce distance) carries the runner up to it.</summary>
         [Fact]
