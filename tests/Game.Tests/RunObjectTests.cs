@@ -28,17 +28,19 @@ namespace Game.Tests
         static string Reported(int level, int schedule) { return "AdventureData {\"gameLevelId\":" + level + ",\"rareNum\":0,\"commonNum\":0,\"schedule\":" + schedule + "} -> ok"; }
 
         /// <summary>Plays the level with no input (but the given lines) until the progress panel shows, then attacks on its replay,
-        /// which starts by itself; checks that the first run died at the given progress and the replay was passed.</summary>
-        static void DiesThenPassesWithAttacks(int level, int diesAt, params string[] first)
+        /// which starts by itself; checks that the first run died at the given progress and the replay was passed, and returns the output
+        /// (with the sounds started, printed at the end).</summary>
+        static string DiesThenPassesWithAttacks(int level, int diesAt, params string[] first)
         {
             string data = AccountTests.Seed("Runner");
             string output = Play(data, level, first.Concat(new[] { "until " + Progress + "processText", "screen", "wait 120" })
-                .Concat(Enumerable.Repeat(new[] { "click " + Attack, "wait 10" }, 20).SelectMany(x => x)).Concat(new[] { "until " + LevelUp + "ConfirmBtn" }).ToArray());
+                .Concat(Enumerable.Repeat(new[] { "click " + Attack, "wait 10" }, 20).SelectMany(x => x)).Concat(new[] { "until " + LevelUp + "ConfirmBtn", "sounds" }).ToArray());
             string replay = output.Split(Reported(1000 + level, diesAt))[1];
             Assert.Contains("processText: " + diesAt + "%", replay);
             Assert.Contains(Reported(1000 + level, 100), replay);
             Assert.Equal(2, output.Split("AdventureData {").Length - 1);
             Assert.DoesNotContain("Exception", output);
+            return output;
         }
 
         /// <summary>Fort: the shoot-out entry at x 3, a turret at x 10.</summary>
@@ -47,9 +49,12 @@ namespace Game.Tests
 
         /// <summary>Lair: the shoot-out entry at x 3, a boss (3 hp) at x 12 whose area trigger, its own cell, fires as the runner passes
         /// through; it shows ahead of the runner, plays its attack action and comes back along its key frames onto the runner, which it
-        /// kills at 53% unless the gun's bullets bring its hp to zero first.</summary>
+        /// kills at 53% unless the gun's bullets bring its hp to zero first; then its death effect plays its sound.</summary>
         [Fact]
-        public void ABossKillsARunnerThatDoesNotShootOneThatShootsItDownPasses() { DiesThenPassesWithAttacks(8, 53); }
+        public void ABossKillsARunnerThatDoesNotShootOneThatShootsItDownPasses()
+        {
+            Assert.Contains("sound: boss_died volume 0.5\n", DiesThenPassesWithAttacks(8, 53));
+        }
 
         /// <summary>Arena: the combat entry at x 3, where the attack tutorial of a first combat shows, an enemy at x 10.</summary>
         [Fact]
