@@ -46,6 +46,7 @@ namespace GameServerStub
         private readonly Dictionary<string, IssuedCode> _codes = new Dictionary<string, IssuedCode>(StringComparer.Ordinal);
         private HttpListener _listener;
         private Task _acceptLoop;
+        private int _serving;
 
         public int Port { get; private set; }
         public string DataDir { get; }
@@ -110,6 +111,8 @@ namespace GameServerStub
                 return;
             }
             _listener = null;
+            // The requests being answered finish first: closing the listener disposes their responses.
+            SpinWait.SpinUntil(() => Volatile.Read(ref _serving) == 0, 2000);
             try
             {
                 listener.Stop();
@@ -159,6 +162,7 @@ namespace GameServerStub
                     if (!listener.IsListening) break;
                     continue;
                 }
+                Interlocked.Increment(ref _serving);
                 _ = Task.Run(() => Serve(context));
             }
         }
@@ -179,6 +183,10 @@ namespace GameServerStub
                 catch (Exception)
                 {
                 }
+            }
+            finally
+            {
+                Interlocked.Decrement(ref _serving);
             }
         }
 
