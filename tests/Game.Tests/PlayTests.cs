@@ -10,15 +10,11 @@ namespace Game.Tests
     [Collection("Player")]
     public class PlayTests
     {
-        const string Login = "Canvas/LayerWindow/LoginPanel(Clone)/", Main = "Canvas/LayerWindow/StartGamePanel(Clone)/";
+        const string Main = "Canvas/LayerWindow/StartGamePanel(Clone)/";
         const string Adventure = "Canvas/LayerWindow/AdventureLevelPanel(Clone)/", FirstItem = Adventure + "scrollRect/content/objItem(Clone)/";
         const string Number = "13800138000";
 
-        static readonly string[] LoggedIn =
-        {
-            "until " + Login + "LoginBtn", "text " + Login + "UserName " + Number, "text " + Login + "Password secret1",
-            "click " + Login + "LoginBtn", "until " + Main + "RoleNameText", AccountTests.Views,
-        };
+        static readonly string[] LoggedIn = AccountTests.TypedLogin;
 
         /// <summary>A data folder whose server store holds a named phone account with its password.</summary>
         static string Seed() { return AccountTests.Seed("Runner"); }

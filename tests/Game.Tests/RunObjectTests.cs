@@ -8,7 +8,7 @@ namespace Game.Tests
     [Collection("Player")]
     public class RunObjectTests
     {
-        const string Login = "Canvas/LayerWindow/LoginPanel(Clone)/", Main = "Canvas/LayerWindow/StartGamePanel(Clone)/";
+        const string Main = "Canvas/LayerWindow/StartGamePanel(Clone)/";
         const string Adventure = "Canvas/LayerWindow/AdventureLevelPanel(Clone)/", Tutorial = "Canvas/LayerTop/TutorialPanel(Clone)/";
         const string Progress = "Canvas/LayerWindow/NewProcessPanel(Clone)/", LevelUp = "Canvas/LayerTop/LevelUpPanel(Clone)/";
 
@@ -17,10 +17,9 @@ namespace Game.Tests
         {
             File.WriteAllText(Path.Combine(data, "server", "adventure.json"),
                 "{\"10000001\":{\"1001\":{\"schedule\":100,\"rareNum\":1,\"commonNum\":1,\"money\":30,\"plays\":1}}}");
-            return Host.Run(data, new[] { "until " + Login + "LoginBtn", "text " + Login + "UserName 13800138000", "text " + Login + "Password secret1",
-                "click " + Login + "LoginBtn", "until " + Main + "RoleNameText", AccountTests.Views, "click " + Main + "AdventureBtn",
+            return Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "click " + Main + "AdventureBtn",
                 "until " + Adventure + "scrollRect/content/objItem(Clone)/playObj", "click " + Adventure + "scrollRect/content/objItem(Clone)#" + level,
-                "until " + Tutorial + "HotArea", "click " + Tutorial + "HotArea" }.Concat(lines).ToArray());
+                "until " + Tutorial + "HotArea", "click " + Tutorial + "HotArea" }).Concat(lines).ToArray());
         }
 
         const string Attack = "Canvas/LayerMain/ControllerBtn(Clone)/Parkour/model0/FullScreen/attack";
