@@ -14,7 +14,8 @@
 // The current language is the one last set (kept through the persistent storage, PlayerPrefs key "I2 Language"), else
 // the one matching Application.systemLanguage, else the first. Setting it re-localizes every active Localize. A
 // Localize sets the Text of its object to its term's translation, with each "{[NAME]}" in it replaced by the value an
-// ILocalizationParamsManager of the object gives for NAME; with no translation the text is left as it is.
+// ILocalizationParamsManager of the object gives for NAME; with no translation the text is left as it is. It does so
+// when its term is set, and on enable only if the language changed since it last did.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -144,11 +145,12 @@ namespace I2.Loc
     {
         public string mTerm = "";
         public string mTermSecondary = "";
+        string mLastLanguage;
 
         public string Term { get { return mTerm; } set { SetTerm(value); } }
         public string SecondaryTerm { get { return mTermSecondary; } set { mTermSecondary = value; } }
 
-        void OnEnable() { OnLocalize(); }
+        void OnEnable() { if (mLastLanguage != LocalizationManager.CurrentLanguage) OnLocalize(); }
 
         public void SetTerm(string primary) { mTerm = primary ?? ""; OnLocalize(); }
         public void SetTerm(string primary, string secondary)
@@ -160,6 +162,7 @@ namespace I2.Loc
         /// <summary>Puts the translation of the term, with its parameters filled in, into the object's Text.</summary>
         public void OnLocalize()
         {
+            mLastLanguage = LocalizationManager.CurrentLanguage;
             if (string.IsNullOrEmpty(mTerm) || !LocalizationManager.TryGetTranslation(mTerm, out string text)) return;
             text = ApplyParameters(text);
             Text label = GetComponent<Text>();

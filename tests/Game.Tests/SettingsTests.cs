@@ -65,7 +65,9 @@ namespace Game.Tests
         {
             string data = AccountTests.Seed("Runner");
             const string Profile = "Canvas/LayerWindow/AccountPanel(Clone)/profileView/";
-            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "click Canvas/LayerWindow/StartGamePanel(Clone)/RoleInfoBtn",
+            // an alert shown by key first: the refusal's plain text must not show the key's text again
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "click Canvas/LayerWindow/StartGamePanel(Clone)/CurrencyUI/coinAdd",
+                "click Canvas/LayerAlert/Alert(Clone)/OkBtn", "click Canvas/LayerWindow/StartGamePanel(Clone)/RoleInfoBtn",
                 "click " + Profile + "modifyNameBtn", "text Canvas/LayerTop/ModifyNamePanel(Clone)/input bitchy",
                 "click Canvas/LayerTop/ModifyNamePanel(Clone)/confirmButton", "screen", "click Canvas/LayerAlert/Alert(Clone)/OkBtn",
                 "click Canvas/LayerTop/ModifyNamePanel(Clone)/closeButton",
