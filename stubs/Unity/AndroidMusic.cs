@@ -114,7 +114,7 @@ namespace UnityEngine
                     {
                         string id = new string(r.ReadChars(4));
                         int size = r.ReadInt32();
-                        if (id == "fmt ") { r.ReadInt32(); byteRate = r.ReadInt32(); r.BaseStream.Position += size - 8; }
+                        if (id == "fmt ") { r.ReadInt64(); byteRate = r.ReadInt32(); r.BaseStream.Position += size - 12; }
                         else if (id == "data") return byteRate > 0 ? (float)size / byteRate : 0f;
                         else r.BaseStream.Position += size;
                     }

@@ -133,6 +133,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnImportedWavShowsItsLengthOnItsRowAndTheLevelKeepsIt()
+        {
+            string data = AccountTests.Seed("Maker");
+            string file = Path.Combine(Directory.CreateDirectory(Path.Combine(data, "my files")).FullName, "steps.wav");
+            // 25 s of 16-bit mono silence at 8 kHz: 16000 bytes a second
+            using (var wav = new BinaryWriter(File.Create(file)))
+            {
+                wav.Write("RIFF".ToCharArray()); wav.Write(36 + 400000); wav.Write("WAVEfmt ".ToCharArray()); wav.Write(16);
+                wav.Write((short)1); wav.Write((short)1); wav.Write(8000); wav.Write(16000); wav.Write((short)2); wav.Write((short)16);
+                wav.Write("data".ToCharArray()); wav.Write(400000); wav.Write(new byte[400000]);
+            }
+            string md5 = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(File.ReadAllBytes(file))).ToLowerInvariant();
+            string row = Panel + "LocalList/Content/-" + UgcCore.Utils.CRC32.GetCRC32("Steps.wav_" + md5) + "/";
+            string output = Host.Run(data, OnNewLevel(Import(file, "Steps").Concat(new[] { "click " + row + "ConfirmBtn", "wait 10" }).ToArray()));
+            Assert.Contains("DurationText: 00:25", output);
+            Assert.Equal(25000, (int)LevelMusic(data)["Length"]);
+        }
+
+        [Fact]
         public void AnImportedTrackIsDeletedWithItsFileAfterTheConfirm()
         {
             string data = AccountTests.Seed("Maker");
