@@ -6,7 +6,8 @@
 //                            may hold spaces: click Canvas/Dropdown List/Item 1: High); a last part "name#n" is the
 //                            n-th active child of that name (clones share their name)
 //   rightclick <object path> the same with the right mouse button
-//   text <object path> <v>   v is typed into that InputField, then the edit ends
+//   text <object path> <v>   the InputField is clicked and, if the click reaches it (selects it), v is typed into it,
+//                            then the edit ends
 //   wait <frames>            runs that many frames
 //   until <object path> [n]  runs frames until that object is shown (at most n frames, 36000 if not given), as a
 //                            player waits for a screen
@@ -157,7 +158,7 @@ namespace UnityPlayer
                         InputField input = field.GetComponent<InputField>();
                         if (input == null) throw new ArgumentException(parts[1] + " is no InputField");
                         Click(field);
-                        input.TypeAndSubmit(parts.Length > 2 ? parts[2] : "");
+                        if (EventSystem.current.currentSelectedGameObject == field) input.TypeAndSubmit(parts.Length > 2 ? parts[2] : "");
                         Frames(1);
                         break;
                     case "wait":

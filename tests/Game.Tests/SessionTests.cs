@@ -150,11 +150,12 @@ namespace Game.Tests
             File.WriteAllText(Path.Combine(data, "server", "notices.json"), "{\"2\":[{\"id\":1,\"title\":\"Maintenance\","
                 + "\"content\":\"<p>The servers are down</p><p><br>until noon</p>\",\"language\":0,\"type\":2,\"sort\":0}]}");
             string output = Host.Run(data, "until " + Login + "GuestLoginBtn", "until " + Notice + "confirmBtn", "click " + Login + "GuestLoginBtn",
-                "wait 60", "screen", "click " + Notice + "confirmBtn", "screen");
+                "text " + Login + "UserName 13800138000", "wait 60", "screen", "click " + Notice + "confirmBtn", "screen");
             string[] screens = output.Split("Canvas\n");
             Assert.Contains("title: Maintenance", screens[1]);
             Assert.Contains("text: The servers are down until noon", screens[1]);
             Assert.DoesNotContain("StartGamePanel", screens[1]);
+            Assert.DoesNotContain("13800138000", screens[1]);
             Assert.Equal(2, screens.Length);
         }
 
