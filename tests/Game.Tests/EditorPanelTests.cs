@@ -45,7 +45,7 @@ namespace Game.Tests
             JsonNode settings = User(data, "setting_user_data");
             Assert.False((bool)settings["JumpsIsOn"]);
             Assert.False((bool)settings["isShowGrid"]);
-            Assert.Contains("ScreenText: setting_panel_level_snapshot_generated", output);
+            Assert.Contains("ScreenText: Level snapshot taken", output);
             Assert.DoesNotContain("Exception", output);
         }
     

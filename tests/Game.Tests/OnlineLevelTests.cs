@@ -305,7 +305,7 @@ namespace Game.Tests
             Assert.Equal("hills", (string)stored["labels"].AsObject().Single().Value[0]);
             Assert.Equal((long)store["musics"][0]["id"], (long)stored["resId"]);
             Assert.True(new FileInfo(Path.Combine(data, "server", "upload", (string)store["musics"][0]["file"])).Length > 0);
-            Assert.Contains("txtLevelID: ID:  " + id, output.Split("Canvas\n").Last());
+            Assert.Contains("txtLevelID: Level ID:  " + id, output.Split("Canvas\n").Last());
         }
 
         [Fact]
