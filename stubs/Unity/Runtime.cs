@@ -354,6 +354,8 @@ namespace UnityEngine
         {
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
             {
+                // Unity writes a Rect as its x, y, width and height.
+                if (objectType == typeof(Rect)) return new[] { "x", "y", "width", "height" }.Select(n => (MemberInfo)objectType.GetProperty(n)).ToList();
                 var list = new List<MemberInfo>();
                 for (Type t = objectType; t != null && t != typeof(object) && t != typeof(Object); t = t.BaseType)
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

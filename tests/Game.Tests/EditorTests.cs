@@ -124,13 +124,14 @@ namespace Game.Tests
         {
             string data = AccountTests.Seed("Maker");
             string output = Host.Run(data, AccountTests.TypedLogin.Concat(CreateLevel("Hills")).Concat(new[] {
-                "click " + Bar + "MoveOperationBtn(Clone)", "press 1300 540", "drag 900 540", "release", "wait 30", "click " + Bar + "MoveOperationBtn(Clone)",
+                "click " + Bar + "MoveOperationBtn(Clone)", "press 1300 540", "drag 900 240", "release", "wait 30", "click " + Bar + "MoveOperationBtn(Clone)",
                 "click " + Item(1), "press 1300 900", "release", "click " + Item(1),
                 "click " + Bar + "ScaleGrid(Clone)/ZoomOut", "wait 60", "click " + Bar + "StartPointToCenterBtn(Clone)",
                 "click " + Item(2), "press 1300 900", "release", "click " + Bar + "Save(Clone)", "wait 5" }).ToArray());
             string level = Assert.Single(Levels(data));
-            Assert.Equal(new[] { "1@9,2", "2@12,3" }, Objects(level));
-            Assert.Equal(8, (float)Read(level, "data.uld")["BornPoint"]["x"]);
+            Assert.Equal(new[] { "1@7,6", "2@8,7" }, Objects(level));
+            Assert.Equal(5, (float)Read(level, "data.uld")["BornPoint"]["x"]);
+            Assert.Equal(4, (float)Read(level, "data.uld")["BornPoint"]["y"]);
             Assert.DoesNotContain("Exception", output);
         }
 
@@ -141,8 +142,8 @@ namespace Game.Tests
             string output = Host.Run(data, AccountTests.TypedLogin.Concat(CreateLevel("Hills")).Concat(new[] {
                 "click " + Bar + "MoveStage(Clone)/MoveSlider", "wait 5", "click " + Item(1), "press 960 540", "release",
                 "click " + Bar + "Save(Clone)", "wait 5" }).ToArray());
-            // The slider's middle is the middle of the 200 columns' stage.
-            Assert.Equal(new[] { "1@100,2" }, Objects(Assert.Single(Levels(data))));
+            // The slider's middle is the middle of the 200 columns' stage and its 5 columns of left pad.
+            Assert.Equal(new[] { "1@97,2" }, Objects(Assert.Single(Levels(data))));
             Assert.DoesNotContain("Exception", output);
         }
 
