@@ -53,30 +53,37 @@ namespace Game.Tests
         public void ACustomBackgroundIsImportedIntoTheUsersListAndBecomesTheLevelsBackground()
         {
             string data = AccountTests.Seed("Maker");
-            string picture = Picture(data, "dunes.png", 1280, 720);
-            string output = Edit(data, OpenSettings, "until " + Setting + "ChangeBackgroundBtn", "click " + Setting + "ChangeBackgroundBtn",
-                "until " + Backgrounds + "UserDefinedBtn", "click " + Backgrounds + "UserDefinedBtn", "dialog " + picture, "click " + Import + "ImportBtn",
-                "click " + Import + "SaveBtn", "screen", "click Canvas/LayerAlert/Alert(Clone)/ReturnBtn", "click " + Import + "CloseBtn",
-                "click " + Backgrounds + "UserDefinedView/Content/CustomItem(Clone)", "click " + Backgrounds + "CustomConfirmBtn",
-                OpenSettings, "click " + Setting + "SaveBtn", "wait 10", "screen");
+            string output = Edit(data, ImportPicture(data).Concat(new[] { OpenSettings, "click " + Setting + "SaveBtn", "wait 10", "screen" }).ToArray());
             string level = Assert.Single(EditorTests.Levels(data));
             Assert.Equal("dunes.png", (string)User(data, "custom_background_data")["Datas"][0]["ImageName"][0]);
             Assert.True(File.Exists(Path.Combine(data, "persistent", "user_data", "13800138000", "image", "background", "dunes.png")));
             Assert.Equal(1009, (int)EditorTests.Read(level, "data.uld")["BackgroundSrcId"]);
             Assert.Equal("dunes.png", (string)EditorTests.Read(level, "data.uld")["BackgroundInfo"]["ImageName"][0]);
+            Assert.Equal(1.5f, (float)EditorTests.Read(level, "data.uld")["BackgroundInfo"]["Scale"]);
             Assert.True(File.Exists(Path.Combine(level, "image", "background", "dunes.png")));
             Assert.True(File.Exists(Path.Combine(level, "image", "level_thumb_s")), "the snapshot made on the first save");
             Assert.DoesNotContain("Exception", output);
         }
 
+        /// <summary>From the editor: a picture imported in the background panel at scale 1.5 and chosen for the level.</summary>
+        static string[] ImportPicture(string data)
+        {
+            return new[] { OpenSettings, "until " + Setting + "ChangeBackgroundBtn", "click " + Setting + "ChangeBackgroundBtn",
+                "until " + Backgrounds + "UserDefinedBtn", "click " + Backgrounds + "UserDefinedBtn", "dialog " + Picture(data, "dunes.png", 1280, 720),
+                "click " + Import + "ImportBtn", "text " + Import + "ScaleIF 1.5", "click " + Import + "SaveBtn", "click Canvas/LayerAlert/Alert(Clone)/ReturnBtn",
+                "click " + Import + "CloseBtn", "click " + Backgrounds + "UserDefinedView/Content/CustomItem(Clone)", "click " + Backgrounds + "CustomConfirmBtn" };
+        }
+
         [Fact]
-        public void ABuiltInBackgroundIsChosenForTheLevel()
+        public void ABuiltInBackgroundChosenAfterAnImportedOneTakesItsPictureOutOfTheLevel()
         {
             string data = AccountTests.Seed("Maker");
-            string output = Edit(data, OpenSettings, "until " + Setting + "ChangeBackgroundBtn", "click " + Setting + "ChangeBackgroundBtn",
+            string output = Edit(data, ImportPicture(data).Concat(new[] { OpenSettings, "until " + Setting + "ChangeBackgroundBtn", "click " + Setting + "ChangeBackgroundBtn",
                 "until " + Backgrounds + "confrimBtn", "click " + Backgrounds + "ClassicsView/Content/Item(Clone)#2", "click " + Backgrounds + "confrimBtn",
-                OpenSettings, "click " + Setting + "SaveBtn", "wait 10", "screen");
-            Assert.Equal(101, (int)EditorTests.Read(Assert.Single(EditorTests.Levels(data)), "data.uld")["BackgroundSrcId"]);
+                OpenSettings, "click " + Setting + "SaveBtn", "wait 10", "screen" }).ToArray());
+            string level = Assert.Single(EditorTests.Levels(data));
+            Assert.Equal(101, (int)EditorTests.Read(level, "data.uld")["BackgroundSrcId"]);
+            Assert.Empty(Directory.GetFiles(Path.Combine(level, "image", "background")));
             Assert.DoesNotContain("BackgroundSettingPanel", output.Split("Canvas\n").Last());
             Assert.DoesNotContain("Exception", output);
         }

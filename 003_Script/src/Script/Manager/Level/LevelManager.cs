@@ -792,20 +792,18 @@ namespace Script.Manager.Level
         private void SetAndSaveBackground(int id, BackgroundInfo info = null)
         {
             LevelStageData levelStageData = GetLevelHandler().GetLevelStageData();
+            BackgroundInfo oldInfo = levelStageData.BackgroundInfo;
             levelStageData.BackgroundSrcId = id;
             levelStageData.BackgroundInfo = info;
 
-            // BackgroundInfo has already been set to info, so "oldInfo" here holds the new info.
-            // The delete branch only runs when info is null.
-            BackgroundInfo oldInfo = levelStageData.BackgroundInfo;
-            if (oldInfo != null)
+            if (oldInfo != null || info != null)
             {
                 LevelSourceHandler sourceHandler = new LevelSourceHandler("");
                 if (info == null) //删除之前的
                 {
                     foreach (var item in oldInfo.ImageName)
                     {
-                        sourceHandler.DeleteImage(item);
+                        sourceHandler.DeleteImage("background/" + item);
                     }
                 }
                 else //同时保存
