@@ -196,18 +196,21 @@ namespace Game.Tests
         }
     
         [Fact]
-        public void ACustomSymbolsPictureSizeAndLayerArePickedInItsPanelAndSaved()
+        public void ACustomSymbolsPictureSizeLayerAndRotationAreSetInItsPanelAndSavedAndItsSymbolsStayThreeOnReopening()
         {
             string data = AccountTests.Seed("Maker");
             string symbol = Window + "CustomSymbolBlockPanel(Clone)/";
             string output = Edit(data, Properties(9, 2, 3).Concat(new[] { "until " + symbol + "saveBtn 300", "click " + symbol + "symbolPanel/symbolBtnPreset(Clone)#2",
-                "click " + symbol + "biggerBtn", "click " + symbol + "zOrderHigherBtn", "screen", "click " + symbol + "saveBtn",
-                "click " + EditorTests.Bar + "Save(Clone)", "wait 5" }).ToArray());
+                "click " + symbol + "biggerBtn", "click " + symbol + "zOrderHigherBtn", "click " + symbol + "functionToggle", "click " + symbol + "blockInput/enableRotateToggle",
+                "text " + symbol + "blockInput/angleTextfield 90", "click " + symbol + "saveBtn", "click " + EditorTests.Bar + "PropertyBtn(Clone)", "until " + symbol + "saveBtn 300",
+                "screen", "click " + symbol + "saveBtn", "click " + EditorTests.Bar + "Save(Clone)", "wait 5" }).ToArray());
             JsonNode saved = Saved(data, 72);
             Assert.Equal("symbol_star", (string)saved["spriteName"]);
             Assert.Equal(1.25f, (float)saved["scale"]);
             Assert.Equal(0.001f, (float)saved["zOrder"]);
+            Assert.Equal(90f, (float)saved["angle"]);
             Assert.Contains("pageNum: 1 / 1", output);
+            Assert.Equal(3, output.Split("symbolBtnPreset(Clone)").Length - 1);
             Assert.DoesNotContain("Exception", output);
         }
     

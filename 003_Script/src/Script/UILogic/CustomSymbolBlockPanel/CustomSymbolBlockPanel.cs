@@ -179,9 +179,9 @@ namespace Script.UILogic.CustomSymbolBlockPanel
             // Twelve symbols per page; 25 textures give CeilToInt(25 / 12f) = 3 pages.
             pageNum.text = $"{currentPage} / {Mathf.CeilToInt(physicsCustomSymbolBlockSettings.textures.Count / 12f)}";
 
-            // Existing buttons are destroyed before the page is rebuilt; the preset is inactive,
-            // so the search skips it.
-            symbolPanel.GetComponentsInChildren<Button>().ToList().ForEach(obj =>Destroy(obj.gameObject));
+            // Existing buttons are destroyed before the page is rebuilt, hidden ones too, as the
+            // panel is still hidden when it is opened again.
+            symbolPanel.GetComponentsInChildren<Button>(true).ToList().ForEach(obj =>Destroy(obj.gameObject));
 
             for (int i = (currentPage - 1) * 12; i < physicsCustomSymbolBlockSettings.textures.Count; i++)
             {
