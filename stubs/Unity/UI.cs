@@ -854,7 +854,22 @@ namespace UnityEngine.UI
         public bool childScaleHeight { get; set; }
         public bool reverseArrangement { get; set; }
     }
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
+    {
+        /// <summary>Unity's layout pass for a row whose children keep their own sizes (the childControl and
+        /// childForceExpand flags off, upper left alignment): each active child is anchored at the upper left and placed
+        /// after the one before it, spacing apart.</summary>
+        void LateUpdate()
+        {
+            float x = padding.left;
+            foreach (RectTransform c in transform.Cast<Transform>().OfType<RectTransform>().Where(c => c.gameObject.activeSelf))
+            {
+                c.anchorMin = c.anchorMax = new Vector2(0, 1);
+                c.anchoredPosition = new Vector2(x + c.sizeDelta.x * c.pivot.x, -(padding.top + c.sizeDelta.y * (1 - c.pivot.y)));
+                x += c.sizeDelta.x + spacing;
+            }
+        }
+    }
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
     public class GridLayoutGroup : LayoutGroup
     {

@@ -27,15 +27,18 @@ namespace Game.Tests
                 "press " + EditorTests.Cell(2, 3), "release", "click " + EditorTests.Bar + "PropertyBtn(Clone)", "until " + Setup + "okBtn 300",
                 "text " + Setup + "hpInputField 25", "click " + Setup + "triggerMethodDropdown", "click Canvas/Dropdown List/Item 1: Horizontal",
                 "click " + Setup + "okBtn", "click " + Panel + "addPathBtn", "press 1200 800", "release", "wait 2",
+                "click " + Panel + "addPathBtn", "press 1300 700", "release", "wait 2",
                 "click " + Panel + "timeline/content/animTrack/P0", "text " + Panel + "inspectorNode/trackPanel/spanInputField 2.5",
+                "click " + Panel + "timeline/content/animTrack/P1", "text " + Panel + "inspectorNode/trackPanel/spanInputField 1.5",
                 "click " + Panel + "addEventBtn", "press 1060 230", "release", "click " + Panel + "inspectorNode/actionPanel/animationContent/stateListDropdown",
                 "click Canvas/Dropdown List/Item 1: attack", "screen",
                 "click " + Panel + "saveBtn", "click " + EditorTests.Bar + "Save(Clone)", "wait 5" }).ToArray());
             JsonNode boss = Boss(data);
             Assert.Equal(25, (int)boss["hp"]);
             Assert.Equal(1, (int)boss["triggerMethod"]);
-            Assert.Equal(2, boss["animationPathPoints"].AsArray().Count);
+            Assert.Equal(3, boss["animationPathPoints"].AsArray().Count);
             Assert.Equal(2.5f, (float)boss["animationPathPoints"][0]["duration"]);
+            Assert.Equal(1.5f, (float)boss["animationPathPoints"][1]["duration"]);
             Assert.True((float)boss["animationPathPoints"][1]["localPosition"]["x"] > 1, "the key frame placed where the edit area was clicked");
             Assert.Equal(0.5f, (float)boss["eventPoints"][0]["time"]);
             Assert.Equal("attack", (string)boss["eventPoints"][0]["actionData"]["stateName"]);
