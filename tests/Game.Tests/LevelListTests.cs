@@ -20,14 +20,17 @@ namespace Game.Tests
         static string Row(int n, string button) { return List + "Content/file_item" + n + "/buttons/" + button; }
 
         [Fact]
-        public void TheListShowsTheNewestLevelFirstAndARenamedLevelByItsNewName()
+        public void TheListShowsTheNewestLevelFirstAndARenamedLevelByItsNewNameAndANameInUseIsRefusedAfterACancelledRename()
         {
             string data = AccountTests.Seed("Maker");
             string output = Host.Run(data, AccountTests.TypedLogin.Concat(Made("Hills")).Concat(new[] {
+                "click " + Row(2, "renameBtn"), "click " + Info + "cancelBtn",
                 "click " + List + "Content/file_item1/createLevelBtn", "click Canvas/LayerWindow/SelectLevelModePanel(Clone)/parkourBtn",
+                "text " + Info + "inputField Hills", "click " + Info + "confirmBtn", "screen", "click " + Alert + "OkBtn",
                 "text " + Info + "inputField Dunes", "click " + Info + "confirmBtn", "until " + Bar + "Save(Clone)", "wait 30" }).Concat(DirectEdit).Concat(new[] {
                 "click " + Bar + "Return(Clone)", "until " + List + "Content/file_item3/buttons/renameBtn",
                 "click " + Row(3, "renameBtn"), "text " + Info + "inputField Mesa", "click " + Info + "confirmBtn", "wait 5", "screen" }).ToArray());
+            Assert.Contains("Message: A level with this name already exists", output.Split("Canvas\n")[1]);
             string list = output.Split("Canvas\n").Last();
             Assert.True(list.IndexOf("LevelNameTxt: Dunes") < list.IndexOf("LevelNameTxt: Mesa"), list);
             Assert.DoesNotContain("Hills", list);

@@ -226,9 +226,8 @@ namespace Script.UILogic.LevelFileListPanel {
         private bool CheckExistName(string newName) {
             bool result = LevelManager.GetInstance()
                 .GetHandler<LocalLevelHandler>(LevelLoader.LevelType.Local).HasLevelFileName(newName);
-            // oldName is only set by RenameShow, so in create mode it holds the last renamed name
-            // and a new level may reuse it.
-            if (!result || oldName == newName) {
+            // A renamed level may keep its own name (oldName, set by RenameShow); a new level may not.
+            if (!result || bRename && oldName == newName) {
                 return false;
             }
             Alert.ShowWithKey("level_create_name_exist", AlertShowType.OK_Cancel);
