@@ -18,12 +18,14 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void APaletteItemUnderThePointerShowsItsTipUntilThePointerLeaves()
+        public void APaletteItemUnderThePointerShowsItsTipWithTheSizeItCoversUntilThePointerLeaves()
         {
-            string output = Run(AccountTests.Seed("Maker"), "click " + EditorTests.Item(2), "screen", "click " + Bar + "Save(Clone)", "screen");
+            string output = Run(AccountTests.Seed("Maker"), new[] { "click " + EditorTests.Item(2), "screen", "click " + Bar + "Save(Clone)", "screen" }
+                .Concat(EditorTests.Page(2)).Concat(new[] { "click " + EditorTests.Item(4), "screen" }).ToArray());
             string[] screens = output.Split("Canvas\n");
             Assert.Contains("    Tips(Clone)\n      background\n        uText: Stone block\n        uNameText: Stone block\n        pop\n          sizeText: 1x1", screens[1]);
             Assert.DoesNotContain("Tips(Clone)", screens[2]);
+            Assert.Contains("uNameText: Wall\n        pop\n          sizeText: 3x3", screens[3]);
             Assert.DoesNotContain("Exception", output);
         }
 
