@@ -41,7 +41,7 @@ namespace Game.Tests
 
         static JsonNode Store(string data) { return JsonNode.Parse(File.ReadAllText(Path.Combine(data, "server", "player_shop.json"))); }
 
-        /// <summary>A set of one group listed in the stand-in's store by the account of that index, for that many coins.</summary>
+        /// <summary>A set of one group, locked as a sale is by default, listed in the stand-in's store by the account of that index, for that many coins.</summary>
         static void List(string data, int seller, int coins)
         {
             JsonNode accounts = JsonNode.Parse(File.ReadAllText(Path.Combine(data, "server", "accounts.json")))["accounts"];
@@ -55,7 +55,7 @@ namespace Game.Tests
             File.WriteAllText(Path.Combine(dir, "1_icons.json"), "[{\"Item1\":\"" + Thumb + "\",\"Item2\":\"" + Convert.ToBase64String(Png) + "\"}]");
             File.WriteAllText(Path.Combine(data, "server", "player_shop.json"), new JsonObject { ["nextId"] = 2, ["sets"] = new JsonArray(new JsonObject {
                 ["id"] = 1, ["accId"] = (long)accounts[seller]["accId"], ["resourceName"] = "Bridges", ["description"] = "Two blocks", ["price"] = coins,
-                ["priceType"] = 2, ["locked"] = false, ["status"] = 0, ["buyers"] = new JsonArray(), ["asset"] = "playershop/1.gz",
+                ["priceType"] = 2, ["locked"] = true, ["status"] = 0, ["buyers"] = new JsonArray(), ["asset"] = "playershop/1.gz",
                 ["icons"] = "upload/playershop/1_icons.json" }) }.ToJsonString());
         }
 
@@ -115,7 +115,8 @@ namespace Game.Tests
             Assert.DoesNotContain("BuyBtn", screens[1]);
             Assert.Contains("            Purchased\n", screens[1]);
             Assert.Contains("PurchasedView\n        Content\n          1\n", screens[2]);
-            Assert.Equal(new[] { "1@6,4", "1@7,4" }, EditorTests.Objects(Assert.Single(EditorTests.Levels(data))));
+            // A locked set is drawn as one group (source 9999) of its blocks.
+            Assert.Equal(new[] { "9999@6,4 7,4" }, EditorTests.Objects(Assert.Single(EditorTests.Levels(data))));
             Assert.DoesNotContain("Exception", output);
         }
         [Fact]
