@@ -87,6 +87,14 @@ namespace Game.Tests
 
         static string[] Place(int item, int column, int row) { return new[] { "click " + Item(item), "press " + Cell(column, row), "release" }; }
 
+        /// <summary>Saves the level, test-plays it for that many frames, leaves it for the list, reopens and saves it again.</summary>
+        internal static string[] SaveTestPlayAndReopen(int frames)
+        {
+            return new[] { "click " + Bar + "Save(Clone)", "click " + Bar + "Play(Clone)", "wait " + frames, "click " + Bar + "Play(Clone)", "wait 30",
+                "click " + Bar + "Return(Clone)", "until " + List + "Content/file_item2/buttons/editBtn", "click " + List + "Content/file_item2/buttons/editBtn",
+                "until " + Bar + "Save(Clone)", "wait 30", "click " + Bar + "Save(Clone)", "wait 5" };
+        }
+
         [Fact]
         public void EveryObjectKindOfThePaletteIsPlacedSavedTestPlayedAndReopened()
         {
@@ -94,12 +102,27 @@ namespace Game.Tests
             string[] structures = Page(2).Concat(Place(1, 2, 4)).Concat(Place(2, 2, 7)).Concat(Place(3, 7, 4)).Concat(Place(4, 10, 5)).ToArray();
             string[] items = new[] { "click " + Bar + "PCSourceListPanel(Clone)/tabs/commonXToggle(Clone)#3" }
                 .Concat(Place(1, 13, 3)).Concat(Place(2, 14, 3)).Concat(Place(3, 15, 4)).Concat(Place(4, 16, 4)).Concat(Place(5, 18, 4)).ToArray();
-            string output = Host.Run(data, AccountTests.TypedLogin.Concat(CreateLevel("Hills")).Concat(structures).Concat(items).Concat(new[] {
-                "click " + Bar + "Save(Clone)", "click " + Bar + "Play(Clone)", "wait 60", "click " + Bar + "Play(Clone)", "wait 30",
-                "click " + Bar + "Return(Clone)", "until " + List + "Content/file_item2/buttons/editBtn", "click " + List + "Content/file_item2/buttons/editBtn",
-                "until " + Bar + "Save(Clone)", "wait 30", "click " + Bar + "Save(Clone)", "wait 5" }).ToArray());
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(CreateLevel("Hills")).Concat(structures).Concat(items).Concat(SaveTestPlayAndReopen(60)).ToArray());
             Assert.Equal(new[] { "10@1,4 2,4 3,4", "11@1,7 2,7 3,7", "12@6,4 7,4 8,4", "13@9,4 10,4 11,4 9,5 10,5 11,5 9,6 10,6 11,6",
                 "139@16,4", "20@13,3", "21@14,3", "30@15,4", "40@18,3 18,4 18,5" }, Objects(Assert.Single(Levels(data))));
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        /// <summary>The blocks page's scenery: decoration, turnable decoration (its rotation bar at its upper right, tapped once),
+        /// twinkle, shake (the runner passes it in the test play), bottom text sign, two continuous blocks side by side. The bar
+        /// is 0.3 of a cell (41 pixels) up and right of cell 4,3's centre.</summary>
+        [Fact]
+        public void TheSceneryIsPlacedFromThePaletteTurnedSavedTestPlayedAndReopened()
+        {
+            string data = AccountTests.Seed("Maker");
+            string[] scenery = Place(13, 2, 3).Concat(Place(14, 4, 3)).Concat(new[] { "press 1329 782", "release" })
+                .Concat(Place(15, 6, 3)).Concat(Place(16, 8, 3)).Concat(Place(17, 10, 3)).Concat(Place(18, 12, 3)).Concat(new[] { "press " + Cell(13, 3), "release" }).ToArray();
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(CreateLevel("Hills")).Concat(scenery).Concat(SaveTestPlayAndReopen(150)).ToArray());
+            string level = Assert.Single(Levels(data));
+            Assert.Equal(new[] { "170@2,3", "171@4,3", "172@6,3", "173@8,3", "174@10,3", "175@12,3", "175@13,3" }, Objects(level));
+            JsonNode[] saved = Read(level, "data.uld")["ObjectDataList"].AsArray().Select(o => JsonNode.Parse((string)o["ObjectData"])).ToArray();
+            Assert.Equal(1, (int)saved.Single(o => (int)o["SrcId"] == 171)["DirectionIndex"]);
+            Assert.Equal(new[] { "11:177", "14:177" }, saved.Where(o => (int)o["SrcId"] == 175).Select(o => o["SideFlag"] + ":" + o["ContentId"]).OrderBy(x => x));
             Assert.DoesNotContain("Exception", output);
         }
 
