@@ -107,6 +107,13 @@ namespace UnityEngine
         public Vector2[] points { get { return m_Paths[0]; } set { m_Paths[0] = value; } }
         public Vector2[] GetPath(int index) { return m_Paths[index]; }
         public void SetPath(int index, Vector2[] points) { m_Paths[index] = points; }
+        /// <summary>Added beside a sprite, the collider takes the sprite's shape, as Unity's does (here the sprite's rectangle).</summary>
+        internal override void OnAdded()
+        {
+            base.OnAdded();
+            Sprite sprite = GetComponent<SpriteRenderer>()?.sprite;
+            if (sprite != null) points = new[] { (Vector2)sprite.bounds.min, new Vector2(sprite.bounds.min.x, sprite.bounds.max.y), (Vector2)sprite.bounds.max, new Vector2(sprite.bounds.max.x, sprite.bounds.min.y) };
+        }
         /// <summary>Point-in-polygon over every path, in the collider's local space (even-odd rule).</summary>
         public override bool OverlapPoint(Vector2 point)
         {

@@ -791,7 +791,7 @@ namespace UnityEngine.UI
         public void AddOptions(List<Sprite> list) { options.AddRange(list.Select(s => new OptionData(s))); RefreshShownValue(); }
         public void ClearOptions() { options.Clear(); m_Value = 0; RefreshShownValue(); }
         GameObject m_List;
-        /// <summary>As in Unity, opens the "Dropdown List" on top of the root canvas: an item "Item i: text" an option; a click on one selects it and closes the list.</summary>
+        /// <summary>As in Unity, opens the "Dropdown List" on top of the root canvas, its items just under the dropdown: an item "Item i: text" an option; a click on one selects it and closes the list.</summary>
         public void Show()
         {
             Canvas canvas = GetComponentInParent<Canvas>();
@@ -800,13 +800,14 @@ namespace UnityEngine.UI
             var list = (RectTransform)m_List.transform;
             list.SetParent(canvas.rootCanvas.transform, false);
             list.anchorMin = Vector2.zero; list.anchorMax = Vector2.one; list.sizeDelta = Vector2.zero;
+            Vector2 under = (Vector2)list.InverseTransformPoint(transform.position) - new Vector2(0, ((RectTransform)transform).rect.height / 2 + 12);
             for (int i = 0; i < options.Count; i++)
             {
                 int index = i;
                 var item = new GameObject("Item " + i + ": " + options[i].text, typeof(RectTransform));
                 var rt = (RectTransform)item.transform;
                 rt.SetParent(list, false);
-                rt.anchoredPosition = new Vector2(0, -24 * i); rt.sizeDelta = new Vector2(160, 20);
+                rt.anchoredPosition = under + new Vector2(0, -24 * i); rt.sizeDelta = new Vector2(160, 20);
                 item.AddComponent<Image>();
                 item.AddComponent<Button>().onClick.AddListener(() => { Hide(); value = index; });
             }

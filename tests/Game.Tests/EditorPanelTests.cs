@@ -97,6 +97,29 @@ namespace Game.Tests
             Assert.DoesNotContain("Exception", output);
         }
     
+        /// <summary>A star is added at the preview's centre (the block's) and moved 3 right; the first shape, an arrow, clicked there,
+        /// is turned, set spinning and blinking as the runner passes; the block is test-played, the level reopened and the arrow shown again.</summary>
+        [Fact]
+        public void ACompositeBlocksShapesAreEditedInItsPanelPlayedAndKeptWhenReopened()
+        {
+            string data = AccountTests.Seed("Maker");
+            string ugc = Window + "UgcBlockPanel(Clone)/", blink = ugc + "colorPanel/blinkPanel/", centre = "click " + ugc + "previewScrollRect/viewport/content/previewRawImage";
+            string output = Edit(data, Properties(19, 6, 3).Concat(new[] { "until " + ugc + "saveBtn 300", "click " + ugc + "graphs/symbol_star", centre,
+                "text " + ugc + "transformPanel/pxInputField 3", centre, "text " + ugc + "transformPanel/rotationInputField 90", "text " + ugc + "rotatePanel/rotateInputField 30",
+                "click " + ugc + "colorPanel/colorModeDropdown", "click Canvas/Dropdown List/Item 1: Single colour", "click " + blink + "blinkModeDropdown",
+                "click Canvas/Dropdown List/Item 1: Character", "text " + blink + "blinkFollowCharacterPanel/charBlinkDurationInputField 2", "click " + ugc + "saveBtn" })
+                .Concat(EditorTests.SaveTestPlayAndReopen(90)).Concat(new[] { "press " + EditorTests.Cell(6, 3), "release", "click " + EditorTests.Bar + "PropertyBtn(Clone)",
+                "until " + ugc + "saveBtn 300", centre, "screen" }).ToArray());
+            JsonNode[] shapes = JsonNode.Parse((string)Saved(data, 176)["json"]).AsArray().Select(s => JsonNode.Parse((string)s)).ToArray();
+            Assert.Equal(new[] { "symbol_arrow", "symbol_star" }, shapes.Select(s => (string)s["spriteName"]));
+            Assert.Equal(3f, (float)shapes[1]["transformComponentData"]["localPosition"]["x"]);
+            Assert.Equal(new[] { 90f, 30f, 1f, 1f, 2f }, new[] { (float)shapes[0]["transformComponentData"]["rotation"], (float)shapes[0]["rotateComponentData"]["rotateSpeed"],
+                (float)shapes[0]["colorComponentData"]["colorMode"], (float)shapes[0]["blinkComponentData"]["blinkMode"], (float)shapes[0]["blinkComponentData"]["collideBlinkDuration"] });
+            string reopened = output.Split("Canvas\n").Last();
+            foreach (string shown in new[] { "rotationInputField: 90.00", "rotateInputField: 30.00", "charBlinkDurationInputField: 2.00" }) Assert.Contains(shown, reopened);
+            Assert.DoesNotContain("Exception", output);
+        }
+
         /// <summary>Draws the palette's n-th item at that cell, selects it and opens its property panel.</summary>
         static string[] Properties(int item, int column, int row)
         {
