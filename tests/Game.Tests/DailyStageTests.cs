@@ -55,9 +55,10 @@ namespace Game.Tests
             string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "click " + Main + "DailyStageBtn", "until " + item + "ItemBtn", "screen",
                 "click " + item + "ItemBtn", "until " + Info + "PlayBtn1", "click " + Info + "PlayBtn1", "until " + Download + "Success/startGameBtn 600",
                 "click " + Download + "Success/startGameBtn", "until " + Tutorial, "click " + Tutorial, "until " + Passed + "backBtn", "screen", "click " + Passed + "backBtn",
-                "until " + Daily + "awardBtn1", "screen", "click " + Daily + "awardBtn1", "until " + Daily + "rewardView/coin", "wait 60", "screen" }).ToArray());
+                "until " + Daily + "awardBtn1", "screen", "click " + Daily + "awardBtn1", "until " + Daily + "rewardView/coin", "wait 60", "screen", "click " + Daily + "closeBtn",
+                "wait 30", "click " + Main + "DailyStageBtn", "until " + item + "ItemBtn", "screen" }).ToArray());
             string[] screens = output.Split("Canvas\n");
-            string set = screens[^4], passed = screens[^2], claimed = screens[^1];
+            string set = screens[^5], passed = screens[^3], claimed = screens[^2], reopened = screens[^1];
             Assert.Contains("LevelName: Daily Meadow", set);
             Assert.Contains("      hpText: 5", set);
             Assert.Contains("cmd 10852 DailyStageStart {} -> ok", output);
@@ -68,6 +69,10 @@ namespace Game.Tests
             Assert.Contains("Text: x50", claimed);
             Assert.Contains("awardBtn2", claimed);
             Assert.DoesNotContain("awardBtn1", claimed);
+            // Reopened after the claim: the day's level, the tries left and the claimed reward.
+            Assert.Contains("LevelName: Daily Meadow", reopened);
+            Assert.Contains("      hpText: 4", reopened);
+            Assert.Contains("awardBtn2", reopened);
             JsonNode account = JsonNode.Parse(File.ReadAllText(Path.Combine(data, "server", "accounts.json")))["accounts"][0];
             Assert.Equal(50, (int)account["money"]);
             Assert.Equal(2, (int)account["roles"]["level"]);

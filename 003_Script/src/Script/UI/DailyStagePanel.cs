@@ -367,7 +367,7 @@ namespace Script.UI
 		{
 			finishStages = msg.passGameLevelId;
 			_uiEventCenter.DispatchEvent(new DailyStageProgressEvent("DailyStage_ProgressEvent", this.finishStages.Count * 1f / dailyStageListResp.receiveMessage.datas.Count));
-			awardBtns[0].GetComponentInChildren<UText>().SetTerm("daily_stage_level_left", new[] {"LEVEL", (dailyStageListResp.receiveMessage.datas.Count - msg.passGameLevelId.Count).ToString()});
+			awardBtns[0].GetComponentInChildren<UText>(true).SetTerm("daily_stage_level_left", new[] {"LEVEL", (dailyStageListResp.receiveMessage.datas.Count - msg.passGameLevelId.Count).ToString()});
 
 		}
 		
@@ -375,7 +375,7 @@ namespace Script.UI
 		{
 			finishStages = msg.passGameLevelId;
 			_uiEventCenter.DispatchEvent(new DailyStageProgressEvent("DailyStage_ProgressEvent", this.finishStages.Count * 1f / dailyStageListResp.receiveMessage.datas.Count));
-			awardBtns[0].GetComponentInChildren<UText>().SetTerm("daily_stage_level_left", new[] {"LEVEL", (dailyStageListResp.receiveMessage.datas.Count - msg.passGameLevelId.Count).ToString()});
+			awardBtns[0].GetComponentInChildren<UText>(true).SetTerm("daily_stage_level_left", new[] {"LEVEL", (dailyStageListResp.receiveMessage.datas.Count - msg.passGameLevelId.Count).ToString()});
 		}
 
 		void OnRecvDailyStage(GetDailyStageCallbackMessage msg)
@@ -392,7 +392,7 @@ namespace Script.UI
 				awardBtns[i].gameObject.SetActive(i == msg.receive);
 			}
 			finishStages = msg.passGameLevelId;
-			awardBtns[0].GetComponentInChildren<UText>().SetTerm("daily_stage_level_left", new[] {"LEVEL", (msg.datas.Count - msg.passGameLevelId.Count).ToString()});
+			awardBtns[0].GetComponentInChildren<UText>(true).SetTerm("daily_stage_level_left", new[] {"LEVEL", (msg.datas.Count - msg.passGameLevelId.Count).ToString()});
 			
 			RemainTimes = msg.GetRemainTimes();
 			rewardCoin.text = msg.money.ToString();
