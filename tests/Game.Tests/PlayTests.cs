@@ -61,8 +61,8 @@ namespace Game.Tests
         public void ATapOnTheScreensRightHalfJumpsTheSpikeOneOnTheLeftHalfDoesNot()
         {
             string data = SeedPastTheFirst();
-            string output = Play(data, SecondLevel.Concat(new[] { "wait 160", "click " + Controls + "model0/FullScreen/attack", "wait 12",
-                "click " + Controls + "model0/FullScreen/jump", "until " + LevelUp + "ConfirmBtn" }).ToArray());
+            string output = Play(data, SecondLevel.Concat(new[] { "wait 160", "press 300 900", "release", "wait 13",
+                "press 1700 900", "release", "until " + LevelUp + "ConfirmBtn" }).ToArray());
             Assert.Contains(Reported(100), output);
             Assert.DoesNotContain("schedule\":19", output);
             Assert.DoesNotContain("Exception", output);

@@ -22,18 +22,16 @@ namespace Game.Tests
                 "until " + Tutorial + "HotArea", "click " + Tutorial + "HotArea" }).Concat(lines).ToArray());
         }
 
-        const string Attack = "Canvas/LayerMain/ControllerBtn(Clone)/Parkour/model0/FullScreen/attack";
-
         static string Reported(int level, int schedule) { return "AdventureData {\"gameLevelId\":" + level + ",\"rareNum\":0,\"commonNum\":0,\"schedule\":" + schedule + "} -> ok"; }
 
         /// <summary>Plays the level with no input (but the given lines) until the progress panel shows, then attacks on its replay,
-        /// which starts by itself; checks that the first run died at the given progress and the replay was passed, and returns the output
-        /// (with the sounds started, printed at the end).</summary>
+        /// which starts by itself, with taps on the screen's left half away from the attack icon; checks that the first run died at the
+        /// given progress and the replay was passed, and returns the output (with the sounds started, printed at the end).</summary>
         static string DiesThenPassesWithAttacks(int level, int diesAt, params string[] first)
         {
             string data = AccountTests.Seed("Runner");
             string output = Play(data, level, first.Concat(new[] { "until " + Progress + "processText", "screen", "wait 120" })
-                .Concat(Enumerable.Repeat(new[] { "click " + Attack, "wait 10" }, 20).SelectMany(x => x)).Concat(new[] { "until " + LevelUp + "ConfirmBtn", "sounds" }).ToArray());
+                .Concat(Enumerable.Repeat(new[] { "press 300 900", "release", "wait 9" }, 20).SelectMany(x => x)).Concat(new[] { "until " + LevelUp + "ConfirmBtn", "sounds" }).ToArray());
             string replay = output.Split(Reported(1000 + level, diesAt))[1];
             Assert.Contains("processText: " + diesAt + "%", replay);
             Assert.Contains(Reported(1000 + level, 100), replay);
