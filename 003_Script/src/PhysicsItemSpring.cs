@@ -19,6 +19,7 @@ public class PhysicsItemSpring : PhysicsItemBase
     {
         gameObject.layer = LayerMask.NameToLayer("Spring");
         boxCollider = gameObject.AddComponent<BoxCollider>();
+        boxCollider.isTrigger = true;
     }
 
     public override void Init(UgcCore.ObjectCore.Logic.CoreObject coreObject)

@@ -99,5 +99,24 @@ namespace Game.Tests
             Assert.Equal(1, output.Split("AdventureData {").Length - 1);
             Assert.DoesNotContain("Exception", output);
         }
+
+        /// <summary>A level made in the editor with a spring on the ground at x 6, played from the account's list: the runner meets
+        /// it some 170 frames after the tutorial and bounces; a local play starts again at the level's end, and the runner meets the
+        /// spring again some 220 frames later.</summary>
+        [Fact]
+        public void ASpringOnTheWayBouncesTheRunnerWhichRunsOnToTheLevelsEnd()
+        {
+            string data = AccountTests.Seed("Maker");
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(EditorTests.CreateLevel("Hills")).Concat(EditorTests.Page(3)).Concat(new[] {
+                "click " + EditorTests.Item(2), "press " + EditorTests.Cell(6, 2), "release", "click " + EditorTests.Bar + "Save(Clone)",
+                "click " + EditorTests.Bar + "Return(Clone)", "until " + EditorTests.List + "Content/file_item2/buttons/playBtn",
+                "click " + EditorTests.List + "Content/file_item2/buttons/playBtn", "until " + Tutorial + "HotArea", "click " + Tutorial + "HotArea",
+                "wait 200", "sounds", "music", "wait 240", "sounds" }).ToArray());
+            string[] runs = output.Split("\nmusic: ");
+            Assert.Contains("sound: spring volume 0.5\n", runs[0]);
+            Assert.Contains("sound: spring volume 0.5\n", runs[1]);
+            Assert.DoesNotContain("sound: die", output);
+            Assert.DoesNotContain("Exception", output);
+        }
     }
 }
