@@ -102,7 +102,7 @@ namespace Game.Tests
             Assert.Contains("sound: click volume 0.5\nsound: click volume 0.5\nmusic:  at 0 paused volume 0.4\nsound: click volume 0.6\nmusic:", output);
             Assert.Contains("sound: close_window volume 0.6\n", output);
             string run = output.Substring(output.LastIndexOf("sound: close_window"));
-            Assert.Contains("sound: jump volume 0.6\n", run);
+            Assert.Equal(2, run.Split("sound: jump volume 0.6\n").Length);
             Assert.Contains("sound: coin volume 0.6\n", run);
             Assert.Contains(".mp3 at 0 paused volume 0.4\n", run);
             // Back on the main screen its looping welcome track plays again, at the music's volume.
