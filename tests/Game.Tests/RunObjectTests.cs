@@ -22,18 +22,16 @@ namespace Game.Tests
                 "until " + Tutorial + "HotArea", "click " + Tutorial + "HotArea" }).Concat(lines).ToArray());
         }
 
-        const string Attack = "Canvas/LayerMain/ControllerBtn(Clone)/Parkour/model0/FullScreen/attack";
-
         static string Reported(int level, int schedule) { return "AdventureData {\"gameLevelId\":" + level + ",\"rareNum\":0,\"commonNum\":0,\"schedule\":" + schedule + "} -> ok"; }
 
         /// <summary>Plays the level with no input (but the given lines) until the progress panel shows, then attacks on its replay,
-        /// which starts by itself; checks that the first run died at the given progress and the replay was passed, and returns the output
-        /// (with the sounds started, printed at the end).</summary>
+        /// which starts by itself, with taps on the screen's left half away from the attack icon; checks that the first run died at the
+        /// given progress and the replay was passed, and returns the output (with the sounds started, printed at the end).</summary>
         static string DiesThenPassesWithAttacks(int level, int diesAt, params string[] first)
         {
             string data = AccountTests.Seed("Runner");
             string output = Play(data, level, first.Concat(new[] { "until " + Progress + "processText", "screen", "wait 120" })
-                .Concat(Enumerable.Repeat(new[] { "click " + Attack, "wait 10" }, 20).SelectMany(x => x)).Concat(new[] { "until " + LevelUp + "ConfirmBtn", "sounds" }).ToArray());
+                .Concat(Enumerable.Repeat(new[] { "press 300 900", "release", "wait 9" }, 20).SelectMany(x => x)).Concat(new[] { "until " + LevelUp + "ConfirmBtn", "sounds" }).ToArray());
             string replay = output.Split(Reported(1000 + level, diesAt))[1];
             Assert.Contains("processText: " + diesAt + "%", replay);
             Assert.Contains(Reported(1000 + level, 100), replay);
@@ -99,6 +97,25 @@ namespace Game.Tests
             string output = Play(data, 3, new[] { "wait 148", "click Canvas/LayerMain/ControllerBtn(Clone)/Parkour/model0/FullScreen/jump", "until " + LevelUp + "ConfirmBtn" });
             Assert.Contains("AdventureData {\"gameLevelId\":1003,\"rareNum\":0,\"commonNum\":1,\"schedule\":100} -> ok", output);
             Assert.Equal(1, output.Split("AdventureData {").Length - 1);
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        /// <summary>A level made in the editor with a spring on the ground at x 6, played from the account's list: the runner meets
+        /// it some 170 frames after the tutorial and bounces; a local play starts again at the level's end, and the runner meets the
+        /// spring again some 220 frames later.</summary>
+        [Fact]
+        public void ASpringOnTheWayBouncesTheRunnerWhichRunsOnToTheLevelsEnd()
+        {
+            string data = AccountTests.Seed("Maker");
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(EditorTests.CreateLevel("Hills")).Concat(EditorTests.Page(3)).Concat(new[] {
+                "click " + EditorTests.Item(2), "press " + EditorTests.Cell(6, 2), "release", "click " + EditorTests.Bar + "Save(Clone)",
+                "click " + EditorTests.Bar + "Return(Clone)", "until " + EditorTests.List + "Content/file_item2/buttons/playBtn",
+                "click " + EditorTests.List + "Content/file_item2/buttons/playBtn", "until " + Tutorial + "HotArea", "click " + Tutorial + "HotArea",
+                "wait 200", "sounds", "music", "wait 240", "sounds" }).ToArray());
+            string[] runs = output.Split("\nmusic: ");
+            Assert.Contains("sound: spring volume 0.5\n", runs[0]);
+            Assert.Contains("sound: spring volume 0.5\n", runs[1]);
+            Assert.DoesNotContain("sound: die", output);
             Assert.DoesNotContain("Exception", output);
         }
     }
