@@ -85,7 +85,7 @@ namespace Game.Tests
             return new[] { "click " + Bar + "PCSourceListPanel(Clone)/modelToggle", "click " + Bar + "PCSourceListPanel(Clone)/tabs/commonXToggle(Clone)#" + tab };
         }
 
-        static string[] Place(int item, int column, int row) { return new[] { "click " + Item(item), "press " + Cell(column, row), "release" }; }
+        internal static string[] Place(int item, int column, int row) { return new[] { "click " + Item(item), "press " + Cell(column, row), "release" }; }
 
         [Fact]
         public void EveryObjectKindOfThePaletteIsPlacedSavedTestPlayedAndReopened()
