@@ -111,7 +111,7 @@ namespace Game.Tests
         {
             string data = AccountTests.Seed("Maker");
             string ugc = Window + "UgcBlockPanel(Clone)/", blink = ugc + "colorPanel/blinkPanel/", centre = "click " + ugc + "previewScrollRect/viewport/content/previewRawImage";
-            string output = Edit(data, Properties(19, 6, 3).Concat(new[] { "until " + ugc + "saveBtn 300", "click " + ugc + "graphs/symbol_star", centre,
+            string output = Edit(data, Properties(23, 6, 3).Concat(new[] { "until " + ugc + "saveBtn 300", "click " + ugc + "graphs/symbol_star", centre,
                 "text " + ugc + "transformPanel/pxInputField 3", centre, "text " + ugc + "transformPanel/rotationInputField 90", "text " + ugc + "rotatePanel/rotateInputField 30",
                 "click " + ugc + "colorPanel/colorModeDropdown", "click Canvas/Dropdown List/Item 1: Single colour", "click " + blink + "blinkModeDropdown",
                 "click Canvas/Dropdown List/Item 1: Character", "text " + blink + "blinkFollowCharacterPanel/charBlinkDurationInputField 2", "click " + ugc + "saveBtn" })

@@ -85,7 +85,7 @@ namespace Game.Tests
             return new[] { "click " + Bar + "PCSourceListPanel(Clone)/modelToggle", "click " + Bar + "PCSourceListPanel(Clone)/tabs/commonXToggle(Clone)#" + tab };
         }
 
-        static string[] Place(int item, int column, int row) { return new[] { "click " + Item(item), "press " + Cell(column, row), "release" }; }
+        internal static string[] Place(int item, int column, int row) { return new[] { "click " + Item(item), "press " + Cell(column, row), "release" }; }
 
         /// <summary>Saves the level, test-plays it for that many frames, leaves it for the list, reopens and saves it again.</summary>
         internal static string[] SaveTestPlayAndReopen(int frames)
@@ -115,8 +115,8 @@ namespace Game.Tests
         public void TheSceneryIsPlacedFromThePaletteTurnedSavedTestPlayedAndReopened()
         {
             string data = AccountTests.Seed("Maker");
-            string[] scenery = Place(13, 2, 3).Concat(Place(14, 4, 3)).Concat(new[] { "press 1329 782", "release" })
-                .Concat(Place(15, 6, 3)).Concat(Place(16, 8, 3)).Concat(Place(17, 10, 3)).Concat(Place(18, 12, 3)).Concat(new[] { "press " + Cell(13, 3), "release" }).ToArray();
+            string[] scenery = Place(17, 2, 3).Concat(Place(18, 4, 3)).Concat(new[] { "press 1329 782", "release" })
+                .Concat(Place(19, 6, 3)).Concat(Place(20, 8, 3)).Concat(Place(21, 10, 3)).Concat(Place(22, 12, 3)).Concat(new[] { "press " + Cell(13, 3), "release" }).ToArray();
             string output = Host.Run(data, AccountTests.TypedLogin.Concat(CreateLevel("Hills")).Concat(scenery).Concat(SaveTestPlayAndReopen(150)).ToArray());
             string level = Assert.Single(Levels(data));
             Assert.Equal(new[] { "170@2,3", "171@4,3", "172@6,3", "173@8,3", "174@10,3", "175@12,3", "175@13,3" }, Objects(level));
