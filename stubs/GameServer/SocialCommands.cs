@@ -20,8 +20,8 @@
 //                          board setting (roles.board, 1 allows) refuses others' messages
 //   ProducerLevel 10025    Script.Net.ProducerLevelDataCallbackMessage {exp, level, point, playedNum, favoritesNum,
 //                          votingNum, levelVotingNum, rank, isContractor, conDttm} (AccountModule; OtherProfileView):
-//                          {accId} that player's creator level (roles.devLevel; the client counts from 1) and likes;
-//                          the level counts are 0
+//                          {accId} that player's creator level (roles.devLevel; the client counts from 1) and exp
+//                          (devExp), likes, and the plays and likes of the levels they uploaded
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -242,9 +242,11 @@ namespace GameServerStub
         private JsonObject DoProducerLevel(JsonObject msg)
         {
             var other = OtherAccount(msg);
+            var levels = Online.Levels.Where(l => l.accId == other.accId).ToList();
             return new JsonObject
             {
-                ["exp"] = 0, ["level"] = Math.Max(1, other.roles.devLevel), ["point"] = 0, ["playedNum"] = 0, ["favoritesNum"] = 0,
+                ["exp"] = other.devExp, ["level"] = Math.Max(1, other.roles.devLevel), ["point"] = 0,
+                ["playedNum"] = levels.Sum(l => l.gameNum), ["favoritesNum"] = levels.Sum(l => l.likes.Count),
                 ["votingNum"] = ListOf(ReadSocial().likes, other.accId).Count, ["levelVotingNum"] = 0, ["rank"] = 0,
                 ["isContractor"] = other.roles.isContractor, ["conDttm"] = other.roles.conDttm,
             };

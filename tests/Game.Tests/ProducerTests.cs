@@ -10,23 +10,34 @@ namespace Game.Tests
     [Collection("Player")]
     public class ProducerTests
     {
-        const string Panel = "Canvas/LayerWindow/ProducerLevelPanel(Clone)/";
+        const string Panel = "Canvas/LayerWindow/ProducerLevelPanel(Clone)/", Up = "Canvas/LayerWindow/ProducerExpUpPanel(Clone)/";
 
         [Fact]
-        public void ARisenCreatorLevelIsAnnouncedOnMyLevelsAndItsPanelShowsItsTableRow()
+        public void ARisenCreatorLevelIsAnnouncedOnMyLevelsAndItsPanelShowsItsTableRowAndTabs()
         {
             string data = AccountTests.Seed("Maker");
             string file = Path.Combine(data, "server", "accounts.json");
             JsonNode store = JsonNode.Parse(File.ReadAllText(file));
             store["accounts"][0]["roles"]["devLevel"] = 2;
+            store["accounts"][0]["devExp"] = 40;
             File.WriteAllText(file, store.ToJsonString());
+            // the account's level on the server, played three times and liked once
+            File.WriteAllText(Path.Combine(data, "server", "online_levels.json"), "{\"levels\":[{\"id\":100001,\"accId\":10000001,\"gameNum\":3,\"likes\":[10000002]}]}");
             string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "click " + EditorTests.Main + "MyLevelBtn",
-                "until " + EditorTests.List + "ProducerLevelBtn 300", "wait 30", "click " + EditorTests.List + "ProducerLevelBtn", "until " + Panel + "CloseBtn 300",
-                "wait 30", "screen" }).ToArray());
-            Assert.Contains("ProducerLevelUpPanel(Clone)\n      OkBtn\n      LevelText: 2", output);
-            Assert.Contains("\n        LevelNum: Lv  2", output);
-            Assert.Contains("UploadLevelAllowNum: 8", output);
-            Assert.Contains("ExpNum: 0/600", output);
+                "until " + Up + "OKBtn 300", "screen", "click " + Up + "OKBtn", "until " + EditorTests.List + "ProducerLevelBtn 300", "wait 30",
+                "click " + EditorTests.List + "ProducerLevelBtn", "until " + Panel + "CloseBtn 300", "wait 30", "screen",
+                "click " + Panel + "RewardPreviewTog", "until " + Panel + "RPView/Top/TopItem(Clone)", "click " + Panel + "ADTog", "wait 5",
+                "click " + Panel + "AdView/TipsBtn", "click " + Panel + "CurrencyTog", "until " + Panel + "CuView/List/Item(Clone)", "wait 5", "screen" }).ToArray());
+            string[] screens = output.Split("Canvas\n");
+            Assert.Contains("ChangeValueExpNum: 340", screens[1]);
+            Assert.Contains("PlayedText: 关卡被游戏次数:3次", screens[1]);
+            Assert.Contains("ProducerLevelUpPanel(Clone)\n      OkBtn\n      LevelText: 2", screens[2]);
+            Assert.Contains("\n        LevelNum: Lv  2", screens[2]);
+            Assert.Contains("UploadLevelAllowNum: 8", screens[2]);
+            Assert.Contains("ExpNum: 40/600", screens[2]);
+            Assert.Contains("TotalPlayNum: 3", screens[2]);
+            Assert.Contains("TotalFollowNum: 1", screens[2]);
+            Assert.Contains("DiamondNumText: 100", screens[3]);
             Assert.DoesNotContain("Exception", output);
         }
     }
