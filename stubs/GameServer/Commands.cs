@@ -108,7 +108,8 @@ namespace GameServerStub
                 case DailyStageCmd.DailyStageStart: return DoDailyStageStart(RequireSession(sessionId));
                 case DailyStageCmd.DailyStageComplete: return DoDailyStageComplete(RequireSession(sessionId), msg);
                 case DailyStageCmd.DailyStageReward: return DoDailyStageReward(RequireSession(sessionId));
-                case Cmd.RemoteLevel1: return DoRemoteLevel(RequireSession(sessionId), msg);
+                case Cmd.RemoteLevel1:
+                case Cmd.RemoteLevel2: return DoRemoteLevel(RequireSession(sessionId), msg);
                 case Cmd.RemotePushLevel: return DoPushLevel(RequireSession(sessionId));
                 case Cmd.RemoteLevelAddress: RequireSession(sessionId); return DoLevelAddress(msg);
                 case Cmd.MusicResource: RequireSession(sessionId); return DoMusicResource(msg);
@@ -488,7 +489,7 @@ namespace GameServerStub
                 ["relivePoint"] = r.relivePoint,
                 ["isContractor"] = r.isContractor,
                 ["conDttm"] = r.conDttm,
-                ["devLevel"] = r.devLevel,
+                ["devLevel"] = Math.Max(1, r.devLevel), // the client counts creator levels from 1
                 ["shareds"] = shareds,
                 ["redpoint"] = redpoint,
             };
@@ -642,6 +643,7 @@ namespace GameServerStub
                 case DailyStageCmd.DailyStageComplete: return "DailyStageComplete";
                 case DailyStageCmd.DailyStageReward: return "DailyStageReward";
                 case Cmd.RemoteLevel1: return "RemoteLevel1";
+                case Cmd.RemoteLevel2: return "RemoteLevel2";
                 case Cmd.RemotePushLevel: return "RemotePushLevel";
                 case Cmd.RemoteLevelAddress: return "RemoteLevelAddress";
                 case Cmd.MusicResource: return "MusicResource";

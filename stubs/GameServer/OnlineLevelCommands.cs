@@ -2,9 +2,10 @@
 // the shape that the client's class named here parses:
 //   RemoteLevel1 10200       Script.Net.GetRemoteLevelCallbackMessage {pageNo, pageSize, totalNum, type, datas} (the
 //                            lists RecommList, LatedList, FocusList, MineOtherList, UploadedList, SearchList through
-//                            GameRequestModule); type 0 recommended (or a name/id search with q), 1 latest, 3 tag q,
-//                            4 difficulty q, 5 player q, 6 an account's uploads, 8 selected (liked ones), 9 played,
-//                            10 liked, 11 own uploads
+//                            GameRequestModule); type 0 recommended (or a search with q by id, level name or music
+//                            name), 1 latest, 3 tag q, 4 difficulty q, 5 player q, 6 an account's uploads, 8 selected
+//                            (liked ones), 9 played, 10 liked, 11 own uploads
+//   RemoteLevel2 10201       the same, for OtherPlayerList (another player's profile): type 6 with accId
 //   RemotePushLevel 10800    Script.Net.GetRemotePushLevelCallbackMessage {datas} (PushList): the most played
 //   RemoteLevelAddress 10104 Script.Net.DownloadRemoteAddressMessage {gameLevelId, gameUrl_1}
 //                            (DownloadRemoteLevelAddressRequest); the package is served as /files/<gameUrl_1>
@@ -63,7 +64,8 @@ namespace GameServerStub
                 case 0:
                     found = q.Length == 0
                         ? live.OrderByDescending(l => l.likes.Count).ThenByDescending(l => l.gameNum)
-                        : live.Where(l => l.id.ToString() == q || (l.gameName ?? "").Contains(q, StringComparison.OrdinalIgnoreCase));
+                        : live.Where(l => l.id.ToString() == q || (l.gameName ?? "").Contains(q, StringComparison.OrdinalIgnoreCase)
+                            || (l.musicName ?? "").Contains(q, StringComparison.OrdinalIgnoreCase));
                     break;
                 case 1: found = live.OrderByDescending(l => l.id); break;
                 case 3: found = live.Where(l => l.labels.Values.Any(t => t.Contains(q, StringComparer.OrdinalIgnoreCase))); break;

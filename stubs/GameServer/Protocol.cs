@@ -20,6 +20,7 @@ namespace GameServerStub
         public const int Praise = 10102;
         public const int RemoteLevelAddress = 10104;
         public const int RemoteLevel1 = 10200;
+        public const int RemoteLevel2 = 10201;
         public const int MusicResource = 10301;
         public const int LevelProgress = 10501;
         public const int PlayGame = 10505;

@@ -755,6 +755,8 @@ namespace UnityEngine
                     if (f.DeclaringType.Namespace == "UnityEngine" && (f.Name == "m_GameObject" || f.Name == "m_Destroyed" || f.Name.StartsWith("m_Awoken") || f.Name == "m_Started" || f.Name == "m_StartScheduled")) continue;
                     if (f.IsInitOnly && f.DeclaringType.Namespace == "UnityEngine") continue;
                     object v = f.GetValue(src);
+                    // Unity serializes no dictionary: a component's copy keeps the one its own initializer made.
+                    if (v is IDictionary && src is Component) continue;
                     // Unity serializes neither delegates nor an event's runtime listeners: the copy starts without them.
                     if (v is Delegate) v = null;
                     else if (v is Events.UnityEventBase e)

@@ -53,7 +53,7 @@ namespace Game.Tests
 
         /// <summary>Uploads a level as the client does: its track, then its package (the zip of the level's folder, as the
         /// level export makes it). Returns the level's id.</summary>
-        long Upload(string phone, string name, string tags = "", bool image = false)
+        long Upload(string phone, string name, string tags = "", bool image = false, string musicName = "song")
         {
             byte[] track = Encoding.ASCII.GetBytes("RIFF....WAVE");
             string music = server.HandleUpload("/res/addEditMusic", sessions[phone], new Dictionary<string, string>
@@ -73,7 +73,7 @@ namespace Game.Tests
                     using (var writer = new StreamWriter(zip.CreateEntry(file.Key).Open())) writer.Write(file.Value);
             }
             string level = server.HandleUpload("/game/addEditGame", sessions[phone], new Dictionary<string, string>
-                { { "gameName", name }, { "description", "A run" }, { "musicName", "song" }, { "resStr", resId.ToString() },
+                { { "gameName", name }, { "description", "A run" }, { "musicName", musicName }, { "resStr", resId.ToString() },
                   { "levelmode", "0" }, { "continueTime", "300" }, { "gameStr", "{\"SpecialRewardCount\":0,\"RewardCount\":0}" }, { "labelStr", tags } },
                 new Dictionary<string, byte[]> { { "file_game_asset", package.ToArray() }, { "file_game_image_l", image ? Png : new byte[0] } });
             return (long)JsonNode.Parse(level)["gameId"];
@@ -108,9 +108,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheListsShowTheLevelsOthersUploaded()
+        public void TheListsShowTheLevelsOthersUploadedWithTheirTags()
         {
-            long first = Upload(Maker, "First Run");
+            long first = Upload(Maker, "First Run", "fast");
             Upload(Maker, "Second Run");
             Play(first, 10);
             string[] screens = Host.Run(data, OpenLibrary(Player, "screen", "click " + Lib + "Menu/LatedToggle", Reply, "screen",
@@ -119,6 +119,7 @@ namespace Game.Tests
             string pushed = Between(screens[3], "PushList", "LayerAlert"), played = Between(screens[4], "MineOtherList", "UploadedList");
             Assert.Contains("LevelName: First Run", recommended);
             Assert.Contains("LevelName: Second Run", recommended);
+            Assert.Contains("Text: fast", recommended);
             Assert.True(latest.IndexOf("Second Run") < latest.IndexOf("First Run") && latest.Contains("First Run"), latest);
             Assert.True(pushed.IndexOf("First Run") < pushed.IndexOf("Second Run") && pushed.Contains("First Run"), pushed);
             Assert.Contains("LevelName: First Run", played);
@@ -143,19 +144,23 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SearchFindsLevelsByNameTagAndDifficulty()
+        public void SearchFindsLevelsByNameTagDifficultyAndMusic()
         {
             long first = Upload(Maker, "First Run", "fast");
-            Upload(Maker, "Second Run");
+            Upload(Maker, "Second Run", musicName: "Rainfall");
             Play(first, 100);
             const string box = Lib + "SearchPanel/SearchLevel/SearchBox/", view = Lib + "SearchPanel/SearchLevel/SearchView/";
             string output = Host.Run(data, OpenLibrary(Player, "click " + Lib + "Menu/SearchToggle",
                 "text " + box + "SearchInput Second", "click " + box + "SearchBtn", Reply, "screen", "click " + view + "ViewCloseBtn",
                 "click " + box + "TagToggle", "text " + box + "SearchInput fast", "click " + box + "SearchBtn", Reply, "screen",
-                "click " + view + "ViewCloseBtn", "click " + box + "DifficultyGrid/DifficultyItem(Clone)", Reply, "screen"));
+                "click " + view + "ViewCloseBtn", "click " + box + "DifficultyGrid/DifficultyItem(Clone)", Reply, "screen",
+                "click " + view + "ViewCloseBtn", "click " + box + "MusicToggle", "text " + box + "SearchInput rain", "click " + box + "SearchBtn", Reply, "screen"));
             string[] screens = output.Split("Canvas\n");
-            Assert.Contains("LevelName: Second Run", screens[1]);
-            Assert.DoesNotContain("First Run", screens[1]);
+            foreach (int i in new[] { 1, 4 })
+            {
+                Assert.Contains("LevelName: Second Run", screens[i]);
+                Assert.DoesNotContain("First Run", screens[i]);
+            }
             for (int i = 2; i <= 3; i++)
             {
                 Assert.Contains("LevelName: First Run", screens[i]);
@@ -164,12 +169,18 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DetailsShowTheLevelAndItsThumbnailIsDownloadedOnce()
+        public void DetailsShowTheLevelAndItsThumbnailIsDownloadedOnceAndTheAuthorsProfileListsTheirLevels()
         {
+            Upload(Player, "Own Run");
             long id = Upload(Maker, "First Run", image: true);
+            const string levels = "Canvas/LayerWindow/OtherPlayerPanel(Clone)/profileView/levelView/";
             string output = Host.Run(data, OpenLibrary(Player, Reply, "click " + Lib + "Menu/LatedToggle", Reply,
-                "click " + Lib + "LatedList/" + Item + "ItemBtn", "until " + Info + "PlayBtn1", "screen"));
-            string info = output.Split("Canvas\n").Last();
+                "click " + Lib + "LatedList/" + Item + "ItemBtn", "until " + Info + "PlayBtn1", "screen",
+                "click " + Info + "AuthorBtn", "until " + levels + Item + "LevelName", "screen"));
+            string[] screens = output.Split("Canvas\n");
+            string info = screens[1], profile = Between(screens[2], "levelView", "makerInfoView");
+            Assert.Contains("LevelName: First Run", profile);
+            Assert.DoesNotContain("Own Run", profile);
             Assert.Contains("LevelName: First Run", info);
             Assert.Contains("AuthorText: Maker", info);
             Assert.Contains("IdText: ID:" + id, info);
