@@ -183,6 +183,7 @@ namespace Script.UILogic.RemoteLevel
         /// <param name="message"></param>
         private void AddTagSuccess(OperateTagCallbackMessage message)
         {
+            m_Info.sortLabels = message.labelStr;
             SetSeverTag(message.labelStr);
         }
 
@@ -192,6 +193,7 @@ namespace Script.UILogic.RemoteLevel
         /// <param name="message"></param>
         private void RemoveTagSuccess(OperateTagCallbackMessage message)
         {
+            m_Info.sortLabels = message.labelStr;
             SetSeverTag(message.labelStr);
         }
 
