@@ -65,13 +65,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ABoardWhoseOwnerTakesNoMessagesRefusesThem()
+        public void AFollowedPlayerIsListedOnTheFirstOpenAndTheirBoardRefusesMessagesWhenTheyTakeNone()
         {
             string data = Seed(0);
-            const string Other = "Canvas/LayerWindow/OtherPlayerPanel(Clone)/", Fans = Account + "followView/funsScroll/funsRoot/";
+            JsonNode social = Social(data);
+            social["follows"]["10000001"] = new JsonArray(10000002);
+            File.WriteAllText(Path.Combine(data, "server", "social.json"), social.ToJsonString());
+            const string Other = "Canvas/LayerWindow/OtherPlayerPanel(Clone)/", Follows = Account + "followView/followScroll/followRoot/";
             string output = Host.Run(data, ShopTests.LogIn("click " + Main + "RoleInfoBtn", "until " + Account + "followToggle",
-                "click " + Account + "followToggle", "click " + Account + "followView/funsToggle", "until " + Fans + "10000002/iconBtn",
-                "click " + Fans + "10000002/iconBtn", "until " + Other + "profileView/followBtn", "click " + Other + "msgToggle",
+                "click " + Account + "followToggle", "until " + Follows + "10000002/iconBtn",
+                "click " + Follows + "10000002/iconBtn", "until " + Other + "profileView/unfollowBtn", "click " + Other + "msgToggle",
                 "text " + Other + "msgView/input Hello Jumper", "click " + Other + "msgView/sendBtn", "wait 60", "screen"));
             Assert.Contains("SendBoard {\"accId\":10000002,\"msg\":\"Hello Jumper\",\"pageNo\":0,\"pageSize\":100} -> -10209", output);
             Assert.DoesNotContain("itemGo(Clone)", output.Split("Canvas\n").Last());
