@@ -150,6 +150,13 @@ namespace UnityEngine
             foreach (KeyCode k in s_Up)
                 list.Add(k >= KeyCode.Mouse0 && k <= KeyCode.Mouse2 ? new Event { type = EventType.MouseUp, button = k - KeyCode.Mouse0, mousePosition = mouse, modifiers = mods }
                     : new Event { type = EventType.KeyUp, keyCode = k, modifiers = mods });
+            // On a touch screen the first finger comes to IMGUI as the mouse: down, drag, up.
+            if (s_Touches.Count > 0 && s_Touches[0].phase != TouchPhase.Stationary)
+            {
+                Touch t = s_Touches[0];
+                list.Add(new Event { type = t.phase == TouchPhase.Began ? EventType.MouseDown : t.phase == TouchPhase.Moved ? EventType.MouseDrag : EventType.MouseUp,
+                    mousePosition = new Vector2(t.position.x, Screen.height - t.position.y), clickCount = 1, modifiers = mods });
+            }
             list.Add(new Event { type = EventType.Repaint, mousePosition = mouse, modifiers = mods });
             return list;
         }
@@ -430,7 +437,7 @@ namespace UnityEngine
     public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, Used = 12, Ignore = 11 }
     public enum EventModifiers { None = 0, Shift = 1, Control = 2, Alt = 4, Command = 8 }
 
-    /// <summary>The IMGUI event that OnGUI reads; the frame loop raises one per key or mouse change, then a Repaint.</summary>
+    /// <summary>The IMGUI event that OnGUI reads; the frame loop raises one per key or mouse change (the first finger on a touch screen as the mouse), then a Repaint.</summary>
     public sealed class Event
     {
         public static Event current { get; internal set; }

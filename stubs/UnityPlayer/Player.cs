@@ -18,6 +18,7 @@
 //   release                  the finger is lifted where it is (a press then a release is a tap)
 //   music                    prints the audio output's track, its clock in ms, whether it plays and its volume
 //   sounds                   prints each clip the game's audio sources started since the last `sounds`, with its volume
+//   transform <object path>  prints that object's world position and rotation (Euler angles)
 //   quit                     ends the program
 // Options: --data <folder> (persistentDataPath's root; default ~/.game-player), --assets <folder> (the Assets folder;
 // default the repository's), --fast (frames as fast as they run, not paced at 60 a second), --no-server (don't start
@@ -194,6 +195,10 @@ namespace UnityPlayer
                         break;
                     case "sounds":
                         foreach (string started in AudioSource.TakeStarted()) Output.WriteLine("sound: " + started);
+                        break;
+                    case "transform":
+                        Transform shown = FindPath(parts[1]).transform;
+                        Output.WriteLine("transform " + parts[1] + ": position " + shown.position + " rotation " + shown.eulerAngles);
                         break;
                     case "quit":
                         Quit = true;

@@ -94,18 +94,24 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnOutfitTriedOnAndSavedAndARoleUsedFromTheBagAreKeptByTheServer()
+        public void AnOutfitTriedOnTurnedInTheMirrorAndSavedAndARoleUsedFromTheBagAreKeptByTheServer()
         {
             string data = Seed(0, 0, 520011, 510001);
             const string Clothes = Shop + "ShopPartView/ShopClothesRoot/", Bag = Shop + "ShopStorageView/ShopBagRoot/";
+            const string Body = "transform Stage/ObjectContainer/Objects/MainPlayer/Body";
+            // a finger drags 60 pixels to the left over the mirror
             string output = Host.Run(data, LogIn("click " + Main + "ShopBtn", "click " + Shop + "ShopPartToggle", "until " + Clothes + "Content/item(Clone)/BgBtn",
-                "wait 30", "click " + Clothes + "Content/item(Clone)/BgBtn", "click " + Clothes + "SaveBtn", "until Canvas/LayerAlert/Alert(Clone)/ReturnBtn",
+                "wait 30", "click " + Clothes + "Content/item(Clone)/BgBtn", "wait 5", Body, "press 460 540", "drag 400 540", "release", Body,
+                "click " + Clothes + "SaveBtn", "until Canvas/LayerAlert/Alert(Clone)/ReturnBtn",
                 "screen", "click Canvas/LayerAlert/Alert(Clone)/ReturnBtn", "click " + Shop + "ShopStorageToggle", "until " + Bag + "Content/item(Clone)/BuyBtn",
                 "wait 30", "click " + Bag + "Content/item(Clone)/BuyBtn", "click " + Bag + "UseBtn", Reply, "click " + Shop + "CloseBtn", "wait 10"));
             JsonNode roles = Stored(data)["roles"];
             Assert.Equal("520003,520006,520004,520002,520011", (string)roles["roleEquip"]);
             Assert.Equal("510001", (string)roles["roleImg"]);
             Assert.Contains("Message: Outfit saved", output);
+            string[] turns = output.Split('\n').Where(l => l.StartsWith("transform ")).ToArray();
+            Assert.EndsWith("rotation (0.0, 0.0, 0.0)", turns[0]);
+            Assert.EndsWith("rotation (0.0, 30.0, 0.0)", turns[1]);
             Assert.DoesNotContain("Exception", output);
         }
     }
