@@ -7,7 +7,7 @@
 //   FavoriteResList 10306 Script.Net.FavoriteMusicListCallbackMessage {pageNo, pageSize, totalNum, datas}: type 0 the
 //                         account's online favourites, type 1 its built-in ones (negative ids, known by id alone)
 // What it keeps: the online tracks are the files listed in <files folder>/music/music.json ({id, resourceName,
-// creator, accId, duration}, the file music/<resourceName> beside it, its MD5 the track's version), served under
+// creator, accId, duration in ms}, the file music/<resourceName> beside it, its MD5 the track's version), served under
 // /files/music/, and the tracks players uploaded (LevelStore's musics, served under /files/upload/); each account's
 // favourites in <data folder>/music.json (rewritten after each change).
 using System;

@@ -65,6 +65,7 @@ namespace Game.Tests
             string found = output.Split("Canvas\n")[1];
             Assert.Contains("NameText: Skyline", found);
             Assert.Contains("NameText: SkyHarbor", found);
+            Assert.Contains("DurationText: 02:10", found);
             Assert.DoesNotContain("NameText: Ocean", found);
             Assert.Contains("uploader: Mira", found);
             string md5 = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(File.ReadAllBytes(Path.Combine(Host.Root, "Assets", "Server", "music", "Skyline.mp3")))).ToLowerInvariant();
