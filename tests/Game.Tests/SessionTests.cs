@@ -90,6 +90,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void BindingAPhoneShowsTheBoundViewOnlyAfterTheBind()
+        {
+            const string Number = "13800138009", Phone = "Canvas/LayerWindow/RegisterPhonePanel(Clone)/registerObj/";
+            string data = AccountTests.Seed("Runner");
+            // the account logs in by its name and has no phone number bound
+            string file = Path.Combine(data, "server", "accounts.json");
+            JsonNode store = JsonNode.Parse(File.ReadAllText(file));
+            store["accounts"][0]["phone"] = null;
+            File.WriteAllText(file, store.ToJsonString());
+            GameServer server = Server(data);
+            server.Start();
+            try
+            {
+                server.HandleCommand("{\"cmd\":10016,\"message\":{\"phone\":\"" + Number + "\"}}", null);
+                string output = Host.Run(data, LoggedIn("click " + Main + "RoleInfoBtn", "click " + Account + "accountToggle", "click " + Account + "accountView/phoneBtn",
+                    "until " + Phone + "ConfirmBtn", "screen", "text " + Phone + "UserText " + Number, "text " + Phone + "CodeText " + server.GetVerificationCode(Number),
+                    "text " + Phone + "PasswordText secret1", "text " + Phone + "ConfirmText secret1", "click " + Phone + "ConfirmBtn",
+                    "until Canvas/LayerWindow/RegisterPhonePanel(Clone)/bindSuccess", "screen"));
+                string[] screens = output.Split("Canvas\n");
+                Assert.DoesNotContain("\n      bindSuccess", screens[1]);
+                Assert.Contains("\n      bindSuccess", screens[2]);
+                Assert.Equal(Number, (string)Stored(data)["phone"]);
+            }
+            finally { server.Stop(); }
+        }
+
+        [Fact]
         public void QQAndWeChatLoginAreRefusedByTheSignInServiceAndNoLoginIsSent()
         {
             string output = Host.Run(Host.NewDataFolder(), "until " + Login + "LoginBtn", "click " + Login + "qqLoginBtn",
