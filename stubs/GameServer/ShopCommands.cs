@@ -1,16 +1,18 @@
 // Stand-in of the game's server (not rebuilt): the official shop's commands. The goods and their prices are the game's
-// own table shop_goods (Assets/SourcePackage/storage/data/config_data/shop_goods.asset, beside the files folder), read
-// once; the balances and the bag are the account's money, cash and items in the store.
+// own tables shop_goods and official_shop_goods (Assets/SourcePackage/storage/data/config_data/, beside the files
+// folder), read once; the balances and the bag are the account's money, cash and items in the store.
 //   ShopRoleBuy 10700   Script.Net.ShopRoleBuyCallbackMessage {money, cash, equips} (ShopModule; ShopBuyRoleView,
-//                       ShopBuyClothesView, ShopBuyCoinView): {idStr} is a GoodsId; a role or clothes goods is paid
-//                       with its DiamondPrice in diamonds when it has one, else its CoinPrice in coins, and goes into
-//                       the bag (bought once); a coin goods is paid with its DiamondPrice and adds its Num coins.
+//                       ShopBuyClothesView, ShopBuyCoinView, the player shop's OfficialShopItem): {idStr} is a GoodsId;
+//                       a role, clothes or official material goods is paid with its DiamondPrice in diamonds when it
+//                       has one, else its CoinPrice in coins, and goes into the bag (bought once); a coin goods is
+//                       paid with its DiamondPrice and adds its Num coins.
 //                       Refused short of the price (COIN_NOT_ENOUGH, DIAMOND_NOT_ENOUGH), for an unknown goods
 //                       (SHOP_GOODS_NO_ID) and for one already owned (GOODS_COUNT_OVERFLOW). equips is the whole bag.
 //   ShopRoleSave 10702  no reply fields read (ShopClothesContent.ProcessMessage): {equips} the worn clothes, each owned
 //                       or free (price 0), else NO_THIS_GOODS; kept as the role's roleEquip, with the default role 510000 as roleImg.
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace GameServerStub
@@ -60,10 +62,11 @@ namespace GameServerStub
             return rows;
         }
 
-        /// <summary>Every row of shop_goods.</summary>
+        /// <summary>Every row of shop_goods, then of official_shop_goods.</summary>
         private List<JsonObject> Goods()
         {
-            return TableRows("shop_goods", "_shopRoleList", "_shopClothesList", "_shopCoinList", "_shopDiamondList");
+            return TableRows("shop_goods", "_shopRoleList", "_shopClothesList", "_shopCoinList", "_shopDiamondList")
+                .Concat(TableRows("official_shop_goods", "goodsList")).ToList();
         }
 
         private JsonObject FindGoods(string key, int value)
