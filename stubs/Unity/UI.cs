@@ -843,6 +843,8 @@ namespace UnityEngine.UI
         public virtual void CalculateLayoutInputVertical() { }
         public float preferredWidth { get { return rectTransform != null ? rectTransform.rect.width : 0f; } }
         public float preferredHeight { get { return rectTransform != null ? rectTransform.rect.height : 0f; } }
+        /// <summary>The children that a layout pass places: the active ones, in order.</summary>
+        protected List<RectTransform> ActiveChildren() { return transform.Cast<Transform>().OfType<RectTransform>().Where(c => c.gameObject.activeSelf).ToList(); }
     }
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
@@ -863,7 +865,7 @@ namespace UnityEngine.UI
         void LateUpdate()
         {
             float x = padding.left;
-            foreach (RectTransform c in transform.Cast<Transform>().OfType<RectTransform>().Where(c => c.gameObject.activeSelf))
+            foreach (RectTransform c in ActiveChildren())
             {
                 c.anchorMin = c.anchorMax = new Vector2(0, 1);
                 c.anchoredPosition = new Vector2(x + c.sizeDelta.x * c.pivot.x, -(padding.top + c.sizeDelta.y * (1 - c.pivot.y)));
@@ -887,7 +889,7 @@ namespace UnityEngine.UI
         /// anchored at the upper left and placed in its cell.</summary>
         void LateUpdate()
         {
-            List<RectTransform> cells = transform.Cast<Transform>().OfType<RectTransform>().Where(c => c.gameObject.activeSelf).ToList();
+            List<RectTransform> cells = ActiveChildren();
             int columns = constraint == Constraint.FixedColumnCount ? constraintCount
                 : constraint == Constraint.FixedRowCount ? Mathf.CeilToInt(cells.Count / (float)constraintCount)
                 : Mathf.FloorToInt((rectTransform.rect.width - padding.horizontal + spacing.x + 0.001f) / (cellSize.x + spacing.x));

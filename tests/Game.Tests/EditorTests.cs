@@ -87,12 +87,15 @@ namespace Game.Tests
 
         internal static string[] Place(int item, int column, int row) { return new[] { "click " + Item(item), "press " + Cell(column, row), "release" }; }
 
+        /// <summary>My levels, then the level opened again in the editor, in its first view.</summary>
+        internal static readonly string[] Reopen = { "click " + Bar + "Return(Clone)", "until " + List + "Content/file_item2/buttons/editBtn",
+            "click " + List + "Content/file_item2/buttons/editBtn", "until " + Bar + "Save(Clone)", "wait 30" };
+
         /// <summary>Saves the level, test-plays it for that many frames, leaves it for the list, reopens and saves it again.</summary>
         internal static string[] SaveTestPlayAndReopen(int frames)
         {
-            return new[] { "click " + Bar + "Save(Clone)", "click " + Bar + "Play(Clone)", "wait " + frames, "click " + Bar + "Play(Clone)", "wait 30",
-                "click " + Bar + "Return(Clone)", "until " + List + "Content/file_item2/buttons/editBtn", "click " + List + "Content/file_item2/buttons/editBtn",
-                "until " + Bar + "Save(Clone)", "wait 30", "click " + Bar + "Save(Clone)", "wait 5" };
+            return new[] { "click " + Bar + "Save(Clone)", "click " + Bar + "Play(Clone)", "wait " + frames, "click " + Bar + "Play(Clone)", "wait 30" }
+                .Concat(Reopen).Concat(new[] { "click " + Bar + "Save(Clone)", "wait 5" }).ToArray();
         }
 
         [Fact]

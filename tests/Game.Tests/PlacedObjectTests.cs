@@ -10,10 +10,6 @@ namespace Game.Tests
     [Collection("Player")]
     public class PlacedObjectTests
     {
-        /// <summary>My levels, then the level opened again in the editor, in its first view.</summary>
-        static readonly string[] Reopen = { "click " + Bar + "Return(Clone)", "until " + List + "Content/file_item2/buttons/editBtn",
-            "click " + List + "Content/file_item2/buttons/editBtn", "until " + Bar + "Save(Clone)", "wait 30" };
-
         /// <summary>A test play until the runner's death brings the editor back.</summary>
         static readonly string[] Dies = { "sounds", "click " + Bar + "Play(Clone)", "wait 20", "until " + Bar + "Save(Clone) 900", "sounds", "music" };
 
