@@ -49,11 +49,12 @@ namespace Game.Tests
             Assert.DoesNotContain("Exception", output);
         }
     
+        /// <summary>The import view puts its role 510003 on the runner, so the level is also test-played and reopened after it.</summary>
         [Fact]
         public void ACustomBackgroundIsImportedIntoTheUsersListAndBecomesTheLevelsBackground()
         {
             string data = AccountTests.Seed("Maker");
-            string output = Edit(data, ImportPicture(data).Concat(new[] { OpenSettings, "click " + Setting + "SaveBtn", "wait 10", "screen" }).ToArray());
+            string output = Edit(data, ImportPicture(data).Concat(EditorTests.SaveTestPlayAndReopen(60)).Concat(new[] { OpenSettings, "click " + Setting + "SaveBtn", "wait 10", "screen" }).ToArray());
             string level = Assert.Single(EditorTests.Levels(data));
             Assert.Equal("dunes.png", (string)User(data, "custom_background_data")["Datas"][0]["ImageName"][0]);
             Assert.True(File.Exists(Path.Combine(data, "persistent", "user_data", "13800138000", "image", "background", "dunes.png")));
