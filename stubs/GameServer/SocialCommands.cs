@@ -21,7 +21,8 @@
 //   ProducerLevel 10025    Script.Net.ProducerLevelDataCallbackMessage {exp, level, point, playedNum, favoritesNum,
 //                          votingNum, levelVotingNum, rank, isContractor, conDttm} (AccountModule; OtherProfileView):
 //                          {accId} that player's creator level (roles.devLevel; the client counts from 1) and exp
-//                          (devExp), likes, and the plays and likes of the levels they uploaded
+//                          (devExp), likes, followers (favoritesNum), and the plays and likes (levelVotingNum) of
+//                          the levels they uploaded
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -125,7 +126,7 @@ namespace GameServerStub
                 ["fashion"] = 0,
                 ["pass"] = 0,
                 ["has"] = ListOf(social.follows, account.accId).Contains(other.accId) ? 1 : 0,
-                ["fans"] = social.follows.Count(f => f.Value != null && f.Value.Contains(other.accId)),
+                ["fans"] = Fans(social, other.accId),
                 ["favorites"] = 0,
             };
         }
@@ -239,15 +240,21 @@ namespace GameServerStub
             return new JsonObject {["pageNo"] = Int(msg, "pageNo"), ["pageSize"] = Int(msg, "pageSize"), ["totalNum"] = board.Count, ["datas"] = datas};
         }
 
+        private static int Fans(SocialFile social, long accId)
+        {
+            return social.follows.Count(f => f.Value != null && f.Value.Contains(accId));
+        }
+
         private JsonObject DoProducerLevel(JsonObject msg)
         {
             var other = OtherAccount(msg);
+            var social = ReadSocial();
             var levels = Online.Levels.Where(l => l.accId == other.accId).ToList();
             return new JsonObject
             {
                 ["exp"] = other.devExp, ["level"] = Math.Max(1, other.roles.devLevel), ["point"] = 0,
-                ["playedNum"] = levels.Sum(l => l.gameNum), ["favoritesNum"] = levels.Sum(l => l.likes.Count),
-                ["votingNum"] = ListOf(ReadSocial().likes, other.accId).Count, ["levelVotingNum"] = 0, ["rank"] = 0,
+                ["playedNum"] = levels.Sum(l => l.gameNum), ["favoritesNum"] = Fans(social, other.accId),
+                ["votingNum"] = ListOf(social.likes, other.accId).Count, ["levelVotingNum"] = levels.Sum(l => l.likes.Count), ["rank"] = 0,
                 ["isContractor"] = other.roles.isContractor, ["conDttm"] = other.roles.conDttm,
             };
         }
