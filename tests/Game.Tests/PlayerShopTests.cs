@@ -126,7 +126,7 @@ namespace Game.Tests
             const string Item = Shop + "OfficialView/Content/4001/";
             string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { Open, "until " + Shop + "OfficialToggle", "click " + Shop + "OfficialToggle",
                 "until " + Item + "BuyBtn", "screen", "click " + Item + "BuyBtn", "click " + Alert + "OkBtn", "until " + Alert + "ReturnBtn 900", "screen",
-                "click " + Alert + "ReturnBtn", "click " + Shop + "CloseBtn" }).Concat(EditorTests.CreateLevel("Hills")).Concat(EditorTests.Page(9)).Concat(new[] {
+                "click " + Alert + "ReturnBtn", "click " + Shop + "CloseBtn" }).Concat(EditorTests.CreateLevel("Hills")).Concat(EditorTests.Page(9)).Concat(new[] { "screen",
                 "click " + EditorTests.Item(1), "press " + EditorTests.Cell(6, 4), "release", "click " + EditorTests.Bar + "Save(Clone)", "wait 5" }).ToArray());
             string[] screens = output.Split("Canvas\n");
             Assert.Contains("Name: Quarry set", screens[1]);
@@ -134,6 +134,7 @@ namespace Game.Tests
             Assert.Contains("Purchased", screens[2].Substring(screens[2].IndexOf("4001")));
             Assert.Equal(10, (int)ShopTests.Stored(data)["cash"]);
             Assert.Equal("[550001]", ShopTests.Stored(data)["items"].ToJsonString());
+            Assert.Contains("commonXToggle(Clone)\n          label: Official\n", screens[3]);
             Assert.Equal(new[] { "153@6,4" }, EditorTests.Objects(Assert.Single(EditorTests.Levels(data))));
             Assert.DoesNotContain("Exception", output);
         }
