@@ -5,7 +5,8 @@
 //   POST /app/client;jsessionid=<id>   the JSON command channel (NetManager.SendOneMessage): body {cmd, message},
 //                                      reply {cmd, errCode, err, message}
 //   GET|HEAD /files/<path>             static files of the resource download site, from the files folder
-//                                      (version files, packages, downloads); 404 when missing
+//                                      (version files, packages, downloads, the help pages; a folder's page is its
+//                                      index.txt); 404 when missing
 //   GET|HEAD /files/upload/<path>      the files players uploaded, from <data folder>/upload (OnlineLevelCommands.cs)
 //   GET /app/game/..., POST (multipart) /app/game/addEditGame, /app/res/addEditMusic
 //                                      the level requests outside the command channel (OnlineLevelCommands.cs)
@@ -290,6 +291,7 @@ namespace GameServerStub
                 parts.Add(part);
             }
             string full = Path.GetFullPath(Path.Combine(filesDir, Path.Combine(parts.ToArray())));
+            if (Directory.Exists(full)) full = Path.Combine(full, "index.txt"); // a folder's page, as a site's index
             string root = filesDir.EndsWith(Path.DirectorySeparatorChar.ToString()) ? filesDir : filesDir + Path.DirectorySeparatorChar;
             if (parts.Count == 0 || !full.StartsWith(root, StringComparison.Ordinal) || !File.Exists(full))
             {

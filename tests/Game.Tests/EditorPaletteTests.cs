@@ -85,6 +85,7 @@ namespace Game.Tests
             string[] screens = output.Split("Canvas\n");
             Assert.Contains("  LayerWindow\n    EditHelpPanel(Clone)", screens[1]);
             Assert.Contains("OpenURL: http://127.0.0.1:18090/files/help/editor?language=en", output);
+            Assert.Equal(new[] { 200 }, Host.OpenedPages(output));
             Assert.DoesNotContain("EditHelpPanel(Clone)", screens[2]);
             Assert.Contains("    HelpBtn(Clone)", screens[2]);
             Assert.DoesNotContain("Exception", output);

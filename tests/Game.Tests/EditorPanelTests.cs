@@ -39,13 +39,15 @@ namespace Game.Tests
         {
             string data = AccountTests.Seed("Maker");
             string output = Edit(data, "click " + EditorTests.Bar + "SettingBtn(Clone)", "until " + Setting + "GridToggle",
-                "click " + Setting + "JumpToggle", "click " + Setting + "GridToggle", "click " + Setting + "LevelShot", "wait 10", "screen");
+                "click " + Setting + "JumpToggle", "click " + Setting + "GridToggle", "click " + Setting + "LevelShot", "wait 10", "screen", "click " + Setting + "helpLinkBtn");
             string level = Assert.Single(EditorTests.Levels(data));
             foreach (string shot in new[] { "level_thumb_s", "level_thumb_l" }) Assert.True(File.Exists(Path.Combine(level, "image", shot)), shot);
             JsonNode settings = User(data, "setting_user_data");
             Assert.False((bool)settings["JumpsIsOn"]);
             Assert.False((bool)settings["isShowGrid"]);
             Assert.Contains("ScreenText: Level snapshot taken", output);
+            Assert.Contains("OpenURL: http://127.0.0.1:18090/files/help/?language=en", output);
+            Assert.Equal(new[] { 200 }, Host.OpenedPages(output));
             Assert.DoesNotContain("Exception", output);
         }
     

@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using GameServerStub;
 
 namespace Game.Tests
 {
@@ -23,6 +25,20 @@ namespace Game.Tests
             string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             return dir;
+        }
+
+        /// <summary>What the server stand-in answers for each page of its download site that the run opened (its OpenURL lines).</summary>
+        public static int[] OpenedPages(string output)
+        {
+            var server = new GameServer(0, Path.Combine(NewDataFolder(), "server"), Path.Combine(Root, "Assets", "Server")) { Log = TextWriter.Null };
+            server.Start();
+            try
+            {
+                using (var http = new HttpClient())
+                    return output.Split('\n').Where(l => l.StartsWith("OpenURL: http://127.0.0.1:18090/files/"))
+                        .Select(l => (int)http.GetAsync(l.Substring(9).Trim().Replace(":18090/", ":" + server.Port + "/")).Result.StatusCode).ToArray();
+            }
+            finally { server.Stop(); }
         }
 
         /// <summary>Starts the host on a data folder, writes the input lines, and returns everything it printed.</summary>

@@ -42,7 +42,7 @@ namespace Game.Tests
         public void ACopyIsListedUnderANumberedNameAndADeletedLevelLeavesListAndDisk()
         {
             string data = AccountTests.Seed("Maker");
-            string output = Host.Run(data, AccountTests.TypedLogin.Concat(Made("Hills")).Concat(new[] {
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(Made("Hills")).Concat(new[] { "click " + List + "pcDownloadObj",
                 "click " + Row(2, "copyLevelBtn"), "click " + Alert + "OkBtn", "until " + Row(3, "deleteBtn"),
                 "click " + Row(2, "deleteBtn"), "click " + Alert + "OkBtn", "wait 5", "screen" }).ToArray());
             string list = output.Split("Canvas\n").Last();
@@ -51,6 +51,8 @@ namespace Game.Tests
             string copy = Assert.Single(Levels(data));
             Assert.Equal("Hills (1)", (string)Read(copy, "info.uli")["Name"]);
             Assert.True(File.Exists(Path.Combine(copy, "data.uld")));
+            Assert.Contains("OpenURL: http://127.0.0.1:18090/files/download/pc?language=en", output);
+            Assert.Equal(new[] { 200 }, Host.OpenedPages(output));
             Assert.DoesNotContain("Exception", output);
         }
 

@@ -110,7 +110,7 @@ namespace Game.Tests
         {
             const string Import = Panel + "LocalList/ImportMusic/";
             return new[] { "click " + Panel + "LocalToggle", "click " + Panel + "LocalList/Choose", "dialog " + file, "click " + Import + "SelectBtn",
-                "until " + Import + "nameView/okBtn", "text " + Import + "nameView/input " + name, "click " + Import + "nameView/okBtn",
+                "until " + Import + "nameView/okBtn", "click " + Import + "nameView/linkBtn", "text " + Import + "nameView/input " + name, "click " + Import + "nameView/okBtn",
                 "until Canvas/LayerAlert/Alert(Clone)/ReturnBtn 300", "screen", "click Canvas/LayerAlert/Alert(Clone)/ReturnBtn" };
         }
 
@@ -125,6 +125,8 @@ namespace Game.Tests
             string[] screens = output.Split("Canvas\n");
             Assert.Contains("Message: The music was imported", screens[1]);
             Assert.Contains("NameText: Harbor Walk", screens[2]);
+            Assert.Contains("OpenURL: http://127.0.0.1:18090/files/help/agreement?language=en", output);
+            Assert.Equal(new[] { 200 }, Host.OpenedPages(output));
             JsonNode index = JsonNode.Parse(File.ReadAllText(Path.Combine(UserAudio(data), "audio_info.info")));
             JsonNode imported = Assert.Single(index.AsObject()).Value;
             Assert.Equal("Harbor Walk.mp3", (string)imported["Name"]);
