@@ -234,6 +234,9 @@ namespace Game.Tests
             Assert.Equal(90f, (float)saved["angle"]);
             Assert.Contains("pageNum: 1 / 1", output);
             Assert.Equal(3, output.Split("symbolBtnPreset(Clone)").Length - 1);
+            // Reopened on the graph tab, after the function tab: the graph panel shows, the function panel does not.
+            Assert.Contains("  graphPanel\n", output);
+            Assert.DoesNotContain("  blockInput\n", output);
             Assert.DoesNotContain("Exception", output);
         }
     

@@ -58,6 +58,7 @@ namespace Game.Tests
             Assert.Contains("Text: Hello Jumper", screens[3]);
             Assert.Contains("nameText: 【Runner】", screens[4]);
             Assert.Contains("likeNumText: 1", screens[4]);
+            Assert.DoesNotContain("followScroll", screens[4]);
             JsonNode social = Social(data);
             Assert.Equal("[10000002]", social["follows"]["10000001"].ToJsonString());
             Assert.Equal("[10000001]", social["likes"]["10000002"].ToJsonString());
