@@ -54,6 +54,17 @@ namespace Game.Tests
             Assert.DoesNotContain("Exception", output);
         }
 
+        /// <summary>A tap on a window's empty area reaches nothing under it: not the run's full-screen controls under the main
+        /// screen, nor the editor's Save left under My levels.</summary>
+        [Fact]
+        public void ATapOnAWindowsEmptyAreaReachesNothingUnderIt()
+        {
+            string data = AccountTests.Seed("Maker");
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "press 1800 100", "release" }).Concat(Made("Hills"))
+                .Concat(new[] { "press 1800 100", "release", "click " + Bar + "Save(Clone)", "wait 5" }).ToArray());
+            Assert.DoesNotContain("Exception", output);
+        }
+
         [Fact]
         public void AnOpenedLevelHasItsObjectsWhereTheyWereSavedAndPlaysFromTheList()
         {
