@@ -169,16 +169,19 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DetailsShowTheLevelAndItsThumbnailIsDownloadedOnceAndTheAuthorsProfileListsTheirLevels()
+        public void DetailsShowTheLevelAndItsThumbnailIsDownloadedOnceAndTheAuthorsProfileListsTheirLevelsToPlay()
         {
             Upload(Player, "Own Run");
-            long id = Upload(Maker, "First Run", image: true);
+            long old = Upload(Maker, "Old Run"), id = Upload(Maker, "First Run", image: true);
             const string levels = "Canvas/LayerWindow/OtherPlayerPanel(Clone)/profileView/levelView/";
             string output = Host.Run(data, OpenLibrary(Player, Reply, "click " + Lib + "Menu/LatedToggle", Reply,
                 "click " + Lib + "LatedList/" + Item + "ItemBtn", "until " + Info + "PlayBtn1", "screen",
-                "click " + Info + "AuthorBtn", "until " + levels + Item + "LevelName", "screen"));
+                "click " + Info + "AuthorBtn", "until " + levels + Item + "LevelName", "screen", "click " + levels + Item + "ItemBtn", "screen",
+                "click " + Info + "PlayBtn1", "until " + Download + "Success/startGameBtn 600", "click " + Download + "Success/startGameBtn", Reply));
             string[] screens = output.Split("Canvas\n");
             string info = screens[1], profile = Between(screens[2], "levelView", "makerInfoView");
+            Assert.Contains("LevelName: Old Run", Between(screens[3], "LevelItemInfo", "Thumb"));
+            Assert.Equal(1, (int)Stored(old)["gameNum"]);
             Assert.Contains("LevelName: First Run", profile);
             Assert.DoesNotContain("Own Run", profile);
             Assert.Contains("LevelName: First Run", info);
