@@ -38,6 +38,9 @@ namespace Game.Tests
             string output = Host.Run(data, OnNewLevel(new[] { "click " + Panel + "linkBtn", "screen" }.Concat(Choose("SelectedList", Night)).Concat(new[] { "screen" }).ToArray()));
             string[] screens = output.Split("Canvas\n");
             Assert.Contains("NameText: Night", screens[1]);
+            // Each built-in track's length shows before it is played (Default's 4.5 s).
+            Assert.Contains("DurationText: 00:04", screens[1]);
+            Assert.DoesNotContain("DurationText: 00:00", screens[1]);
             Assert.Contains("OpenURL: https://creativecommons.org/licenses/by/4.0/", output);
             JsonNode music = LevelMusic(data);
             Assert.Equal("Night.mp3", (string)music["Name"]);

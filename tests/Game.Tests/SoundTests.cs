@@ -104,7 +104,8 @@ namespace Game.Tests
             string run = output.Substring(output.LastIndexOf("sound: close_window"));
             Assert.Equal(2, run.Split("sound: jump volume 0.6\n").Length);
             Assert.Contains("sound: coin volume 0.6\n", run);
-            Assert.Contains(".mp3 at 0 paused volume 0.4\n", run);
+            // The level's track, the default one, plays on at the music's volume.
+            Assert.Matches("ee86de50abfc0e4a69561c9d3555b15a.mp3 at [1-9][0-9]* playing volume 0.4\n", run);
             // Back on the main screen its looping welcome track plays again, at the music's volume.
             Assert.Contains("sound: welcome volume 0.4\n", output.Substring(output.LastIndexOf("music: ")));
             JsonNode prefs = JsonNode.Parse(File.ReadAllText(Path.Combine(data, "playerprefs.json")));
