@@ -65,12 +65,12 @@ namespace Game.Tests
             Assert.DoesNotContain("Exception", output);
         }
 
-        /// <summary>From the editor: a picture imported in the background panel at scale 1.5 and chosen for the level.</summary>
+        /// <summary>From the editor: a picture imported in the background panel, its scale slider dragged to the middle (1.5), and chosen for the level.</summary>
         static string[] ImportPicture(string data)
         {
             return new[] { OpenSettings, "until " + Setting + "ChangeBackgroundBtn", "click " + Setting + "ChangeBackgroundBtn",
                 "until " + Backgrounds + "UserDefinedBtn", "click " + Backgrounds + "UserDefinedBtn", "dialog " + Picture(data, "dunes.png", 1280, 720),
-                "click " + Import + "ImportBtn", "text " + Import + "ScaleIF 1.5", "click " + Import + "SaveBtn", "click Canvas/LayerAlert/Alert(Clone)/ReturnBtn",
+                "click " + Import + "ImportBtn", "press 120 840", "drag 210 840", "release", "click " + Import + "SaveBtn", "click Canvas/LayerAlert/Alert(Clone)/ReturnBtn",
                 "click " + Import + "CloseBtn", "click " + Backgrounds + "UserDefinedView/Content/CustomItem(Clone)", "click " + Backgrounds + "CustomConfirmBtn" };
         }
 
