@@ -65,14 +65,14 @@ namespace Game.Tests
             Assert.Contains("cmd 10853 DailyStageComplete {\"gameLevelId\":" + id + "} -> ok", output);
             Assert.Contains("      hpText: 4", passed);
             Assert.Contains("dailyProgress: 100%", passed);
-            Assert.Contains("awardBtn1", passed);
+            Assert.Contains("awardBtn1\n        Text: Take the reward\n", passed);
             Assert.Contains("Text: x50", claimed);
             Assert.Contains("awardBtn2", claimed);
             Assert.DoesNotContain("awardBtn1", claimed);
             // Reopened after the claim: the day's level, the tries left and the claimed reward.
             Assert.Contains("LevelName: Daily Meadow", reopened);
             Assert.Contains("      hpText: 4", reopened);
-            Assert.Contains("awardBtn2", reopened);
+            Assert.Contains("awardBtn2\n        Text: The reward is already taken\n", reopened);
             JsonNode account = JsonNode.Parse(File.ReadAllText(Path.Combine(data, "server", "accounts.json")))["accounts"][0];
             Assert.Equal(50, (int)account["money"]);
             Assert.Equal(2, (int)account["roles"]["level"]);

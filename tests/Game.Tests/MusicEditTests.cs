@@ -55,7 +55,7 @@ namespace Game.Tests
             const string Taps = "Canvas/LayerWindow/PCAudioControllerPanel(Clone)/";
             string output = Host.Run(data, MusicTests.OnNewLevel(MusicTests.Import(file, "Minute").Concat(new[] { "click " + row + "ConfirmBtn",
                 "until " + EditorTests.Bar + "EditMusicBtn(Clone)", "click " + EditorTests.Bar + "EditMusicBtn(Clone)", "until " + Edit + "Confirm", "wait 10",
-                "click " + Edit + "MusicControlBtn", "until " + Taps + "recordBtn", "text " + Taps + "offsetInputField 20000", "click " + Taps + "recordBtn",
+                "click " + Edit + "MusicControlBtn", "until " + Taps + "recordBtn", "screen", "text " + Taps + "offsetInputField 20000", "click " + Taps + "recordBtn",
                 "wait 60", "click " + Taps + "recordLineBtn", "wait 60", "click " + Taps + "recordLineBtn", "screen", "click " + Taps + "recordBtn",
                 "click " + Taps + "closeBtn", "click " + Edit + "Confirm", "click " + EditorTests.Bar + "Save(Clone)", "wait 5" }).ToArray()));
             JsonNode level = EditorTests.Read(Assert.Single(EditorTests.Levels(data)), "data.uld");
@@ -64,6 +64,7 @@ namespace Game.Tests
             Assert.InRange(taps[1] - taps[0], 0.5f, 1.5f);
             Assert.Equal(10000, (long)level["AudioTapOffset"]);
             Assert.Contains("offsetInputField: 10000", output);
+            Assert.Contains("recordBtn\n        Text: Record beats\n", output.Split("Canvas\n")[2]);
             Assert.DoesNotContain("Exception", output);
         }
     

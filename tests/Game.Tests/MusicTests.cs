@@ -124,10 +124,15 @@ namespace Game.Tests
             string file = SongFile(data);
             string md5 = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(File.ReadAllBytes(file))).ToLowerInvariant();
             string row = Panel + "LocalList/Content/-" + UgcCore.Utils.CRC32.GetCRC32("Harbor Walk.mp3_" + md5) + "/";
-            string output = Host.Run(data, OnNewLevel(Import(file, "Harbor Walk").Concat(new[] { "screen", "click " + row + "ConfirmBtn", "wait 10" }).ToArray()));
+            // First refused with the agreement unticked, which shows its tips.
+            string[] import = Import(file, "Harbor Walk");
+            const string Name = Panel + "LocalList/ImportMusic/nameView/";
+            string[] refused = { "click " + Name + "toggle", "click " + Name + "okBtn", "screen", "click " + Name + "toggle" };
+            string output = Host.Run(data, OnNewLevel(import.Take(5).Concat(refused).Concat(import.Skip(5)).Concat(new[] { "screen", "click " + row + "ConfirmBtn", "wait 10" }).ToArray()));
             string[] screens = output.Split("Canvas\n");
-            Assert.Contains("Message: The music was imported", screens[1]);
-            Assert.Contains("NameText: Harbor Walk", screens[2]);
+            Assert.Contains("tips\n              Text: Please agree to the user agreement first\n", screens[1]);
+            Assert.Contains("Message: The music was imported", screens[2]);
+            Assert.Contains("NameText: Harbor Walk", screens[3]);
             JsonNode index = JsonNode.Parse(File.ReadAllText(Path.Combine(UserAudio(data), "audio_info.info")));
             JsonNode imported = Assert.Single(index.AsObject()).Value;
             Assert.Equal("Harbor Walk.mp3", (string)imported["Name"]);

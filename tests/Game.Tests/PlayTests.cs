@@ -149,7 +149,8 @@ namespace Game.Tests
             string data = Seed();
             string output = Play(data, FirstLevel.Concat(new[] { "until " + LevelUp + "ConfirmBtn", "screen", "click " + LevelUp + "ConfirmBtn",
                 "until " + Passed + "backBtn", "screen", "click " + Passed + "backBtn",
-                "until " + FirstItem + "passObj", "screen" }).ToArray());
+                "until " + FirstItem + "passObj", "screen", "click " + Adventure + "pageToggle1", "screen" }).ToArray());
+            Assert.Contains("Message: More levels are coming soon", output.Split("Canvas\n").Last());
             Assert.Contains("cmd 10503 AdventureData {\"gameLevelId\":1001,\"rareNum\":1,\"commonNum\":1,\"schedule\":100} -> ok", output);
             Assert.Contains("goldCoinText: 1", output);
             Assert.Contains("textGoldCoin: 1/2", output);
