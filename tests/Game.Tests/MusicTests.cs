@@ -38,6 +38,9 @@ namespace Game.Tests
             string output = Host.Run(data, OnNewLevel(new[] { "click " + Panel + "linkBtn", "screen" }.Concat(Choose("SelectedList", Night)).Concat(new[] { "screen" }).ToArray()));
             string[] screens = output.Split("Canvas\n");
             Assert.Contains("NameText: Night", screens[1]);
+            // Each built-in track's length shows before it is played (Default's 4.5 s).
+            Assert.Contains("DurationText: 00:04", screens[1]);
+            Assert.DoesNotContain("DurationText: 00:00", screens[1]);
             Assert.Contains("OpenURL: https://creativecommons.org/licenses/by/4.0/", output);
             JsonNode music = LevelMusic(data);
             Assert.Equal("Night.mp3", (string)music["Name"]);
@@ -121,10 +124,15 @@ namespace Game.Tests
             string file = SongFile(data);
             string md5 = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(File.ReadAllBytes(file))).ToLowerInvariant();
             string row = Panel + "LocalList/Content/-" + UgcCore.Utils.CRC32.GetCRC32("Harbor Walk.mp3_" + md5) + "/";
-            string output = Host.Run(data, OnNewLevel(Import(file, "Harbor Walk").Concat(new[] { "screen", "click " + row + "ConfirmBtn", "wait 10" }).ToArray()));
+            // First refused with the agreement unticked, which shows its tips.
+            string[] import = Import(file, "Harbor Walk");
+            const string Name = Panel + "LocalList/ImportMusic/nameView/";
+            string[] refused = { "click " + Name + "toggle", "click " + Name + "okBtn", "screen", "click " + Name + "toggle" };
+            string output = Host.Run(data, OnNewLevel(import.Take(5).Concat(refused).Concat(import.Skip(5)).Concat(new[] { "screen", "click " + row + "ConfirmBtn", "wait 10" }).ToArray()));
             string[] screens = output.Split("Canvas\n");
-            Assert.Contains("Message: The music was imported", screens[1]);
-            Assert.Contains("NameText: Harbor Walk", screens[2]);
+            Assert.Contains("tips\n              Text: Please agree to the user agreement first\n", screens[1]);
+            Assert.Contains("Message: The music was imported", screens[2]);
+            Assert.Contains("NameText: Harbor Walk", screens[3]);
             Assert.Contains("OpenURL: http://127.0.0.1:18090/files/help/agreement?language=en", output);
             Assert.Equal(new[] { 200 }, Host.OpenedPages(output));
             JsonNode index = JsonNode.Parse(File.ReadAllText(Path.Combine(UserAudio(data), "audio_info.info")));
