@@ -111,16 +111,19 @@ namespace Game.Tests
             Assert.DoesNotContain("Exception", output);
         }
 
-        /// <summary>The blocks page's scenery: decoration, turnable decoration (its rotation bar at its upper right, tapped once),
-        /// twinkle, shake (the runner passes it in the test play), bottom text sign, two continuous blocks side by side. The bar
-        /// is 0.3 of a cell (41 pixels) up and right of cell 4,3's centre.</summary>
+        /// <summary>The blocks page's scenery: decoration, turnable decoration, twinkle, shake (the runner passes it in the test play),
+        /// bottom text sign, two continuous blocks side by side; the sign selected, the turnable's rotation bar (0.3 of a cell, 41
+        /// pixels, up and right of cell 4,3's centre) tapped once, the palette's item chosen and put down, then the sign selected again
+        /// shows its Property button.</summary>
         [Fact]
         public void TheSceneryIsPlacedFromThePaletteTurnedSavedTestPlayedAndReopened()
         {
             string data = AccountTests.Seed("Maker");
-            string[] scenery = Place(17, 2, 3).Concat(Place(18, 4, 3)).Concat(new[] { "press 1329 782", "release" })
-                .Concat(Place(19, 6, 3)).Concat(Place(20, 8, 3)).Concat(Place(21, 10, 3)).Concat(Place(22, 12, 3)).Concat(new[] { "press " + Cell(13, 3), "release" }).ToArray();
+            string[] scenery = Place(17, 2, 3).Concat(Place(18, 4, 3)).Concat(Place(19, 6, 3)).Concat(Place(20, 8, 3)).Concat(Place(21, 10, 3))
+                .Concat(Place(22, 12, 3)).Concat(new[] { "press " + Cell(13, 3), "release", "click " + Item(22), "press " + Cell(10, 3), "release",
+                "press 1329 782", "release", "click " + Item(22), "click " + Item(22), "press " + Cell(10, 3), "release", "screen" }).ToArray();
             string output = Host.Run(data, AccountTests.TypedLogin.Concat(CreateLevel("Hills")).Concat(scenery).Concat(SaveTestPlayAndReopen(150)).ToArray());
+            Assert.Contains("    PropertyBtn(Clone)", output.Split("Canvas\n")[1]);
             string level = Assert.Single(Levels(data));
             Assert.Equal(new[] { "170@2,3", "171@4,3", "172@6,3", "173@8,3", "174@10,3", "175@12,3", "175@13,3" }, Objects(level));
             JsonNode[] saved = Read(level, "data.uld")["ObjectDataList"].AsArray().Select(o => JsonNode.Parse((string)o["ObjectData"])).ToArray();

@@ -68,6 +68,7 @@ namespace Script.GameEditor.Operation.State
         {
             _downObject = null;
             _canDrag = false;
+            _canProcessTap = false;
             // The Drager is disposed only when an object was still selected.
             if (!_selectedObject)
             {
