@@ -67,6 +67,7 @@ namespace Game.Tests
             Assert.DoesNotContain("Exception", output);
         }
 
+        /// <summary>After the eraser (its button, then E) a palette item chosen once draws by tap and by drag.</summary>
         [Fact]
         public void AnOpenedLevelHasItsObjectsWhereTheyWereSavedAndPlaysFromTheList()
         {
@@ -74,9 +75,10 @@ namespace Game.Tests
             string output = Host.Run(data, AccountTests.TypedLogin.Concat(CreateLevel("Hills")).Concat(new[] {
                 "click " + Item(1), "press " + Cell(2, 3), "drag " + Cell(5, 3), "release", "click " + Bar + "Save(Clone)",
                 "click " + Bar + "Return(Clone)", "until " + Row(2, "editBtn"), "click " + Row(2, "editBtn"), "until " + Bar + "Save(Clone)", "wait 30",
-                "click " + Bar + "Eraser(Clone)", "press " + Cell(3, 3), "release", "click " + Bar + "Save(Clone)",
+                "click " + Bar + "Eraser(Clone)", "press " + Cell(3, 3), "release", "click " + Item(1), "press " + Cell(6, 3), "release",
+                "key E", "press " + Cell(4, 3), "release", "click " + Item(1), "press " + Cell(7, 3), "drag " + Cell(8, 3), "release", "click " + Bar + "Save(Clone)",
                 "click " + Bar + "Return(Clone)", "until " + Row(2, "playBtn"), "click " + Row(2, "playBtn"), "wait 120", "screen" }).ToArray());
-            Assert.Equal(new[] { "1@2,3", "1@4,3", "1@5,3" }, Objects(Assert.Single(Levels(data))));
+            Assert.Equal(new[] { "1@2,3", "1@5,3", "1@6,3", "1@7,3", "1@8,3" }, Objects(Assert.Single(Levels(data))));
             string playing = output.Split("Canvas\n").Last();
             Assert.DoesNotContain("LevelFileList(Clone)", playing);
             Assert.DoesNotContain("Save(Clone)", playing);

@@ -3,14 +3,14 @@ using UnityEngine.UI;
 namespace UgcComponent
 {
     /// <summary>
-    /// Toggle whose IsOn is its isOn: setting it to a new value raises onValueChanged.
+    /// Toggle whose IsOn mirrors a state: setting it changes isOn without raising onValueChanged.
     /// </summary>
     public class UToggle : Toggle
     {
         public bool IsOn
         {
             get { return isOn; }
-            set { isOn = value; }
+            set { SetIsOnWithoutNotify(value); }
         }
     }
 }
