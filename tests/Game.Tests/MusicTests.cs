@@ -64,11 +64,12 @@ namespace Game.Tests
         {
             string data = AccountTests.Seed("Maker");
             string output = Host.Run(data, OnNewLevel(new[] { "click " + Panel + "SearchToggle", "text " + Panel + "SearchList/searchInput sky", "until " + Panel + "SearchList/Content/9003", "screen" }
-                .Concat(Choose("SearchList", Skyline)).ToArray()));
+                .Concat(Choose("SearchList", Skyline)).Concat(new[] { "until " + EditorTests.Bar + "EditMusicBtn(Clone)", "click " + EditorTests.Bar + "EditMusicBtn(Clone)",
+                "until " + EditorTests.Bar + "MusicEditPanel(Clone)/Confirm", "wait 10", "screen" }).ToArray()));
             string found = output.Split("Canvas\n")[1];
             Assert.Contains("NameText: Skyline", found);
             Assert.Contains("NameText: SkyHarbor", found);
-            Assert.Contains("DurationText: 02:10", found);
+            Assert.Contains("DurationText: 00:03", found);
             Assert.DoesNotContain("NameText: Ocean", found);
             Assert.Contains("uploader: Mira", found);
             string md5 = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(File.ReadAllBytes(Path.Combine(Host.Root, "Assets", "Server", "music", "Skyline.mp3")))).ToLowerInvariant();
@@ -76,7 +77,9 @@ namespace Game.Tests
             Assert.True(File.Exists(Path.Combine(cache, md5 + ".mp3")));
             byte[] wav = File.ReadAllBytes(Path.Combine(cache, md5 + ".wav"));
             Assert.Equal("RIFFWAVE", System.Text.Encoding.ASCII.GetString(wav, 0, 4) + System.Text.Encoding.ASCII.GetString(wav, 8, 4));
-            Assert.Equal(5 * 1152 * 2 * 2, BitConverter.ToInt32(wav, 40));
+            Assert.Equal(90 * 1152 * 2, BitConverter.ToInt32(wav, 40));
+            // The music edit panel shows the file's own 3.24 s.
+            Assert.Contains("DescLabel: 00:03", output.Split("Canvas\n")[2]);
             JsonNode music = LevelMusic(data);
             Assert.Equal("Skyline.mp3", (string)music["Name"]);
             Assert.Equal(2, (int)music["AudioFileType"]);

@@ -87,6 +87,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARunAsABoughtRoleSoundsItsJumpAndItsDeath()
+        {
+            // The account owns role 510001 and uses it, as the shop's bag leaves it; a tap on the right half jumps early in the run
+            // and the second adventure level's spike ends it.
+            string data = AccountTests.Seed("Runner");
+            string accounts = Path.Combine(data, "server", "accounts.json");
+            JsonNode store = JsonNode.Parse(File.ReadAllText(accounts));
+            store["accounts"][0]["items"] = new JsonArray(510001);
+            store["accounts"][0]["roles"]["roleImg"] = "510001";
+            File.WriteAllText(accounts, store.ToJsonString());
+            string output = RunObjectTests.Play(data, 2, new[] { "until Canvas/LayerMain/ReadyUI(Clone)/playParent/go", "wait 80", "press 1700 900", "release",
+                "until " + Progress + "processText", "sounds" });
+            Assert.Contains("sound: jump volume 0.5\n", output);
+            Assert.Contains("sound: die volume 0.5\n", output);
+        }
+
+        [Fact]
         public void TheSettingsVolumesReachTheOutputAndTheClicksTheRunsJumpAndCoinAndTheWelcomeTrackAreHeard()
         {
             const string Jump = "Canvas/LayerMain/ControllerBtn(Clone)/Parkour/model0/FullScreen/jump";
