@@ -125,7 +125,7 @@ namespace Game.Tests
             string output = Host.Run(Seed("Runner"), Start, "text " + Login + "UserName " + Number, "click " + Login + "LoginBtn", "screen",
                 "click Canvas/LayerAlert/Alert(Clone)/ReturnBtn", "text " + Login + "Password wrong1", "click " + Login + "LoginBtn", "until Canvas/LayerAlert/Alert(Clone)/ReturnBtn", "screen");
             string[] screens = output.Split("Canvas\n");
-            Assert.Contains("Message: 用户名或者密码是空", screens[1]);
+            Assert.Contains("Message: The account or the password is empty", screens[1]);
             Assert.Contains("userPlaceholder: Phone number", screens[1]);
             Assert.Contains("Message: Wrong password", screens[2]);
             Assert.DoesNotContain("StartGamePanel", output);

@@ -63,18 +63,26 @@ namespace Game.Tests
             Assert.Equal(1009, (int)EditorTests.Read(level, "data.uld")["BackgroundSrcId"]);
             Assert.Equal("dunes.png", (string)EditorTests.Read(level, "data.uld")["BackgroundInfo"]["ImageName"][0]);
             Assert.Equal(1.5f, (float)EditorTests.Read(level, "data.uld")["BackgroundInfo"]["Scale"]);
+            Assert.Equal(0.5f, (float)EditorTests.Read(level, "data.uld")["BackgroundInfo"]["HSpeed"]);
+            Assert.Contains("Message: Please choose a picture first", output.Split("Canvas\n")[1]);
+            Assert.Contains("Message: Delete the chosen background?", output.Split("Canvas\n")[2]);
             Assert.True(File.Exists(Path.Combine(level, "image", "background", "dunes.png")));
             Assert.True(File.Exists(Path.Combine(level, "image", "level_thumb_s")), "the snapshot made on the first save");
             Assert.DoesNotContain("Exception", output);
         }
 
-        /// <summary>From the editor: a picture imported in the background panel, its scale slider dragged to the middle (1.5), and chosen for the level.</summary>
+        /// <summary>From the editor: a picture imported in the background panel, its scale slider dragged to the middle (1.5) and its speed slider
+        /// to a quarter (saved doubled, 0.5), and chosen for the level, after its confirm and delete were asked for with no picture chosen
+        /// and with one (cancelled).</summary>
         static string[] ImportPicture(string data)
         {
             return new[] { OpenSettings, "until " + Setting + "ChangeBackgroundBtn", "click " + Setting + "ChangeBackgroundBtn",
                 "until " + Backgrounds + "UserDefinedBtn", "click " + Backgrounds + "UserDefinedBtn", "dialog " + Picture(data, "dunes.png", 1280, 720),
-                "click " + Import + "ImportBtn", "press 120 840", "drag 210 840", "release", "click " + Import + "SaveBtn", "click Canvas/LayerAlert/Alert(Clone)/ReturnBtn",
-                "click " + Import + "CloseBtn", "click " + Backgrounds + "UserDefinedView/Content/CustomItem(Clone)", "click " + Backgrounds + "CustomConfirmBtn" };
+                "click " + Import + "ImportBtn", "press 120 840", "drag 210 840", "release",
+                "press 300 790", "drag 135 790", "release", "click " + Import + "SaveBtn", "click Canvas/LayerAlert/Alert(Clone)/ReturnBtn",
+                "click " + Import + "CloseBtn", "click " + Backgrounds + "CustomConfirmBtn", "screen", "click Canvas/LayerAlert/Alert(Clone)/ReturnBtn",
+                "click " + Backgrounds + "UserDefinedView/Content/CustomItem(Clone)", "click " + Backgrounds + "deleteBtn", "screen",
+                "click Canvas/LayerAlert/Alert(Clone)/CancelBtn", "click " + Backgrounds + "CustomConfirmBtn" };
         }
 
         [Fact]

@@ -67,6 +67,27 @@ namespace Game.Tests
             Assert.DoesNotContain("Exception", output);
         }
 
+        /// <summary>A tap outside a dialog closes it and reaches nothing under it: contact and the announcements over the main screen's
+        /// My levels button (750,1060), the level mode choice and the new level's name over My levels' PC download button (180,1036).</summary>
+        [Fact]
+        public void ATapOutsideADialogClosesItAndReachesNothingUnderIt()
+        {
+            string data = AccountTests.Seed("Maker");
+            string[] tap(string x, string y) => new[] { "press " + x + " " + y, "release", "wait 5", "screen" };
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { "click " + Main + "qqGroup", "until Canvas/LayerWindow/ContactPanel(Clone)/link" })
+                .Concat(tap("750", "1060")).Concat(new[] { "click " + Main + "PresentBtn", "until Canvas/LayerWindow/AnnouncementPanel(Clone)/notice 300" })
+                .Concat(tap("750", "1060")).Concat(new[] { "click " + Main + "MyLevelBtn", "until " + List + "Content/file_item1/createLevelBtn",
+                "click " + List + "Content/file_item1/createLevelBtn" }).Concat(tap("180", "1036")).Concat(new[] { "click " + List + "Content/file_item1/createLevelBtn",
+                "click Canvas/LayerWindow/SelectLevelModePanel(Clone)/parkourBtn", "until " + Info + "confirmBtn" }).Concat(tap("180", "1036")).ToArray());
+            string[] screens = output.Split("Canvas\n");
+            string[] dialogs = { "ContactPanel", "AnnouncementPanel", "SelectLevelModePanel", "CreateLevelInfoPanel" };
+            for (int i = 0; i < 4; i++) Assert.DoesNotContain(dialogs[i], screens[i + 1]);
+            Assert.DoesNotContain("LevelFileList", screens[1] + screens[2]);
+            Assert.Contains("LevelFileList(Clone)", screens[4]);
+            Assert.DoesNotContain("download/pc", output);
+            Assert.DoesNotContain("Exception", output);
+        }
+
         [Fact]
         public void AnOpenedLevelHasItsObjectsWhereTheyWereSavedAndPlaysFromTheList()
         {

@@ -222,11 +222,12 @@ namespace Game.Tests
             string[] add(string t) => new[] { "text " + Tag + "InputField " + t, "click " + Tag + "MyTagAddBtn", Reply };
             string output = Host.Run(data, OpenLibrary(Player, new[] { "click " + Lib + "RecommList/" + Item + "ItemBtn", "until " + Info + "PlayBtn1",
                 "click " + Info + "TagGrid/TagItem(Clone)", "until " + Tag + "MyTagAddBtn", Reply, "screen" }
-                .Concat(add("jump")).Concat(add("hard")).Concat(add("long")).Concat(add("neat"))
-                .Concat(new[] { "click " + Tag + "MyTagGrid/MyTagItem(Clone)/RemoveBtn", Reply, "screen", "click " + Tag + "CloseBtn", "wait 5", "screen" }).ToArray()));
+                .Concat(add("jump")).Concat(add("hard")).Concat(add("long")).Concat(new[] { "text " + Tag + "InputField neat", "click " + Tag + "MyTagAddBtn", "screen", Reply,
+                "click " + Tag + "MyTagGrid/MyTagItem(Clone)/RemoveBtn", Reply, "screen", "click " + Tag + "CloseBtn", "wait 5", "screen" }).ToArray()));
             string[] screens = output.Split("Canvas\n");
             Assert.Contains("Text: fast", Between(screens[1], "RecommendTagGrid", "SeverTagItem"));
-            string details = Between(screens[3], "LevelItemInfo", "LayerAlert");
+            Assert.Contains("ScreenText: You can add at most three tags", screens[2]);
+            string details = Between(screens[4], "LevelItemInfo", "LayerAlert");
             Assert.Contains("Text: long", details);
             Assert.DoesNotContain("Text: jump", details);
             var mine = Stored(id)["labels"].AsObject().First(p => p.Value.AsArray().All(t => (string)t != "fast")).Value.AsArray().Select(t => (string)t);

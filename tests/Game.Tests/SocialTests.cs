@@ -48,7 +48,9 @@ namespace Game.Tests
                 "click " + Account + "accountToggle", "click " + Account + "accountView/logoutBtn", "until " + Login + "LoginBtn",
                 "text " + Login + "UserName 13800138001", "text " + Login + "Password secret1", "click " + Login + "LoginBtn",
                 "until " + Main + "RoleInfoBtn", "click " + Main + "RoleInfoBtn", "until " + Account + "msgToggle", "click " + Account + "msgToggle",
-                "until " + Account + "msgView/cellRoot/itemGo(Clone)", "screen", "click " + Account + "followToggle", "click " + Account + "followView/funsToggle",
+                "until " + Account + "msgView/cellRoot/itemGo(Clone)",
+                "click " + Account + "msgView/cellRoot/itemGo(Clone)/DelToggle", "click " + Account + "msgView/delBtn", "screen",
+                "click Canvas/LayerAlert/Alert(Clone)/CancelBtn", "click " + Account + "followToggle", "click " + Account + "followView/funsToggle",
                 "until " + Fans + "10000001", "screen"));
             string[] screens = output.Split("Canvas\n");
             Assert.Contains("nameText: Jumper", screens[1]);
@@ -56,6 +58,7 @@ namespace Game.Tests
             Assert.Contains("likedText: 1", screens[1]);
             Assert.Contains("Text: Hello Jumper", screens[2]);
             Assert.Contains("Text: Hello Jumper", screens[3]);
+            Assert.Contains("Message: Delete these messages?", screens[3]);
             Assert.Contains("nameText: 【Runner】", screens[4]);
             Assert.Contains("likeNumText: 1", screens[4]);
             Assert.DoesNotContain("followScroll", screens[4]);
