@@ -91,10 +91,9 @@ namespace Game.Tests
         {
             // The account owns role 510001 and uses it, as the shop's bag leaves it; a tap on the right half jumps early in the run
             // and the second adventure level's spike ends it.
-            string data = AccountTests.Seed("Runner");
+            string data = ShopTests.Seed(0, 0, 510001);
             string accounts = Path.Combine(data, "server", "accounts.json");
             JsonNode store = JsonNode.Parse(File.ReadAllText(accounts));
-            store["accounts"][0]["items"] = new JsonArray(510001);
             store["accounts"][0]["roles"]["roleImg"] = "510001";
             File.WriteAllText(accounts, store.ToJsonString());
             string output = RunObjectTests.Play(data, 2, new[] { "until Canvas/LayerMain/ReadyUI(Clone)/playParent/go", "wait 80", "press 1700 900", "release",
