@@ -166,8 +166,10 @@ namespace UnityPlayer
                         Frames(int.Parse(parts[1]));
                         break;
                     case "until":
-                        int most = parts.Length > 2 ? int.Parse(parts[2]) : 36000;
-                        for (int i = 0; GameObject.Find(parts[1]) == null; i++)
+                        // "until <path>: <text>" runs until the object shows that text (as screen prints it).
+                        string wanted = parts[1].EndsWith(":") ? (parts.Length > 2 ? parts[2] : "") : null, path = parts[1].TrimEnd(':');
+                        int most = parts.Length > 2 && wanted == null ? int.Parse(parts[2]) : 36000;
+                        for (int i = 0; GameObject.Find(path) == null || wanted != null && Shown(GameObject.Find(path).transform) != wanted; i++)
                         {
                             if (i == most || Quit) { Output.WriteLine("until: " + parts[1] + " not shown after " + i + " frames"); break; }
                             Frames(1);
@@ -219,9 +221,15 @@ namespace UnityPlayer
         void PrintScreen(Transform t, string indent)
         {
             if (!t.gameObject.activeSelf) return;
-            string shown = t.GetComponent<InputField>()?.text ?? t.GetComponent<Text>()?.text;
-            Output.WriteLine(indent + t.name + (string.IsNullOrEmpty(shown) ? "" : ": " + shown.Replace("\n", " ")));
+            string shown = Shown(t);
+            Output.WriteLine(indent + t.name + (string.IsNullOrEmpty(shown) ? "" : ": " + shown));
             foreach (Transform child in t) PrintScreen(child, indent + "  ");
+        }
+
+        /// <summary>The text an object shows on the host's display, on one line.</summary>
+        static string Shown(Transform t)
+        {
+            return (t.GetComponent<InputField>()?.text ?? t.GetComponent<Text>()?.text)?.Replace("\n", " ");
         }
 
         /// <summary>One frame of the first finger touching the screen at that point.</summary>

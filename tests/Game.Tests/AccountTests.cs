@@ -166,9 +166,9 @@ namespace Game.Tests
             string data = Seed("Runner");
             string output = Host.Run(data, Then(TypedLogin, "click " + Main + "RoleInfoBtn",
                 "click " + Profile + "modifyNameBtn", "text Canvas/LayerTop/ModifyNamePanel(Clone)/input Swift",
-                "click Canvas/LayerTop/ModifyNamePanel(Clone)/confirmButton",
+                "click Canvas/LayerTop/ModifyNamePanel(Clone)/confirmButton", "until " + Profile + "nameText: Swift",
                 "click " + Profile + "signView/modifySignBtn", "text Canvas/LayerTop/ModifySignPanel(Clone)/input Hello there",
-                "click Canvas/LayerTop/ModifySignPanel(Clone)/confirmButton",
+                "click Canvas/LayerTop/ModifySignPanel(Clone)/confirmButton", "until " + Profile + "signView/signText: Hello there",
                 "click " + Profile + "icon", "click " + Profile + "portraitSelect/itemRoot/2", "click " + Profile + "portraitSelect/confirmBtn", Reply, "screen"));
             JsonNode roles = Stored(data, Number)["roles"];
             Assert.Equal("Swift", (string)roles["nickName"]);
