@@ -169,7 +169,7 @@ namespace UnityPlayer
                         // "until <path>: <text>" runs until the object shows that text (as screen prints it).
                         string wanted = parts[1].EndsWith(":") ? (parts.Length > 2 ? parts[2] : "") : null, path = parts[1].TrimEnd(':');
                         int most = parts.Length > 2 && wanted == null ? int.Parse(parts[2]) : 36000;
-                        for (int i = 0; GameObject.Find(path) == null || wanted != null && Shown(GameObject.Find(path).transform) != wanted; i++)
+                        for (int i = 0; !(GameObject.Find(path) is GameObject found && (wanted == null || Shown(found.transform) == wanted)); i++)
                         {
                             if (i == most || Quit) { Output.WriteLine("until: " + parts[1] + " not shown after " + i + " frames"); break; }
                             Frames(1);
