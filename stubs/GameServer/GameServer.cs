@@ -106,13 +106,13 @@ namespace GameServerStub
 
         public void Stop()
         {
-            var listener = _listener;
+            var listener = Interlocked.Exchange(ref _listener, null);
             if (listener == null)
             {
                 return;
             }
-            _listener = null;
-            // The requests being answered finish first: closing the listener disposes their responses.
+            // The requests being answered finish first: closing the listener disposes their responses. One taken
+            // after this point sees _listener cleared and is dropped (AcceptLoop).
             SpinWait.SpinUntil(() => Volatile.Read(ref _serving) == 0, 2000);
             try
             {
@@ -164,6 +164,12 @@ namespace GameServerStub
                     continue;
                 }
                 Interlocked.Increment(ref _serving);
+                if (Volatile.Read(ref _listener) != listener)
+                {
+                    Interlocked.Decrement(ref _serving);
+                    WriteLog("stopping: dropped " + context.Request.HttpMethod + " " + context.Request.RawUrl);
+                    break;
+                }
                 _ = Task.Run(() => Serve(context));
             }
         }
