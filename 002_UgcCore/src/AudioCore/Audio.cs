@@ -287,7 +287,7 @@ namespace UgcCore.AudioCore
             
             AudioInfo audioInfo = new AudioInfo();
             
-            audioClip.GetData(data, channel);
+            audioClip.GetData(data, 0);
 
             audioInfo.Data = data;
             audioInfo.Channels = audioClip.channels;
