@@ -29,12 +29,11 @@ namespace UgcCore.CameraCore
         }
 
         /// <summary>
-        /// Sets the z rotation to Z_POS, the same value used for position depth.
+        /// Keeps the requested z rotation; only position depth is pinned to Z_POS.
         /// </summary>
         public override void SetRotation(Vector3 vector3)
         {
             var value = vector3;
-            value.z = Z_POS;
             base.SetRotation(value);
         }
 
@@ -47,7 +46,7 @@ namespace UgcCore.CameraCore
 
         public void SetRotation(Vector2 vector2)
         {
-            var vector3 = new Vector3(vector2.x, vector2.y, Z_POS);
+            var vector3 = new Vector3(vector2.x, vector2.y, 0f);
 
             base.SetRotation(vector3);
         }
