@@ -94,7 +94,6 @@ namespace UgcCore.Effects
                 if (particleSystem.main.loop)
                 {
                     _isLooping = true;
-                    break;
                 }
             }
         }
