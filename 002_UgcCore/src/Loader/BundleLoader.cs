@@ -91,6 +91,14 @@ namespace UgcCore.Loader
             }
             var assetBundle = AssetBundle.LoadFromFile(System.IO.Path.Combine(SourcePath,_bundleName));
             _assetBundle.Add(assetBundle);
+            if (assetBundle == null)
+            {
+                ErrorMessage = "load package is null:" + Path.Combine(SourcePath, _bundleName);
+                DispatchEvent();
+                _mainBundle.Unload(true);
+                GameApplication.CurrentApplication.GetCoroutineExecutor().StartCoroutine(DelayUnload());
+                return;
+            }
             _loadedObject = assetBundle.LoadAsset(_bundleName);
             if (!_cacheList.ContainsKey(SourcePath))
                 _cacheList.Add(SourcePath,_loadedObject);
@@ -119,7 +127,8 @@ namespace UgcCore.Loader
         {
             foreach (var bundle in _assetBundle)
             {
-                bundle.Unload(unloadAllLoadedObjects);
+                if (bundle != null)
+                    bundle.Unload(unloadAllLoadedObjects);
             }
         }
         
