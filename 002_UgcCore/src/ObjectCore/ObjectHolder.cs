@@ -52,9 +52,10 @@ namespace UgcCore.ObjectCore
 
         public void UpdateLocation(CoreObject coreObject, Vector3 newPosition)
         {
+            RemoveGridLocation(coreObject);
             coreObject.SetPosition(newPosition);
-            // This does not clear the old cells first, so stale cells remain unless the caller
-            // removes them; the parameterless overload removes then re-adds.
+            // The old cells are cleared before the move, like the parameterless overload, which
+            // removes then re-adds.
             AddGridLocation(coreObject);
         }
 
@@ -98,9 +99,19 @@ namespace UgcCore.ObjectCore
         /// </summary>
         public void RemoveGridLocation(List<Vector2> grid, int layerIndex)
         {
+            RemoveGridLocation(grid, layerIndex, null);
+        }
+
+        private void RemoveGridLocation(List<Vector2> grid, int layerIndex, CoreObject owner)
+        {
             foreach (var location in grid)
             {
                 if (!_refGridLocation.TryGetValue(location, out var dic))
+                {
+                    continue;
+                }
+
+                if (owner != null && (!dic.TryGetValue(layerIndex, out var held) || !ReferenceEquals(held, owner)))
                 {
                     continue;
                 }
@@ -458,7 +469,7 @@ namespace UgcCore.ObjectCore
                 return;
             }
 
-            RemoveGridLocation(coreObject.GetLocation(), coreObject.GetLayerIndex());
+            RemoveGridLocation(coreObject.GetLocation(), coreObject.GetLayerIndex(), coreObject);
         }
     }
 }
