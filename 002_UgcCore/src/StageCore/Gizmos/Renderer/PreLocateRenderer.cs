@@ -54,8 +54,8 @@ namespace UgcCore.StageCore.Gizmos.Renderer
             {
                 this.DrawOneRect(d.Point, d.RenderColor);
             }
-            // Vertices are assigned before triangles, so the triangle indices always point to
-            // vertices that exist.
+            // The mesh is cleared first, so the old triangles never point past the new vertices.
+            this._mesh.Clear();
             this._mesh.vertices = this._verticesList.ToArray();
             this._mesh.triangles = _trianglesList.ToArray();
             this._mesh.colors = _colorList.ToArray();
@@ -99,15 +99,26 @@ namespace UgcCore.StageCore.Gizmos.Renderer
             {
                 var data = d;
                 var index = _verticesList.IndexOf(data);
+                // A cell's quad starts at its point; the other corners can be the points of
+                // neighbouring cells.
+                while (index > -1 && index % 4 != 0)
+                {
+                    index = _verticesList.IndexOf(data, index + 1);
+                }
                 if (index <= -1)
                 {
                     continue;
                 }
 
-                _verticesList.RemoveAt(index);
-                _trianglesList.RemoveAt(index);
-                _colorList.RemoveAt(index);
+                _verticesList.RemoveRange(index, 4);
+                _trianglesList.RemoveRange(_trianglesList.Count - 6, 6);
+                _colorList.RemoveRange(index, 4);
+                --_count;
             }
+            this._mesh.Clear();
+            this._mesh.vertices = this._verticesList.ToArray();
+            this._mesh.triangles = _trianglesList.ToArray();
+            this._mesh.colors = _colorList.ToArray();
         }
     }
 }
