@@ -102,10 +102,10 @@ namespace UgcCore.UICore
 
         private IEnumerator AddUiAsync(int srcId)
         {
-            // If the id is already present this only waits a frame and still loads it again.
+            // If the id is already present nothing is loaded again.
             if (GetUiElement(srcId))
             {
-                yield return new WaitForEndOfFrame();
+                yield break;
             }
 
             //加载资源
