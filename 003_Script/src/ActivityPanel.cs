@@ -29,6 +29,7 @@ public class ActivityPanel : MonoBehaviour
     private void OnDestroy()
     {
         RemoveListener();
+        GameManager.GetInstance().GetModule<AccountModule>().LoginSuccessedEvent -= OnLogin;
     }
 
     private void OnActivityListDataCallback(ActivityListMessage message)
