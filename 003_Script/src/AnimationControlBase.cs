@@ -22,10 +22,10 @@ using Script.Module.Object;
 public class AnimationControlBase
 {
     /// <summary>
-    /// Static, so every instance shares one PlayerAnimation; Init creates it only for the first
-    /// instance, and each ContentUpdated rebinds it to that caller's Id and Animator.
+    /// Each instance owns its PlayerAnimation; Init creates it, and each ContentUpdated binds it
+    /// to this instance's Id and Animator.
     /// </summary>
-    protected static PlayerAnimation playerAnimation;
+    protected PlayerAnimation playerAnimation;
 
     protected int Id;
 
@@ -188,12 +188,13 @@ public class AnimationControlBase
     }
 
     /// <summary>
-    /// Must be called before dropping this object, since the controller events still point at its
-    /// methods.
+    /// Must be called before dropping this object, since the controller events and the update of
+    /// its own animation still point at its methods.
     /// </summary>
     public void DestoyEvent()
     {
         RemoveListener();
+        playerAnimation?.Stop();
     }
 
     /// <summary>
