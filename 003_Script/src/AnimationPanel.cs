@@ -386,9 +386,9 @@ public class AnimationPanel : MonoBehaviour
             var line = prevHandler.AddComponent<LineRenderer>();
             line.startWidth = line.endWidth = 0.333f;
             line.numCornerVertices = 10;
-            // A stored curved path is kept in block-local space and converted to world space for
-            // display; without one, the segment is a straight line to the new point.
-            if (prevHandlerComponent.animationPathPoint.path != null && prevHandlerComponent.animationPathPoint.path.Length > 0)
+            // A curved path stored with a loaded point is kept in block-local space and converted
+            // to world space for display; otherwise the segment is a straight line to the new point.
+            if (animationPathPoint != null && prevHandlerComponent.animationPathPoint.path != null && prevHandlerComponent.animationPathPoint.path.Length > 0)
             {
                 var pathPoints = new Vector3[prevHandlerComponent.animationPathPoint.path.Length];
                 Array.Copy(prevHandlerComponent.animationPathPoint.path, pathPoints, prevHandlerComponent.animationPathPoint.path.Length);
@@ -863,9 +863,9 @@ public class AnimationPanel : MonoBehaviour
     /// </summary>
     private void OnDisable()
     {
-        // previewObject stands for a panel that was opened; returning here also keeps the first
+        // workspace stands for a panel that was opened; returning here also keeps the first
         // disable, before any Open, from touching null cameras and workspace.
-        if (previewObject == null)
+        if (workspace == null)
         {
             return;
         }
@@ -873,7 +873,8 @@ public class AnimationPanel : MonoBehaviour
         PhysicsBulletSystem.RemoveAll();
 
         // Stops the preview before the objects it uses are destroyed.
-        HandleOnStopPreviewBtnClick();
+        if (previewObject != null)
+            HandleOnStopPreviewBtnClick();
 
         // Baked line meshes are not freed with their GameObjects, so each is destroyed here.
         var colliders = workspace.GetComponentsInChildren<MeshCollider>();
@@ -904,7 +905,9 @@ public class AnimationPanel : MonoBehaviour
         if (previewContainer != null)
             Destroy(previewContainer);
         Destroy(workspace);
-        Destroy(previewObject);
+        workspace = null;
+        if (previewObject != null)
+            Destroy(previewObject);
         previewObject = null;
         Destroy(previewCamera.gameObject);
         Destroy(depthCamera.gameObject);
@@ -1211,6 +1214,7 @@ public class AnimationPanel : MonoBehaviour
     /// <param name="target"></param>
     private void DeleteTimelineBlock(GameObject target)
     {
+        var removedWidth = target.GetComponent<RectTransform>().sizeDelta.x;
         for (int i = 0; i < eventTagNode.childCount; i++)
         {
             var component = eventTagNode.GetChild(i).GetComponent<AnimationEventComponent>();
@@ -1220,6 +1224,12 @@ public class AnimationPanel : MonoBehaviour
                 if (component.connectedTimelineBlock == target)
                 {
                     Destroy(component.gameObject);
+                }
+                else if (component.connectedTimelineBlock != null && component.connectedTimelineBlock.transform.position.x > target.transform.position.x)
+                {
+                    var offset = component.GetComponent<RectTransform>().anchoredPosition;
+                    offset.x -= removedWidth;
+                    component.GetComponent<RectTransform>().anchoredPosition = offset;
                 }
             }
         }
