@@ -187,6 +187,10 @@ public class AudioProcessor : MonoBehaviour
 
     void LateUpdate()
     {
+        if (shouldGetOutputData)
+        {
+            ProcessMasterOutput();
+        }
         PlayTaps();
     }
 
