@@ -79,6 +79,7 @@ public class AudioRecorderPanel : Script.UILogic.Common.CommonPanel
             }
         }
         levelHandler.SaveCustomBlockData(customBlockData);
+        isRecorded = false;
         _uiEventCenter.DispatchEvent(new CustomBlockEvent("custom_block_confirm", saveSrcId, CustomType.Voice));
         Close();
     }
