@@ -54,6 +54,7 @@ public class BackgroundDiscolorationBlockPanel : Script.UILogic.EditCommonPanel
 
     private void OnChanged(Color arg0)
     {
+        currentColorImage.color = arg0;
         targetColorShowImage.color = arg0;
     }
     
