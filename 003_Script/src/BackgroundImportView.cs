@@ -94,11 +94,16 @@ public class BackgroundImportView : MonoBehaviour
     }
 
     /// <summary>
-    /// Clamps typed text to 0..1 before driving the slider. float.Parse throws on empty or
-    /// non-numeric text, so clearing the field raises an exception.
+    /// Clamps typed text to 0..1 before driving the slider. Empty or non-numeric text is
+    /// ignored until a number is entered.
     /// </summary>
     private void OnSpeedInputValueChange(string value)
     {
+        float parsed;
+        if (!float.TryParse(value, out parsed))
+        {
+            return;
+        }
         if (float.Parse(value) > 1)
         {
             value = 1.ToString();
@@ -116,6 +121,11 @@ public class BackgroundImportView : MonoBehaviour
     /// </summary>
     private void OnScaleInputValueChange(string value)
     {
+        float parsed;
+        if (!float.TryParse(value, out parsed))
+        {
+            return;
+        }
         if (float.Parse(value) > 2)
         {
             value = 2.ToString();
