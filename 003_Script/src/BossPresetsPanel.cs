@@ -47,12 +47,18 @@ public class BossPresetsPanel : EditCommonPanel
     }
 
     /// <summary>
-    /// Negative input is made positive and zero becomes 1, so hp is always at least 1. int.Parse
-    /// throws on text that is not an integer, e.g. an empty field.
+    /// Negative input is made positive and zero becomes 1, so hp is always at least 1. Text that
+    /// is not an integer, e.g. an empty field, keeps the current hp and restores its text.
     /// </summary>
     public void HandleOnHpInputFieldEndEdit(string text)
     {
-        int inputValue = (int)Mathf.Abs(int.Parse(text));
+        int parsed;
+        if (!int.TryParse(text, out parsed))
+        {
+            hpInputField.text = hp.ToString();
+            return;
+        }
+        int inputValue = (int)Mathf.Abs(parsed);
         if (inputValue == 0)
         {
             inputValue = 1;

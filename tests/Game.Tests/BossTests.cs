@@ -95,7 +95,8 @@ namespace Game.Tests
                 "until " + EditorTests.List + "Content/file_item2/buttons/editBtn", "click " + EditorTests.List + "Content/file_item2/buttons/editBtn",
                 "until " + EditorTests.Bar + "Save(Clone)", "wait 30", "press " + EditorTests.Cell(2, 3), "release", "click " + EditorTests.Bar + "PropertyBtn(Clone)",
                 "until " + presets + "saveBtn 300", "click " + presets + "avatarBtn", "click " + presets + "bossList/sample(Clone)#2",
-                "click " + presets + "bulletBtn", "click " + presets + "bulletList/sample(Clone)#1", "text " + presets + "hpInputField -30", "screen",
+                "click " + presets + "bulletBtn", "click " + presets + "bulletList/sample(Clone)#1", "text " + presets + "hpInputField -30",
+                "text " + presets + "hpInputField", "screen",
                 "click " + presets + "saveBtn", "wait 5", "click " + EditorTests.Bar + "Save(Clone)", "wait 5" }).ToArray());
             JsonNode saved = EditorTests.Read(Assert.Single(EditorTests.Levels(data)), "data.uld")["ObjectDataList"].AsArray().Single(o => (int)o["SrcId"] == 91);
             JsonNode boss = JsonNode.Parse((string)saved["ObjectData"]);
