@@ -25,7 +25,7 @@ public class CurrencyUI : MonoBehaviour
 
     private void OnInitialized()
     {
-        // Subscribes only once; the handlers are never removed here, so a second subscription
+        // Subscribes only once; the handlers are removed only on destroy, so a second subscription
         // would update the text twice.
         if (init)
         {
@@ -76,5 +76,15 @@ public class CurrencyUI : MonoBehaviour
         // Reads the balances again on enable, since any change made while disabled may not have
         // updated the text.
         Show();
+    }
+
+    void OnDestroy()
+    {
+        if (!init)
+        {
+            return;
+        }
+        GameManager.GetInstance().GetModule<CurrencyModule>().GetCurrency(CurrencyType.Coin).CurrencyChangedEvent -= OnCurrencyChangeCoin;
+        GameManager.GetInstance().GetModule<CurrencyModule>().GetCurrency(CurrencyType.Diamond).CurrencyChangedEvent -= OnCurrencyChangeDiamond;
     }
 }
