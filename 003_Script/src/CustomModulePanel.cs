@@ -304,8 +304,8 @@ public class CustomModulePanel : CommonPanel
     void OnSave()
     {
         // isHandering blocks double saves while the async matte load runs. It is cleared in
-        // SaveImage, so a save that never reaches SaveImage leaves saving disabled.
-        if (isHandering) return;
+        // SaveImage, when the matte fails to load, and when the panel is shown again.
+        if (isHandering || currentItem == null) return;
         isHandering = true;
         resultTexture = GetImage();
         //对采集的数据和马赛克掩码叠加处理，如果官方标识为开启的话
@@ -580,9 +580,13 @@ public class CustomModulePanel : CommonPanel
     /// <param name="isSave">是否是朝保存,masking默认存</param>
     void Load(string path, Action<Texture2D> callback, bool isSave = true, string promptKey = "common_image_handle")
     {
-        // Only one load runs at a time. Load requests made meanwhile are dropped without calling
-        // their callback.
-        if (isLoading) return;
+        // Only one load runs at a time. Load requests made meanwhile wait until the current load
+        // finishes.
+        if (isLoading)
+        {
+            StartCoroutine(WaitAndLoad(path, callback, isSave, promptKey));
+            return;
+        }
         isLoading = true;
         if (isSave)
         {
@@ -605,6 +609,12 @@ public class CustomModulePanel : CommonPanel
         }
     }
 
+    IEnumerator WaitAndLoad(string path, Action<Texture2D> callback, bool isSave, string promptKey)
+    {
+        while (isLoading) yield return null;
+        Load(path, callback, isSave, promptKey);
+    }
+
     IEnumerator LoadImage(string path, Action<Texture2D> callback, bool isSave, string promptKey)
     {
         ShowPromptUseKey(promptKey);
@@ -612,9 +622,8 @@ public class CustomModulePanel : CommonPanel
         DownloadHandlerTexture texDl = new DownloadHandlerTexture(true);
         www.downloadHandler = texDl;
         yield return www.SendWebRequest();
-        // isDone is also true after a failed request, so the callback can receive an invalid
-        // texture.
-        if (www.isDone)
+        // A failed request neither calls the callback nor fills the cache.
+        if (www.isDone && string.IsNullOrEmpty(www.error))
         {
             if (isSave)
             {
@@ -624,6 +633,10 @@ public class CustomModulePanel : CommonPanel
             }
             callback?.Invoke(texDl.texture);
         }
+        else if (callback == (Action<Texture2D>)HanderMatte)
+        {
+            isHandering = false;
+        }
         ClosePrompt();
         isLoading = false;
     }
@@ -631,6 +644,8 @@ public class CustomModulePanel : CommonPanel
     protected override void OnShow()
     {
         base.OnShow();
+        isLoading = false;
+        isHandering = false;
         importImage.gameObject.SetActive(false);
         saveParent.SetActive(false);
         officalImage.gameObject.SetActive(false);
