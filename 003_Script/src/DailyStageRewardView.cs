@@ -149,6 +149,12 @@ public class DailyStageRewardView : MonoBehaviour
                 item = configData.GetShopClothesDataByItemId(cloth);
             }
 
+            if (item == null)
+            {
+                Next();
+                return;
+            }
+
             var imagePath = GameConfigData.GetImageRootPath(Path.Combine("shop", item.ImgPath));
             clothTf.GetComponent<Image>().sprite = ResourceModule.CreateUISprite(imagePath, clothTf.rect);
             clothTf.GetComponentInChildren<Text>(true).text = LocalizationManager.GetTranslation(item.ItemName);
@@ -173,8 +179,8 @@ public class DailyStageRewardView : MonoBehaviour
     }
 
     /// <summary>
-    /// Starting at state 0 and calling Next begins the shake at once, so Start's own reset only
-    /// applies when the object is enabled for the first time.
+    /// Running Start's reset, which starts at state 0 and calls Next, begins the shake at once with
+    /// every panel restored, each time the view is shown.
     /// </summary>
     public void Show(int coin, int addExp, int cloth, int level)
     {
@@ -183,8 +189,7 @@ public class DailyStageRewardView : MonoBehaviour
         this.cloth = cloth;
         this.level = level;
         gameObject.SetActive(true);
-        state = 0;
-        Next();
+        Start();
     }
 
     public void Hide()
