@@ -89,7 +89,10 @@ public class FullScreenController : MonoBehaviour, IPlayerController, IPointerDo
     public void OnPointerUp(PointerEventData eventData)
     {
         Release();
-        JumpUp();
+        if (eventData.pressPosition.x >= Screen.width / 2f)
+        {
+            JumpUp();
+        }
     }
 
     public int GetControlMode()
