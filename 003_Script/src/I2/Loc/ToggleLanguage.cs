@@ -27,6 +27,8 @@ namespace I2.Loc
                 // Wraps to the first language. With 3 languages, index 2 becomes 0.
                 curIdx %= all.Count;
             }
+            if (curIdx < all.Count)
+                LocalizationManager.CurrentLanguage = all[curIdx];
             this.Invoke(nameof(test), 3);
         }
     }
