@@ -154,6 +154,7 @@ public class MysticalRewardPanel : MonoBehaviour
         if (!message.flat)
         {
             Second = message.time;
+            IsInvokeTime = true;
             // The label is set right away so it does not show a stale value until the next
             // one-second tick.
             Time.text = TimeUtil.GetTimeFormat(message.time);
@@ -189,6 +190,7 @@ public class MysticalRewardPanel : MonoBehaviour
             // After a claim the server sends the wait until the next one, and the countdown starts
             // again from it.
             Second = message.time;
+            IsInvokeTime = true;
             Time.text =TimeUtil.GetTimeFormat(message.time);
             ActivityRewardData data = new ActivityRewardData();
             data.Type = ActivityType.Mystical;
