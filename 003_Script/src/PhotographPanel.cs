@@ -256,6 +256,7 @@ public class PhotographPanel : CommonPanel
         {
             photographParent.SetActive(true);
             editPhotographParent.SetActive(false);
+            photographImage.gameObject.SetActive(true);
             backgroundImage.gameObject.SetActive(true);
             webCamRawImage.gameObject.SetActive(false);
             previewImage.gameObject.SetActive(false);
