@@ -312,7 +312,7 @@ public class PhysicsIndependentBlink : MonoBehaviour
     {
         // Renderers with the same id share one blink and so blink in step.
         var blink =
-            Array.Find(blinkPool.GetComponents<PhysicsIndependentBlink>(), obj => obj.id == id);
+            Array.Find(blinkPool.GetComponents<PhysicsIndependentBlink>(), obj => obj.id == id && obj.enabled);
         if (blink == null)
             Create(id, colorComponentData, blinkComponentData, meshRenderer);
         else
