@@ -193,6 +193,10 @@ public class PhysicsItemFlamethrower : PhysicsItemBase
 
                 yield return interval;
             }
+            else
+            {
+                yield return null;
+            }
         }
     }
 }
