@@ -23,7 +23,8 @@ public class PhysicsItemFlyEntry : PhysicsItemBase
         base.Init(coreObject);
         boxCollider = gameObject.AddComponent<BoxCollider>();
         boxCollider.isTrigger = true;
-        Script.Manager.GameAudio.AudioManager.GetInstance().LoadBlockEffect(_coreObject.GetData().SrcId, Script.Config.ConfigData.BlockAudioEvent.Enter);
+        if (coreObject != null)
+            Script.Manager.GameAudio.AudioManager.GetInstance().LoadBlockEffect(_coreObject.GetData().SrcId, Script.Config.ConfigData.BlockAudioEvent.Enter);
     }
 
     public void SetBody(Transform body)
@@ -38,7 +39,8 @@ public class PhysicsItemFlyEntry : PhysicsItemBase
     {
         if (other.CompareTag("Player"))
         {
-            Script.Manager.GameAudio.AudioManager.GetInstance().PlayBlockEffect(_coreObject.GetData().SrcId, Script.Config.ConfigData.BlockAudioEvent.Enter);
+            if (_coreObject != null)
+                Script.Manager.GameAudio.AudioManager.GetInstance().PlayBlockEffect(_coreObject.GetData().SrcId, Script.Config.ConfigData.BlockAudioEvent.Enter);
             PlayerController.instance.StartFly();
 
             
