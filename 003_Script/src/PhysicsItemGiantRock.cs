@@ -80,9 +80,9 @@ public class PhysicsItemGiantRock : PhysicsItemBase
 
     public void Pause()
     {
-        // A sleeping body is left alone, so Resume only wakes bodies that Pause itself put to
-        // sleep.
-        if (!rb.IsSleeping())
+        // A sleeping body with no scripted move running is left alone, so Resume only wakes
+        // bodies that Pause itself put to sleep.
+        if (!rb.IsSleeping() || coroutine != null)
         {
             isPaused = true;
             rb.Sleep();
@@ -169,6 +169,12 @@ public class PhysicsItemGiantRock : PhysicsItemBase
         var waitForFixedUpdate = new WaitForFixedUpdate();
         while (true)
         {
+            if (isPaused)
+            {
+                yield return waitForFixedUpdate;
+                continue;
+            }
+
             // Settings are read each step, so changes take effect mid-run. Example: speed 2 and a
             // fixed step of 0.02 give 0.04 units per step.
             var tmp = moveDirection * moveSpeed;
