@@ -27,16 +27,18 @@ public class PhysicsItemHumanEntry : PhysicsItemBase
         boxCollider = gameObject.AddComponent<BoxCollider>();
         boxCollider.isTrigger = true;
         // The sound is loaded here so that it is ready when the player first enters.
-        AudioManager.GetInstance().LoadBlockEffect(_coreObject.GetData().SrcId,
-            ConfigData.BlockAudioEvent.Enter);
+        if (_coreObject != null)
+            AudioManager.GetInstance().LoadBlockEffect(_coreObject.GetData().SrcId,
+                ConfigData.BlockAudioEvent.Enter);
     }
 
     void OnTriggerEnter(Collider other)
     {
         if (other.CompareTag("Player"))
         {
-            AudioManager.GetInstance().PlayBlockEffect(_coreObject.GetData().SrcId,
-                ConfigData.BlockAudioEvent.Enter);
+            if (_coreObject != null)
+                AudioManager.GetInstance().PlayBlockEffect(_coreObject.GetData().SrcId,
+                    ConfigData.BlockAudioEvent.Enter);
             PlayerController.instance.SetAsHumanoidState();
         }
     }
