@@ -85,11 +85,12 @@ public class PhysicsItemJumpPoint : PhysicsItemBase
                 if (gameObject.transform.GetComponentInChildren<SpriteRenderer>(true) != null)
                 {
                     SpriteRenderer[] spriteRenderers = this.GetComponentsInChildren<SpriteRenderer>(true);
-                    // Swaps to the sprite named "texture2"; if no such sprite exists, Find returns
-                    // null and this throws.
-                    GetComponentInChildren<SkinnedMeshRenderer>().material.mainTexture =
-                        Array.Find(spriteRenderers, obj => obj.name == "texture2").sprite
-                            .texture;
+                    // Swaps to the sprite named "texture2", if there is one.
+                    SpriteRenderer texture2 = Array.Find(spriteRenderers, obj => obj.name == "texture2");
+                    if (texture2 != null)
+                    {
+                        GetComponentInChildren<SkinnedMeshRenderer>().material.mainTexture = texture2.sprite.texture;
+                    }
                 }
 
                 Invoke(nameof(HideMeshRenderer), physicsJumpPointSettings.destoryAfterSeconds);
@@ -154,9 +155,11 @@ public class PhysicsItemJumpPoint : PhysicsItemBase
                 meshRenderer.enabled = true;
                 
                 SpriteRenderer[] spriteRenderers = this.GetComponentsInChildren<SpriteRenderer>(true);
-                meshRenderer.material.mainTexture =
-                    Array.Find(spriteRenderers, obj => obj.name == "texture1").sprite
-                        .texture;
+                SpriteRenderer texture1 = Array.Find(spriteRenderers, obj => obj.name == "texture1");
+                if (texture1 != null)
+                {
+                    meshRenderer.material.mainTexture = texture1.sprite.texture;
+                }
             }
         }
         {
