@@ -12,6 +12,7 @@ public class PhysicsItemSoundTrigger : PhysicsItemBase
     public PhysicsSoundTriggerSettings physicsSoundTriggerSettings;
 
     bool isInside;
+    bool jumpSoundPlayed;
     bool isJumpMode => physicsSoundTriggerSettings.isJumpMode;
     AudioClip audioClip => physicsSoundTriggerSettings.audioClip;
 
@@ -44,7 +45,10 @@ public class PhysicsItemSoundTrigger : PhysicsItemBase
         {
             physicsSoundTriggerSettings = _coreObject.GetConfigData<PhysicsSoundTriggerSettings>();
             audioSource.volume = physicsSoundTriggerSettings.volume;
-            audioClip.LoadAudioData();
+            if (audioClip != null)
+            {
+                audioClip.LoadAudioData();
+            }
         }
     }
 
@@ -66,16 +70,27 @@ public class PhysicsItemSoundTrigger : PhysicsItemBase
         if (other.CompareTag("Player"))
         {
             isInside = false;
+            jumpSoundPlayed = false;
         }
     }
 
     private void OnTriggerStay(Collider other)
     {
-        // Runs every physics step while the player jumps, so the sound can repeat many times
-        // during one jump.
-        if (isJumpMode && other.CompareTag("Player") && PlayerController.instance.GetIsJump())
+        // Runs every physics step while the player is inside; the sound plays once per jump.
+        if (isJumpMode && other.CompareTag("Player"))
         {
-            PlaySound();
+            if (PlayerController.instance.GetIsJump())
+            {
+                if (!jumpSoundPlayed)
+                {
+                    jumpSoundPlayed = true;
+                    PlaySound();
+                }
+            }
+            else
+            {
+                jumpSoundPlayed = false;
+            }
         }
     }
 
