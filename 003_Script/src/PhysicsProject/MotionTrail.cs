@@ -19,14 +19,17 @@ namespace PhysicsProject
             public List<Mesh> meshes = new List<Mesh>();
             public List<Matrix4x4> matrices = new List<Matrix4x4>();
             public List<Material> materials = new List<Material>();
+            public List<Mesh> bakedMeshes = new List<Mesh>();
             public float alpha { get; set; }
 
             /// <summary>
-            /// Only empties the lists; the baked meshes and copied materials are not destroyed
-            /// here.
+            /// Destroys the baked meshes and copied materials, then empties the lists.
             /// </summary>
             public void Release()
             {
+                foreach (var mat in materials) Object.Destroy(mat);
+                foreach (var mesh in bakedMeshes) Object.Destroy(mesh);
+                bakedMeshes.Clear();
                 materials.Clear();
                 meshes.Clear();
                 matrices.Clear();
@@ -78,6 +81,7 @@ namespace PhysicsProject
                 Mesh bakedMesh = new Mesh();
                 skinnedMeshList[i].BakeMesh(bakedMesh);
                 frame.meshes.Add(bakedMesh);
+                frame.bakedMeshes.Add(bakedMesh);
                 var trans = skinnedMeshList[i].transform;
                 // Pushes the copy one unit along z, behind when isBackground is set and in front
                 // otherwise, then shifts it by xOffset.
