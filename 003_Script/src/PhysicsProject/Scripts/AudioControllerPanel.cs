@@ -203,6 +203,7 @@ namespace PhysicsProject.Scripts
         {
             AudioProcessor.instance.StopRecordTap();
             StopPlay();
+            bEnablePause = false;
             offsetInputField.readOnly = false;
             tapRecordImage.sprite = startRecordSprite;
             playImage.sprite = startPlaySprite;
@@ -293,6 +294,8 @@ namespace PhysicsProject.Scripts
                 if (!AudioManager.GetInstance().IsPlaying())
                 {
                     isPlaying = false;
+                    bEnablePause = false;
+                    CheckPauseIcon();
                     if (recordTap == true)
                     {
                         recordTap = false;
@@ -324,6 +327,10 @@ namespace PhysicsProject.Scripts
             {
                 AudioManager.GetInstance().PlayCurrentAudio(sliderPlayTime,AudioManager.GetInstance().GetLoadedAudioLength());
             }
+            isPlaying = true;
+            isPaused = false;
+            bEnablePause = true;
+            CheckPauseIcon();
             shouldUpdateSliderValue = true;
         }
 
