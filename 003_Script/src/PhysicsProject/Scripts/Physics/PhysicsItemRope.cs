@@ -15,7 +15,8 @@ namespace PhysicsProject.Scripts.Physics
         public bool isConnectedRope; // 是否是连接成的绳子（用joint连接）
         
         /// <summary>
-        /// Created once. Later Generate calls reposition and resize this same collider object.
+        /// Created once for a single rope; later Generate calls reposition and resize it. A connected
+        /// rope creates a new collider object per segment.
         /// </summary>
         private GameObject obj;
         private int count = 0;
@@ -117,7 +118,7 @@ namespace PhysicsProject.Scripts.Physics
 
         public void Generate(Vector3 startPoint, Vector3 endPoint)
         {
-            if (!obj)
+            if (!obj || isConnectedRope)
             {
                 obj = new GameObject("RopeCollider " + count++);
                 obj.transform.parent = this.transform;
