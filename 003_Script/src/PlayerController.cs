@@ -2518,6 +2518,8 @@ public class PlayerController : PhysicsItemBase
             return;
         }
 
+        bool hadInput = this.inputQueue.Count > 0;
+
         if (Input.GetKey(KeyCode.D))
         {
             if (!inputQueue.Contains(KeyCode.D))
@@ -2562,6 +2564,10 @@ public class PlayerController : PhysicsItemBase
             {
                 this.MoveCharacterByDirection(Vector3.right);
             }
+        }
+        else if (hadInput)
+        {
+            this.MoveCharacterByDirection(Vector3.zero);
         }
     }
 
