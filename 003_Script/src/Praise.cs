@@ -57,23 +57,25 @@ public class Praise:INetCallbackHandler
     public void ProcessMessage(JToken message)
     {
         // 当返回成功时
+        if (praiseEvents.Count == 0)
+        {
+            return;
+        }
+        var events = praiseEvents.Dequeue();
         try
         {
             PraiseInfo info = message.ToObject<PraiseInfo>();
             if (info == null)
             {
                 // 解析失败
-                var events = praiseEvents.Dequeue();
                 events?.failAction?.Invoke(-1, LocalizationManager.GetTranslation("parse_data_failure"));
                 return;
             }
 
-            var events2 = praiseEvents.Dequeue();
-            events2?.praiseAction?.Invoke(info);
+            events?.praiseAction?.Invoke(info);
         }
         catch (Exception e)
         {
-            var events = praiseEvents.Dequeue();
             events?.failAction?.Invoke(-1, e.ToString());
         }
   
