@@ -114,7 +114,7 @@ namespace Script.GameEditor.Operation.Handle
             {
                 stageGridPoint.y = size.y * 0.5f + _stageConfig.GroundRow;
             }
-            else if (refPoint.y + size.y > _stageConfig.GetStageHeight())
+            else if (refPoint.y + size.y * 0.5f >= _stageConfig.GetStageHeight())
             {
                 stageGridPoint.y = _stageConfig.GetStageHeight() - size.y * 0.5f;
             }
