@@ -116,9 +116,10 @@ namespace Script.GameEditor.Operation.State
                 if (!showLocationWhenOutRange)
                 {
                     HideLocation();
+                    return;
                 }
-                return;
             }
+            DrawLocation(_selectedObject);
         }
 
         protected void RestorePosition()
