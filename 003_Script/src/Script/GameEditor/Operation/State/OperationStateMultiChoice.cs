@@ -176,11 +176,12 @@ namespace Script.GameEditor.Operation.State
                     // in screen points.
                     _selectedObjects = _gameApplication.ObjectHolder.GetObjectsInRangeByScreenPoint<EditObject>(startPoint, startPoint + totalPoint);
                     
-                    // With zero hits the editor is set to empty, but the code below still
-                    // dispatches the multi-select event.
+                    // With zero hits the editor is set to empty, and no multi-select event
+                    // is dispatched.
                     if (_selectedObjects.Count == 0)
                     {
                         _gameStateEdit.SetEmpty();
+                        return;
                     }
 
                     // A single hit goes straight to the single select state.
