@@ -57,8 +57,8 @@ namespace Script.GameLogic.BossBlockLogic
 
         public override void Stop()
         {
-            // Unlike the horizontal trigger, this leaves the pending delay running, so a delay
-            // already started can still arm the check after Stop.
+            // Stops the pending delay as well, so a delay already started cannot arm the check after Stop.
+            _timerDelay?.Stop();
             Timer.RemoveFixedUpdateEvent(CheckVertical);
         }
     }
