@@ -81,7 +81,7 @@ namespace Script.GameLogic.PlayerShop
             // Cleared first so any outcome, including an error, allows the next download.
             _isLoading = false;
 
-            if (request.isNetworkError)
+            if (request.isNetworkError || request.isHttpError)
             {
                 Alert.ShowWithKey("net_connect_error", AlertShowType.Return);
                 return;
