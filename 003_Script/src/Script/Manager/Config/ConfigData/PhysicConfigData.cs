@@ -16,8 +16,8 @@ namespace Script.Manager.Config.ConfigData
         public override void OnAfterDeserialize()
         {
             base.OnAfterDeserialize();
-            // The dictionary is never cleared, so a second deserialization throws on the first
-            // repeated SrcId.
+            // The dictionary is rebuilt from scratch on every deserialization.
+            _physicDictionary.Clear();
             foreach (PhysicConfigItem item in ConfigItems)
             {
                 _physicDictionary.Add(item.SrcId,item.ModeConfigList);
