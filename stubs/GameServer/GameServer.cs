@@ -208,7 +208,7 @@ namespace GameServerStub
                 query = raw.Substring(q + 1);
                 raw = raw.Substring(0, q);
             }
-            // SendGetRequest joins "<GameUrl>" + "/game/..." and GetResourceServer joins with '\': fold both.
+            // SendGetRequest joins "<GameUrl>" + "/game/...", and a path join may put in '\': fold both.
             string path = raw.Replace('\\', '/');
             path = path.Replace("%5C", "/").Replace("%5c", "/");
             while (path.Contains("//"))

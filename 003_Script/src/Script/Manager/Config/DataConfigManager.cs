@@ -713,7 +713,7 @@ namespace Script.Manager.Config
 
         public static string GetResourceServer(string platform, string relativePath = "")
         {
-            return Path.Combine(Path.Combine(_currentInfo.ResourceUrl, @"base\resource\" + platform), relativePath);
+            return Path.Combine(Path.Combine(_currentInfo.ResourceUrl, "base/resource/" + platform), relativePath).Replace('\\', '/');
         }
 
         /// <summary>
