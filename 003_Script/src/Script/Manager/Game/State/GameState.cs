@@ -132,7 +132,7 @@ namespace Script.Manager.Game.State
             // Re-entering the same mode calls EnterState again without Leave or a change event.
             if (state == CurrentState && _currentState != null)
             {
-                _currentState.EnterState(CurrentState);
+                _currentState.EnterState(_currentState.GetLastState());
                 return;
             }
 
@@ -298,10 +298,10 @@ namespace Script.Manager.Game.State
             if (CurrentState == GameStateDefine.Empty) return;
             
             _currentState.OnKeyUp(keyInfo);
-            // Removal uses DownKey although the UI check above uses UpKey.
-            if (_downList.Contains(keyInfo.DownKey))
+            // Removal uses UpKey, as the UI check above does.
+            if (_downList.Contains(keyInfo.UpKey))
             {
-                _downList.Remove(keyInfo.DownKey);
+                _downList.Remove(keyInfo.UpKey);
             }
         }
 
