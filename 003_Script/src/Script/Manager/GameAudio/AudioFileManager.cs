@@ -134,8 +134,8 @@ namespace Script.Manager.GameAudio
 
         public bool HasAudioByName(string fileName)
         {
-            // Lookup trims the name, but Add, the indexer and TryGetValue use the untrimmed key.
-            return _audioInfo.ContainsKey(fileName.Trim());
+            // Lookup uses the name as given, like Add, the indexer and TryGetValue.
+            return _audioInfo.ContainsKey(fileName);
         }
         
         public List<AudioSavedInfo> GetAudioInfoList()
