@@ -34,6 +34,7 @@ namespace Script.Manager.GameAudio
 
         // UI 音效和 方块的音效是分开的
         private AudioSource mainUIAudio;
+        private string mainUIAudioPath;
         private AudioSource uiAudioEffect;
         private Dictionary<string, AudioClip> uiClipDic        = new Dictionary<string, AudioClip>();
         private List<AudioSource>             blockAudioEffectList = new List<AudioSource>();
@@ -311,8 +312,8 @@ namespace Script.Manager.GameAudio
             var url = Path.Combine(GameConfigData.GetAudioEffectRootPath("uiSound"), data.Path);
             if (!CheckFilePathExists(url))
                 return;
-            // On first use the source is created and the load coroutine starts playback itself, so
-            // Play is only called directly once a source already exists.
+            // On first use, or when the source holds another event's clip, the clip for this event
+            // is loaded and the load coroutine starts playback itself.
             if (mainUIAudio == null)
             {
                 GameObject obj = new GameObject("mainUIAudio");
@@ -323,7 +324,9 @@ namespace Script.Manager.GameAudio
                 return;
             }
 
-            if (mainUIAudio != null)
+            if (mainUIAudioPath != url)
+                _gameManager.GetApplication().GetCoroutineExecutor().StartCoroutine(LoadMainUIAudio(url, true));
+            else
                 mainUIAudio.Play();
         }
 
@@ -341,6 +344,7 @@ namespace Script.Manager.GameAudio
             {
                 AudioClip clip = www.GetAudioClip(false);
                 mainUIAudio.clip = clip;
+                mainUIAudioPath = path;
                 if (isPlay)
                     mainUIAudio.Play();
             }
