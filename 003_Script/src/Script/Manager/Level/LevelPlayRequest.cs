@@ -29,6 +29,7 @@ namespace Script.Manager.Level
         private void OnNetUnavailable()
         {
             NetManager.GetInstance().NetworkUnavailableEvent -= OnNetUnavailable;
+            NetManager.GetInstance().RemoveHandler(CmdId.PlayGame);
             _levelPlayResultEvent?.Invoke(false,0);
         }
 
