@@ -36,11 +36,11 @@ namespace Script.Manager.Level.LevelResult
         }
 
         /// <summary>
-        /// Only the end point subscription is removed here. The per-step check stays until Stop is
-        /// called.
+        /// The end point subscription and the per-step check are removed here.
         /// </summary>
         private void SendLevelPass()
         {
+            Timer.RemoveFixedUpdateEvent(CheckLevelPass);
             PlayerController.instance.onEndPointTriggered -= SendLevelPass;
             LevelManager.GetInstance().PassLevel(OnLevelPass());
         }
