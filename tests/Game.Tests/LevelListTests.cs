@@ -67,6 +67,19 @@ namespace Game.Tests
             Assert.DoesNotContain("Exception", output);
         }
 
+        /// <summary>A level folder whose info file an interrupted save left empty is left out, and the list still fills.</summary>
+        [Fact]
+        public void ALevelWithAnEmptyInfoFileIsLeftOutOfTheList()
+        {
+            string data = AccountTests.Seed("Maker");
+            string broken = Path.Combine(data, "persistent", "level_files", "13800138000", "local", "1797000000000");
+            Directory.CreateDirectory(broken);
+            File.WriteAllText(Path.Combine(broken, "info.uli"), "");
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(Made("Hills")).Concat(new[] { "screen" }).ToArray());
+            Assert.Contains("LevelNameTxt: Hills", output.Split("Canvas\n").Last());
+            Assert.DoesNotContain("Exception", output);
+        }
+
         /// <summary>A tap outside a dialog closes it and reaches nothing under it: contact and the announcements over the main screen's
         /// My levels button (750,1060), the level mode choice and the new level's name over My levels' PC download button (180,1036).</summary>
         [Fact]

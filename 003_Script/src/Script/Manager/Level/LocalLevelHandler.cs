@@ -51,7 +51,10 @@ namespace Script.Manager.Level
                         var levelInfoData = JsonConvert.DeserializeObject<LevelInfo>(levelInfo);
                         // Add throws on a duplicate key, but directory names are unique, so each
                         // folder adds at most one entry.
-                        _levelInfoDictionary.Add(directoryInfo.Name, levelInfoData);
+                        if (levelInfoData != null)
+                        {
+                            _levelInfoDictionary.Add(directoryInfo.Name, levelInfoData);
+                        }
                     }
                     catch (Exception e)
                     {
