@@ -142,8 +142,9 @@ namespace Script.Manager.Level
             if (IsLevelDirectoryExist(id) && !isOverrideExisting) return true;
             var decompressResult = Decompress(data, GetLevelDirectoryPath(id));
             // This reads info.uli from the unpacked files. If the archive had no info file, the
-            // result is null and the next line throws.
+            // result is null and the save fails.
             var remoteLevelInfo = GetLevelInfo(id);
+            if (remoteLevelInfo == null) return false;
          
             remoteLevelInfo.RemoteId = id;
             SaveLevelFile(LEVEL_INFO_FILE_NAME, id, remoteLevelInfo);
