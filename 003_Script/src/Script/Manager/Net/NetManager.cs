@@ -64,6 +64,11 @@ namespace Script.Manager.Net
         /// </summary>
         private readonly List<string> _receiveJsonCache = new List<string>();
         /// <summary>
+        /// Parallel to _receiveJsonCache and guarded by the same lock; true when the reply belongs
+        /// to a queued message.
+        /// </summary>
+        private readonly List<bool> _receiveQueuedCache = new List<bool>();
+        /// <summary>
         /// Exception messages from failed sends; each entry drops or abandons one in-flight message
         /// when drained.
         /// </summary>
@@ -109,11 +114,10 @@ namespace Script.Manager.Net
                 return false;
             }
 
-            // A chain that is only partial passes without rebuilding; any other status forces a
-            // rebuild with online revocation checking, which can block the send thread for up to a
-            // minute.
+            // Any status other than NoError forces a rebuild with online revocation checking, which
+            // can block the send thread for up to a minute.
             foreach (var chainStatus in chain.ChainStatus){
-                if (chainStatus.Status != X509ChainStatusFlags.PartialChain){
+                if (chainStatus.Status != X509ChainStatusFlags.NoError){
                     // 修改验证机构方式为联机
                     chain.ChainPolicy.RevocationFlag = X509RevocationFlag.ExcludeRoot;
                     chain.ChainPolicy.RevocationMode = X509RevocationMode.Online;
@@ -309,7 +313,7 @@ namespace Script.Manager.Net
             byte[] bytes = System.Text.Encoding.Default.GetBytes(jsonString);
             string url = GameConfigData.GetGameServer("client");
             // Timeout is 8000 ms for the whole request.
-            SendCmdRequestAsync(url, bytes, 8000);
+            SendCmdRequestAsync(url, bytes, 8000, message.IsHandleNetEvent());
         }
 
         /// <summary>
@@ -317,7 +321,7 @@ namespace Script.Manager.Net
         /// APIs. The session id is read on that thread when it runs, not when the message was
         /// queued.
         /// </summary>
-        private void SendCmdRequestAsync(string url, byte[] bytes, int timeOut){
+        private void SendCmdRequestAsync(string url, byte[] bytes, int timeOut, bool isQueued){
             Thread thread = new Thread(() =>
             {
                 try{
@@ -331,14 +335,23 @@ namespace Script.Manager.Net
                     httpWebRequest.ContentLength = bytes.Length;
                     httpWebRequest.Timeout = timeOut;
                     httpWebRequest.Headers.Add("Accept-Encoding", "gzip,deflate");
-                    httpWebRequest.GetRequestStream().Write(bytes, 0, bytes.Length);
-                    HttpWebResponse webResponse = (HttpWebResponse) httpWebRequest.GetResponse();
-                    var receiveJsonString = GetResponseBody(webResponse);
+                    using (Stream requestStream = httpWebRequest.GetRequestStream()){
+                        requestStream.Write(bytes, 0, bytes.Length);
+                    }
 
-                    _receiveJsonCache.Add(receiveJsonString);
+                    using (HttpWebResponse webResponse = (HttpWebResponse) httpWebRequest.GetResponse()){
+                        var receiveJsonString = GetResponseBody(webResponse);
+
+                        lock (_receiveJsonCache){
+                            _receiveJsonCache.Add(receiveJsonString);
+                            _receiveQueuedCache.Add(isQueued);
+                        }
+                    }
                 }
                 catch (Exception exception){
-                    _processSendErrorCache.Add(exception.Message);
+                    lock (_processSendErrorCache){
+                        _processSendErrorCache.Add(exception.Message);
+                    }
                 }
             });
             thread.Start();
@@ -352,15 +365,16 @@ namespace Script.Manager.Net
         private string GetResponseBody(HttpWebResponse response){
             var result = string.Empty;
             if (response.ContentEncoding.ToLower().Contains("gzip")){
-                var stream = new GZipInputStream(response.GetResponseStream());
-                var ms = new MemoryStream(5000);
-                int count;
-                var buffer = new byte[5000];
-                while ((count = stream.Read(buffer, 0, buffer.Length)) != 0){
-                    ms.Write(buffer, 0, count);
-                }
+                using (var stream = new GZipInputStream(response.GetResponseStream())){
+                    var ms = new MemoryStream(5000);
+                    int count;
+                    var buffer = new byte[5000];
+                    while ((count = stream.Read(buffer, 0, buffer.Length)) != 0){
+                        ms.Write(buffer, 0, count);
+                    }
 
-                result = Encoding.UTF8.GetString(ms.ToArray());
+                    result = Encoding.UTF8.GetString(ms.ToArray());
+                }
             }
             else if (response.ContentEncoding.ToLower().Contains("deflate")){
                 using (var respons =
@@ -393,15 +407,36 @@ namespace Script.Manager.Net
         /// net events, so replies to direct sends never dequeue anything.
         /// </summary>
         private void OnCheckReceiveData(float obj){
-            while (_receiveJsonCache.Count > 0){
-                ReceiveMessage(_receiveJsonCache[0]);
-                _receiveJsonCache.RemoveAt(0);
-                if (_currentMessage != null && _currentMessage.IsHandleNetEvent()){
+            while (true){
+                string receiveJsonString;
+                bool isQueued;
+                lock (_receiveJsonCache){
+                    if (_receiveJsonCache.Count == 0){
+                        break;
+                    }
+
+                    receiveJsonString = _receiveJsonCache[0];
+                    isQueued = _receiveQueuedCache[0];
+                    _receiveJsonCache.RemoveAt(0);
+                    _receiveQueuedCache.RemoveAt(0);
+                }
+
+                ReceiveMessage(receiveJsonString);
+                if (isQueued && _currentMessage != null && _currentMessage.IsHandleNetEvent() &&
+                    _sendMessageQueue.Count > 0){
                     SendNextCmdRequest();
                 }
             }
 
-            while (_processSendErrorCache.Count > 0){
+            while (true){
+                lock (_processSendErrorCache){
+                    if (_processSendErrorCache.Count == 0){
+                        break;
+                    }
+
+                    _processSendErrorCache.RemoveAt(0);
+                }
+
                 // For an in-flight queued message the error is only reported and the message stays
                 // at the head, so ReSend can retry it. Otherwise the head is dropped with no
                 // event.
@@ -419,8 +454,6 @@ namespace Script.Manager.Net
 
                     _currentMessage = null;
                 }
-
-                _processSendErrorCache.RemoveAt(0);
             }
         }
 
@@ -446,9 +479,21 @@ namespace Script.Manager.Net
                 return;
             }
 
-            // An unknown or missing "cmd" makes ToObject throw out of this method. Only a
-            // well-formed id with no registered handler takes the error branch below.
-            CmdId cmdId = jsonObj["cmd"].ToObject<CmdId>();
+            // A missing or unreadable "cmd" is reported as a receive error. A well-formed id with
+            // no registered handler takes the error branch below.
+            CmdId cmdId;
+            try{
+                cmdId = jsonObj["cmd"].ToObject<CmdId>();
+            }
+            catch (Exception){
+                if (_currentMessage != null && _currentMessage.IsHandleNetEvent()){
+                    if (ReceiveDataErrorEvent != null){
+                        ReceiveDataErrorEvent();
+                    }
+                }
+
+                return;
+            }
             if (!_callbackHandlerDictionary.TryGetValue(cmdId, out INetCallbackHandler callback)){
                 if (_currentMessage != null && _currentMessage.IsHandleNetEvent()){
                     if (ReceiveDataErrorEvent != null){
