@@ -179,6 +179,7 @@ namespace Script.Manager.Object
             }
             catch (Exception e)
             {
+                Debug.LogException(e);
             }
             return null;
         }
