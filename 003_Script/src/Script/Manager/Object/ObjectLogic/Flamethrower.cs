@@ -52,7 +52,7 @@ namespace Script.Manager.Object.ObjectLogic
                 _physicsItemFlamethrower.Init(this);
                 _physicsItemFlamethrower.onFlamingStart = OnFlamingStart;
                 _physicsItemFlamethrower.onFlamingEnd = OnFlamingEnd;
-                _physicsItemFlamethrower.ResizeCollider(_collidableObjectData.Size, _collidableObjectData.ColliderCenter);
+                _physicsItemFlamethrower.ResizeCollider(_collidableObjectData.ColliderSize, _collidableObjectData.ColliderCenter);
             }
             AudioManager.GetInstance().LoadBlockEffect(_collidableObjectData.SrcId, ConfigData.BlockAudioEvent.Enter);
             _physicsItemFlamethrower.enabled = false;
