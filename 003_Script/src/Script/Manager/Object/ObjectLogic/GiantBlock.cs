@@ -18,6 +18,7 @@ namespace Script.Manager.Object.ObjectLogic
         private PhysicsItemGiantRock _physicsItemGiantRock;
         private ParticleSystem _boom;
         private int _triggeredFrame = 0;
+        private int _moveToken = 0;
         private float delta;
 
         public GiantBlock(GiantBlockData objectData) : base(objectData)
@@ -76,7 +77,8 @@ namespace Script.Manager.Object.ObjectLogic
             // A zero or negative delay starts the fall in the same call.
             if (f > 0) 
             {
-                new TimerDelay(f, OnMove).Start();
+                int token = ++_moveToken;
+                new TimerDelay(f, () => { if (token == _moveToken) OnMove(); }).Start();
             } 
             else 
             {
@@ -107,6 +109,7 @@ namespace Script.Manager.Object.ObjectLogic
 
         public void RestoreToEdit()
         {
+            _moveToken++;
             _physicsItemGiantRock.enabled = false;
             // InitContainer puts the rock back where it was before it fell.
             InitContainer();
@@ -122,6 +125,7 @@ namespace Script.Manager.Object.ObjectLogic
         {
             // Disabled around InitContainer so the physics component does not act on the container
             // while it is being reset.
+            _moveToken++;
             _physicsItemGiantRock.enabled = false; 
             InitContainer();
             _physicsItemGiantRock.enabled = true;
