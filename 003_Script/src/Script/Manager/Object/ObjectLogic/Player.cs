@@ -376,6 +376,9 @@ namespace Script.Manager.Object.ObjectLogic
         {
             base.Destroy();
             Stop();
+            GameManager.GetInstance().GetModule<AccountModule>().LoginSuccessedEvent -= OnLoginSuccess;
+            LevelManager.GetInstance().LevelEditInitedEvent -= OnInit;
+            LevelManager.GetInstance().LevelPlayInitedEvent -= OnInit;
         }
 
         /// <summary>
@@ -462,6 +465,7 @@ namespace Script.Manager.Object.ObjectLogic
             CurrentState = new PlayerState();
             var s = CurrentState;
             s.Reset(_objectData as PlayerObjectData);
+            CurrentState = s;
             
             Timer.RemoveFixedUpdateEvent(Update);
             Timer.RemoveFixedUpdateEvent(DieUpdate);
