@@ -104,6 +104,8 @@ namespace Script.Manager.Object.ObjectLogic
             if (IsAllResLoadComplete())
             {
                 ChangeClothes();
+                // Applied instances now belong to the model and are kept.
+                resGos = null;
                 // Arrays are cleared after applying, so later callbacks for this outfit reach null
                 // arrays.
                 ReleaseRes();
@@ -129,6 +131,16 @@ namespace Script.Manager.Object.ObjectLogic
 
         private void ReleaseRes()
         {
+            if (resGos != null)
+            {
+                for (int i = 0; i < resGos.Length; i++)
+                {
+                    if (resGos[i] != null)
+                    {
+                        GameObject.Destroy(resGos[i]);
+                    }
+                }
+            }
             resData = null;
             resComplete = null;
             resGos = null;
