@@ -288,9 +288,10 @@ namespace Script.Manager.Object.ObjectLogic.UgcBlock
                 var path = polygonCollider2D.GetPath(i);
                 for (var j = 0; j < path.Length; j++)
                 {
-                    // Path points are in sprite units; dividing by the sprite width maps them onto
-                    // the unit quad. Example: a 2-unit-wide sprite, x 1 becomes 0.5.
-                    path[j] /= sprite.bounds.size.x;
+                    // Path points are in sprite units; dividing x by the sprite width and y by its
+                    // height maps them onto the unit quad. Example: a 2-unit-wide sprite, x 1 becomes 0.5.
+                    path[j].x /= sprite.bounds.size.x;
+                    path[j].y /= sprite.bounds.size.y;
                 }
 
                 polygonCollider2D.SetPath(i, path);
