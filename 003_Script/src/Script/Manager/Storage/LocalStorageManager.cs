@@ -140,7 +140,7 @@ namespace Script.Manager.Storage
             }
             catch (Exception e)
             {
-                
+                Debug.LogException(e);
             }
         }
 
