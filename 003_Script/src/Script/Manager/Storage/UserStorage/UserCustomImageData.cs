@@ -145,11 +145,12 @@ namespace Script.Manager.Storage.UserStorage
             fileDic[data.path]--;
             if (fileDic[data.path] <= 0)
             {
-                // Path falls back to a default image when the file is missing, so this existence
-                // check targets that fallback path in that case.
-                if (File.Exists(data.Path))
+                // Path falls back to a default image when the file is missing, so the stored
+                // file path is built directly here.
+                string imagePath = LocalStorageManager.GetInstance().GetUserCustomImagePath(data.path + ".ult");
+                if (File.Exists(imagePath))
                 {
-                    File.Delete(data.Path);
+                    File.Delete(imagePath);
                 }
 
                 if (File.Exists(data.IconPath))
