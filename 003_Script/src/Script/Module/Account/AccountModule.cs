@@ -141,9 +141,9 @@ namespace Script.Module.Account
             {
                 int oldVal = CurrentAccount.roleData.exp;
                 CurrentAccount.roleData.exp += exp;
-                if (oldVal != exp)
+                if (oldVal != CurrentAccount.roleData.exp)
                 {
-                    _gameManager.GetApplication().AppUiCanvas.GetUiEventCenter().DispatchEvent(new Events.AttrChangedEvent(AttrType.Exp, oldVal, exp));
+                    _gameManager.GetApplication().AppUiCanvas.GetUiEventCenter().DispatchEvent(new Events.AttrChangedEvent(AttrType.Exp, oldVal, CurrentAccount.roleData.exp));
                 }
             }
         }
