@@ -48,6 +48,13 @@ namespace Script.Module.Control
 
         private void OnQuitLevel()
         {
+            if (_currentController != null)
+            {
+                _currentController.PressAttackEvent -= OnPressAttack;
+                _currentController.PressJumpEvent -= OnPressJump;
+                _currentController.ReleaseJumpEvent -= OnReleaseJump;
+                _currentController.ReleaseAttackEvent -= OnReleaseAttack;
+            }
             _currentController = this;
         }
 
@@ -55,6 +62,7 @@ namespace Script.Module.Control
         {
             if (isPlay)
             {
+                ReflahMode();
                 OnLevelPlay();
             }
             else
