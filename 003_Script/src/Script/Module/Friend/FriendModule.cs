@@ -72,8 +72,9 @@ namespace Script.Module.Friend
             }
 
             _getOtherPlayerRequest.Send(accId);
-            // This path adds without removing first, so repeated calls before a reply can stack
-            // subscriptions.
+            // Removing before adding keeps at most one subscription when requests are sent
+            // repeatedly.
+            NetManager.GetInstance().NetworkSendErrorEvent -= OnNetworkSendError;
             NetManager.GetInstance().NetworkSendErrorEvent += OnNetworkSendError;
         }
 
