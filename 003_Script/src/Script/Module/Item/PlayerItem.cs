@@ -10,7 +10,7 @@ namespace Script.Module.Item
         public void AddCount(PlayerItemType type, int count)
         {
             var item = GetItemData(type);
-            item.Count = count;
+            item.Count += count;
         }
 
         public int GetCount(PlayerItemType type)
@@ -20,7 +20,12 @@ namespace Script.Module.Item
 
         public PlayerItemData GetItemData(PlayerItemType type)
         {
-            return _playerItemDatas[type];
+            if (!_playerItemDatas.TryGetValue(type, out var data))
+            {
+                data = new PlayerItemData();
+                _playerItemDatas[type] = data;
+            }
+            return data;
         }
     }
 
