@@ -33,6 +33,7 @@ namespace Script.Module.Loading
         private int _remoteResVersion;
         private UnityWebRequest _request;
         private bool _isComplete;
+        private volatile bool _unpackFailed;
         private Thread _unpackThread;
 
         public override void Load()
@@ -137,12 +138,12 @@ namespace Script.Module.Loading
 
             Timer.RemoveFixedUpdateEvent(CheckDownloadProgress);
 
-            if (_request.isDone)
+            if (!_request.isNetworkError && !_request.isHttpError)
             {
                 byte[] bytes = _request.downloadHandler.data;
                 MovePackComplete(bytes);
             }
-            else if (_request.isNetworkError)
+            else
             {
                 LoadResPackageErrorEvent?.Invoke();
                 Debug.LogError("can not find source.ulp from remote");
@@ -178,6 +179,7 @@ namespace Script.Module.Loading
         private void Unpack(string path)
         {
             _isComplete = false;
+            _unpackFailed = false;
             Timer.AddFixedUpdateEvent(CheckComplete);
             
             string dest = GameConfigData.GetDataRootPath();
@@ -186,9 +188,17 @@ namespace Script.Module.Loading
             GameManager.GetInstance().GetApplication().ApplicationQuitEvent += OnQuitApplication;
             void NewFunction()
             {
-                FastZip fastZip = new FastZip();
-                fastZip.ExtractZip(path, dest, "");
-                _isComplete = true;
+                try
+                {
+                    FastZip fastZip = new FastZip();
+                    fastZip.ExtractZip(path, dest, "");
+                    _isComplete = true;
+                }
+                catch (Exception e)
+                {
+                    Debug.LogError(e.Message);
+                    _unpackFailed = true;
+                }
             }
         }
 
@@ -207,6 +217,14 @@ namespace Script.Module.Loading
                 
                 Timer.RemoveFixedUpdateEvent(CheckComplete);
                 UnpackComplete();
+            }
+            else if (_unpackFailed)
+            {
+                GameManager.GetInstance().GetApplication().ApplicationQuitEvent -= OnQuitApplication;
+                _unpackThread = null;
+
+                Timer.RemoveFixedUpdateEvent(CheckComplete);
+                LoadResPackageErrorEvent?.Invoke();
             }
         }
 
