@@ -63,7 +63,7 @@ namespace Script.Module.Loading
             string path = _remoteUrl + relativePath;
             UnityWebRequest request = UnityWebRequest.Get(path);
             yield return request.SendWebRequest();
-            if (request.isDone)
+            if (request.isDone && string.IsNullOrEmpty(request.error))
             {
                 _loadedCount++;
                 WriteToFile(relativePath, request.downloadHandler.data);
