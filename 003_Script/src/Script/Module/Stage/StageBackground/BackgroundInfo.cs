@@ -19,7 +19,9 @@ namespace Script.Module.Stage.StageBackground
             if (!info.HSpeed.Equals(HSpeed))
                 return false;
 
-            // Fails when ImageName is null on either side.
+            // A missing image list only matches another missing one.
+            if (info.ImageName == null || ImageName == null)
+                return info.ImageName == ImageName;
             if (info.ImageName.Count != ImageName.Count)
                 return false;
 
