@@ -38,7 +38,6 @@ namespace Script.Module.Stage.StageGround
         /// </summary>
         private void OnRevive ()
         {
-            _length = _gameApplication.GameApplicationConfig.StageConfigData.DefaultGroundNumber;
             // Tile count matches Build, e.g. a length of 30 with tiles 8 wide gives ceil(3.75) = 4
             // tiles; indexing assumes Build already filled the list.
             var groupCount = Math.Ceiling (_length / _groundList[0].GetSize ().x);
