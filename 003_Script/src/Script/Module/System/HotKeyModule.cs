@@ -88,10 +88,10 @@ namespace Script.Module.System
             }
             else
             {
-                // In this branch the table is cleared but not attached to _hotKeyData, so a fresh
-                // HotKeyUserData keeps whatever its own SystemKeyLists field holds.
+                // In this branch the table is cleared, then attached to _hotKeyData below.
                 _systemHotKeyDictionary.Clear();
             }
+            _hotKeyData.SystemKeyLists = _systemHotKeyDictionary;
             
             AddSystemHotKey(HotKeyActionDefine.ClosePanel, KeyCode.Escape);
             AddSystemHotKey(HotKeyActionDefine.SaveLevel, KeyCode.S);
@@ -118,6 +118,7 @@ namespace Script.Module.System
             {
                 _gameHotKeyDictionary.Clear();
             }
+            _hotKeyData.GameKeyLists = _gameHotKeyDictionary;
 
             AddGameHotKey(HotKeyActionDefine.Attack, KeyCode.J);
             // Jump takes two keys, and a press of either counts as Jump.
@@ -135,6 +136,7 @@ namespace Script.Module.System
             {
                 _editorHotKeyDictionary.Clear();
             }
+            _hotKeyData.EditorKeyLists = _editorHotKeyDictionary;
             
             AddEditorHotKey(HotKeyActionDefine.CameraMoveLeft, KeyCode.A, KeyCode.LeftArrow);
             AddEditorHotKey(HotKeyActionDefine.CameraMoveRight,  KeyCode.D, KeyCode.RightArrow);   
