@@ -117,6 +117,7 @@ namespace Script.UI.Photograph
         
         public void Reset()
         {
+            _direction = 0;
             _image.rectTransform.localScale = Vector3.one;
             _image.rectTransform.localRotation = Quaternion.identity;
             _image.rectTransform.localPosition = Vector3.zero;
@@ -124,6 +125,7 @@ namespace Script.UI.Photograph
         
         public void Reset(Vector3 localScale)
         {
+            _direction = 0;
             _image.rectTransform.localScale = localScale;
             _image.rectTransform.localRotation = Quaternion.identity;
             CheckImagePosition();
@@ -283,13 +285,13 @@ namespace Script.UI.Photograph
 
             if (fullSize.x < _bound.width)
             {
-                // Raises the scale until the short side covers the bound; the y check runs last
-                // and overrides the x result when both are short.
+                // Raises the scale until the short side covers the bound; when both are short,
+                // the larger of the two factors is kept.
                 ratio = _bound.width / sizeDelta.x;
             }
             if (fullSize.y < _bound.height)
             {
-                ratio = _bound.height / sizeDelta.y;
+                ratio = Mathf.Max(ratio, _bound.height / sizeDelta.y);
             }
 
             _transform.localScale = ratio * Vector3.one;
