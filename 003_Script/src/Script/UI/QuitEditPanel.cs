@@ -32,6 +32,7 @@ namespace Script.UI
         private void OnCancel()
         {
             AudioManager.GetInstance().PlayUIAudioEffect(UIAudioEvent.RETURN);
+            quitAction = null;
             Hide();
         }
 
