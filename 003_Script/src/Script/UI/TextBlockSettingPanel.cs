@@ -104,7 +104,7 @@ namespace Script.UI
 
         /// <summary>
         /// Highlights the swatch whose colour matches exactly; a custom colour with no match turns
-        /// off the last swatch but leaves lastPageId as it was.
+        /// off the last swatch and clears lastPageId.
         /// </summary>
         private void CheckColor(Color color)
         {
@@ -130,6 +130,7 @@ namespace Script.UI
                 if (lastPageId != -1)
                 {
                     pagesDic[lastPageId].OnlyChangeState(false);
+                    lastPageId = -1;
                 }
             }
         }
