@@ -84,5 +84,26 @@ namespace Game.Tests
             Assert.DoesNotContain("itemGo(Clone)", output.Split("Canvas\n").Last());
             Assert.False(Social(data)["boards"]?["10000002"]?.AsArray().Count > 0);
         }
+
+        /// <summary>Runner's own board holds Jumper's message; Jumper's profile, opened from its name there, is written to at once:
+        /// Jumper's board shows the new message and Runner's board, under it, keeps its own.</summary>
+        [Fact]
+        public void TheOwnBoardKeepsItsMessagesWhileAnotherPlayersBoardOpenedFromItIsWrittenTo()
+        {
+            string data = Seed();
+            JsonNode social = Social(data);
+            social["boards"]["10000001"] = JsonNode.Parse("[{\"idx\":1,\"accId\":10000002,\"context\":\"Hi Runner\",\"dttm\":\"2024-01-01 10:00\"}]");
+            social["nextIdx"] = 2;
+            File.WriteAllText(Path.Combine(data, "server", "social.json"), social.ToJsonString());
+            const string Other = "Canvas/LayerWindow/OtherPlayerPanel(Clone)/", Own = Account + "msgView/cellRoot/itemGo(Clone)";
+            string output = Host.Run(data, ShopTests.LogIn("click " + Main + "RoleInfoBtn", "until " + Account + "msgToggle",
+                "click " + Account + "msgToggle", "until " + Own, "click " + Own + "/Name", "until " + Other + "msgToggle", "click " + Other + "msgToggle",
+                "text " + Other + "msgView/input Hello Jumper", "click " + Other + "msgView/sendBtn", "until " + Other + "msgView/cellRoot/itemGo(Clone) 600",
+                "screen", "click " + Other + "closeBtn", "wait 5", "screen"));
+            string[] screens = output.Split("Canvas\n");
+            Assert.Contains("Text: Hello Jumper", screens[1]);
+            Assert.Contains("Text: Hi Runner", screens[2]);
+            Assert.DoesNotContain("Hello Jumper", screens[2]);
+        }
     }
 }

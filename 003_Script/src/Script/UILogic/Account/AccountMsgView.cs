@@ -208,6 +208,7 @@ namespace Script.UILogic.Account
             _getMsgRequest.OnErrorEvent -= OnGetMsgError;
             _getMsgRequest.OnRecvEvent += OnGetMsgSuccess;
             _getMsgRequest.OnErrorEvent += OnGetMsgError;
+            _waitingView = this;
             _getMsgRequest.Send(accId, pageNo, pageSize);
             // The network send error hook is kept for a single request; every success or error
             // callback removes it again.
@@ -253,6 +254,7 @@ namespace Script.UILogic.Account
                         {
                             delBtn.interactable = false;
                         }
+                        _waitingView = this;
                         delReq.Send(ids, pageNo, pageSize);
                         NetManager.GetInstance().NetworkSendErrorEvent -= OnNetworkSendError;
                         NetManager.GetInstance().NetworkSendErrorEvent += OnNetworkSendError;
@@ -278,6 +280,7 @@ namespace Script.UILogic.Account
             sendReq.OnErrorEvent -= OnSendMsgError;
             sendReq.OnRecvEvent += OnGetMsgSuccess;
             sendReq.OnErrorEvent += OnSendMsgError;
+            _waitingView = this;
             sendReq.Send(accId, msg, pageNo, pageSize);
             NetManager.GetInstance().NetworkSendErrorEvent -= OnNetworkSendError;
             NetManager.GetInstance().NetworkSendErrorEvent += OnNetworkSendError;
@@ -311,6 +314,12 @@ namespace Script.UILogic.Account
         private void OnGetMsgSuccess(BoardCallbackMessage obj)
         {
             NetManager.GetInstance().NetworkSendErrorEvent -= OnNetworkSendError;
+            // The shared requests reach every view; only the view that sent the last one shows
+            // the reply.
+            if (_waitingView != this)
+            {
+                return;
+            }
             curMessage = obj;
             UpdateMsg();
         }
@@ -365,6 +374,7 @@ namespace Script.UILogic.Account
         private static GetBoardMessageRequest _getMsgRequest;
         private static DelBoardMessageRequest delReq;
         private static SendBoardMessageRequest sendReq;
+        private static AccountMsgView _waitingView;
     }
 
     /// <summary>
