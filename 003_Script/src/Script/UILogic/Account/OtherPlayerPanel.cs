@@ -142,6 +142,7 @@ namespace Script.UILogic.Account
 
         private void OnLogoutEvent()
         {
+            LevelManager.GetInstance().LevelPlayQuitEvent -= OnLevelPlayQuitEvent;
             Hide();
         }
 
