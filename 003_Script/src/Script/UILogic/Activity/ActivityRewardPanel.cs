@@ -74,6 +74,11 @@ namespace Script.UILogic.Activity
             _gameApplication.RemoveListener("ActivityRewardEvent.ShowEvent", OnActivityReward);
         }
 
+        private void OnDestroy()
+        {
+            RemoveListener();
+        }
+
         /// <summary>
         /// Hides every old row first, then shows one row per [itemId, count] pair; a shorter list
         /// leaves the surplus rows hidden rather than destroyed.
