@@ -183,7 +183,7 @@ namespace Script.UILogic.BossBlockEdit
 
         private void OnDrawStart(GameObject obj)
         {
-            if (_currentState != BossEditState.DrawTrack)
+            if (_currentState != BossEditState.DrawTrack || _frame == null)
             {
                 return;
             }
