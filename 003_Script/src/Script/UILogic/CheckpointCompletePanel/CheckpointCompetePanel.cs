@@ -154,7 +154,7 @@ namespace Script.UILogic.CheckpointCompletePanel
             SetGold(_passInfo.GetTotalRewardCount);
             if (_passInfo.PlayLevelType == LevelLoader.LevelType.Remote)
             {
-
+                editorObj.SetActive(true);
                 editorText.text = _passInfo.Author;
             }
             else
