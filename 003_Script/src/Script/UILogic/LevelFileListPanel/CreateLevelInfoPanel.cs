@@ -162,8 +162,8 @@ namespace Script.UILogic.LevelFileListPanel {
             oldMode = levelInfo.Mode;
             Show();
             bRename = true;
-            // A mode outside these three leaves every toggle as it was and _levelMode as
-            // previously set.
+            _levelMode = oldMode;
+            // A mode outside these three leaves every toggle as it was.
             switch (oldMode) {
                 case LevelMode.Free:
                     FreeToggle.isOn = true;
