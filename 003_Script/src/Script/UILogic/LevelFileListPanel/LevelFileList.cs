@@ -525,14 +525,17 @@ namespace Script.UILogic.LevelFileListPanel
             }
 
             int index = 0;
+            // At the cap there is no create item, so the levels start at slot 0.
+            int first = levelInfos.Count < createLevelMax ? 1 : 0;
             foreach (var info in infoList)
             {
-                if ((index < levelInfos.Count) && index + 1 <= _listItems.Count)
+                if ((index < levelInfos.Count) && index + first < _listItems.Count)
                 {
-                    // Levels go into slots starting at 1, leaving slot 0 for the create item. Each
-                    // is moved to the last sibling so screen order matches the sort.
-                    _listItems[index + 1].SetData(info);
-                    _listItems[index + 1].GetComponent<RectTransform>().SetAsLastSibling();
+                    // Levels go into slots starting at first, leaving slot 0 for the create item
+                    // below the cap. Each is moved to the last sibling so screen order matches the
+                    // sort.
+                    _listItems[index + first].SetData(info);
+                    _listItems[index + first].GetComponent<RectTransform>().SetAsLastSibling();
                 }
                 index++;
             }
