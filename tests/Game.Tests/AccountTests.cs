@@ -98,7 +98,7 @@ namespace Game.Tests
                 string code = server.GetVerificationCode("ann@mail.com");
                 Assert.NotNull(code);
                 string output = Host.Run(data, Then(open, "text " + Email + "CodeText " + code, "text " + Email + "PasswordText secret2",
-                    "click " + Email + "ConfirmBtn", "until " + Nick + "inputField", "screen"));
+                    "text " + Email + "ConfirmText secret2", "click " + Email + "ConfirmBtn", "until " + Nick + "inputField", "screen"));
                 Assert.Equal("ann@mail.com", (string)Stored(data, "ann@mail.com")["email"]);
                 Assert.Contains("    NickNamePanel(Clone)", output);
                 Assert.Contains("\"lastType\":6", File.ReadAllText(Path.Combine(data, "playerprefs.json")));

@@ -366,6 +366,13 @@ namespace Script.UILogic.Login
                 return;
             }
 
+            if (!PasswordText.text.Trim().Equals(ConfirmText.text.Trim()))
+            {
+                StartCoroutine(ShowErrorCo(ConfirmText.transform,
+                    I2.Loc.LocalizationManager.GetTranslation("register_info_different_password")));
+                return;
+            }
+
             // Password needs at least 6 by AccountUtil.GetStringLength, which may count characters
             // other than by plain string length.
             if ((AccountUtil.GetStringLength(PasswordText.text) < 6))
@@ -406,6 +413,13 @@ namespace Script.UILogic.Login
             {
                 StartCoroutine(ShowErrorCo(UserText.transform,
                     I2.Loc.LocalizationManager.GetTranslation("register_info_name_short")));
+                return;
+            }
+
+            if (!PasswordText.text.Trim().Equals(ConfirmText.text.Trim()))
+            {
+                StartCoroutine(ShowErrorCo(ConfirmText.transform,
+                    I2.Loc.LocalizationManager.GetTranslation("register_info_different_password")));
                 return;
             }
 
