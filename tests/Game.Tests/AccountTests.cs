@@ -77,7 +77,10 @@ namespace Game.Tests
                 string code = server.GetVerificationCode(Number);
                 Assert.NotNull(code);
                 string output = Host.Run(data, Start, "click " + Login + "RegisterBtn", "text " + Phone + "UserText " + Number,
-                    "text " + Phone + "CodeText " + code, "text " + Phone + "PasswordText secret1", "click " + Phone + "ConfirmBtn", "until " + Nick + "inputField", "screen");
+                    "text " + Phone + "CodeText " + code, "text " + Phone + "PasswordText secret1", "text " + Phone + "ConfirmText secret2", "click " + Phone + "ConfirmBtn", "wait 30", "screen",
+                    "wait 120", "text " + Phone + "PasswordText secret1", "text " + Phone + "ConfirmText secret1", "click " + Phone + "ConfirmBtn", "until " + Nick + "inputField", "screen");
+                // A confirmation that differs is refused before anything is sent.
+                Assert.Contains("InfoText: The passwords differ", output.Split("Canvas\n")[1]);
                 Assert.Equal(Number, (string)Stored(data, Number)["phone"]);
                 Assert.Contains("    NickNamePanel(Clone)", output);
                 Assert.DoesNotContain("Exception", output);

@@ -456,10 +456,15 @@ namespace Script.UILogic.Login
 				return;
 			}
             
+			if (!PasswordText.text.Trim().Equals(ConfirmText.text.Trim()))
+			{
+				var info = LocalizationManager.GetTranslation("register_info_different_password");
+				StartCoroutine(ShowErrorCo(PasswordBottomTrans, info));
+				return;
+			}
 			state = State.Action;
 			PromptRotation.Show();
-			// The password is trimmed here, unlike in OnBind. ConfirmText is not compared in this
-			// mode.
+			// The password is trimmed here, unlike in OnBind.
 			_gameManager.GetModule<AccountModule>().Register(UserText.text.Trim(), PasswordText.text.Trim(), CodeText.text.Trim(), AccountRegisterType.Telephone);
 		}
 		private void OnLoginSuccessed()
