@@ -171,6 +171,7 @@ namespace Script.UILogic.MusicEdit
             BarEndDrag.UpdateView();
 
             InitDragPosition();
+            UpdateDesc();
         }
 
         void LoadMusic(AudioSavedInfo info)
