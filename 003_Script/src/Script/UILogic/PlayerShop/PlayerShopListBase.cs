@@ -97,6 +97,15 @@ namespace Script.UILogic.PlayerShop
             withdrawRequest.OnErrorEvent += ProcessError;
         }
 
+        protected virtual void OnDestroy()
+        {
+            if (withdrawRequest != null)
+            {
+                withdrawRequest.OnRecvEvent -= ProcessMessage;
+                withdrawRequest.OnErrorEvent -= ProcessError;
+            }
+        }
+
         protected void SendWithdraw(long resId)
         {
             withdrawRequest.Send(resId);
