@@ -48,6 +48,8 @@ namespace Script.UILogic.PlayerShop
         public Text priceTips; 
         public event Action<PlayerShopItemData> StackSuccessfulEvent;
         private List<GroupBlockUserDataItem> _data = new List<GroupBlockUserDataItem>();
+        private string _sentName, _sentDesc, _sentPrice, _sentThumb;
+        private bool _sentCoin;
 
         void Awake()
         {
@@ -288,6 +290,11 @@ namespace Script.UILogic.PlayerShop
                     "version", ""
                 } 
             };
+            _sentName = resourceName;
+            _sentDesc = DescText.text;
+            _sentPrice = priceText;
+            _sentCoin = CoinToggle.isOn;
+            _sentThumb = _data[0].Thumb;
             var uploader = NetManager.GetInstance().SendUploadRequest("res/addPlayerShopResource", fileDict, fields);
             uploader.UploadCompleteEvent += OnUploadComplete;
             uploader.UploadErrorEvent += OnUploadError;
@@ -319,24 +326,24 @@ namespace Script.UILogic.PlayerShop
             
             PlayerShopItemData data = new PlayerShopItemData();
             data.Id = backMessage["resId"].ToObject<long>();
-            // The local listing is rebuilt from the form fields as they are now, so they must not
-            // be cleared before the reply arrives.
-            data.Name = NameText.text.Trim();
-            data.BuyType = CoinToggle.isOn ? CurrencyType.Coin : CurrencyType.Diamond;
-            data.Desc = DescText.text;
+            // The local listing is rebuilt from the form fields as they were when the upload was
+            // sent.
+            data.Name = _sentName;
+            data.BuyType = _sentCoin ? CurrencyType.Coin : CurrencyType.Diamond;
+            data.Desc = _sentDesc;
             data.Author = GameManager.GetInstance().GetModule<AccountModule>().GetNickName();
-            var priceText = PriceText.text.Trim();
+            var priceText = _sentPrice;
             // int.Parse throws here on text that did not parse at upload time.
             data.Price = string.IsNullOrEmpty(priceText) ? 0 : int.Parse(priceText);
-            var realPath = LocalStorageManager.GetInstance().GetUserImagePath(_data[0].Thumb);
+            var realPath = LocalStorageManager.GetInstance().GetUserImagePath(_sentThumb);
             // The first group's thumbnail is cached under a .playershopthumb name and is copied
             // only once.
-            string ThumbCachePath = GameConfigData.GetImageCacheFolerPath(_data[0].Thumb + ".playershopthumb");
+            string ThumbCachePath = GameConfigData.GetImageCacheFolerPath(_sentThumb + ".playershopthumb");
             if (!File.Exists(ThumbCachePath))
             {
                 File.Copy(realPath, ThumbCachePath);
             }
-            data.Thumb = _data[0].Thumb;
+            data.Thumb = _sentThumb;
             StackSuccessfulEvent?.Invoke(data);
             Hide(); 
         }
