@@ -223,6 +223,7 @@ namespace Script.UILogic.RemoteLevel
             {
                 Hide();
                 Alert.ShowWithKey("level_download_failed");
+                return;
             }
             else
             {
@@ -247,9 +248,9 @@ namespace Script.UILogic.RemoteLevel
 
         private void OnDownloadMusic(EventCore.CoreEvent eve)
         {
-            Show();
             var itemEvent = (DownLoadRemoteLevelEvent) eve;
             _remoteLevelListItemBase = itemEvent.RemoteLevelItem;
+            Show();
             if (_remoteLevelListItemBase.GetRemoteLevelInfo() != null)
                 DownloadMusic(_remoteLevelListItemBase.GetRemoteLevelInfo().id.ToString());
         }
