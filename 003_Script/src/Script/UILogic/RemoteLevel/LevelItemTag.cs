@@ -405,12 +405,12 @@ namespace Script.UILogic.RemoteLevel
             TagTextList.Remove(text);
 
             //遍历
-            for (var i = 0; i < m_MyTagItemDic.Count; i++)
+            foreach (var pair in m_MyTagItemDic)
             {
-                if (m_MyTagItemDic[i].Text.text == text)
+                if (pair.Value.Text.text == text)
                 {
-                    var itemObj = m_MyTagItemDic[i].gameObject;
-                    m_MyTagItemDic.Remove(i);
+                    var itemObj = pair.Value.gameObject;
+                    m_MyTagItemDic.Remove(pair.Key);
                     Destroy(itemObj);
                     break;
                 }
