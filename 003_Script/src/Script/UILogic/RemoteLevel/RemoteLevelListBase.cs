@@ -253,8 +253,11 @@ namespace Script.UILogic.RemoteLevel
                 maxPage = data.totalNum / data.pageSize + (data.totalNum % data.pageSize == 0 ? 0 : 1);
                 if (_itemList.Count > maxCount)
                 {
-                    // Here surplus entries leave the list but their objects are not destroyed and
-                    // stay under Content.
+                    // Here surplus entries leave the list and their objects are destroyed.
+                    for (int i = 0; i < _itemList.Count - maxCount; i++)
+                    {
+                        Destroy(_itemList[i].gameObject);
+                    }
                     _itemList.RemoveRange(0, _itemList.Count - maxCount);
                 }
             }
