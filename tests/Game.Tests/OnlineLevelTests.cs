@@ -154,14 +154,16 @@ namespace Game.Tests
                 "text " + box + "SearchInput Second", "click " + box + "SearchBtn", Reply, "screen", "click " + view + "ViewCloseBtn",
                 "click " + box + "TagToggle", "text " + box + "SearchInput fast", "click " + box + "SearchBtn", Reply, "screen",
                 "click " + view + "ViewCloseBtn", "click " + box + "DifficultyGrid/DifficultyItem(Clone)", Reply, "screen",
+                "click " + view + "ViewCloseBtn", "text " + box + "SearchInput fast", "click " + box + "SearchBtn", Reply, "screen",
                 "click " + view + "ViewCloseBtn", "click " + box + "MusicToggle", "text " + box + "SearchInput rain", "click " + box + "SearchBtn", Reply, "screen"));
             string[] screens = output.Split("Canvas\n");
-            foreach (int i in new[] { 1, 4 })
+            foreach (int i in new[] { 1, 5 })
             {
                 Assert.Contains("LevelName: Second Run", screens[i]);
                 Assert.DoesNotContain("First Run", screens[i]);
             }
-            for (int i = 2; i <= 3; i++)
+            // After a difficulty, a text is searched again by the chosen toggle, the tag.
+            for (int i = 2; i <= 4; i++)
             {
                 Assert.Contains("LevelName: First Run", screens[i]);
                 Assert.DoesNotContain("Second Run", screens[i]);

@@ -86,11 +86,11 @@ namespace Script.UILogic.RemoteLevel
 
         private void OnDifficultyClick(LevelDifficulty difficulty)
         {
-            this.type = 4;
+            const int difficultyType = 4;
             SearchGo.SetActive(false);
             SearchViewGo.SetActive(true);
             var level = (int)difficulty;
-            SearchListPanel.Search(type, level.ToString());
+            SearchListPanel.Search(difficultyType, level.ToString());
         }
 
         private void OnLevel(bool isOn)
