@@ -73,10 +73,9 @@ namespace Script.UILogic.Setting
                     }
                 }
 
-                // This walks indices 0..Count-1, so a configured index that was skipped stops a
-                // later one from being added: with supported indices {0, 2}, Count is 2 and only
-                // index 0 is listed.
-                for (int i = 0; i < resolutionDic.Count; i++)
+                // This walks every configured index in order, so an index that was skipped does
+                // not stop a later supported one from being listed.
+                for (int i = 0; i < GameSetting.GetResolutionList().Count; i++)
                 {
                     if (resolutionDic.ContainsKey(i))
                         deviceSupportResolutionList.Add($"{resolutionDic[i].x}*{resolutionDic[i].y}");
@@ -174,7 +173,7 @@ namespace Script.UILogic.Setting
         {
             // Values are set here before AddAllListener runs, so they do not fire the change
             // handlers or open the confirm alerts.
-            resolutionDropdown.value = GameSetting.ResolutionIndex();
+            resolutionDropdown.value = new List<int>(resolutionDic.Keys).IndexOf(GameSetting.ResolutionIndex());
             lastResolutionIndex = resolutionDropdown.value;
 
             windowsModeDropdown.value = GameSetting.IsWindowMode() ? 1 : 0;
@@ -256,7 +255,7 @@ namespace Script.UILogic.Setting
         /// <param name="index"></param>
         void ResolutionChange(int index)
         {
-            GameSetting.SetResolutionIndex(index);
+            GameSetting.SetResolutionIndex(new List<int>(resolutionDic.Keys)[index]);
             // The new resolution is applied at once; the alert's confirm keeps it, while both
             // other outcomes restore the previous one (the last argument is passed as 15).
             AlertSetting.GetInstance().ShowWithKey("setting_resolution_ask", ConfirmChangeResolution,
@@ -274,7 +273,7 @@ namespace Script.UILogic.Setting
             // ResolutionChange and open another alert.
             RemoveAllListener();
             resolutionDropdown.value = lastResolutionIndex;
-            GameSetting.SetResolutionIndex(lastResolutionIndex);
+            GameSetting.SetResolutionIndex(new List<int>(resolutionDic.Keys)[lastResolutionIndex]);
             AddAllListener();
         }
 
