@@ -187,8 +187,7 @@ namespace Script.UILogic.Setting
         private byte[] ShotImage(uint width, uint height)
         {
             Rect rect = new Rect(0f, 0f, width, height);
-            // The render texture is destroyed in this method; the Texture2D is not, so each shot
-            // leaves one texture in memory.
+            // The render texture and the Texture2D are both destroyed in this method.
             RenderTexture renderTexture = new RenderTexture((int)rect.width, (int)rect.height, 0);
             _gameApplication.AppCamera.RenderTexture(renderTexture, false);
             RenderTexture.active = renderTexture;
@@ -200,6 +199,7 @@ namespace Script.UILogic.Setting
             RenderTexture.active = null;
             Destroy(renderTexture);
             byte[] bytes = tex.EncodeToJPG();
+            Destroy(tex);
             return bytes;
         }
 
