@@ -52,6 +52,11 @@ namespace Script.UILogic.Shop
         private int _OperateType;
 
         /// <summary>
+        /// Number of read requests sent whose reply has not come back yet.
+        /// </summary>
+        private int _pendingReadCount;
+
+        /// <summary>
         /// Reward list of the selected mail. It is handed to the reward popup after a successful
         /// claim.
         /// </summary>
@@ -115,6 +120,7 @@ namespace Script.UILogic.Shop
         private void SendReadMessage()
         {
             _OperateType = 0;
+            _pendingReadCount++;
             var operateMail = new UseMailMessage(_SelectedMailId, 0);
             NetManager.GetInstance().SendCmdRequest(operateMail);
         }
@@ -125,6 +131,7 @@ namespace Script.UILogic.Shop
         /// </summary>
         protected override void OnShow()
         {
+            _pendingReadCount = 0;
             _gameManager.GetModule<MailModule>().OnMailListSuccess += CallBackSuccess;
             _gameManager.GetModule<MailModule>().OnMailUseSuccess += UseMailCallBackSuccess;
             
@@ -175,6 +182,14 @@ namespace Script.UILogic.Shop
         /// </summary>
         private void UseMailCallBackSuccess(UseMaiCallBackMessage obj)
         {
+            // A reply to an earlier read request needs no follow-up, even if a claim or delete
+            // was sent after it.
+            if (_pendingReadCount > 0)
+            {
+                _pendingReadCount--;
+                return;
+            }
+
             // A failed reply (Flat false) leaves the list and the detail view untouched.
             if (obj.Flat)
             {
