@@ -134,11 +134,12 @@ namespace Script.UILogic.Shop
             if(PlayerPrefs.HasKey("ShopClothesList"+GameManager.GetInstance().GetModule<AccountModule>().GetId()))
             {
                 string clothes = PlayerPrefs.GetString("ShopClothesList" + GameManager.GetInstance().GetModule<AccountModule>().GetId());
-                // An empty stored string means no outfit was kept, so the base look is used; this
-                // returns before RefreshItem runs.
+                // An empty stored string means no outfit was kept, so the base look is used; the
+                // items are still refreshed before returning.
                 if(string.IsNullOrEmpty(clothes))
                 {
                     currentClothes = nudeModeClothes;
+                    RefreshItem();
                     return;
                 }
                 string[] pipeiClothes = clothes.Split(',');
