@@ -824,13 +824,13 @@ namespace Script.UILogic.SourceList.PC
                 if (obj.CanGroup())
                 {
                     count++;
-                    // The else-if means an object that lowers the start is never checked for
-                    // extending the end.
+                    // An object that lowers the start is also checked for extending the end.
                     if (obj.GetLocationOrigin().x < startLocation.x)
                     {
                         startLocation.x = obj.GetLocationOrigin().x;
                     }
-                    else if (obj.GetLocationOrigin().x + obj.GetSize().x > endLocation.x)
+
+                    if (obj.GetLocationOrigin().x + obj.GetSize().x > endLocation.x)
                     {
                         endLocation.x = obj.GetLocationOrigin().x + obj.GetSize().x;
                     }
@@ -839,7 +839,8 @@ namespace Script.UILogic.SourceList.PC
                     {
                         startLocation.y = obj.GetLocationOrigin().y;
                     }
-                    else if (obj.GetLocationOrigin().y + obj.GetSize().y > endLocation.y)
+
+                    if (obj.GetLocationOrigin().y + obj.GetSize().y > endLocation.y)
                     {
                         endLocation.y = obj.GetLocationOrigin().y + obj.GetSize().y;
                     }
