@@ -41,8 +41,9 @@ namespace Script.UILogic.SourceList
 
 		public void Clear()
 		{
-			_data = null;
 			OnSelectSource(false);
+			_data = null;
+			SetSelect(false);
 			Icon.gameObject.SetActive(false);
 		}
 
@@ -88,13 +89,20 @@ namespace Script.UILogic.SourceList
 
 		private void Refresh()
 		{
-			// Id zero means empty; negative ids are treated as items here, and the thumbnail file
-			// is read without an existence check.
+			// Id zero means empty; negative ids are treated as items here, and a missing thumbnail
+			// file leaves the icon hidden.
 			if (_data != null && _data.SrcId != 0)
 			{
-				Sprite sprite = ImageUtil.CreateSprite(File.ReadAllBytes(_data.ThumbPath),Icon.rectTransform.rect);
-				Icon.sprite = sprite;
-				Icon.gameObject.SetActive(true);
+				if (File.Exists(_data.ThumbPath))
+				{
+					Sprite sprite = ImageUtil.CreateSprite(File.ReadAllBytes(_data.ThumbPath),Icon.rectTransform.rect);
+					Icon.sprite = sprite;
+					Icon.gameObject.SetActive(true);
+				}
+				else
+				{
+					Icon.gameObject.SetActive(false);
+				}
 				_selectToggle.enabled = true;
 			}
 			else
