@@ -75,6 +75,7 @@ namespace Script.UILogic.SourceList
 			
 			if (value)
 			{
+				_isSwap = true;
 				OpenAllBackgroundRaycast();
 				Shake();
 			}
