@@ -242,15 +242,15 @@ namespace Script.UILogic.SourceList
 			_customUserData = levelCustomBlock!=null?levelCustomBlock:LevelManager.GetInstance().GetLocalLevelHandler().GetCustomBlockData();
 			if (_customUserData==null)
 			{
-				// With no blocks, Clean also removes the confirm listener; it comes back only on
-				// the next Init.
-				Clean();
+				// With no blocks, only the items are reset; the confirm listener stays
+				// registered.
+				ClearItem();
 				return;
 			}
 			
 			if (!_customUserData.HasUserData())
 			{
-				Clean();
+				ClearItem();
 				return;
 			}
 
