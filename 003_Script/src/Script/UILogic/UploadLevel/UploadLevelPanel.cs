@@ -146,6 +146,7 @@ namespace Script.UILogic.UploadLevel
 			{
 				m_RemoteLevelHotTagResponse.OnSuccessEvent -= OnRemoteLevelHotTagCallback;
 				NetManager.GetInstance().RemoveHandler(CmdId.RemoteLevelHotTag);
+				m_RemoteLevelHotTagResponse = null;
 
 			}
 		}
@@ -158,10 +159,11 @@ namespace Script.UILogic.UploadLevel
 
 		private void OnEndEdit(string arg)
 		{
-			// Re-entering the original name leaves isChange false, so no rename happens after
+			// Re-entering the original name sets isChange false, so no rename happens after
 			// upload.
 			if (arg == strOldName)
 			{
+				isChange = false;
 				return;
 			}
 			strNewName = arg;
@@ -216,6 +218,7 @@ namespace Script.UILogic.UploadLevel
 			{
 				if (m_MyTagItemDic[i].Text.text == text)
 				{
+					GameObject.Destroy(m_MyTagItemDic[i].gameObject);
 					m_MyTagItemDic.Remove(i);
 					break;
 				}
