@@ -319,36 +319,45 @@ public class SuperContinuousBlockPanel: EditCommonPanel
     {
         if (isBorder)
         {
-            float duration = Mathf.Clamp(float.Parse(borderBlinkDuration.text), 0f, 5f);
-            float delay = Mathf.Clamp(float.Parse(borderBlinkDelay.text), 0f, 5f);
-            float startOffset = Mathf.Clamp(float.Parse(borderBlinkStartOffset.text), 0f, 5f);
+            float duration = Mathf.Clamp(ParseOrDefault(borderBlinkDuration.text, data.borderBlinkDuration), 0f, 5f);
+            float delay = Mathf.Clamp(ParseOrDefault(borderBlinkDelay.text, data.borderBlinkDelay), 0f, 5f);
+            float startOffset = Mathf.Clamp(ParseOrDefault(borderBlinkStartOffset.text, data.borderBlinkStartOffset), 0f, 5f);
             borderBlinkDuration.text = duration.ToString("0.00");
             borderBlinkDelay.text = delay.ToString("0.00");
             borderBlinkStartOffset.text = startOffset.ToString("0.00");
         }
         else
         {
-            float duration = Mathf.Clamp(float.Parse(bgBlinkDuration.text), 0f, 5f);
-            float delay = Mathf.Clamp(float.Parse(bgBlinkDelay.text), 0f, 5f);
-            float startOffset = Mathf.Clamp(float.Parse(bgBlinkStartOffset.text), 0f, 5f);
+            float duration = Mathf.Clamp(ParseOrDefault(bgBlinkDuration.text, data.bgBlinkDuration), 0f, 5f);
+            float delay = Mathf.Clamp(ParseOrDefault(bgBlinkDelay.text, data.bgBlinkDelay), 0f, 5f);
+            float startOffset = Mathf.Clamp(ParseOrDefault(bgBlinkStartOffset.text, data.bgBlinkStartOffset), 0f, 5f);
             bgBlinkDuration.text = duration.ToString("0.00");
             bgBlinkDelay.text = delay.ToString("0.00");
             bgBlinkStartOffset.text = startOffset.ToString("0.00");
         }
     }
 
+    private static float ParseOrDefault(string text, float fallback)
+    {
+        float value;
+        return float.TryParse(text, out value) ? value : fallback;
+    }
+
     /// <summary>
     /// Pushes all four typed values back into their sliders, whichever field was edited. Each
     /// assignment fires the slider handlers, which reformat the texts. Min is applied first, so the
     /// max line parses the text as the min handler may have just rewritten it. For example, with
-    /// max at 0.50 and 0.80 typed into min, max also ends at 0.80.
+    /// max at 0.50 and 0.80 typed into min, max also ends at 0.80. Text that is not a number keeps
+    /// its slider's value, and the texts are rewritten from the sliders at the end.
     /// </summary>
     public void OnBlinkMinAndMaxInputFieldEndEdit(string arg0)
     {
-        borderValueMinSlider.value = float.Parse(borderValueMinInputField.text);
-        borderValueMaxSlider.value = float.Parse(borderValueMaxInputField.text);
-        bgValueMinSlider.value = float.Parse(bgValueMinInputField.text);
-        bgValueMaxSlider.value = float.Parse(bgValueMaxInputField.text);
+        borderValueMinSlider.value = ParseOrDefault(borderValueMinInputField.text, borderValueMinSlider.value);
+        borderValueMaxSlider.value = ParseOrDefault(borderValueMaxInputField.text, borderValueMaxSlider.value);
+        bgValueMinSlider.value = ParseOrDefault(bgValueMinInputField.text, bgValueMinSlider.value);
+        bgValueMaxSlider.value = ParseOrDefault(bgValueMaxInputField.text, bgValueMaxSlider.value);
+        OnBlinkMinSliderChange(true);
+        OnBlinkMinSliderChange(false);
     }
 
     /// <summary>

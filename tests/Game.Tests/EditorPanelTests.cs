@@ -258,12 +258,14 @@ namespace Game.Tests
             string blink = Window + "SuperContinuousBlockPanel(Clone)/";
             string output = Edit(data, new[] { "click " + EditorTests.Item(10), "press " + EditorTests.Cell(4, 3), "release" }.Concat(Properties(11, 2, 3))
                 .Concat(new[] { "until " + blink + "saveBtn 300", "click " + blink + "sourceIdDropdown",
-                "click Canvas/Dropdown List/Item 0: Super continuous block", "click " + blink + "enableBackgroundBlinkToggle", "text " + blink + "borderBlinkDuration 7", "screen",
+                "click Canvas/Dropdown List/Item 0: Super continuous block", "click " + blink + "enableBackgroundBlinkToggle", "text " + blink + "borderBlinkDuration 7", "text " + blink + "bgBlinkDuration", "screen",
                 "click " + blink + "saveBtn", "click " + EditorTests.Bar + "Save(Clone)", "wait 5" }).ToArray());
             JsonNode saved = Saved(data, 74);
             Assert.Equal(73, (int)saved["sourceId"]);
             Assert.False((bool)saved["enableBgBlink"]);
             Assert.Equal(5f, (float)saved["borderBlinkDuration"]);
+            // An emptied field goes back to the value it had.
+            Assert.Equal(1f, (float)saved["bgBlinkDuration"]);
             Assert.DoesNotContain("Exception", output);
         }
     }
