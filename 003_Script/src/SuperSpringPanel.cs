@@ -75,16 +75,20 @@ public class SuperSpringPanel : EditCommonPanel
     }
 
     /// <summary>
-    /// Any field ending an edit reparses all three; text that is not a number throws here and
-    /// leaves the sliders partly updated.
+    /// Any field ending an edit reparses all three; text that is not a number keeps that
+    /// slider's current value.
     /// </summary>
     public void OnInputFieldEndEdit(string str)
     {
         // Setting a slider may clamp the typed value to its range, and the refresh below writes
         // the clamped value back into the field.
-        bounceHeightSlider.value = float.Parse(bounceHeightInputField.text);
-        moveSpeedSlider.value = float.Parse(moveSpeedInputField.text);
-        resetDelaySlider.value = float.Parse(resetDelayInputField.text);
+        float bounceHeight, moveSpeed, resetDelay;
+        if (!float.TryParse(bounceHeightInputField.text, out bounceHeight)) bounceHeight = bounceHeightSlider.value;
+        if (!float.TryParse(moveSpeedInputField.text, out moveSpeed)) moveSpeed = moveSpeedSlider.value;
+        if (!float.TryParse(resetDelayInputField.text, out resetDelay)) resetDelay = resetDelaySlider.value;
+        bounceHeightSlider.value = bounceHeight;
+        moveSpeedSlider.value = moveSpeed;
+        resetDelaySlider.value = resetDelay;
         OnSliderValueChange(0);
     }
 }

@@ -158,11 +158,13 @@ namespace Game.Tests
             string data = AccountTests.Seed("Maker");
             string spring = Window + "SuperSpringPanel(Clone)/";
             string output = Edit(data, Properties(5, 2, 3).Concat(new[] { "until " + spring + "closeBtn 300", "text " + spring + "bounceHeightInputField 80",
-                "text " + spring + "moveSpeedInputField 45", "screen", "click " + spring + "closeBtn", "click " + EditorTests.Bar + "Save(Clone)", "wait 5" }).ToArray());
+                "text " + spring + "moveSpeedInputField 45", "text " + spring + "resetDelayInputField", "screen", "click " + spring + "closeBtn", "click " + EditorTests.Bar + "Save(Clone)", "wait 5" }).ToArray());
             JsonNode saved = Saved(data, 61);
             Assert.Equal(80f, (float)saved["bounceHeight"]);
             Assert.Equal(30, (int)saved["moveSpeed"]);
             Assert.Contains("moveSpeedInputField: 30", output);
+            // A field emptied keeps its slider's value.
+            Assert.Contains("resetDelayInputField: 0.00", output);
             Assert.DoesNotContain("Exception", output);
         }
     
