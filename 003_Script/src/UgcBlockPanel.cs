@@ -110,8 +110,9 @@ public class UgcBlockPanel : EditCommonPanel
         colorPicker.CurrentColor = currentSelectedBlockComponent.blockData.colorComponentData.colorA;
         colorPickerOriginalColor.color = colorPickerPreview.color = colorPicker.CurrentColor;
         // The listener writes to whichever component is selected when the colour changes, not when
-        // the picker opened; HandleOnColorPickerClose removes all listeners, so opening the picker
-        // twice without closing it leaves two listeners attached.
+        // the picker opened; HandleOnColorPickerClose removes all listeners, and each opening
+        // clears any listener left from an earlier opening.
+        colorPicker.onValueChanged.RemoveAllListeners();
         colorPicker.onValueChanged.AddListener((_color) =>
         {
             colorA.color = _color;
@@ -131,6 +132,7 @@ public class UgcBlockPanel : EditCommonPanel
         colorPicker.gameObject.SetActive(true);
         colorPicker.CurrentColor = currentSelectedBlockComponent.blockData.colorComponentData.colorB;
         colorPickerOriginalColor.color = colorPickerPreview.color = colorPicker.CurrentColor;
+        colorPicker.onValueChanged.RemoveAllListeners();
         colorPicker.onValueChanged.AddListener((_color) =>
         {
             colorB.color = _color;
@@ -292,6 +294,7 @@ public class UgcBlockPanel : EditCommonPanel
         //跟绘时初始化数据
         OnNoBlockSelected();
         colorPicker.gameObject.SetActive(false);
+        isColorPickerOpened = false;
         tips.SetActive(false); ;
         gameObject.transform.SetAsLastSibling();
         previewScrollRect.normalizedPosition = Vector2.one * 0.5f; //默认显示预览区域中心
@@ -617,6 +620,8 @@ public class UgcBlockPanel : EditCommonPanel
             // destroyed object.
             Destroy(currentSelectedBlockComponent.gameObject);
             currentSelectedBlockComponent = null;
+            OnNoBlockSelected();
+            HandleOnColorPickerClose();
         }
     }
 

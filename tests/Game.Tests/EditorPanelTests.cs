@@ -125,7 +125,7 @@ namespace Game.Tests
             string output = Edit(data, Properties(23, 6, 3).Concat(new[] { "until " + ugc + "saveBtn 300", "click " + ugc + "graphs/symbol_star", centre,
                 "text " + ugc + "transformPanel/pxInputField 3", centre, "text " + ugc + "transformPanel/rotationInputField 90", "text " + ugc + "rotatePanel/rotateInputField 30",
                 "click " + ugc + "colorPanel/colorModeDropdown", "click Canvas/Dropdown List/Item 1: Single colour", "click " + blink + "blinkModeDropdown",
-                "click Canvas/Dropdown List/Item 1: Character", "text " + blink + "blinkFollowCharacterPanel/charBlinkDurationInputField 2", "click " + ugc + "saveBtn" })
+                "click Canvas/Dropdown List/Item 1: Character", "text " + blink + "blinkFollowCharacterPanel/charBlinkDurationInputField 2", "click " + ugc + "colorPanel/colorA", "click " + ugc + "saveBtn" })
                 .Concat(EditorTests.SaveTestPlayAndReopen(90)).Concat(new[] { "press " + EditorTests.Cell(6, 3), "release", "click " + EditorTests.Bar + "PropertyBtn(Clone)",
                 "until " + ugc + "saveBtn 300", centre, "screen" }).ToArray());
             JsonNode[] shapes = JsonNode.Parse((string)Saved(data, 176)["json"]).AsArray().Select(s => JsonNode.Parse((string)s)).ToArray();
