@@ -277,7 +277,11 @@ public class UgcSocial : MonoBehaviour
             int i = doUpdate;
             do
             {
-                var item = mainQueue.Dequeue();
+                Action item;
+                lock (mainQueue)
+                {
+                    item = mainQueue.Dequeue();
+                }
                 item?.Invoke();
                 i--;
             } while (i > 0 && mainQueue.Count > 0);
@@ -286,7 +290,10 @@ public class UgcSocial : MonoBehaviour
 
     public void MainFunction(Action action)
     {
-        mainQueue.Enqueue(action);
+        lock (mainQueue)
+        {
+            mainQueue.Enqueue(action);
+        }
     }
 
     public static void RunMain(Action action)
