@@ -54,6 +54,11 @@ namespace Script.UI
             OnFirstNoticeToggle();
         }
 
+        private void OnDestroy()
+        {
+            GameManager.GetInstance().GetModule<AccountModule>().LoginSuccessedEvent -= OnLogin;
+        }
+
         private void OnActivityRedPoint(bool active)
         {
             activity.transform.Find("newIcon").gameObject.SetActive(active);
