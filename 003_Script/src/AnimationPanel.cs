@@ -253,7 +253,7 @@ public class AnimationPanel : MonoBehaviour
 
     public void HandleOnHpInputFieldEndEdit()
     {
-        var hp = int.Parse(hpInputField.text);
+        int.TryParse(hpInputField.text, out var hp);
         hp = hp < 1 ? 1 : hp;
         hpInputField.text = hp.ToString();
     }

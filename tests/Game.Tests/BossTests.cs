@@ -25,7 +25,7 @@ namespace Game.Tests
             string output = Host.Run(data, AccountTests.TypedLogin.Concat(EditorTests.CreateLevel("Hills")).Concat(new[] {
                 "click " + EditorTests.Item(12), "press " + EditorTests.Cell(2, 3), "release", "click " + EditorTests.Item(12),
                 "press " + EditorTests.Cell(2, 3), "release", "click " + EditorTests.Bar + "PropertyBtn(Clone)", "until " + Setup + "okBtn 300",
-                "text " + Setup + "hpInputField 25", "click " + Setup + "triggerMethodDropdown", "click Canvas/Dropdown List/Item 1: Horizontal",
+                "text " + Setup + "hpInputField", "text " + Setup + "hpInputField 25", "click " + Setup + "triggerMethodDropdown", "click Canvas/Dropdown List/Item 1: Horizontal",
                 "click " + Setup + "okBtn", "click " + Panel + "addPathBtn", "press 1200 800", "release", "wait 2",
                 "click " + Panel + "addPathBtn", "press 1300 700", "release", "wait 2",
                 "click " + Panel + "timeline/content/animTrack/P0", "text " + Panel + "inspectorNode/trackPanel/spanInputField 2.5",
