@@ -22,14 +22,16 @@ public class PhysicsItemCombatExit : PhysicsItemBase
         base.Init(coreObject);
         boxCollider = gameObject.AddComponent<BoxCollider>();
         boxCollider.isTrigger = true;
-        Script.Manager.GameAudio.AudioManager.GetInstance().LoadBlockEffect(_coreObject.GetData().SrcId, BlockAudioEvent.Enter);
+        if (_coreObject != null)
+            Script.Manager.GameAudio.AudioManager.GetInstance().LoadBlockEffect(_coreObject.GetData().SrcId, BlockAudioEvent.Enter);
     }
 
     private void OnTriggerEnter(Collider other)
     {
         if (other.CompareTag("Player"))
         {
-            Script.Manager.GameAudio.AudioManager.GetInstance().PlayBlockEffect(_coreObject.GetData().SrcId, BlockAudioEvent.Enter);
+            if (_coreObject != null)
+                Script.Manager.GameAudio.AudioManager.GetInstance().PlayBlockEffect(_coreObject.GetData().SrcId, BlockAudioEvent.Enter);
             PlayerController.instance.ExitCombatMode();
         }
     }
