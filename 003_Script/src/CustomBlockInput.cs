@@ -207,14 +207,14 @@ public class CustomBlockInput : MonoBehaviour
     }
 
     /// <summary>
-    /// float.Parse throws on empty or non-numeric text and no edit is made then; values are clamped
-    /// to 0..1 and shown with two decimals, so 1.234 becomes 1.00.
+    /// Empty or non-numeric text goes back to the block's value; values are clamped to 0..1 and
+    /// shown with two decimals, so 1.234 becomes 1.00.
     /// </summary>
     public void OnInputFieldChange()
     {
-        var blinkDurationVal = Mathf.Clamp01(float.Parse(blinkDuration.text));
-        var blinkDelayVal = Mathf.Clamp01(float.Parse(blinkDelay.text));
-        var blinkStartOffsetVal = Mathf.Clamp01(float.Parse(blinkStartOffset.text));
+        var blinkDurationVal = Mathf.Clamp01(ParseOrDefault(blinkDuration.text, customBlockData.blinkDuration));
+        var blinkDelayVal = Mathf.Clamp01(ParseOrDefault(blinkDelay.text, customBlockData.blinkDelay));
+        var blinkStartOffsetVal = Mathf.Clamp01(ParseOrDefault(blinkStartOffset.text, customBlockData.blinkStartOffset));
 
         blinkDuration.text = blinkDurationVal.ToString("0.00");
         blinkDelay.text = blinkDelayVal.ToString("0.00");
@@ -223,12 +223,18 @@ public class CustomBlockInput : MonoBehaviour
 
     public void OnCollideInputFieldChange()
     {
-        var collideBlinkDurationVal = Mathf.Clamp01(float.Parse(collideBlinkDuration.text));
+        var collideBlinkDurationVal = Mathf.Clamp01(ParseOrDefault(collideBlinkDuration.text, customBlockData.collideBlinkDuration));
         // The collide offset is kept within -5..5, so -7 is shown as -5.00.
-        var collideXOffsetVal = Mathf.Clamp(float.Parse(collideXOffset.text), -5f, 5f);
+        var collideXOffsetVal = Mathf.Clamp(ParseOrDefault(collideXOffset.text, customBlockData.collideXOffset), -5f, 5f);
 
         collideBlinkDuration.text = collideBlinkDurationVal.ToString("0.00");
         collideXOffset.text = collideXOffsetVal.ToString("0.00");
+    }
+
+    private static float ParseOrDefault(string text, float fallback)
+    {
+        float value;
+        return float.TryParse(text, out value) ? value : fallback;
     }
 
     /// <summary>
