@@ -145,13 +145,12 @@ namespace Script.GameEditor.Operation.State
                     result.y += 0.5f;
             }
 
-            // Clamps against the left edge and the ground row. The top check compares the far edge
-            // using the full size.y, so it clamps sooner than the lower check.
+            // Clamps against the left edge, the ground row and the stage top.
             if (refPoint.x - size.x * 0.5f < 0)
                 result.x = size.x * 0.5f;
             if (refPoint.y - size.y * 0.5f < _stageConfig.GroundRow)
                 result.y = size.y * 0.5f + _stageConfig.GroundRow;
-            else if (refPoint.y + size.y > _stageConfig.GetStageHeight())
+            else if (refPoint.y + size.y * 0.5f >= _stageConfig.GetStageHeight())
                 result.y = _stageConfig.GetStageHeight() - size.y * 0.5f;
             return result;
         }
