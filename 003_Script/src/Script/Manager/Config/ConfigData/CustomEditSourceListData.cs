@@ -11,8 +11,8 @@ namespace Script.Manager.Config.ConfigData
         public override void OnAfterDeserialize()
         {
             base.OnAfterDeserialize();
-            // The dictionary is not cleared first, so a duplicate SrcId, including one left from
-            // an earlier deserialization, makes Add throw.
+            // The dictionary is rebuilt on every deserialization; a duplicate SrcId makes Add throw.
+            _sourceDictionary.Clear();
             foreach (var customEditSource in SourceList)
             {
                 _sourceDictionary.Add(customEditSource.SrcId, customEditSource);

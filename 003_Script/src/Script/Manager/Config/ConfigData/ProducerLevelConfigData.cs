@@ -15,7 +15,8 @@ namespace Script.Manager.Config.ConfigData
         public override void OnAfterDeserialize()
         {
             base.OnAfterDeserialize();
-            // Not cleared first, so reloading or duplicate levels throw on Add.
+            // Rebuilt on every deserialization; duplicate levels throw on Add.
+            _producerLevelDictionary.Clear();
             foreach (var plConfigItem in _producerLevelItemList)
             {
                 _producerLevelDictionary.Add(plConfigItem.Level, plConfigItem);

@@ -31,11 +31,15 @@ namespace Script.Manager.Config.ConfigData
         private Dictionary<int, ShopGoodsConfigItem> _shopDiamondDictionary=new Dictionary<int, ShopGoodsConfigItem>();
         
         /// <summary>
-        /// The dictionaries are not cleared, so reloading or duplicate ItemIds throw on Add.
+        /// The dictionaries are rebuilt on every deserialization; duplicate ItemIds throw on Add.
         /// </summary>
         public override void OnAfterDeserialize()
         {
             base.OnAfterDeserialize();
+            _shopRoleDictionary.Clear();
+            _shopClothesDictionary.Clear();
+            _shopCoinDictionary.Clear();
+            _shopDiamondDictionary.Clear();
             foreach (var item in _shopRoleList)
             {
                 _shopRoleDictionary.Add(item.ItemId,item);
