@@ -68,6 +68,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFirstStartWhoseResourcePackageIsMissingShowsTheDownloadError()
+        {
+            string assets = CopyAssets(), data = Host.NewDataFolder();
+            using (ZipArchive local = ZipFile.Open(Path.Combine(assets, "StreamingAssets", "source.ulp"), ZipArchiveMode.Update))
+                local.GetEntry("res_info").Delete();
+            Write(Path.Combine(assets, Site, "res_packge_info"), "{\"Name\":\"res_1.zip\",\"Size\":100,\"Md5\":\"\"}");
+
+            string output = Host.RunWith("--assets \"" + assets + "\"", data, "until Canvas/MobileLoadingPanel(Clone)/InfomationText: 资源包下载出错", "screen");
+            Assert.Contains("InfomationText: 资源包下载出错", output);
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
         public void ALaterStartWithANewerResourceVersionDownloadsJustTheChangedFilesAndWritesTheVersion()
         {
             string assets = CopyAssets(), data = Host.NewDataFolder();

@@ -30,6 +30,7 @@ namespace Script.Module.Loading
         private UnityWebRequest _downloadPackageRequest;
         private Action UnpackCompleteFunc;
         private bool _isUnpackComplete = false;
+        private volatile bool _isUnpackFailed;
         private LoadingSourceInfo _localSourceInfo;
         private LoadingSourceInfo _removeSourceInfo;
         private DownloadRes _downloadInfo;
@@ -257,7 +258,7 @@ namespace Script.Module.Loading
             Timer.AddFixedUpdateEvent(CheckDownloadPackageComplete);
             yield return _downloadPackageRequest.SendWebRequest();
             
-            if (_downloadPackageRequest.isDone)
+            if (!_downloadPackageRequest.isNetworkError && !_downloadPackageRequest.isHttpError)
             {
                 DownloadResPackageProgressEvent?.Invoke(1);
                 File.WriteAllBytes(_tempResPackagePath,_downloadPackageRequest.downloadHandler.data);
@@ -289,15 +290,24 @@ namespace Script.Module.Loading
                 return;
             }
             _isUnpackComplete = false;
+            _isUnpackFailed = false;
             Timer.AddFixedUpdateEvent(CheckUnpackComplete);
             Debug.Log("unpack package:" + Time.realtimeSinceStartup);
             Thread subThread = new Thread(NewFunction);
             void NewFunction()
             {
                 _isUnpackComplete = false;
-                FastZip fastZip = new FastZip();
-                fastZip.ExtractZip(_tempResPackagePath, GameConfigData.GetDataRootPath(), "");
-                _isUnpackComplete = true;
+                try
+                {
+                    FastZip fastZip = new FastZip();
+                    fastZip.ExtractZip(_tempResPackagePath, GameConfigData.GetDataRootPath(), "");
+                    _isUnpackComplete = true;
+                }
+                catch (Exception e)
+                {
+                    Debug.LogError(e.Message);
+                    _isUnpackFailed = true;
+                }
             }
 
             subThread.Start();
@@ -305,6 +315,12 @@ namespace Script.Module.Loading
         
         private void CheckUnpackComplete(float time)
         {
+            if (_isUnpackFailed)
+            {
+                Timer.RemoveFixedUpdateEvent(CheckUnpackComplete);
+                DispatchEvent(DownloadResPackageErrorEvent);
+                return;
+            }
             if(!_isUnpackComplete)
             {
                 return;
