@@ -125,7 +125,7 @@ namespace Game.Tests
             string output = Edit(data, Properties(23, 6, 3).Concat(new[] { "until " + ugc + "saveBtn 300", "click " + ugc + "graphs/symbol_star", centre,
                 "text " + ugc + "transformPanel/pxInputField 3", centre, "text " + ugc + "transformPanel/rotationInputField 90", "text " + ugc + "rotatePanel/rotateInputField 30",
                 "click " + ugc + "colorPanel/colorModeDropdown", "click Canvas/Dropdown List/Item 1: Single colour", "click " + blink + "blinkModeDropdown",
-                "click Canvas/Dropdown List/Item 1: Character", "text " + blink + "blinkFollowCharacterPanel/charBlinkDurationInputField 2", "click " + ugc + "saveBtn" })
+                "click Canvas/Dropdown List/Item 1: Character", "text " + blink + "blinkFollowCharacterPanel/charBlinkDurationInputField 2", "click " + ugc + "colorPanel/colorA", "click " + ugc + "saveBtn" })
                 .Concat(EditorTests.SaveTestPlayAndReopen(90)).Concat(new[] { "press " + EditorTests.Cell(6, 3), "release", "click " + EditorTests.Bar + "PropertyBtn(Clone)",
                 "until " + ugc + "saveBtn 300", centre, "screen" }).ToArray());
             JsonNode[] shapes = JsonNode.Parse((string)Saved(data, 176)["json"]).AsArray().Select(s => JsonNode.Parse((string)s)).ToArray();
@@ -158,11 +158,13 @@ namespace Game.Tests
             string data = AccountTests.Seed("Maker");
             string spring = Window + "SuperSpringPanel(Clone)/";
             string output = Edit(data, Properties(5, 2, 3).Concat(new[] { "until " + spring + "closeBtn 300", "text " + spring + "bounceHeightInputField 80",
-                "text " + spring + "moveSpeedInputField 45", "screen", "click " + spring + "closeBtn", "click " + EditorTests.Bar + "Save(Clone)", "wait 5" }).ToArray());
+                "text " + spring + "moveSpeedInputField 45", "text " + spring + "resetDelayInputField", "screen", "click " + spring + "closeBtn", "click " + EditorTests.Bar + "Save(Clone)", "wait 5" }).ToArray());
             JsonNode saved = Saved(data, 61);
             Assert.Equal(80f, (float)saved["bounceHeight"]);
             Assert.Equal(30, (int)saved["moveSpeed"]);
             Assert.Contains("moveSpeedInputField: 30", output);
+            // A field emptied keeps its slider's value.
+            Assert.Contains("resetDelayInputField: 0.00", output);
             Assert.DoesNotContain("Exception", output);
         }
     
@@ -258,12 +260,14 @@ namespace Game.Tests
             string blink = Window + "SuperContinuousBlockPanel(Clone)/";
             string output = Edit(data, new[] { "click " + EditorTests.Item(10), "press " + EditorTests.Cell(4, 3), "release" }.Concat(Properties(11, 2, 3))
                 .Concat(new[] { "until " + blink + "saveBtn 300", "click " + blink + "sourceIdDropdown",
-                "click Canvas/Dropdown List/Item 0: Super continuous block", "click " + blink + "enableBackgroundBlinkToggle", "text " + blink + "borderBlinkDuration 7", "screen",
+                "click Canvas/Dropdown List/Item 0: Super continuous block", "click " + blink + "enableBackgroundBlinkToggle", "text " + blink + "borderBlinkDuration 7", "text " + blink + "bgBlinkDuration", "screen",
                 "click " + blink + "saveBtn", "click " + EditorTests.Bar + "Save(Clone)", "wait 5" }).ToArray());
             JsonNode saved = Saved(data, 74);
             Assert.Equal(73, (int)saved["sourceId"]);
             Assert.False((bool)saved["enableBgBlink"]);
             Assert.Equal(5f, (float)saved["borderBlinkDuration"]);
+            // An emptied field goes back to the value it had.
+            Assert.Equal(1f, (float)saved["bgBlinkDuration"]);
             Assert.DoesNotContain("Exception", output);
         }
     }
