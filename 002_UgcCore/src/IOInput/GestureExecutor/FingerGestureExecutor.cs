@@ -215,9 +215,8 @@ namespace UgcCore.IOInput.GestureExecutor
             {
                 return;
             }
-            // A positive delta is sent as direction 0 and zero or negative as 1. This relies on
-            // the order of the Define.PinchDirection values.
-            var pinchDirection = (Define.PinchDirection)(eventdata.Delta > 0 ? 0 : 1);
+            // A positive delta is sent as ZoomIn and zero or negative as ZoomOut.
+            var pinchDirection = eventdata.Delta > 0 ? Define.PinchDirection.ZoomIn : Define.PinchDirection.ZoomOut;
             _gestureHandler.OnPinch(GetPhase(eventdata.Phase),pinchDirection);
         }
 
