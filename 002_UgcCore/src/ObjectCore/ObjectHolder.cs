@@ -423,7 +423,7 @@ namespace UgcCore.ObjectCore
                     {
                         // The cast throws when a found object is not a T, so T must match every
                         // object in the range.
-                        var retObject = (T) (Object) coreObject;
+                        var retObject = (T) coreObject;
                         if (!list.Contains(retObject))
                             list.Add(retObject);
                     }
