@@ -33,8 +33,7 @@ namespace UgcCore.CameraCore
         /// </summary>
         public override void SetRotation(Vector3 vector3)
         {
-            var value = vector3;
-            base.SetRotation(value);
+            base.SetRotation(vector3);
         }
 
         public void SetPosition(Vector2 vector2)
