@@ -97,13 +97,12 @@ namespace UgcCore.StageCore.Gizmos.Renderer
         {
             foreach (var d in list)
             {
-                var data = d;
-                var index = _verticesList.IndexOf(data);
+                var index = _verticesList.IndexOf(d);
                 // A cell's quad starts at its point; the other corners can be the points of
                 // neighbouring cells.
                 while (index > -1 && index % 4 != 0)
                 {
-                    index = _verticesList.IndexOf(data, index + 1);
+                    index = _verticesList.IndexOf(d, index + 1);
                 }
                 if (index <= -1)
                 {
