@@ -36,7 +36,7 @@ namespace UgcCore.CameraCore
         /// </summary>
         private float _upTopLinePercent = 0.83f;
         private float _upBottomLinePercent = 0.5f;
-        private float _ownTopLinePercent = 0.33f;
+        private float _downTopLinePercent = 0.33f;
         private float _downBottomLinePercent = 0.167f;
 
         private Color LeftLineColor;
@@ -79,7 +79,7 @@ namespace UgcCore.CameraCore
             // ScreenViewLinePercent needs at least four entries in bottom-to-top order. Fewer
             // throws IndexOutOfRangeException.
             _downBottomLinePercent = cameraConfigData.ScreenViewLinePercent[0];
-            _ownTopLinePercent = cameraConfigData.ScreenViewLinePercent[1];
+            _downTopLinePercent = cameraConfigData.ScreenViewLinePercent[1];
             _upBottomLinePercent = cameraConfigData.ScreenViewLinePercent[2];
             _upTopLinePercent = cameraConfigData.ScreenViewLinePercent[3];
             _kUp = cameraConfigData.K;
@@ -115,7 +115,7 @@ namespace UgcCore.CameraCore
         {
             _upTopLineOffset = _gameCamera.GetViewSize().y * _upTopLinePercent;
             _upBottomLineOffset = _gameCamera.GetViewSize().y * _upBottomLinePercent;
-            _downTopLineOffset = _gameCamera.GetViewSize().y * _ownTopLinePercent;
+            _downTopLineOffset = _gameCamera.GetViewSize().y * _downTopLinePercent;
             _downBottomLineOffset = _gameCamera.GetViewSize().y * _downBottomLinePercent;
         }
 
