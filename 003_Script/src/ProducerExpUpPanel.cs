@@ -100,9 +100,9 @@ public class ProducerExpUpPanel : CommonPanel
         ChangeValueExpNum.text = changeNum.ToString();
 
 
-        var num3 = PlayerPrefs.GetInt("LevelVotingNum" + GameManager.GetInstance().GetModule<AccountModule>().GetId());
-        var num4 = PlayerPrefs.GetInt("PlayedNum" + GameManager.GetInstance().GetModule<AccountModule>().GetId());
-        var num5 = PlayerPrefs.GetInt("AssetStoreExp" + GameManager.GetInstance().GetModule<AccountModule>().GetId());
+        var storedLevelVotingNum = PlayerPrefs.GetInt("LevelVotingNum" + GameManager.GetInstance().GetModule<AccountModule>().GetId());
+        var storedPlayedNum = PlayerPrefs.GetInt("PlayedNum" + GameManager.GetInstance().GetModule<AccountModule>().GetId());
+        var storedAssetStoreExp = PlayerPrefs.GetInt("AssetStoreExp" + GameManager.GetInstance().GetModule<AccountModule>().GetId());
 
 
         this.Show();
