@@ -90,11 +90,11 @@ public class ProducerExpUpPanel : CommonPanel
 
         AssetStoreExpText.text = "出售素材共获得:"+ (changeNum - LevelVotingNum * levelVotingExpNum- PlayedNum* playedExpNum)+"制作者经验";
 
-        var newNum = changeNum - LevelVotingNum * levelVotingExpNum - PlayedNum * playedExpNum;
+        var assetStoreExpNum = changeNum - LevelVotingNum * levelVotingExpNum - PlayedNum * playedExpNum;
         LevelVotingNumText.gameObject.SetActive(LevelVotingNum > 0);
         PlayedText.gameObject.SetActive(PlayedNum > 0);
         // Each line is hidden when its part of the total is zero or negative.
-        AssetStoreExpText.gameObject.SetActive(newNum > 0);
+        AssetStoreExpText.gameObject.SetActive(assetStoreExpNum > 0);
 
 
         ChangeValueExpNum.text = changeNum.ToString();
