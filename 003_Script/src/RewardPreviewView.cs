@@ -138,11 +138,11 @@ public class RewardPreviewView :MonoBehaviour
             if (i == id)
             {
                 //当前等级
-                GameObject index = Instantiate(MiddleItem);
-                index.gameObject.SetActive(true);
-                index.transform.SetParent(MiddleItem.transform.parent, false);
+                GameObject currentLevelItem = Instantiate(MiddleItem);
+                currentLevelItem.gameObject.SetActive(true);
+                currentLevelItem.transform.SetParent(MiddleItem.transform.parent, false);
                 // The -1 lookup result is what the current-level column shows in every row.
-                index.transform.Find("Text").GetComponent<Text>().text= producerLevelData.GetItemDataByLevel(-1).UploadLevelAllow.ToString();
+                currentLevelItem.transform.Find("Text").GetComponent<Text>().text= producerLevelData.GetItemDataByLevel(-1).UploadLevelAllow.ToString();
             }
 
             GameObject item = Instantiate(MiddleItem);
@@ -156,10 +156,10 @@ public class RewardPreviewView :MonoBehaviour
             if (i == id)
             {
                 //当前等级
-                GameObject index = Instantiate(MiddleItem);
-                index.gameObject.SetActive(true);
-                index.transform.SetParent(MiddleItem.transform.parent, false);
-                index.transform.Find("Text").GetComponent<Text>().text =
+                GameObject currentLevelItem = Instantiate(MiddleItem);
+                currentLevelItem.gameObject.SetActive(true);
+                currentLevelItem.transform.SetParent(MiddleItem.transform.parent, false);
+                currentLevelItem.transform.Find("Text").GetComponent<Text>().text =
                     (Math.Round(1 - producerLevelData.GetItemDataByLevel(-1).SellResObtainDiamondRate, 2) * 100) + "%";
             }
 
@@ -174,48 +174,48 @@ public class RewardPreviewView :MonoBehaviour
         {
             if (i == id)
             {
-                GameObject index = Instantiate(MiddleItem);
-                index.gameObject.SetActive(true);
-                index.transform.SetParent(MiddleItem.transform.parent, false);
+                GameObject currentLevelItem = Instantiate(MiddleItem);
+                currentLevelItem.gameObject.SetActive(true);
+                currentLevelItem.transform.SetParent(MiddleItem.transform.parent, false);
                 // A rank of 0 hides the text and shows the "no" mark. Ranks outside 0-10 leave the
                 // cloned cell's text unchanged.
                 switch (producerLevelData.GetItemDataByLevel(-1).BuilderRank)
                 {
                     case 0:
                        
-                        index.transform.Find("Text").gameObject.SetActive(false);
-                        index.transform.Find("no").gameObject.SetActive(true);
+                        currentLevelItem.transform.Find("Text").gameObject.SetActive(false);
+                        currentLevelItem.transform.Find("no").gameObject.SetActive(true);
                 
                         break;
                     case 1:
-                        index.transform.Find("Text").GetComponent<Text>().text = "<color=#ec8d00>青铜</color>";
+                        currentLevelItem.transform.Find("Text").GetComponent<Text>().text = "<color=#ec8d00>青铜</color>";
                         break;
                     case 2:
-                        index.transform.Find("Text").GetComponent<Text>().text = "<color=#e3e3e3>白银</color>";
+                        currentLevelItem.transform.Find("Text").GetComponent<Text>().text = "<color=#e3e3e3>白银</color>";
                         break;
                     case 3:
-                        index.transform.Find("Text").GetComponent<Text>().text = "<color=#f2db00>黄金</color>";
+                        currentLevelItem.transform.Find("Text").GetComponent<Text>().text = "<color=#f2db00>黄金</color>";
                         break;
                     case 4:
-                        index.transform.Find("Text").GetComponent<Text>().text = "<color=#09e52a>翡翠</color>";
+                        currentLevelItem.transform.Find("Text").GetComponent<Text>().text = "<color=#09e52a>翡翠</color>";
                         break;
                     case 5:
-                        index.transform.Find("Text").GetComponent<Text>().text = "<color=#3bceff>钻石</color>";
+                        currentLevelItem.transform.Find("Text").GetComponent<Text>().text = "<color=#3bceff>钻石</color>";
                         break;
                     case 6:
-                        index.transform.Find("Text").GetComponent<Text>().text = "<color=#dc4fff>大师</color>";
+                        currentLevelItem.transform.Find("Text").GetComponent<Text>().text = "<color=#dc4fff>大师</color>";
                         break;
                     case 7:
-                        index.transform.Find("Text").GetComponent<Text>().text = "<color=#00C0FF>Diamond</color>";
+                        currentLevelItem.transform.Find("Text").GetComponent<Text>().text = "<color=#00C0FF>Diamond</color>";
                         break;
                     case 8:
-                        index.transform.Find("Text").GetComponent<Text>().text = "<color=#CC22DB>Master</color>";
+                        currentLevelItem.transform.Find("Text").GetComponent<Text>().text = "<color=#CC22DB>Master</color>";
                         break;
                     case 9:
-                        index.transform.Find("Text").GetComponent<Text>().text = "<color=#FF00B1>Legend</color>";
+                        currentLevelItem.transform.Find("Text").GetComponent<Text>().text = "<color=#FF00B1>Legend</color>";
                         break;
                     case 10:
-                        index.transform.Find("Text").GetComponent<Text>().text = "<color=#FF0000>Immortal</color>";
+                        currentLevelItem.transform.Find("Text").GetComponent<Text>().text = "<color=#FF0000>Immortal</color>";
                         break;
                 }
             }
@@ -266,12 +266,12 @@ public class RewardPreviewView :MonoBehaviour
         {
             if (i == id)
             {
-                GameObject index = Instantiate(MiddleItem);
-                index.gameObject.SetActive(true);
-                index.transform.SetParent(MiddleItem.transform.parent, false);
+                GameObject currentLevelItem = Instantiate(MiddleItem);
+                currentLevelItem.gameObject.SetActive(true);
+                currentLevelItem.transform.SetParent(MiddleItem.transform.parent, false);
                 // The share is multiplied without rounding, so the floating-point result is shown
                 // exactly as it comes out.
-                index.transform.Find("Text").GetComponent<Text>().text =(producerLevelData.GetItemDataByLevel(-1).ADSeparateRate * 100)+"%";
+                currentLevelItem.transform.Find("Text").GetComponent<Text>().text =(producerLevelData.GetItemDataByLevel(-1).ADSeparateRate * 100)+"%";
             }
 
             GameObject item = Instantiate(MiddleItem);
@@ -284,19 +284,19 @@ public class RewardPreviewView :MonoBehaviour
         {
             if (i == id)
             {
-                GameObject index = Instantiate(MiddleItem);
-                index.gameObject.SetActive(true);
-                index.transform.SetParent(MiddleItem.transform.parent, false);
+                GameObject currentLevelItem = Instantiate(MiddleItem);
+                currentLevelItem.gameObject.SetActive(true);
+                currentLevelItem.transform.SetParent(MiddleItem.transform.parent, false);
                 // The text is hidden before the yes/no check. A VerifyPriority value other than 0
                 // or 1 therefore leaves the cell with neither mark showing.
-                index.transform.Find("Text").gameObject.SetActive(false);
+                currentLevelItem.transform.Find("Text").gameObject.SetActive(false);
                 if (producerLevelData.GetItemDataByLevel(-1).VerifyPriority == 1)
                 {
-                    index.transform.Find("yes").gameObject.SetActive(true);
+                    currentLevelItem.transform.Find("yes").gameObject.SetActive(true);
                 }
                 else if (producerLevelData.GetItemDataByLevel(-1).VerifyPriority == 0)
                 {
-                    index.transform.Find("no").gameObject.SetActive(true);
+                    currentLevelItem.transform.Find("no").gameObject.SetActive(true);
                 }
             }
 
@@ -319,10 +319,10 @@ public class RewardPreviewView :MonoBehaviour
         {
             if (i == id)
             {
-                GameObject index = Instantiate(MiddleItem);
-                index.gameObject.SetActive(true);
-                index.transform.SetParent(MiddleItem.transform.parent, false);
-                index.transform.Find("Text").GetComponent<Text>().text =(producerLevelData.GetItemDataByLevel(-1).ResUploadAllow).ToString();
+                GameObject currentLevelItem = Instantiate(MiddleItem);
+                currentLevelItem.gameObject.SetActive(true);
+                currentLevelItem.transform.SetParent(MiddleItem.transform.parent, false);
+                currentLevelItem.transform.Find("Text").GetComponent<Text>().text =(producerLevelData.GetItemDataByLevel(-1).ResUploadAllow).ToString();
             }
             GameObject item = Instantiate(MiddleItem);
             item.gameObject.SetActive(true);
@@ -335,10 +335,10 @@ public class RewardPreviewView :MonoBehaviour
         {
             if (i == id)
             {
-                GameObject index = Instantiate(MiddleItem);
-                index.gameObject.SetActive(true);
-                index.transform.SetParent(MiddleItem.transform.parent, false);
-                index.transform.Find("Text").GetComponent<Text>().text =(producerLevelData.GetItemDataByLevel(-1).DailyCashOutMax).ToString();
+                GameObject currentLevelItem = Instantiate(MiddleItem);
+                currentLevelItem.gameObject.SetActive(true);
+                currentLevelItem.transform.SetParent(MiddleItem.transform.parent, false);
+                currentLevelItem.transform.Find("Text").GetComponent<Text>().text =(producerLevelData.GetItemDataByLevel(-1).DailyCashOutMax).ToString();
             }
             GameObject item = Instantiate(MiddleItem);
             item.gameObject.SetActive(true);
