@@ -361,16 +361,16 @@ public class RewardPreviewView :MonoBehaviour
         // instead, and it is hidden unless id falls within 1..dataNum.
         for (int i = 1; i <= dataNum; i++)
         {
-            GameObject TopItem1 = Instantiate(TopItem);
-            TopItem1.gameObject.SetActive(true);
-            TopItem1.transform.SetParent(TopItem.transform.parent, false);
-            TopItem1.transform.Find("Image").Find("Image").Find("Text").GetComponent<Text>().text = ("Lv  " + i);
+            GameObject levelHeader = Instantiate(TopItem);
+            levelHeader.gameObject.SetActive(true);
+            levelHeader.transform.SetParent(TopItem.transform.parent, false);
+            levelHeader.transform.Find("Image").Find("Image").Find("Text").GetComponent<Text>().text = ("Lv  " + i);
 
             // The rank flag image is loaded from the path Producer/<BuilderRank>, so a sprite must
             // exist for every rank value in the config.
             string leftroot = GameConfigData.GetImageRootPath(Path.Combine("Producer",
                 producerLevelData.GetItemDataByLevel(i).BuilderRank.ToString()));
-            Image flagImg = TopItem1.transform.Find("Image").GetComponent<Image>();
+            Image flagImg = levelHeader.transform.Find("Image").GetComponent<Image>();
             flagImg.sprite = ResourceModule.CreateUISprite(leftroot, flagImg.rectTransform.rect);
 
             if (i == id)
