@@ -368,10 +368,10 @@ public class RewardPreviewView :MonoBehaviour
 
             // The rank flag image is loaded from the path Producer/<BuilderRank>, so a sprite must
             // exist for every rank value in the config.
-            string leftroot = GameConfigData.GetImageRootPath(Path.Combine("Producer",
+            string flagPath = GameConfigData.GetImageRootPath(Path.Combine("Producer",
                 producerLevelData.GetItemDataByLevel(i).BuilderRank.ToString()));
             Image flagImg = levelHeader.transform.Find("Image").GetComponent<Image>();
-            flagImg.sprite = ResourceModule.CreateUISprite(leftroot, flagImg.rectTransform.rect);
+            flagImg.sprite = ResourceModule.CreateUISprite(flagPath, flagImg.rectTransform.rect);
 
             if (i == id)
             {
@@ -380,10 +380,10 @@ public class RewardPreviewView :MonoBehaviour
                 // extra middle cell. This only holds if TopItem's parent has exactly one child,
                 // the template, ahead of the cloned headers.
                 SignItem.transform.SetSiblingIndex(id);
-                string leftroot1 = GameConfigData.GetImageRootPath(Path.Combine("Producer",
+                string currentFlagPath = GameConfigData.GetImageRootPath(Path.Combine("Producer",
                     producerLevelData.GetItemDataByLevel(-1).BuilderRank.ToString()));
-                Image flagImg1 = SignItem.transform.Find("Image").GetComponent<Image>();
-                flagImg1.sprite = ResourceModule.CreateUISprite(leftroot1, flagImg1.rectTransform.rect);
+                Image currentFlagImg = SignItem.transform.Find("Image").GetComponent<Image>();
+                currentFlagImg.sprite = ResourceModule.CreateUISprite(currentFlagPath, currentFlagImg.rectTransform.rect);
             }
         }
 
