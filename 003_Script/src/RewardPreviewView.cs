@@ -86,8 +86,8 @@ public class RewardPreviewView :MonoBehaviour
         // the tips title.
         if (isContractor == 1)
         {
-            var dd = ConvertLongDateTime(conDttm);
-            TipsText.text=dd.ToString();
+            var signedDate = ConvertLongDateTime(conDttm);
+            TipsText.text=signedDate.ToString();
         }
         else
         {
