@@ -126,12 +126,12 @@ namespace UgcCore.EventCore
         }
 
         //TMP 临时
-        private List<MainUI> tmps = new List<MainUI>();
+        private List<MainUI> hiddenMainUIs = new List<MainUI>();
         public virtual void ResetShow()
         {
-            foreach (var VARIABLE in tmps)
+            foreach (var mainUI in hiddenMainUIs)
             {
-                VARIABLE.gameObject.SetActive(true);
+                mainUI.gameObject.SetActive(true);
             }
         }
 
@@ -141,14 +141,14 @@ namespace UgcCore.EventCore
         /// </summary>
         public virtual void OnlyOpen<T>() where T : MainUI
         {
-            tmps.Clear();
-            foreach (var VARIABLE in mainUIManager.Values)
+            hiddenMainUIs.Clear();
+            foreach (var mainUI in mainUIManager.Values)
             {
                 // Screens that are already inactive are skipped, so ResetShow won't reveal them.
-                if (VARIABLE as T == null && VARIABLE.gameObject.activeSelf)
+                if (mainUI as T == null && mainUI.gameObject.activeSelf)
                 {
-                    tmps.Add(VARIABLE);
-                    VARIABLE.gameObject.SetActive(false);
+                    hiddenMainUIs.Add(mainUI);
+                    mainUI.gameObject.SetActive(false);
                 }
             }
         }
