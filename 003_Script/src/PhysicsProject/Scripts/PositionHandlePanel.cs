@@ -69,14 +69,14 @@ namespace PhysicsProject.Scripts
             var worldPoint =  Camera.main.WorldToViewportPoint(originPos);
             // Converts a viewport point (0..1) to canvas-centred units. For example, a 1920x1080
             // canvas at viewport (0.75, 0.5) gives (480, 0).
-            var ff = new Vector2(worldPoint.x * rectTransform.sizeDelta.x-rectTransform.sizeDelta.x*0.5f, worldPoint.y * rectTransform.sizeDelta.y - rectTransform.sizeDelta.y * 0.5f);
+            var canvasPoint = new Vector2(worldPoint.x * rectTransform.sizeDelta.x-rectTransform.sizeDelta.x*0.5f, worldPoint.y * rectTransform.sizeDelta.y - rectTransform.sizeDelta.y * 0.5f);
           
             var rectTransformX = xPanel.GetComponent<RectTransform>();
             // The X panel sits 180 units below the object and the Y panel 180 units to its right.
-            rectTransformX.anchoredPosition = ff+new Vector2(0, -180f);
+            rectTransformX.anchoredPosition = canvasPoint+new Vector2(0, -180f);
             
             var rectTransformY = yPanel.GetComponent<RectTransform>();
-            rectTransformY.anchoredPosition = ff+new Vector2(180, 0);
+            rectTransformY.anchoredPosition = canvasPoint+new Vector2(180, 0);
 
             isOpening = false;
             Show();
