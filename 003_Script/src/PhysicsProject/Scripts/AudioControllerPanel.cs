@@ -70,7 +70,7 @@ namespace PhysicsProject.Scripts
             if (!bInitComplete)
                 return;
             // An offset of about zero shows as an empty field instead of "0".
-            if (Mathf.Abs((float)AudioProcessor.instance.GetOffset()) <= 0.0001f)
+            if (Mathf.Abs(AudioProcessor.instance.GetOffset()) <= 0.0001f)
             {
                 offsetInputField.text = "";
             }
