@@ -32,7 +32,7 @@ public class CurrencyView : MonoBehaviour
             // Passing false keeps the clone's local layout values instead of preserving its world
             // position.
             newItem.transform.SetParent(ItemRenderer.transform.parent, false);
-            newItem.SetData(item.Value.Id, (long)item.Value.Diamonds, (long)item.Value.TokenPoints);
+            newItem.SetData(item.Value.Id, item.Value.Diamonds, item.Value.TokenPoints);
         }
 
         // The template stays in the hierarchy but inactive, so it is not shown as an extra row.
