@@ -54,13 +54,13 @@ public class AdventureSendCmd : INetCallbackHandler
     {
         // Unregistered first, so the handler is gone even if the conversion below throws.
         RemoveRegister();
-        AdventureLevelCallbackMessage antiAddictionCallbackMessage = message.ToObject<AdventureLevelCallbackMessage>();
-        if (antiAddictionCallbackMessage == null)
+        AdventureLevelCallbackMessage adventureLevelMessage = message.ToObject<AdventureLevelCallbackMessage>();
+        if (adventureLevelMessage == null)
         {
             Fail(LocalizationManager.GetTranslation("parse_data_failure"));
             return;
         }
-        m_Success?.Invoke(antiAddictionCallbackMessage);
+        m_Success?.Invoke(adventureLevelMessage);
     }
 
     public void RemoveRegister()
