@@ -39,13 +39,13 @@ public class ModelDrag : MonoBehaviour
 		    {
 			    _end = Event.current.mousePosition;
 			    
-			    Vector2 ve = _st - _end;
+			    Vector2 dragDelta = _st - _end;
 			    // Half the horizontal pixels become degrees, e.g. a 40 pixel drag left turns the
 			    // role by 20.
-			    float product = ve.x;
+			    float dragX = dragDelta.x;
 			 
 			    GameManager.GetInstance().GetModule<DrassingMirror>()
-				    .RotateRole(new Vector3(0, product * 0.5f, 0));
+				    .RotateRole(new Vector3(0, dragX * 0.5f, 0));
 			    _timer = 0f;
 			    // The end point becomes the new start so each step uses only fresh movement.
 			    _st = _end;
