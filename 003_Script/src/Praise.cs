@@ -48,8 +48,8 @@ public class Praise:INetCallbackHandler
     public bool ProcessError(int code, string errorMessage)
     {
         // 当错误返回
-        var events = praiseEvents.Dequeue();
-        events.failAction?.Invoke(code,errorMessage);
+        var praiseEvent = praiseEvents.Dequeue();
+        praiseEvent.failAction?.Invoke(code,errorMessage);
         return true;
         
     }
@@ -61,22 +61,22 @@ public class Praise:INetCallbackHandler
         {
             return;
         }
-        var events = praiseEvents.Dequeue();
+        var praiseEvent = praiseEvents.Dequeue();
         try
         {
             PraiseInfo info = message.ToObject<PraiseInfo>();
             if (info == null)
             {
                 // 解析失败
-                events?.failAction?.Invoke(-1, LocalizationManager.GetTranslation("parse_data_failure"));
+                praiseEvent?.failAction?.Invoke(-1, LocalizationManager.GetTranslation("parse_data_failure"));
                 return;
             }
 
-            events?.praiseAction?.Invoke(info);
+            praiseEvent?.praiseAction?.Invoke(info);
         }
         catch (Exception e)
         {
-            events?.failAction?.Invoke(-1, e.ToString());
+            praiseEvent?.failAction?.Invoke(-1, e.ToString());
         }
   
     }
