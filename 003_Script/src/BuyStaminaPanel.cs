@@ -77,7 +77,7 @@ public class BuyStaminaPanel : CommonPanel
 
     void OnBuyConfirm(AlertCloseType obj)
     {
-        if ((int)obj == (int)AlertCloseType.OK)
+        if (obj == AlertCloseType.OK)
         {
             _uiEventCenter.DispatchEvent(new ShareEvent("ShareEvent.ShowEvent",new ShareEventData()
                 {
