@@ -169,7 +169,7 @@ public class AdventureItem : MonoBehaviour
 
     private void OnBuyConfirm(AlertCloseType obj)
     {
-        if ((int)obj == (int)AlertCloseType.OK)
+        if (obj == AlertCloseType.OK)
         {
             EventDispatcher dispatcher = GameManager.GetInstance().GetApplication().AppUiCanvas.GetUiEventCenter();
             dispatcher.DispatchEvent(new CommonEvent("BuyStaminaPanel"));
