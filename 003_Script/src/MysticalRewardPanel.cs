@@ -130,7 +130,7 @@ public class MysticalRewardPanel : MonoBehaviour
     /// <param name="obj"></param>
     private void SendGetMessage(AlertCloseType obj)
     {
-        if ((int)obj == (int)AlertCloseType.OK)
+        if (obj == AlertCloseType.OK)
         {
             NetManager.GetInstance().SendCmdRequest(new MysticalActivityReceiveMessage());     //神境
         }
