@@ -64,15 +64,15 @@ public class LevelUpPanel : CommonPanel
 
     private void AddListener()
     {
-        _uiEventCenter.AddEventListener("LevelUpEvent.Show", OnAdventureLevel);
+        _uiEventCenter.AddEventListener("LevelUpEvent.Show", OnLevelUpShow);
     }
 
     private void RemoveListener()
     {
-        _uiEventCenter.RemoveListener("LevelUpEvent.Show", OnAdventureLevel);
+        _uiEventCenter.RemoveListener("LevelUpEvent.Show", OnLevelUpShow);
     }
 
-    private void OnAdventureLevel(CoreEvent obj)
+    private void OnLevelUpShow(CoreEvent obj)
     {
         var e = obj as LevelUpEvent;
         _levelUpData = e.Data;
