@@ -20,7 +20,7 @@ public class LevelDifficultyItem : MonoBehaviour
     /// <summary>
     /// Holds the enum's 0 value until SetDifficulty is called.
     /// </summary>
-    private LevelDifficulty m_LevelDifficulty = 0;
+    private LevelDifficulty m_LevelDifficulty = LevelDifficulty.None;
     
     private void Start()
     {
