@@ -38,11 +38,11 @@ public class ActivityPanel : MonoBehaviour
         {
             // Activity id 1 is the login reward and 2 the mystical pack, the same ids used for the
             // notification dots in Init.
-            if (id == 1)//登录
+            if (id == (int)ActivityType.Login)//登录
             {
                 LoginActivity.gameObject.SetActive(true);
             }
-            else if (id == 2)//神秘礼包
+            else if (id == (int)ActivityType.Mystical)//神秘礼包
             {
                 MysticalActivity.gameObject.SetActive(true);
             }
@@ -112,8 +112,8 @@ public class ActivityPanel : MonoBehaviour
         var accountModule = GameManager.GetInstance().GetModule<AccountModule>();
         var roleData = accountModule.CurrentAccount.roleData;
         var redPointList = roleData.GetActivityRedPoints();
-        SetRedPoint(ActivityType.Login, redPointList.Contains(1));
-        SetRedPoint(ActivityType.Mystical, redPointList.Contains(2));
+        SetRedPoint(ActivityType.Login, redPointList.Contains((int)ActivityType.Login));
+        SetRedPoint(ActivityType.Mystical, redPointList.Contains((int)ActivityType.Mystical));
         RefreshRedPoint();
     }
 
