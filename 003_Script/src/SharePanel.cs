@@ -9,6 +9,7 @@ using Script.Module;
 using Script.Module.Account;
 using Script.Net;
 using Script.UILogic.Common;
+using Script.UILogic.Shop;
 using UgcCore.EventCore;
 using UnityEngine;
 using UnityEngine.Serialization;
@@ -139,7 +140,7 @@ public class SharePanel : CommonPanel
 		{
 			// Reward type 202 shows only the first 202 icon; 401 shows both 401 icons; any other
 			// type hides the reminder.
-			if (shareData.ShareRewardType1 == 202)
+			if (shareData.ShareRewardType1 == (int)MailRewardDataType.Vigor)
 			{
 				ReminderGo.SetActive(true);
 				RewardIcon202Image1.gameObject.SetActive(true);
@@ -147,7 +148,7 @@ public class SharePanel : CommonPanel
 				RewardIcon202Image2.gameObject.SetActive(false);
 				RewardIcon401Image2.gameObject.SetActive(false);
 			}
-			else if (shareData.ShareRewardType1 == 401)
+			else if (shareData.ShareRewardType1 == (int)MailRewardDataType.ResurrectionNum)
 			{
 				ReminderGo.SetActive(true);
 				RewardIcon202Image1.gameObject.SetActive(false);

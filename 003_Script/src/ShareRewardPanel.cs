@@ -2,6 +2,7 @@ using Script.Events;
 using Script.Manager.Config;
 using Script.Manager.Config.ConfigData;
 using Script.UILogic.Common;
+using Script.UILogic.Shop;
 using UgcCore.EventCore;
 using UnityEngine;
 using UnityEngine.Serialization;
@@ -64,7 +65,7 @@ public class ShareRewardPanel : CommonPanel
 		}
 		// For any reward type but 401 the panel still shows, with icons and text left as they were
 		// last set.
-		if (shareData.ShareRewardType1 == 401)
+		if (shareData.ShareRewardType1 == (int)MailRewardDataType.ResurrectionNum)
 		{
 			Icon202.gameObject.SetActive(false);
 			Icon401.gameObject.SetActive(true);
