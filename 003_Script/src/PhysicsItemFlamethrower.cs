@@ -125,15 +125,15 @@ public class PhysicsItemFlamethrower : PhysicsItemBase
         if (physicsFlamethrowerSettings == null || !IsTestScene)
             return;
 
-        var color1 = Color.red;
-        color1.a = 0.5f;
-        Gizmos.color = color1;
+        var rangeColor = Color.red;
+        rangeColor.a = 0.5f;
+        Gizmos.color = rangeColor;
         Gizmos.DrawCube(transform.position + physicsFlamethrowerSettings.center,
             physicsFlamethrowerSettings.size);
 
-        var color2 = Color.green;
-        color2.a = 0.5f;
-        Gizmos.color = color2;
+        var flameColor = Color.green;
+        flameColor.a = 0.5f;
+        Gizmos.color = flameColor;
         Gizmos.DrawCube(transform.position + flameCenter,
             new Vector3(1, physicsFlamethrowerSettings.flameHeight, 1));
     }
