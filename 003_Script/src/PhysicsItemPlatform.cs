@@ -166,8 +166,8 @@ public class PhysicsItemPlatform : PhysicsItemBase
         var waitForFixedUpdate = new WaitForFixedUpdate();
         while (true)
         {
-            var tmp = moveDirection * moveSpeed;
-            transform.position += tmp * Time.fixedDeltaTime;
+            var velocity = moveDirection * moveSpeed;
+            transform.position += velocity * Time.fixedDeltaTime;
             // Same squared-distance stop as the rock; a moveDist of 0 stops after one step.
             if ((transform.position - startPoint).sqrMagnitude > moveDist * moveDist)
             {
