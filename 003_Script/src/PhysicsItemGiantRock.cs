@@ -177,8 +177,8 @@ public class PhysicsItemGiantRock : PhysicsItemBase
 
             // Settings are read each step, so changes take effect mid-run. Example: speed 2 and a
             // fixed step of 0.02 give 0.04 units per step.
-            var tmp = moveDirection * moveSpeed;
-            transform.position += tmp * Time.fixedDeltaTime;
+            var velocity = moveDirection * moveSpeed;
+            transform.position += velocity * Time.fixedDeltaTime;
             // Squared lengths are compared to avoid a square root; a moveDist of 0 stops after the
             // first step.
             if ((transform.position - startPoint).sqrMagnitude > moveDist * moveDist)
