@@ -311,19 +311,19 @@ public class PhysicsItemGiantRock : PhysicsItemBase
 
         // A flag is set when OR-ing it in leaves the value unchanged. Only one side is ever
         // tested, the one the angle chose.
-        if (down && intDamageSide == ((int)intDamageSide | (int)PhysicsDamageSide.Down))
+        if (down && intDamageSide == (intDamageSide | (int)PhysicsDamageSide.Down))
         {
             isMeetDamage = true;
         }
-        else if (right && intDamageSide == ((int)intDamageSide | (int)PhysicsDamageSide.Right))
+        else if (right && intDamageSide == (intDamageSide | (int)PhysicsDamageSide.Right))
         {
             isMeetDamage = true;
         }
-        else if (left && intDamageSide == ((int)intDamageSide | (int)PhysicsDamageSide.Left))
+        else if (left && intDamageSide == (intDamageSide | (int)PhysicsDamageSide.Left))
         {
             isMeetDamage = true;
         }
-        else if (up && intDamageSide == ((int)intDamageSide | (int)PhysicsDamageSide.Up))
+        else if (up && intDamageSide == (intDamageSide | (int)PhysicsDamageSide.Up))
         {
             isMeetDamage = true;
         }
