@@ -58,7 +58,7 @@ public class BossPresetsPanel : EditCommonPanel
             hpInputField.text = hp.ToString();
             return;
         }
-        int inputValue = (int)Mathf.Abs(parsed);
+        int inputValue = Mathf.Abs(parsed);
         if (inputValue == 0)
         {
             inputValue = 1;
