@@ -161,25 +161,24 @@ public class BasicInfoView : MonoBehaviour
 
     void ProcessMessage(ProducerLevelDataCallbackMessage message)
     {
-        var msg = message;
-        WorldRankNum.text = msg.rank.ToString();
-        TotalPlayNum.text = msg.playedNum.ToString();
-        PlayerTotalLikeNum.text = msg.votingNum.ToString();
-        LevelTotalLikeNum.text = msg.levelVotingNum.ToString();
-        TotalFollowNum.text = msg.favoritesNum.ToString();
+        WorldRankNum.text = message.rank.ToString();
+        TotalPlayNum.text = message.playedNum.ToString();
+        PlayerTotalLikeNum.text = message.votingNum.ToString();
+        LevelTotalLikeNum.text = message.levelVotingNum.ToString();
+        TotalFollowNum.text = message.favoritesNum.ToString();
 
         ProducerLevelConfigData config = GameManager.GetInstance().GetManager<DataConfigManager>().GetConfigData<ProducerLevelConfigData>("producerLevel_data");
-        UploadLevelAllowNum.text = config.GetItemDataByLevel(msg.level).UploadLevelAllow.ToString();
+        UploadLevelAllowNum.text = config.GetItemDataByLevel(message.level).UploadLevelAllow.ToString();
         // Shows one minus the configured rate as a percentage. For example, a rate of 0.3 displays
         // "70%". Rounding happens before the multiply, so some values can still print extra
         // decimals.
-        SellResObtainDiamondRateNum.text = (Math.Round(1 - config.GetItemDataByLevel(msg.level).SellResObtainDiamondRate, 2) * 100) + "%";
+        SellResObtainDiamondRateNum.text = (Math.Round(1 - config.GetItemDataByLevel(message.level).SellResObtainDiamondRate, 2) * 100) + "%";
 
 
         // Rank 0 hides the number and shows the BuilderRankNo object. Values outside 0 to 10 leave
         // the previous text unchanged. Ranks 1 to 6 use fixed Chinese names and 7 to 10 use
         // English names, none of them localized.
-        switch (config.GetItemDataByLevel(msg.level).BuilderRank) {
+        switch (config.GetItemDataByLevel(message.level).BuilderRank) {
             case 0:
                 //没有解锁
                 BuilderRankNum.text = "<color=#ec8d00>X</color>";
@@ -230,15 +229,15 @@ public class BasicInfoView : MonoBehaviour
 
 
         // A rate of 0.05 displays as "5%". It is not rounded, so float artifacts can show up.
-        ADSeparateRateNum.text = (config.GetItemDataByLevel(msg.level).ADSeparateRate*100) + "%";
-        VerifyPriorityNum.text = config.GetItemDataByLevel(msg.level).VerifyPriority.ToString();
+        ADSeparateRateNum.text = (config.GetItemDataByLevel(message.level).ADSeparateRate*100) + "%";
+        VerifyPriorityNum.text = config.GetItemDataByLevel(message.level).VerifyPriority.ToString();
         // Only objects are switched on here, never off. Repeated replies with different priorities
         // can leave both Yes and No visible.
-        if (config.GetItemDataByLevel(msg.level).VerifyPriority == 0)
+        if (config.GetItemDataByLevel(message.level).VerifyPriority == 0)
         {
             No.SetActive(true);
         }
-        else if (config.GetItemDataByLevel(msg.level).VerifyPriority == 1)
+        else if (config.GetItemDataByLevel(message.level).VerifyPriority == 1)
         {
             Yes.SetActive(true);
         }
@@ -246,9 +245,9 @@ public class BasicInfoView : MonoBehaviour
         // The bar's full width is 386 units at height 28. For example, 50 of 200 exp gives a width
         // of 96.5. Exp above NextLevelExp overflows the bar's width, and NextLevelExp of 0 gives
         // an infinite or NaN width.
-        ExpBar.sizeDelta = new Vector2((float)msg.exp / config.GetItemDataByLevel(msg.level).NextLevelExp * 386, 28);
-        ExpNum.text = msg.exp + "/"+ config.GetItemDataByLevel(msg.level).NextLevelExp;
-        LevelNum.text = "Lv  " + msg.level;
+        ExpBar.sizeDelta = new Vector2((float)message.exp / config.GetItemDataByLevel(message.level).NextLevelExp * 386, 28);
+        ExpNum.text = message.exp + "/"+ config.GetItemDataByLevel(message.level).NextLevelExp;
+        LevelNum.text = "Lv  " + message.level;
 
         // Unsubscribing keeps one show from handling later replies. It also keeps repeated shows
         // from stacking handlers.
