@@ -83,11 +83,11 @@ public class BasicInfoView : MonoBehaviour
 
         var accMo = GameManager.GetInstance().GetModule<AccountModule>();
 
-        var isOwner = accMo.CurrentAccount.roleData.isContractor;
+        var isContractor = accMo.CurrentAccount.roleData.isContractor;
         var contDttm = accMo.CurrentAccount.roleData.conDttm;
 
         // Any nonzero isContractor value shows the signing-date button.
-        SignedBtn.gameObject.SetActive(isOwner != 0);
+        SignedBtn.gameObject.SetActive(isContractor != 0);
 
         // conDttm is read as Unix milliseconds, so its text is formatted in the local time zone.
         var dateTime = ConvertLongDateTime(contDttm);
