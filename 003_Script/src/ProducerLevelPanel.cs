@@ -154,8 +154,6 @@ public class ProducerLevelPanel : CommonPanel
 
     public void ProcessMessage(ProducerLevelDataCallbackMessage message)
     {
-        var msg = message;
-
         // Reads the saved exp and level with the same key prefix and level-1 default as Start.
         // Neither value is used afterwards.
         int exp = PlayerPrefs.GetInt("ProducerLevelExp" + GameManager.GetInstance().GetModule<AccountModule>().GetId());
