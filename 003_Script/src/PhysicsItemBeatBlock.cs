@@ -103,12 +103,12 @@ public class PhysicsItemBeatBlock : PhysicsItemBase
             // Cleared so that only the first qualifying jump is graded until Reset sets it again.
             shouldCheckJump = false;
 
-            var player = PlayerController.instance.transform.position;
+            var checkPoint = PlayerController.instance.transform.position;
             // Only x is replaced. The grade measures the camera's check point against the target,
             // while y and z stay the player's.
-            player.x = _camera.GetLeftViewLine() + physicsBeatBlockSettings.checkPointOffset;
+            checkPoint.x = _camera.GetLeftViewLine() + physicsBeatBlockSettings.checkPointOffset;
 
-            var distance = (target.position - player).magnitude;
+            var distance = (target.position - checkPoint).magnitude;
             
             if (distance < physicsBeatBlockSettings.perfectValue)
             {
