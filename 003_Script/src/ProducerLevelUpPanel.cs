@@ -229,45 +229,45 @@ public class ProducerLevelUpPanel : CommonPanel
     /// </summary>
     private string GetBuilderRankRGBByLevel(int level)
     {
-        string name = "";
+        string rgb = "";
         switch (level)
         {
             case 0:
-                name = "ec8d00";
+                rgb = "ec8d00";
                 break;
             case 1:
-                name = "ec8d00";
+                rgb = "ec8d00";
                 break;
             case 2:
-                name = "e3e3e3";
+                rgb = "e3e3e3";
                 break;
             case 3:
-                name = "f2db00";
+                rgb = "f2db00";
                 break;
             case 4:
-                name = "09e52a";
+                rgb = "09e52a";
                 break;
             case 5:
-                name = "3bceff";
+                rgb = "3bceff";
                 break;
             case 6:
-                name = "dc4fff";
+                rgb = "dc4fff";
                 break;
             case 7:
-                name = "00C0FF";
+                rgb = "00C0FF";
                 break;
             case 8:
-                name = "CC22DB";
+                rgb = "CC22DB";
                 break;
             case 9:
-                name = "FF00B1";
+                rgb = "FF00B1";
                 break;
             case 10:
-                name = "FF0000";
+                rgb = "FF0000";
                 break;
         }
 
-        return name;
+        return rgb;
     }
 
     private void OnOk()
