@@ -125,8 +125,8 @@ public class AlbumPanel : CommonPanel
 
     private void SaveImage(Texture2D result)
     {
-        var custom = LevelManager.GetInstance().GetLocalLevelHandler();
-        var customBlock = custom.GetCustomBlockData() ?? new LevelCustomBlock();
+        var levelHandler = LevelManager.GetInstance().GetLocalLevelHandler();
+        var customBlock = levelHandler.GetCustomBlockData() ?? new LevelCustomBlock();
         // Takes the first configured album slot that has no entry yet and stops there; when all
         // slots are taken nothing is added, but the block data is still saved.
         foreach (var srcItem in DataConfigManager.GetInstance().GetConfigData<CustomEditSourceListData>("edit_source_custom_page_list").GetEditSourceItemDatasByType(CustomEditSourceType.Album))
@@ -136,17 +136,17 @@ public class AlbumPanel : CommonPanel
                 // The PNG is written to disk before the slot is registered, so each confirm writes
                 // a new file.
                 var filename = new LevelSourceHandler(LevelLoader.LevelType.Local, "").SaveImage(result.EncodeToPNG(), null);
-                var tmp = new CustomBlockSaveItem()
+                var saveItem = new CustomBlockSaveItem()
                 {
                     SrcId = srcItem.SrcId,
                     FileName = filename,
                 };
                 SrcId = srcItem.SrcId;
-                customBlock.AlbumBlock.Add(srcItem.SrcId, tmp);
+                customBlock.AlbumBlock.Add(srcItem.SrcId, saveItem);
                 break;
             }
         }
-        custom.SaveCustomBlockData(customBlock);
+        levelHandler.SaveCustomBlockData(customBlock);
     }
     private void OnResetClick()
     {
