@@ -246,11 +246,11 @@ public class BackgroundSettingPanel : CommonPanel
         {
             if (levelBackGround == item.ResourceId)
             {
-                foreach (var item1 in toggleIdDic)
+                foreach (var toggleId in toggleIdDic)
                 {
-                    if (item1.Value == item.Id)
+                    if (toggleId.Value == item.Id)
                     {
-                        item1.Key.isOn = true;
+                        toggleId.Key.isOn = true;
                         break;
                     }
                 }
@@ -272,13 +272,13 @@ public class BackgroundSettingPanel : CommonPanel
         }
         foreach (var item in LocalStorageManager.GetInstance().GetUserData<CustomBackgroundData>("custom_background_data").Datas)
         {
-            GameObject item1 = GameObject.Instantiate(CustomItem, CustomItem.transform.parent);
-            item1.SetActive(true);
-            Toggle toggle = item1.GetComponent<Toggle>();
+            GameObject customItemObject = GameObject.Instantiate(CustomItem, CustomItem.transform.parent);
+            customItemObject.SetActive(true);
+            Toggle toggle = customItemObject.GetComponent<Toggle>();
             _customToggles.Add(toggle);
             toggle.onValueChanged.AddListener(OnCustomToggle);
             toggle.isOn = false;
-            CustomBackgroundItem cbi = item1.GetComponent<CustomBackgroundItem>();
+            CustomBackgroundItem cbi = customItemObject.GetComponent<CustomBackgroundItem>();
             cbi.SetData(item);
         }
         CustomItem.gameObject.SetActive(false);
