@@ -203,9 +203,9 @@ public class BackgroundImportView : MonoBehaviour
     /// </summary>
     private void OnEnable()
     {
-        int[] moveType = new int[0];
-        moveType = new int[] { 520003, 520006, 520001, 520004, 520002 };
-        GameManager.GetInstance().GetModule<DrassingMirror>().OpenMirror(510003, moveType, "run");
+        int[] clothesIds = new int[0];
+        clothesIds = new int[] { 520003, 520006, 520001, 520004, 520002 };
+        GameManager.GetInstance().GetModule<DrassingMirror>().OpenMirror(510003, clothesIds, "run");
         GLG1 = Root1.GetComponent<GridLayoutGroup>();
         GLG2 = Root2.GetComponent<GridLayoutGroup>();
         curSpeed = 0.5f;
