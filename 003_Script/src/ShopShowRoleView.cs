@@ -53,9 +53,9 @@ public class ShopShowRoleView : MonoBehaviour
         _itemData = data;
         BuyBtn.gameObject.SetActive(!data.isHas);
 
-        int[] tempTags;
+        int[] clothesIds;
         // Fixed item ids passed to the mirror with the role, played with the "Idle" animation.
-        tempTags = new int[]{520003,520006,520001,520004,520002};
-        GameManager.GetInstance().GetModule<DrassingMirror>().OpenMirror(data.ItemId, tempTags, "Idle");
+        clothesIds = new int[]{520003,520006,520001,520004,520002};
+        GameManager.GetInstance().GetModule<DrassingMirror>().OpenMirror(data.ItemId, clothesIds, "Idle");
     }
 }
