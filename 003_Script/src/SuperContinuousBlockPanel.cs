@@ -107,10 +107,10 @@ public class SuperContinuousBlockPanel: EditCommonPanel
 
         // One shared handler for all three border timing fields, since OnBlinkInputFieldEndEdit
         // normalizes them together.
-        UnityEngine.Events.UnityAction<string> blinkInputFieldEndEdit = arg0 => OnBlinkInputFieldEndEdit(true);
-        borderBlinkDuration.onEndEdit.AddListener(blinkInputFieldEndEdit);
-        borderBlinkDelay.onEndEdit.AddListener(blinkInputFieldEndEdit);
-        borderBlinkStartOffset.onEndEdit.AddListener(blinkInputFieldEndEdit);
+        UnityEngine.Events.UnityAction<string> borderBlinkInputFieldEndEdit = arg0 => OnBlinkInputFieldEndEdit(true);
+        borderBlinkDuration.onEndEdit.AddListener(borderBlinkInputFieldEndEdit);
+        borderBlinkDelay.onEndEdit.AddListener(borderBlinkInputFieldEndEdit);
+        borderBlinkStartOffset.onEndEdit.AddListener(borderBlinkInputFieldEndEdit);
         
         // While audio blinking is on, the duration, delay and offset fields are hidden.
         borderEnableAudioToggle.onValueChanged.AddListener(arg0 => borderBlinkField.SetActive(!arg0));
@@ -127,10 +127,10 @@ public class SuperContinuousBlockPanel: EditCommonPanel
         bgValueMinInputField.onEndEdit.AddListener(OnBlinkMinAndMaxInputFieldEndEdit);
         bgValueMaxInputField.onEndEdit.AddListener(OnBlinkMinAndMaxInputFieldEndEdit);
 
-        UnityEngine.Events.UnityAction<string> blinkInputFieldEndEdit1 = arg0 => OnBlinkInputFieldEndEdit(false);
-        bgBlinkDuration.onEndEdit.AddListener(blinkInputFieldEndEdit1);
-        bgBlinkDelay.onEndEdit.AddListener(blinkInputFieldEndEdit1);
-        bgBlinkStartOffset.onEndEdit.AddListener(blinkInputFieldEndEdit1);
+        UnityEngine.Events.UnityAction<string> bgBlinkInputFieldEndEdit = arg0 => OnBlinkInputFieldEndEdit(false);
+        bgBlinkDuration.onEndEdit.AddListener(bgBlinkInputFieldEndEdit);
+        bgBlinkDelay.onEndEdit.AddListener(bgBlinkInputFieldEndEdit);
+        bgBlinkStartOffset.onEndEdit.AddListener(bgBlinkInputFieldEndEdit);
             
         bgEnableAudioToggle.onValueChanged.AddListener(arg0 => bgBlinkField.SetActive(!arg0));
     }
