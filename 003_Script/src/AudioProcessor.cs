@@ -384,11 +384,11 @@ public class AudioProcessor : MonoBehaviour
             // The x position is distance along the level: (offset in seconds + time since start) ×
             // speed. Each tap becomes a vertical line from y 0 to y 100 at z 4.
             var posX = (offset / 1000.0f) * speed + (time - startTime) * speed;
-            Vector3 linePoint1 = new Vector3(posX, 0, 4);
-            Vector3 linePoint2 = new Vector3(posX, 100, 4);
+            Vector3 lineBottom = new Vector3(posX, 0, 4);
+            Vector3 lineTop = new Vector3(posX, 100, 4);
             
-            points.Add(linePoint1);
-            points.Add(linePoint2);
+            points.Add(lineBottom);
+            points.Add(lineTop);
         });
         
         glDrawer.SetPoints(points);
