@@ -279,13 +279,13 @@ public class AudioProcessor : MonoBehaviour
 
     float ComputeRMS(float[] data)
     {
-        float count = 0.0f;
+        float sumOfSquares = 0.0f;
         foreach (var f in data)
         {
-            count += (f * f);
+            sumOfSquares += (f * f);
         }
         // An empty array gives NaN from 0/0.
-        return Mathf.Sqrt(count / data.Length);
+        return Mathf.Sqrt(sumOfSquares / data.Length);
     }
 
     public List<float> GetTapTimes()
