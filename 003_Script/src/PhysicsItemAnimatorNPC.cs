@@ -450,7 +450,7 @@ public class PhysicsItemAnimatorNPC : PhysicsItemBase
     private IEnumerator Blink()
     {
         var renderers = GetComponentsInChildren<Renderer>();
-        var tmp = new Dictionary<Renderer, float>();
+        var originalIntensities = new Dictionary<Renderer, float>();
         foreach (var renderer in renderers)
         {
             // renderer.material makes a per-renderer instance. Only materials with the property
@@ -459,13 +459,13 @@ public class PhysicsItemAnimatorNPC : PhysicsItemBase
             {
                 var originalValue = renderer.material.GetFloat("_EmissionIntensity");
                 renderer.material.SetFloat("_EmissionIntensity", 0.333f);
-                tmp.Add(renderer, originalValue);
+                originalIntensities.Add(renderer, originalValue);
             }
         }
         yield return new WaitForSeconds(0.1f);
-        foreach (var renderer in tmp)
+        foreach (var entry in originalIntensities)
         {
-            renderer.Key.material.SetFloat("_EmissionIntensity", renderer.Value);
+            entry.Key.material.SetFloat("_EmissionIntensity", entry.Value);
         }
         blinkCoroutine = null;
     }
