@@ -923,11 +923,11 @@ public class CustomModulePanel : CommonPanel
         // frame with border 8 gives 744x744; with an official FrameWidth of 20 the border is 28
         // and the output is 704x704.
         var texture = new Texture2D(ActualFrameWidth - flameWidth * 2, ActualFrameHeight - flameWidth * 2, TextureFormat.ARGB32, false);
-        float num = _gameApplication.AppUiCanvas.GetUiScaleRatio();
+        float uiScaleRatio = _gameApplication.AppUiCanvas.GetUiScaleRatio();
         // Sampling starts at the frame's bottom-left world corner, inset to centre the smaller
         // output inside the 760 square. The inset is in canvas pixels and is multiplied by the UI
         // scale to become screen pixels.
-        Vector3 startPosition = framePositions[0] + new Vector3((BastWidth - texture.width) / 2, (BastWidth - texture.height) / 2, 0) * num;
+        Vector3 startPosition = framePositions[0] + new Vector3((BastWidth - texture.width) / 2, (BastWidth - texture.height) / 2, 0) * uiScaleRatio;
         Vector3 tempPosition = startPosition;
         int _x = 0;
         int _y = 0;
@@ -938,14 +938,14 @@ public class CustomModulePanel : CommonPanel
             for (; _y < texture.height; _y++)
             {
                 texture.SetPixel(_x, _y, ConventLocalPostionToPixelPosition((Vector2)tempPosition));
-                // Each output pixel advances one canvas pixel, which is num screen pixels. The
+                // Each output pixel advances one canvas pixel, which is uiScaleRatio screen pixels. The
                 // result is therefore captured at canvas resolution, whatever the screen
                 // resolution.
-                tempPosition += new Vector3(0, num, 0);
+                tempPosition += new Vector3(0, uiScaleRatio, 0);
             }
             // The outer step only moves x. y is reset at the top of each column, so the inner
             // loop's y drift does not carry over.
-            tempPosition += new Vector3(num, 0, 0);
+            tempPosition += new Vector3(uiScaleRatio, 0, 0);
         }
         texture.Apply();
         return texture;
