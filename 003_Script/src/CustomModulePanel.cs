@@ -898,7 +898,7 @@ public class CustomModulePanel : CommonPanel
             float maxWidth = currentItem.Width > currentItem.Height ? currentItem.Width : currentItem.Height;
             // The longer side is scaled to 760 and the shorter keeps the aspect ratio. Example:
             // Width 2, Height 1 gives scale 380 and a frame of 760x380.
-            float defaultScale = ((float)BastWidth) / maxWidth;
+            float defaultScale = BastWidth / maxWidth;
             ActualFrameWidth = (int)(defaultScale * currentItem.Width);
             ActualFrameHeight = (int)(defaultScale * currentItem.Height);
         }
