@@ -519,11 +519,11 @@ public class AnimationPanel : MonoBehaviour
 
     private void RedrawLineForMoving(Vector3 position)
     {
-        var line1 = currentDraggableHandler.GetComponent<LineRenderer>();
-        if (line1 != null)
+        var outgoingLine = currentDraggableHandler.GetComponent<LineRenderer>();
+        if (outgoingLine != null)
         {
             // 当前操作的线
-            line1.SetPosition(0, position);
+            outgoingLine.SetPosition(0, position);
         }
 
         // The point before the dragged one owns the incoming line, so that line's last vertex is
@@ -531,9 +531,9 @@ public class AnimationPanel : MonoBehaviour
         var index = handlers.FindIndex(obj => obj == currentDraggableHandler) - 1;
         if (index > -1)
         {
-            var line2 = handlers[index].GetComponent<LineRenderer>();
+            var incomingLine = handlers[index].GetComponent<LineRenderer>();
             // 前驱线
-            line2.SetPosition(line2.positionCount - 1, position);
+            incomingLine.SetPosition(incomingLine.positionCount - 1, position);
         }
     }
 
@@ -543,26 +543,26 @@ public class AnimationPanel : MonoBehaviour
     /// </summary>
     private void AdjustColliderForMoving()
     {
-        var line1 = currentDraggableHandler.GetComponent<LineRenderer>();
-        if (line1 != null)
+        var outgoingLine = currentDraggableHandler.GetComponent<LineRenderer>();
+        if (outgoingLine != null)
         {
             var collider = currentDraggableHandler.GetComponent<AnimationHandlerComponent>().lineCollider;
             Destroy(collider.sharedMesh);
             collider.transform.position = Vector3.zero;
             var mesh = new Mesh();
-            line1.BakeMesh(mesh);
+            outgoingLine.BakeMesh(mesh);
             collider.sharedMesh = mesh;
         }
 
         var index = handlers.FindIndex(obj => obj == currentDraggableHandler) - 1;
         if (index > -1)
         {
-            var line2 = handlers[index].GetComponent<LineRenderer>();
-            var collider = line2.GetComponent<AnimationHandlerComponent>().lineCollider;
+            var incomingLine = handlers[index].GetComponent<LineRenderer>();
+            var collider = incomingLine.GetComponent<AnimationHandlerComponent>().lineCollider;
             Destroy(collider.sharedMesh);
             collider.transform.position = Vector3.zero;
             var mesh = new Mesh();
-            line2.BakeMesh(mesh);
+            incomingLine.BakeMesh(mesh);
             collider.sharedMesh = mesh;
         }
     }
