@@ -829,7 +829,7 @@ public class AnimationPanel : MonoBehaviour
             // The reverse of the load mapping: the x offset divided by the one-second block width
             // gives seconds. Events are then sorted by time, because their order among child
             // objects depends on when they were created, not on time.
-            float time = component.transform.localPosition.x / (float)size.x;
+            float time = component.transform.localPosition.x / size.x;
             component.animationEventPoint.time = time;
             eventPoints.Add(component.animationEventPoint);
         }
