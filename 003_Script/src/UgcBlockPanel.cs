@@ -180,12 +180,12 @@ public class UgcBlockPanel : EditCommonPanel
 
         // Dropdown index 1 shows a single colour and 2 two colours, both with blink options; any
         // other index hides all three.
-        if (colorModeDropdown.value == 1)
+        if (colorModeDropdown.value == (int)ColorMode.SingleColor)
         {
             singleColorPanel.SetActive(true);
             blinkPanel.SetActive(true);
         }
-        else if (colorModeDropdown.value == 2)
+        else if (colorModeDropdown.value == (int)ColorMode.MultiColor)
         {
             multiColorPanel.SetActive(true);
             blinkPanel.SetActive(true);
@@ -197,11 +197,11 @@ public class UgcBlockPanel : EditCommonPanel
         blinkFollowCharacterPanel.SetActive(false);
         blinkFixedTimePanel.SetActive(false);
 
-        if (blinkModeDropdown.value == 1)
+        if (blinkModeDropdown.value == (int)BlinkMode.Character)
         {
             blinkFollowCharacterPanel.SetActive(true);
         }
-        else if (blinkModeDropdown.value == 0)
+        else if (blinkModeDropdown.value == (int)BlinkMode.FixedTime)
         {
             blinkFixedTimePanel.SetActive(true);
         }
