@@ -2953,7 +2953,7 @@ public class PlayerController : PhysicsItemBase
             this.AddVelocityByDirection(Vector3.zero);
         }
 
-        if (secondKey != 0)
+        if (secondKey != KeyCode.None)
         {
             if ((firstKey == KeyCode.W && secondKey == KeyCode.D) || (firstKey == KeyCode.D && secondKey == KeyCode.W))
             {
@@ -3061,8 +3061,8 @@ public class PlayerController : PhysicsItemBase
     private (KeyCode first, KeyCode second) GetCurrentKeysFromQueue()
     {
         // KeyCode 0 means no key.
-        KeyCode currentKey = (KeyCode)0;
-        KeyCode prevKey = (KeyCode)0;
+        KeyCode currentKey = KeyCode.None;
+        KeyCode prevKey = KeyCode.None;
 
         if (this.inputQueue.Count >= 1)
         {
