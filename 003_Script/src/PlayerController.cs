@@ -1203,9 +1203,9 @@ public class PlayerController : PhysicsItemBase
         {
             for (int i = 0; i < hitCount; i++)
             {
-                var p = colliderBuffer[i].GetComponent<PhysicsItemSpring>();
+                var spring = colliderBuffer[i].GetComponent<PhysicsItemSpring>();
 
-                if (!p.physicsSpringSettings.isInverse)
+                if (!spring.physicsSpringSettings.isInverse)
                 {
                     isHittingSpringPawn = false;
                     this.ResetAttackingStayOnAirState();
@@ -1213,13 +1213,13 @@ public class PlayerController : PhysicsItemBase
                     {
                         this.EndSlide();
                         this.isSlidingJumping = true;
-                        p.Bounce(this);
+                        spring.Bounce(this);
                         // Returns so the rest of this step cannot override the bounce velocity.
                         return;
                     }
                     else
                     {
-                        p.Bounce(this);
+                        spring.Bounce(this);
                     }
                 }
             }
@@ -1237,9 +1237,9 @@ public class PlayerController : PhysicsItemBase
             {
                 for (int i = 0; i < hitCount; i++)
                 {
-                    var p = colliderBuffer[i].GetComponent<PhysicsItemSpring>();
+                    var spring = colliderBuffer[i].GetComponent<PhysicsItemSpring>();
 
-                    if (p.physicsSpringSettings.isInverse)
+                    if (spring.physicsSpringSettings.isInverse)
                     {
                         this.ResetAttackingStayOnAirState();
                         if (this.isSliding)
@@ -1255,12 +1255,12 @@ public class PlayerController : PhysicsItemBase
                             }
                             this.ignoreRopeCoroutine = StartCoroutine(IgnoreRopeCoroutine(this.transform.position));
 
-                            p.Bounce(this);
+                            spring.Bounce(this);
                             return;
                         }
                         else
                         {
-                            p.Bounce(this);
+                            spring.Bounce(this);
                         }
                     }
                 }
@@ -1299,15 +1299,15 @@ public class PlayerController : PhysicsItemBase
             {
                 for (int i = 0; i < hitCount; i++)
                 {
-                    var b = colliderBuffer[i].GetComponent<PhysicsItemBreakableStone>();
-                    if (b != null)
+                    var stone = colliderBuffer[i].GetComponent<PhysicsItemBreakableStone>();
+                    if (stone != null)
                     {
                         if (Vector3.Dot((colliderBuffer[i].transform.position - this.transform.position).normalized, Vector3.up) > -0.7071f)
                         {
-                            b.boxCollider.enabled = false;
+                            stone.boxCollider.enabled = false;
                             // Slowdown is applied after the next physics step, so this step's
                             // velocity is scaled after collision.
-                            StartCoroutine(this.ApplyBreakableStoneSlowdown(b));
+                            StartCoroutine(this.ApplyBreakableStoneSlowdown(stone));
                         }
                     }
                 }
