@@ -3095,17 +3095,17 @@ public class PlayerController : PhysicsItemBase
     public void StartSlide(RaycastHit hit)
     {
 
-        var oldCollider = hit.collider.GetComponent<BoxCollider>();
+        var ropeCollider = hit.collider.GetComponent<BoxCollider>();
 
         var targetLocalHitPoint = hit.transform.InverseTransformPoint(hit.point);
         // The player hangs under the rope: the hit point is moved to the collider's local bottom,
         // then down half a body.
-        targetLocalHitPoint.y = oldCollider.size.y * -0.5f;
-        var targetLocalPosition = hit.transform.TransformPoint(targetLocalHitPoint);
-        targetLocalPosition.y -= capsuleColliders[0].height * 0.5f;
+        targetLocalHitPoint.y = ropeCollider.size.y * -0.5f;
+        var targetPosition = hit.transform.TransformPoint(targetLocalHitPoint);
+        targetPosition.y -= capsuleColliders[0].height * 0.5f;
 
         // X stays where it is, so the grab does not jump sideways.
-        targetLocalPosition.x = this.transform.position.x;
+        targetPosition.x = this.transform.position.x;
 
         this.currentRope = hit.transform.parent.GetComponent<PhysicsItemRope>();
 
@@ -3133,7 +3133,7 @@ public class PlayerController : PhysicsItemBase
             this.onStartSlide.Invoke();
         }
 
-        this.transform.position = targetLocalPosition;
+        this.transform.position = targetPosition;
 
 
         if (this.levelMode == LevelMode.Free)
