@@ -72,15 +72,15 @@ public class PhotographHander
     public static Texture2D ScaleTexture(Texture2D source, int targetWidth, int targetHeight)
     {
         Texture2D result = new Texture2D(targetWidth, targetHeight, source.format, false);
-        float incX = (1.0f / (float)targetWidth);
-        float incY = (1.0f / (float)targetHeight);
+        float incX = (1.0f / targetWidth);
+        float incY = (1.0f / targetHeight);
         for (int y = 0; y < result.height; ++y)
         {
             for (int x = 0; x < result.width; ++x)
             {
                 // Samples at x over width, so a 4-wide target reads at 0, 0.25, 0.5 and 0.75 and
                 // never the right edge.
-                var _color = source.GetPixelBilinear((float)x / (float)result.width, (float)y / (float)result.height);
+                var _color = source.GetPixelBilinear((float)x / result.width, (float)y / result.height);
                 result.SetPixel(x, y, _color);
             }
         }
