@@ -27,7 +27,7 @@ public class PhotographHander
         }
             
         Texture2D result = new Texture2D(orginal.width, orginal.height, orginal.format, false);
-        Color _maxColor = new Color(0.5f, 0.5f, 0.5f, 0); 
+        Color maskedColor = new Color(0.5f, 0.5f, 0.5f, 0); 
 
         //贴图对比
         for (int x = 0; x < orginal.width; x++)
@@ -36,7 +36,7 @@ public class PhotographHander
             { 
                 // Pixels where the mask is fully transparent keep the photo; all others become
                 // transparent grey.
-                result.SetPixel(x, y, maksing.GetPixel(x, y).a == 0 ? orginal.GetPixel(x, y) : _maxColor);
+                result.SetPixel(x, y, maksing.GetPixel(x, y).a == 0 ? orginal.GetPixel(x, y) : maskedColor);
             }
         }
 
@@ -51,14 +51,14 @@ public class PhotographHander
     public static Texture2D SectionalDrawing(Texture2D orginal, Texture2D maksing, Vector2 offset)
     {
         Texture2D result = new Texture2D(orginal.width, orginal.height, orginal.format, false);
-        Color _maxColor = new Color(0.5f, 0.5f, 0.5f, 0);
+        Color maskedColor = new Color(0.5f, 0.5f, 0.5f, 0);
 
         //贴图对比
         for (int x = 0; x < orginal.width; x++)
         {
             for (int y = 0; y < orginal.height; y++)
             {
-                result.SetPixel(x, y, maksing.GetPixel(x+(int)offset.x, y + (int)offset.y).a == 0 ? orginal.GetPixel(x, y) : _maxColor);
+                result.SetPixel(x, y, maksing.GetPixel(x+(int)offset.x, y + (int)offset.y).a == 0 ? orginal.GetPixel(x, y) : maskedColor);
             }
         }
 
