@@ -86,11 +86,11 @@ namespace Script.GameEditor.Operation.State
         protected EditObject GetObjectAtScreenPoint(Vector2 screenPoint)
         {
             var refGridPoint = _gameApplication.AppStage.GetRefGridPointAtScreenPoint(screenPoint);
-            var objectDic21 = _gameApplication.ObjectHolder.GetObjectAtRefGrid(refGridPoint);
-            if (objectDic21 == null) return null;
+            var objectsByLayer = _gameApplication.ObjectHolder.GetObjectAtRefGrid(refGridPoint);
+            if (objectsByLayer == null) return null;
             foreach (var index in _gameApplication.AppStage.GetContainer<ObjectContainer>().GetlayerIndexArray())
-                if (objectDic21.TryGetValue(index, out var selectState))
-                    return selectState as EditObject;
+                if (objectsByLayer.TryGetValue(index, out var coreObject))
+                    return coreObject as EditObject;
             return null;
         }
 
