@@ -71,7 +71,7 @@ namespace Script.GameEditor.Operation.State
             }
             // Converts the world center to a screen point and back through GetLocatedPoint, so the
             // preview snaps exactly as LocateObject will.
-            Vector3 locatedPoint = (Vector3)GetLocatedPoint(_gameApplication.AppCamera.GetScreenPointFromWorldPosition(coreObject.GetCenterPoint()), _selectedObject);
+            Vector3 locatedPoint = GetLocatedPoint(_gameApplication.AppCamera.GetScreenPointFromWorldPosition(coreObject.GetCenterPoint()), _selectedObject);
             List<Vector2> locationPoints = GetLocationPoints(locatedPoint, _selectedObject);
             var list = new List<LocationRenderData>();
             foreach (var locationPoint in locationPoints)
@@ -163,7 +163,7 @@ namespace Script.GameEditor.Operation.State
             {
                 return;
             }
-            Vector3 locatedPoint = (Vector3)GetLocatedPoint(
+            Vector3 locatedPoint = GetLocatedPoint(
                 _gameApplication.AppCamera.GetScreenPointFromWorldPosition(coreObject.GetCenterPoint()), coreObject);
             List<CoreObject> coverObjects = _gameApplication.ObjectHolder.GetCoverObjects(
                 GetLocationPoints(locatedPoint, coreObject), coreObject.GetLayerIndex());
