@@ -137,10 +137,9 @@ namespace Script.GameEditor.Operation.State
         {
             var offsetList = coreObject.GetLocationRelativeCenter();
             var result = new List<Vector2>();
-            foreach (var vector2 in offsetList)
+            foreach (var offset in offsetList)
             {
-                var vector3 = (Vector3)vector2;
-                result.Add(vector3 + center);
+                result.Add((Vector3)offset + center);
             }
             return result;
         }
