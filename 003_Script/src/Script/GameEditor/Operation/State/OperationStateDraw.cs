@@ -95,7 +95,7 @@ namespace Script.GameEditor.Operation.State
             var gridPoint = _gameApplication.AppCamera.GetPositionFromScreenPoint(point);
             // Drags are ignored when the press starts outside the edit area. OnUp and the end of
             // each drag turn them back on.
-            _dragAvailable = _gameApplication.AppStage.IsPointInStageEditArea((Vector2)gridPoint);
+            _dragAvailable = _gameApplication.AppStage.IsPointInStageEditArea(gridPoint);
             _selectObject = GetObjectAtScreenPoint(point);
             // Pressing on empty space where the new block would not fit is ignored.
             if (_selectObject == null && !_draw.IsAreaInRange(point))
@@ -106,7 +106,7 @@ namespace Script.GameEditor.Operation.State
             {
                 _isDrag = true;
                 _createNew = false;
-                _dragger.SetTarget((IDragable)_selectObject);
+                _dragger.SetTarget(_selectObject);
             }
             else
             {
