@@ -50,21 +50,21 @@ namespace Script.GameEditor.Operation.State
         {
             base.OnDrag(phase, selectionObject, startPoint, currentPoint, deltaPoint);
             var cursorGrid = _stage.GetRefGridPointAtScreenPoint(currentPoint);
-            var vector2 = (Vector2)cursorGrid;
+            var grid = (Vector2)cursorGrid;
             // Only a change of cell is passed on, which skips repeated samples inside the same
             // cell.
-            if (vector2.Equals(_lastGrid))
+            if (grid.Equals(_lastGrid))
             {
                 return;
             }
             // The last cell is recorded before the range check, so a cell outside the edit area is
             // not tested again until the finger leaves it.
-            _lastGrid = vector2;
-            if (!_stage.IsPointInStageEditArea(vector2))
+            _lastGrid = grid;
+            if (!_stage.IsPointInStageEditArea(grid))
             {
                 return;
             }
-            _editObject.MoveToGrid(vector2);
+            _editObject.MoveToGrid(grid);
         }
 
         public override void LeaveState()
