@@ -29,7 +29,7 @@ namespace Script.GameEditor.Operation.Handle
         {
             _list = new List<EditObject>();
 
-            List<IEditable> adao = new List<IEditable>(_list.Count);
+            List<IEditable> editables = new List<IEditable>(_list.Count);
 
             _center = _gameApplication.AppCamera.GetPositionFromScreenPoint(point);
             foreach (UTuple<int, string> blockData in _blockDataStringList)
@@ -40,10 +40,10 @@ namespace Script.GameEditor.Operation.Handle
                 coreObject.CalculateLocation();
 
                 _list.Add(coreObject as EditObject);
-                adao.Add(coreObject as IEditable);
+                editables.Add(coreObject as IEditable);
             }
 
-            _bounds = CaculateBounds(adao);
+            _bounds = CaculateBounds(editables);
 
             foreach (var coreObject in _list)
             {
