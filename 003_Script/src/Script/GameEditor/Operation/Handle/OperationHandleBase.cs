@@ -76,12 +76,12 @@ namespace Script.GameEditor.Operation.Handle
         protected Vector2 GetLocatedPoint(Vector3 centerPosition, Vector2 size)
         {
             var refPoint = _gameApplication.AppStage.GetRefGridPointByWorldPosition(centerPosition);
-            var stageGridPoint3 = _gameApplication.AppStage.GetStagePositionAtRefGridPoint(refPoint, true);
+            var refStagePoint = _gameApplication.AppStage.GetStagePositionAtRefGridPoint(refPoint, true);
             //偶数宽度的定位格子是不一样的
-            var stageGridPoint = stageGridPoint3;
+            var stageGridPoint = refStagePoint;
             if ((int) size.x % 2 != 1) //偶数
             {
-                if (stageGridPoint3.x >= centerPosition.x)
+                if (refStagePoint.x >= centerPosition.x)
                 {
                     stageGridPoint.x -= 0.5f;
                 }
@@ -93,7 +93,7 @@ namespace Script.GameEditor.Operation.Handle
 
             if ((int) size.y % 2 != 1)
             {
-                if (stageGridPoint3.y >= centerPosition.y)
+                if (refStagePoint.y >= centerPosition.y)
                 {
                     stageGridPoint.y -= 0.5f;
                 }
