@@ -128,8 +128,7 @@ namespace Script.GameEditor.Operation.Handle
             var lists = new List<Vector2>();
             foreach (var point in coreObject.GetLocationRelativeCenter())
             {
-                var recent = (Vector3) point;
-                lists.Add((Vector2) (recent + center));
+                lists.Add((Vector3) point + center);
             }
 
             return lists;
@@ -139,8 +138,7 @@ namespace Script.GameEditor.Operation.Handle
         {
             foreach (var point in coreObject.GetLocationRelativeCenter())
             {
-                var recent = (Vector3) point;
-                lists.Add((Vector2) (recent + center));
+                lists.Add((Vector3) point + center);
             }
         }
 
