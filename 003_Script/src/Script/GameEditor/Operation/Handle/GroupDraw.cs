@@ -42,10 +42,10 @@ namespace Script.GameEditor.Operation.Handle
                 blockDatas.Add(commonObjectData);
             }
 
-            _bounds = new Bounds(_originalString.Count > 0 ? (Vector2) ((CoreObjectData) blockDatas[0]).GetCenterPoint() : Vector2.zero, Vector3.zero);
+            _bounds = new Bounds(_originalString.Count > 0 ? (Vector2) blockDatas[0].GetCenterPoint() : Vector2.zero, Vector3.zero);
             foreach (CommonObjectData blockData in blockDatas)
             {
-                _bounds.Encapsulate(new Bounds((Vector2) ((CoreObjectData) blockData).GetCenterPoint(), ((CoreObjectData) blockData).Size));
+                _bounds.Encapsulate(new Bounds((Vector2) blockData.GetCenterPoint(), blockData.Size));
             }
         }
 
