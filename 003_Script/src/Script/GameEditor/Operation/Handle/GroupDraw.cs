@@ -58,7 +58,7 @@ namespace Script.GameEditor.Operation.Handle
             };
             // The group is created as one object under source id 9999, and the member data travels
             // inside it as serialized JSON.
-            _groupObject = EditAction.CreateObject(9999, blockData) as GroupBlock;
+            _groupObject = EditAction.CreateObject((int)Manager.Object.ObjectSpecialSrcId.GroupBlockSrcId, blockData) as GroupBlock;
             return true;
         }
 

@@ -12,7 +12,7 @@ namespace Script.Manager.Object.ObjectData
 
         public GroupBlockData()
         {
-            SrcId = 9999;
+            SrcId = (int)ObjectSpecialSrcId.GroupBlockSrcId;
         }
 
         public override Vector3 Size => _size;
