@@ -91,7 +91,7 @@ namespace Script.GameEditor.Operation.Handle
 
         public Vector2 GetPosition()
         {
-            return (Vector2) _groupObject.GetPosition();
+            return _groupObject.GetPosition();
         }
 
         public void Drag(Vector2 screenPoint)

@@ -201,7 +201,7 @@ namespace Script.GameEditor.Operation.Handle
 
         public Vector2 GetPosition()
         {
-            return (Vector2) _editObject.GetPosition();
+            return _editObject.GetPosition();
         }
     }
 }
