@@ -508,7 +508,7 @@ namespace Script.Manager.Net
                 int errorCode = jsonObj["errCode"].ToObject<int>();
                 if (errorCode != 0){
                     // sessionKey为null 已离线
-                    if (errorCode == -10004 && GetModule<AccountModule>().HasLogin){
+                    if (errorCode == (int) NetErrorCode.USER_SESSION_NULL && GetModule<AccountModule>().HasLogin){
                         if (_currentMessage != null && _currentMessage.IsHandleNetEvent()){
                             if (ReceiveDataErrorEvent != null){
                                 ReceiveDataErrorEvent();
