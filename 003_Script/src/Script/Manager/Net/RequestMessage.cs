@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using Script.Module.Account;
 
 namespace Script.Manager.Net
 {
@@ -34,7 +35,7 @@ namespace Script.Manager.Net
         public RegisterMessage(string name, string pwd){
             accName = name;
             password = pwd;
-            type = 1;
+            type = (int) AccountRegisterType.Acctount;
         }
         
         public RegisterMessage(string name, string pwd, string code, int type){
@@ -44,10 +45,10 @@ namespace Script.Manager.Net
             this.type = type;
             // Type 2 also sends the name as phone and type 3 as email; other types send it only as
             // accName.
-            if (type == 2){
+            if (type == (int) AccountRegisterType.Telephone){
                 phone = name;
             }
-            else if (type == 3){
+            else if (type == (int) AccountRegisterType.Email){
                 email = name;
             }
         }
@@ -86,10 +87,10 @@ namespace Script.Manager.Net
             this.type = type;
             // Type 5 copies the name into phone and type 6 into email. accName and password are
             // always set.
-            if (type == 5){
+            if (type == (int) AccountLoginType.Telephone){
                 phone = name;
             }
-            else if (type == 6){
+            else if (type == (int) AccountLoginType.Email){
                 email = name;
             }
             accName = name;
