@@ -39,19 +39,19 @@ namespace Script.Manager.Storage.UserStorage
         /// </summary>
         public void Delete(int shopId)
         {
-            var shodBId = shopId / 100;
+            var itemId = shopId / 100;
             var index = shopId % 100;
             Debug.Log("Delete >>> shop group: " + shopId);
-            if (_dataItems.ContainsKey(shodBId))
+            if (_dataItems.ContainsKey(itemId))
             {
                 // An index past the end of Groups throws here, before anything is removed.
-                var itemDataItem = _dataItems[shodBId].Groups[index];
-                _dataItems[shodBId].Groups.RemoveAt(index);
+                var itemDataItem = _dataItems[itemId].Groups[index];
+                _dataItems[itemId].Groups.RemoveAt(index);
                 LocalStorageManager.GetInstance().DeleteUserImage(itemDataItem.Thumb);
                 // The item itself is dropped once its last group is gone.
-                if(_dataItems[shodBId].Groups == null || _dataItems[shodBId].Groups.Count == 0)
+                if(_dataItems[itemId].Groups == null || _dataItems[itemId].Groups.Count == 0)
                 {
-                    _dataItems.Remove(shodBId);
+                    _dataItems.Remove(itemId);
 
                 }
             }
