@@ -31,9 +31,9 @@ namespace Script.Manager.Storage
             AddToList("used_one_time_data",InitUsedForOneTime);
         }
 
-        private void InitUsedForOneTime(bool obj)
+        private void InitUsedForOneTime(bool hasExisted)
         {
-            if (obj)
+            if (hasExisted)
             {
                 return;
             }
