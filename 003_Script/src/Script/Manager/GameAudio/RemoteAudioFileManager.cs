@@ -117,14 +117,14 @@ namespace Script.Manager.GameAudio
             _audioInfo.Remove(key);
 
             // True means no other entry references this file, so deleting it from disk is allowed.
-            var haveSame = true;
+            var removeFile = true;
             foreach (var info in _audioInfo.Values)
                 if (info.GetMd5FullName() == fileName)
-                    haveSame = false;
+                    removeFile = false;
 
             try
             {
-                if (haveSame) File.Delete(Path.Combine(_path, fileName));
+                if (removeFile) File.Delete(Path.Combine(_path, fileName));
                 // The entry is already gone from memory here, so a failed delete still leaves it
                 // removed in memory but the index file unchanged.
                 SaveAudioInfo();
