@@ -50,9 +50,9 @@ namespace Script.Manager.GameAudio
                 if (!string.IsNullOrWhiteSpace(json))
                 {
                     var infoDic = JsonConvert.DeserializeObject<Dictionary<string, AudioSavedInfo>>(json);
-                    foreach (var songName in infoDic)
+                    foreach (var pair in infoDic)
                     {
-                        var info = songName.Value;
+                        var info = pair.Value;
                         // Internal and Custom entries get a negative id from the CRC32 of their
                         // key, which keeps them apart from any non-negative ids stored for other
                         // types.
@@ -61,7 +61,7 @@ namespace Script.Manager.GameAudio
                             info.AudioResourceId = -(long)CRC32.GetCRC32(info.GetKey());
                         // Add throws on a duplicate key; the catch below then leaves the index
                         // partly filled and skips the rewrite.
-                        _audioInfo.Add(info.GetKey(), songName.Value);
+                        _audioInfo.Add(info.GetKey(), pair.Value);
                     }
 
                     // The index is written back so recomputed ids are persisted.
