@@ -700,9 +700,9 @@ namespace Script.Manager.GameAudio
             else
             {
                 var md5 = name.Substring(name.Length - 32, 32);
-                var name1 = name.Substring(0, name.Length - 33); //32 + 1(_)
-                var isMP3 = name1.EndsWith(".mp3");
-                var ex = Path.GetExtension(name1);
+                var audioName = name.Substring(0, name.Length - 33); //32 + 1(_)
+                var isMP3 = audioName.EndsWith(".mp3");
+                var ex = Path.GetExtension(audioName);
                 savedName = md5 + ex;
                 path = GameConfigData.GetAudioCacheFolderPath("");
             }
