@@ -596,7 +596,7 @@ namespace Script.Manager.GameAudio
             string path = _selectMusicFileManager.GetPath();
             string savedName = audioInfo.GetMd5FullName();
             string key = audioInfo.GetKey();
-            AudioSavedInfo _audioInfo = null;
+            AudioSavedInfo foundInfo = null;
             switch (audioInfo.AudioFileType)
             {
                 case AudioFileInfoType.Internal:
@@ -604,7 +604,7 @@ namespace Script.Manager.GameAudio
                     AudioSavedInfo tempAudioInfo = _selectMusicFileManager.GetAudioInfoBySongName(audioInfo.Name);
                     if (tempAudioInfo != null)
                     {
-                        _audioInfo = tempAudioInfo;
+                        foundInfo = tempAudioInfo;
                     }
                     break;
                 case AudioFileInfoType.Custom:
@@ -617,24 +617,24 @@ namespace Script.Manager.GameAudio
                 }
             }
 
-            if (_audioInfo == null)
+            if (foundInfo == null)
             {
-                _audioInfo = _selectMusicFileManager.GetAudioInfo(audioInfo.GetKey());
-                if (_audioInfo != null)
+                foundInfo = _selectMusicFileManager.GetAudioInfo(audioInfo.GetKey());
+                if (foundInfo != null)
                 {
                     path = _selectMusicFileManager.GetPath();
                 }
                 else
                 {
-                    _audioInfo = _localMusicFileManager.GetAudioInfo(audioInfo.GetKey());
-                    if (_audioInfo != null)
+                    foundInfo = _localMusicFileManager.GetAudioInfo(audioInfo.GetKey());
+                    if (foundInfo != null)
                     {
                         path = _localMusicFileManager.GetPath();
                     }
                     else
                     {
-                        _audioInfo = _remoteMusicFileManager.GetAudioInfo(audioInfo.GetKey());
-                        if (_audioInfo != null)
+                        foundInfo = _remoteMusicFileManager.GetAudioInfo(audioInfo.GetKey());
+                        if (foundInfo != null)
                         {
                             path = _remoteMusicFileManager.GetPath();
                         }
@@ -642,10 +642,10 @@ namespace Script.Manager.GameAudio
                 }
             }
 
-            if (_audioInfo != null)
+            if (foundInfo != null)
             {
-                savedName = _audioInfo.GetMd5FullName();
-                bool isMP3 = _audioInfo.Name.EndsWith(".mp3");
+                savedName = foundInfo.GetMd5FullName();
+                bool isMP3 = foundInfo.Name.EndsWith(".mp3");
             }
             else
             {
