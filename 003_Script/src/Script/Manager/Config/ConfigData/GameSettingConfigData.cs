@@ -67,21 +67,21 @@ namespace Script.Manager.Config.ConfigData
         {
             SoundVolume=0.5f;
             SoundEffectVolume=0.5f;
-            List<string> test=new List<string>();
-            test.Add("1280*720");
-            test.Add("1600*900");
-            test.Add("1920*1080");
-            ResolutionList = test;
+            List<string> resolutions=new List<string>();
+            resolutions.Add("1280*720");
+            resolutions.Add("1600*900");
+            resolutions.Add("1920*1080");
+            ResolutionList = resolutions;
             IsVSync = true;
-            List<int> test1 = new List<int>();
-            test1.Add(1);
-            test1.Add(30);
-            test1.Add(60);
-            test1.Add(90);
-            test1.Add(110);
+            List<int> frameRates = new List<int>();
+            frameRates.Add(1);
+            frameRates.Add(30);
+            frameRates.Add(60);
+            frameRates.Add(90);
+            frameRates.Add(110);
             // A negative entry is kept as-is; this class gives it no special meaning.
-            test1.Add(-1);
-            FrameRateList = test1;
+            frameRates.Add(-1);
+            FrameRateList = frameRates;
             // Index 1 selects 30 from the default list.
             FrameRateIndex = 1;
             QualityIndex = 4;
