@@ -74,7 +74,7 @@ namespace Script.Manager.Game.State
             levelManager.LevelEditQuitEvent += OnEditQuit;
             levelManager.LevelPlayQuitEvent += OnPlayQuit;
 
-            var uiEventCenter = (EventDispatcher)_gameApplication.AppUiCanvas.GetUiEventCenter();
+            var uiEventCenter = _gameApplication.AppUiCanvas.GetUiEventCenter();
             uiEventCenter.AddEventListener("EditorRun", OnClickPlayBtn);
             uiEventCenter.AddEventListener("move_stage", OnMoveStage);
         }
