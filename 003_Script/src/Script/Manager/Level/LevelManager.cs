@@ -458,13 +458,13 @@ namespace Script.Manager.Level
             SetEditPoint(startPoint);
 
             //等哈编辑关卡数据都加载完毕之后中层通知上层初始化完毕
-            ((StageModule)GetModule<StageModule>()).StageInitedEvent += EditLevelLoadedComplete;
+            GetModule<StageModule>().StageInitedEvent += EditLevelLoadedComplete;
         }
 
         private void EditLevelLoadedComplete()
         {
             //等哈编辑关卡数据都加载完毕之后中层通知上层初始化完毕
-            ((StageModule)GetModule<StageModule>()).StageInitedEvent -= EditLevelLoadedComplete;
+            GetModule<StageModule>().StageInitedEvent -= EditLevelLoadedComplete;
             LevelEditInitedEvent?.Invoke();
             SaveAudioWaveData();
             //关闭加载等待状态
