@@ -906,8 +906,8 @@ namespace Script.Manager.Level
         private void InitNewLevelData(string levelName, LevelMode mode = LevelMode.Parkour,
             AudioSavedInfo audioSavedInfo = null)
         {
-            var info = GetLevelHandler();
-            if (!(info is LocalLevelHandler handler))
+            var levelHandler = GetLevelHandler();
+            if (!(levelHandler is LocalLevelHandler handler))
             {
                 return;
             }
