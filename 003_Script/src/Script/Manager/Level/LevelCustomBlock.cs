@@ -15,7 +15,7 @@ namespace Script.Manager.Level
     public class LevelCustomBlock
     {
         /// <summary>
-        /// Each dictionary is keyed by the item's SrcId. RemoteItemBySrcId searches them in the
+        /// Each dictionary is keyed by the item's SrcId. RemoveItemBySrcId searches them in the
         /// order voice, photo, album.
         /// </summary>
         public Dictionary<int, CustomBlockSaveItem> VoiceBlock = new Dictionary<int, CustomBlockSaveItem>();
@@ -47,7 +47,7 @@ namespace Script.Manager.Level
         /// Deletes the file from the local level's folder before dropping the entry. Only the first
         /// block that holds the id is affected. An unknown id does nothing.
         /// </summary>
-        public void RemoteItemBySrcId(int itemDataSrcId)
+        public void RemoveItemBySrcId(int itemDataSrcId)
         {
             if (VoiceBlock.ContainsKey(itemDataSrcId))
             {

@@ -207,7 +207,7 @@ namespace Script.UILogic.SourceList
 			ISourceDisplayItemData itemData = item.ItemData;
 			// The block is removed and saved before reloading, so the UI is rebuilt from the saved
 			// state instead of a reread.
-			_customUserData.RemoteItemBySrcId(itemData.SrcId);
+			_customUserData.RemoveItemBySrcId(itemData.SrcId);
 			LevelManager.GetInstance().GetLocalLevelHandler().SaveCustomBlockData(_customUserData);
 			ClearItem();
 			ParseCustomData(_customUserData);

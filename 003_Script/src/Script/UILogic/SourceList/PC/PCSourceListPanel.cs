@@ -1600,12 +1600,12 @@ namespace Script.UILogic.SourceList.PC
                         break;
 
                     case CustomType.Voice:
-                        customBlockData.RemoteItemBySrcId(itemData.SrcId);
+                        customBlockData.RemoveItemBySrcId(itemData.SrcId);
                         LevelManager.GetInstance().GetLocalLevelHandler().SaveCustomBlockData(customBlockData);
                         break;
 
                     case CustomType.Other:
-                        customBlockData.RemoteItemBySrcId(itemData.SrcId);
+                        customBlockData.RemoveItemBySrcId(itemData.SrcId);
                         LevelManager.GetInstance().GetLocalLevelHandler().SaveCustomBlockData(customBlockData);
                         break;
 
