@@ -59,15 +59,15 @@ namespace Script.Manager.Level
             Timer.AddFixedUpdateEvent(OnFixedUpdate);
         }
 
-        private static void OnFixedUpdate(float obj)
+        private static void OnFixedUpdate(float deltaTime)
         {
-            _usedTime += obj;
+            _usedTime += deltaTime;
             _fixedCount++;
         }
 
-        private static void OnUpdate(float obj)
+        private static void OnUpdate(float deltaTime)
         {
-            _usedTotalTime += obj;
+            _usedTotalTime += deltaTime;
             _updateCount++;
         }
 
