@@ -38,9 +38,9 @@ namespace Script.Manager.Object.ObjectLogic
             _viewController.OnVisibleEvent += OnViewVisible;
         }
 
-        private void OnViewVisible(bool obj)
+        private void OnViewVisible(bool visible)
         {
-            _physicsItemPlatform.boxCollider.enabled = obj;
+            _physicsItemPlatform.boxCollider.enabled = visible;
         }
         
         private void OnPlatform()

@@ -46,16 +46,16 @@ namespace Script.Manager.Object.ObjectLogic
         /// Off-screen rewards disable their collider and animator, so they can neither be collected
         /// nor animate until visible.
         /// </summary>
-        private void OnContentVisible(bool obj)
+        private void OnContentVisible(bool visible)
         {
             if (_collider)
             {
-                _collider.enabled = obj;
+                _collider.enabled = visible;
             }
 
             if (_animator)
             {
-                _animator.enabled = obj;
+                _animator.enabled = visible;
             }
         }
 
