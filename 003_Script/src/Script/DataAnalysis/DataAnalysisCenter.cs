@@ -147,9 +147,9 @@ namespace Script.DataAnalysis
 		{
 		}
 
-		private void OnDownloadRemoteLevelFailed(string obj)
+		private void OnDownloadRemoteLevelFailed(string id)
 		{
-			SendDataAnalysis("downgamefail", obj);
+			SendDataAnalysis("downgamefail", id);
 		}
 
 		private void OnDownloadRemoteLevel(string id)
