@@ -132,7 +132,7 @@ namespace Script.Manager.Level.LevelPlayTrick
             // Audio starts at the left edge of the start cell, half a grid cell left of the start
             // point.
             float startPosition = GetStartPoint().x - _gameApplication.AppStage.GetStageConfig().HalfGridSize.x;
-            LevelManager.GetInstance().GetLevelStartInfo(startPosition, out float startTime, out float audioTime);
+            LevelManager.GetInstance().GetLevelStartInfo(startPosition, out float startSpeed, out float audioTime);
             float endTime = LevelManager.GetInstance().GetCurrentLevelInfo().AudioSavedInfoData.EndTime;
             AudioManager.GetInstance().PlayCurrentAudio(audioTime, endTime, true);
         }

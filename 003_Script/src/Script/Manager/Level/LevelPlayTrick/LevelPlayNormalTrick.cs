@@ -257,7 +257,7 @@ namespace Script.Manager.Level.LevelPlayTrick
         {
             _isDieComplete = false;
             // The returned start values are not used here.
-            _levelManager.GetLevelStartInfo(reviveBlock.GetPosition().x, out var startX, out var startY);
+            _levelManager.GetLevelStartInfo(reviveBlock.GetPosition().x, out var startSpeed, out var startMusicTime);
             ObjectManager.GetInstance().Revive(frame);
             InitPlayer();
             _player.SetPosition(reviveBlock.GetPosition());
@@ -289,7 +289,7 @@ namespace Script.Manager.Level.LevelPlayTrick
             // Half a grid cell is taken off the start x before asking for the music start time at
             // that position.
             float startX = GetStartPoint().x - _gameApplication.AppStage.GetStageConfig().HalfGridSize.x;
-            _levelManager.GetLevelStartInfo(startX, out var startY, out float startTime);
+            _levelManager.GetLevelStartInfo(startX, out var startSpeed, out float startTime);
             float endTime = _levelManager.GetCurrentLevelInfo().AudioSavedInfoData.EndTime;
             AudioManager.GetInstance().PlayCurrentAudio(startTime, endTime, true);
         }
