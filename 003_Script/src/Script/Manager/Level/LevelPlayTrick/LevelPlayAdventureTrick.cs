@@ -100,7 +100,7 @@ namespace Script.Manager.Level.LevelPlayTrick
         {
         }
 
-        private void SendGetAdventureLevelRequest(int _schedule)
+        private void SendGetAdventureLevelRequest(int schedule)
         {
             int gameLevelId = int.Parse(_levelId);
             int rareNum = _gameManager.GetModule<RewardModule>().GetSpecialRewardCount();
@@ -110,7 +110,7 @@ namespace Script.Manager.Level.LevelPlayTrick
                 gameLevelId = gameLevelId,
                 rareNum = rareNum,
                 commonNum = commonNum,
-                schedule = _schedule
+                schedule = schedule
             });
         }
 
