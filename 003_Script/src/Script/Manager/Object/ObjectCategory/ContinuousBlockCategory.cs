@@ -151,17 +151,17 @@ namespace Script.Manager.Object.ObjectCategory
 
             List<ContinuousBlock> result = new List<ContinuousBlock>();
             Vector2 refGridPointByWorldPosition = this._stage.GetRefGridPointByWorldPosition(coreObject.GetCenterPoint() + Vector3.left);
-            ContinuousBlock continuousBlock = this._objectHolder.GetObjectAtRefGrid(refGridPointByWorldPosition, coreObject.GetLayerIndex()) as ContinuousBlock;
+            ContinuousBlock leftBlock = this._objectHolder.GetObjectAtRefGrid(refGridPointByWorldPosition, coreObject.GetLayerIndex()) as ContinuousBlock;
             refGridPointByWorldPosition = this._stage.GetRefGridPointByWorldPosition(coreObject.GetCenterPoint() + Vector3.up);
-            ContinuousBlock continuousBlock2 = this._objectHolder.GetObjectAtRefGrid(refGridPointByWorldPosition, coreObject.GetLayerIndex()) as ContinuousBlock;
+            ContinuousBlock upBlock = this._objectHolder.GetObjectAtRefGrid(refGridPointByWorldPosition, coreObject.GetLayerIndex()) as ContinuousBlock;
             refGridPointByWorldPosition = this._stage.GetRefGridPointByWorldPosition(coreObject.GetCenterPoint() + Vector3.right);
-            ContinuousBlock continuousBlock3 = this._objectHolder.GetObjectAtRefGrid(refGridPointByWorldPosition, coreObject.GetLayerIndex()) as ContinuousBlock;
+            ContinuousBlock rightBlock = this._objectHolder.GetObjectAtRefGrid(refGridPointByWorldPosition, coreObject.GetLayerIndex()) as ContinuousBlock;
             refGridPointByWorldPosition = this._stage.GetRefGridPointByWorldPosition(coreObject.GetCenterPoint() + Vector3.down);
-            ContinuousBlock continuousBlock4 = this._objectHolder.GetObjectAtRefGrid(refGridPointByWorldPosition, coreObject.GetLayerIndex()) as ContinuousBlock;
-            result.Add(continuousBlock);
-            result.Add(continuousBlock2);
-            result.Add(continuousBlock3);
-            result.Add(continuousBlock4);
+            ContinuousBlock downBlock = this._objectHolder.GetObjectAtRefGrid(refGridPointByWorldPosition, coreObject.GetLayerIndex()) as ContinuousBlock;
+            result.Add(leftBlock);
+            result.Add(upBlock);
+            result.Add(rightBlock);
+            result.Add(downBlock);
             return result;
         }
 
