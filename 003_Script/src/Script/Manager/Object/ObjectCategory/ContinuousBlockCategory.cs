@@ -46,7 +46,7 @@ namespace Script.Manager.Object.ObjectCategory
             // get them in OnCreateObject.
             foreach (EditObject editObject in objectList.Values)
             {
-                CoreObject coreObject = editObject as CoreObject;
+                CoreObject coreObject = editObject;
                 coreObject.LocatedEvent += this.OnOneObjectLocated;
                 coreObject.LiftEvent += this.OnLiftObject;
                 coreObject.MultipleLiftEvent += this.OnMultipleLift;
@@ -69,7 +69,7 @@ namespace Script.Manager.Object.ObjectCategory
             {
                 ContinuousBlock block = aroundObjects[index];
                 
-                if (EditAction.GetSelectObjects().Contains((EditObject) block))
+                if (EditAction.GetSelectObjects().Contains(block))
                     continue;
 
                 if (block && (block.GetSrcId() == srcId))
@@ -96,7 +96,7 @@ namespace Script.Manager.Object.ObjectCategory
             for (int index = 0; index < aroundObjects.Count; ++index)
             {
                 ContinuousBlock continuousBlock = aroundObjects[index];
-                if ((bool) continuousBlock && (continuousBlock.GetSrcId() == srcId))
+                if (continuousBlock && (continuousBlock.GetSrcId() == srcId))
                 {
                     continuousBlock.AddSide(this._sideValue[index]);
                 }
@@ -119,7 +119,7 @@ namespace Script.Manager.Object.ObjectCategory
             for (int index = 0; index < aroundObjects.Count; ++index)
             {
                 ContinuousBlock continuousBlock = aroundObjects[index];
-                if ((bool) continuousBlock && (continuousBlock.GetSrcId() == srcId))
+                if (continuousBlock && (continuousBlock.GetSrcId() == srcId))
                 {
                     continuousBlock.AddSide(this._sideValue[index]);
                 }
@@ -178,12 +178,12 @@ namespace Script.Manager.Object.ObjectCategory
             for (int index = 0; index < aroundObjects.Count; ++index)
             {
                 ContinuousBlock continuousBlock = aroundObjects[index];
-                if ((bool) continuousBlock && (continuousBlock.GetSrcId() == srcId))
+                if (continuousBlock && (continuousBlock.GetSrcId() == srcId))
                 {
                     continuousBlock.RemoveSide(this._sideValue[index]);
                     // The self bit is 2^index (left 1, up 2, right 4, down 8), which is the mirror
                     // of _sideValue.
-                    newValue -= (byte) ((int) Mathf.Pow(2f, (float) index));
+                    newValue -= (byte) ((int) Mathf.Pow(2f, index));
                 }
             }
             (obj as ContinuousBlock).SetSide(newValue);
