@@ -48,7 +48,7 @@ namespace Script.Manager.Object.ObjectCategory
         /// </summary>
         private void OnRemoveObject(EditObject obj)
         {
-            if ((object) _currentObject == obj)
+            if (_currentObject == obj)
             {
                 _currentObject = null;
             }
@@ -83,7 +83,7 @@ namespace Script.Manager.Object.ObjectCategory
             {
                 _currentObject = null;
             }
-            else if ((object) _currentObject == editObject && !isSelect)
+            else if (_currentObject == editObject && !isSelect)
             {
                 _currentObject = null;
             }
