@@ -241,9 +241,9 @@ namespace Script.Manager.Object
             {
                 _restorableObjects.Add(restorable);
             }
-            if (editObject is ICustomSkinBlock testObj)
+            if (editObject is ICustomSkinBlock customSkinBlock)
             {
-                _customSkinObjects.Add(testObj);
+                _customSkinObjects.Add(customSkinBlock);
             }
             if (editObject is IReviveRestore reviveRestore)
             {
@@ -310,9 +310,9 @@ namespace Script.Manager.Object
             {
                 _restorableObjects.Remove(restorable);
             }
-            if (coreObject is ICustomSkinBlock testObj)
+            if (coreObject is ICustomSkinBlock customSkinBlock)
             {
-                _customSkinObjects.Remove(testObj);
+                _customSkinObjects.Remove(customSkinBlock);
             }
             if (coreObject is IReviveRestore reviveRestore)
             {
