@@ -48,9 +48,9 @@ namespace Script.Manager.Object.ObjectCategory
             }
 
             _nearestBlock = null;
-            foreach (EditObject pair in objectList.Values)
+            foreach (EditObject editObject in objectList.Values)
             {
-                if (pair.GetPosition().x>bornPoint.x)
+                if (editObject.GetPosition().x>bornPoint.x)
                 {
                     continue;
                 }
@@ -59,15 +59,15 @@ namespace Script.Manager.Object.ObjectCategory
                 {
                     // A ColorBlock-typed entry that is not a ColorBlock would leave this null and
                     // fail on the next line.
-                    _nearestBlock = pair as ColorBlock;
+                    _nearestBlock = editObject as ColorBlock;
                 }
 
-                if (bornPoint.x - _nearestBlock.GetPosition().x <= bornPoint.x - pair.GetPosition().x)
+                if (bornPoint.x - _nearestBlock.GetPosition().x <= bornPoint.x - editObject.GetPosition().x)
                 {
                     continue;
                 }
                 
-                _nearestBlock = pair as ColorBlock;
+                _nearestBlock = editObject as ColorBlock;
             }
 
             if (_nearestBlock == null)
