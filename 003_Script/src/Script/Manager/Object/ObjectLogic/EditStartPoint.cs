@@ -24,12 +24,12 @@ namespace Script.Manager.Object.ObjectLogic
             return "EditStartPoint";
         }
 
-        public void MoveTo(Vector2 vector2)
+        public void MoveTo(Vector2 point)
         {
             // The given point is treated as the lower-left corner, so half the size is added to
             // reach the centre.
-            vector2 += (Vector2)GetHalfSize();
-            SetPosition(vector2);
+            point += (Vector2)GetHalfSize();
+            SetPosition(point);
             // The holder is updated right away, because this bypasses the Lift/Locate flow.
             _gameApplication.ObjectHolder.UpdateLocation(this);
         }
