@@ -34,12 +34,11 @@ namespace Script.Manager.Object.ObjectLogic
         {
             if (_isActive)
             {
-                // Despite its name, this is the block's right edge, its center x plus half its
-                // width.
-                var width = GetPosition().x + GetHalfSize().x;
+                // The block's right edge, its center x plus half its width.
+                var rightEdge = GetPosition().x + GetHalfSize().x;
                 // A player already past the right edge disables the block without changing speed.
                 // This stops a late trigger after a revive or restore further along.
-                if (PlayerController.instance.transform.position.x > width)
+                if (PlayerController.instance.transform.position.x > rightEdge)
                 {
                     _isActive = false;
                 }
