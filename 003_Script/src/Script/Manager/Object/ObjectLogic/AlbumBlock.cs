@@ -32,12 +32,12 @@ namespace Script.Manager.Object.ObjectLogic
             }
             
             CustomBlockSaveItem data = albumDataDic[GetSrcId()];
-            var path =
+            var imageBytes =
                 new LevelSourceHandler("").GetImage(data.FileName);
 
             // LoadImage replaces these starting dimensions with the image's actual size.
             var tex = new Texture2D(908, 908);
-            tex.LoadImage(path);
+            tex.LoadImage(imageBytes);
             _material.mainTexture = tex;
             _content.GetComponent<MeshRenderer>().sharedMaterial = _material;
         }
