@@ -50,10 +50,10 @@ namespace Script.Manager.Object.ObjectLogic
                 List<Vector3> listPoint = new List<Vector3>();
                 // A line from y = -100 to 100 at z = -1 runs across the whole visible height and
                 // draws in front of the content.
-                Vector3 p3 = new Vector3(0f, -100, -1f);
-                Vector3 p4 = new Vector3(0f, 100, -1f);
-                listPoint.Add(p3);
-                listPoint.Add(p4);
+                Vector3 lineBottom = new Vector3(0f, -100, -1f);
+                Vector3 lineTop = new Vector3(0f, 100, -1f);
+                listPoint.Add(lineBottom);
+                listPoint.Add(lineTop);
                 _glDrawer.SetPoints(listPoint);
             }
         }
