@@ -70,17 +70,17 @@ namespace Script.Manager.Object.ObjectLogic
                 var middle = Array
                     .Find(renderers, (obj) => obj.name == "middle")
                     .material;
-                var layerComponent = Array
+                var layer = Array
                         .Find(renderers, (obj) => obj.name != "middle")
                     .material;
 
                 var copyOfMiddle = new Material(middle);
-                var copyOfLayer = new Material(layerComponent);
+                var copyOfLayer = new Material(layer);
 
-                var copyOfMiddle1 = new Material(middle);
-                var copyOfLayer1 = new Material(layerComponent);
+                var originalMiddle = new Material(middle);
+                var originalLayer = new Material(layer);
 
-                _materialCache.Add(srcId, new[] { copyOfMiddle, copyOfLayer, copyOfMiddle1, copyOfLayer1 });
+                _materialCache.Add(srcId, new[] { copyOfMiddle, copyOfLayer, originalMiddle, originalLayer });
             }
 
             foreach (var obj in renderers)
