@@ -208,7 +208,7 @@ namespace Script.Manager.Object.ObjectLogic
 
         private BlinkCacheData PackData()
         {
-            var spriteRenderer = _target.GetComponent<MeshRenderer>();
+            var meshRenderer = _target.GetComponent<MeshRenderer>();
             var data = new BlinkCacheData()
             {
                 color = _customBlockData.color,
@@ -221,7 +221,7 @@ namespace Script.Manager.Object.ObjectLogic
             };
             // A fresh material per setup keeps the blink separate from the block's own material.
             var material = new Material(Shader.Find(kDefaultShader));
-            material.CopyPropertiesFromMaterial(spriteRenderer.material);
+            material.CopyPropertiesFromMaterial(meshRenderer.material);
             data.material = material;
             return data;
         }
