@@ -73,12 +73,12 @@ namespace Script.Manager.Object.ObjectLogic
             // The trigger frame is the activation frame, not the frame the fall starts after the
             // delay.
             _triggeredFrame = LevelTime.GetFixedCountSinceStart();
-            float f = GetConfigData<PhysicsGiantRockSettings>().startDelay;
+            float startDelay = GetConfigData<PhysicsGiantRockSettings>().startDelay;
             // A zero or negative delay starts the fall in the same call.
-            if (f > 0) 
+            if (startDelay > 0) 
             {
                 int token = ++_moveToken;
-                new TimerDelay(f, () => { if (token == _moveToken) OnMove(); }).Start();
+                new TimerDelay(startDelay, () => { if (token == _moveToken) OnMove(); }).Start();
             } 
             else 
             {
