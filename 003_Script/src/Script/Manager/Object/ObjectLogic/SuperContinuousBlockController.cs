@@ -45,11 +45,11 @@ namespace Script.Manager.Object.ObjectLogic
 
         private void UpdatePreviewColor()
         {
-            var mesh = _content.transform.Find("1")
+            var renderers = _content.transform.Find("1")
                 .GetComponentsInChildren<MeshRenderer>();
             if (_defaultBorderColor == Color.clear)
             {
-                foreach (var item in mesh)
+                foreach (var item in renderers)
                 {
                     if (item.name == "middle")
                     {
@@ -65,7 +65,7 @@ namespace Script.Manager.Object.ObjectLogic
             // A sourceId of 0 means no block kind is chosen, so the preview keeps its colours.
             if (_data.sourceId > 0)
             {
-                foreach (var item in mesh)
+                foreach (var item in renderers)
                 {
                     if (item.name == "middle")
                     {
@@ -105,10 +105,10 @@ namespace Script.Manager.Object.ObjectLogic
             _physicsItemSuperContinuousBlockBlink = _target.AddComponent<PhysicsItemSuperContinuousBlockBlink>();
             _physicsItemSuperContinuousBlockBlink.enabled = false;
 
-            var block = new GameObject("TextMesh");
-            block.transform.parent = _target.transform;
-            block.transform.localPosition = new Vector3(0, 0, -5);
-            _textMesh = block.AddComponent<TextMesh>();
+            var textObject = new GameObject("TextMesh");
+            textObject.transform.parent = _target.transform;
+            textObject.transform.localPosition = new Vector3(0, 0, -5);
+            _textMesh = textObject.AddComponent<TextMesh>();
             _textMesh.tag = "HandleIcon";
             // Find returns null when no pair has this id, and reading .name then throws.
             _textMesh.text = _idToNameList.Find(pair => pair.id == _data.sourceId).name;
@@ -153,17 +153,17 @@ namespace Script.Manager.Object.ObjectLogic
         {
             // Blocks of the chosen id must exist and their materials must already be cached by
             // SuperContinuousBlock.Optimize, since the cache is read by id below.
-            PhysicsItemSuperContinuousBlock[] gameObjects = UnityEngine.Object.FindObjectsOfType<PhysicsItemSuperContinuousBlock>();
-            if (gameObjects.Length == 0 || _data.sourceId == 0)
+            PhysicsItemSuperContinuousBlock[] blocks = UnityEngine.Object.FindObjectsOfType<PhysicsItemSuperContinuousBlock>();
+            if (blocks.Length == 0 || _data.sourceId == 0)
             {
                 return;
             }
 
-            gameObjects = Array.FindAll(gameObjects, (PhysicsItemSuperContinuousBlock obj) =>
+            blocks = Array.FindAll(blocks, (PhysicsItemSuperContinuousBlock obj) =>
             {
                 return obj.id == _data.sourceId;
             });
-            if (gameObjects.Length == 0)
+            if (blocks.Length == 0)
             {
                 return;
             }
