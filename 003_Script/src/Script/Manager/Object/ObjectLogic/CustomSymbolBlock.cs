@@ -209,10 +209,10 @@ namespace Script.Manager.Object.ObjectLogic
         /// </summary>
         private void CalcTriangleRotation()
         {
-            var currentUv = _triangleObject.transform.position;
-            var endUv = new Vector3(_target.transform.position.x, _target.transform.position.y, currentUv.z);
+            var currentPosition = _triangleObject.transform.position;
+            var endPosition = new Vector3(_target.transform.position.x, _target.transform.position.y, currentPosition.z);
 
-            var dir = (endUv - currentUv).normalized;
+            var dir = (endPosition - currentPosition).normalized;
             var angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg - 90f;
             _triangleObject.transform.eulerAngles = new Vector3(0, 0, angle);
 
