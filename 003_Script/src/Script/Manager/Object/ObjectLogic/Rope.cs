@@ -28,7 +28,7 @@ namespace Script.Manager.Object.ObjectLogic
         private Transform _startBar;
         private Transform _endBar;
         private Transform _ropeSegment;
-        private float _d;
+        private float _segmentSpacing;
         private EditLongPress _startBarLongPress;
         private EditLongPress _endBarLongPress;
         private EditMoveBarDrag _startDragBar;
@@ -65,9 +65,9 @@ namespace Script.Manager.Object.ObjectLogic
             UpdatePosition();
             // Spacing between rope segments is the rendered width of one segment plus a small
             // overlap. The overlap keeps neighbouring segments from leaving gaps.
-            _d = _ropeSegment.GetComponent<MeshRenderer>().bounds.size.x *
+            _segmentSpacing = _ropeSegment.GetComponent<MeshRenderer>().bounds.size.x *
                  _ropeSegment.transform.lossyScale.x;
-            _d += 0.06f;
+            _segmentSpacing += 0.06f;
             CreateSegmentLine();
             _physicsItemRope = _container.GetComponent<PhysicsProject.Scripts.Physics.PhysicsItemRope>();
             // The physics rope is created only the first time content is built. Rebuilding content
@@ -406,7 +406,7 @@ namespace Script.Manager.Object.ObjectLogic
             var length = vec.magnitude - 0.06f;
             while ((p - _startBar.transform.position).magnitude < length)
             {
-                p += dir * _d;
+                p += dir * _segmentSpacing;
                 var item = UnityEngine.Object.Instantiate(_ropeSegment);
                 item.transform.SetParent(_ropeSegment.parent, false);
                 p.z = item.transform.position.z;
