@@ -124,9 +124,9 @@ namespace Script.Manager.Object.ObjectLogic
             var targetPos = (Vector3) (grid + _gridOffset);
             if ((Vector2) _currentBar.position == (Vector2) targetPos)
                 return;
-            if (_currentBar == _endBar && !CheckEndBarCanMoveTo((Vector2) targetPos))
+            if (_currentBar == _endBar && !CheckEndBarCanMoveTo(targetPos))
                 return;
-            if (_currentBar == _startBar && !CheckStartBarCanMoveTo((Vector2) targetPos))
+            if (_currentBar == _startBar && !CheckStartBarCanMoveTo(targetPos))
                 return;
             // Only x and y follow the grid. The bar keeps its own z so its draw order stays the
             // same.
