@@ -239,16 +239,16 @@ namespace Script.Manager.Object.ObjectLogic
             // 3 mid pieces.
             for (var i = 1; i < _editablePlatformData.Length; i++)
             {
-                var transform = GameObject.Instantiate(_repeatedItem);
+                var segment = GameObject.Instantiate(_repeatedItem);
                 var childPosition = _repeatedItem.transform.position;
-                transform.gameObject.SetActive(true);
+                segment.gameObject.SetActive(true);
                 // Setting false for worldPositionStays keeps the local transform, and the world x
                 // is then set explicitly below.
-                transform.SetParent(_content.transform, false);
+                segment.SetParent(_content.transform, false);
                 childPosition.x = startPosition.x + gridLength * i;
-                transform.transform.position = childPosition;
+                segment.transform.position = childPosition;
 
-                _segmentList.Add(transform);
+                _segmentList.Add(segment);
             }
         }
 
