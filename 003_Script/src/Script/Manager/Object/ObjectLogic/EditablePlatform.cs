@@ -203,9 +203,9 @@ namespace Script.Manager.Object.ObjectLogic
 
         private void Top()
         {
-            var localPosition = _container.transform.position;
-            localPosition.z = -1;
-            _container.transform.position = localPosition;
+            var position = _container.transform.position;
+            position.z = -1;
+            _container.transform.position = position;
         }
 
         private void Down()
