@@ -288,8 +288,8 @@ namespace Script.Manager.Object.ObjectLogic
                 if (!CheckDistance(offset.x, _rightBottom.position.x, _rightBottom.position.y, offset.y))
                     return;
 
-                var pos = new Vector3(offset.x, offset.y, _leftTop.position.z);
-                _leftTop.position = pos;
+                var leftTopPosition = new Vector3(offset.x, offset.y, _leftTop.position.z);
+                _leftTop.position = leftTopPosition;
 
                 // Only the side of StartPoint that the dragged corner owns is updated; the
                 // top-right drag leaves StartPoint as it is.
@@ -303,8 +303,8 @@ namespace Script.Manager.Object.ObjectLogic
                 if (!CheckDistance(_leftTop.position.x, offset.x, offset.y, _leftTop.position.y))
                     return;
 
-                var pos1 = new Vector3(offset.x, offset.y, _rightBottom.position.z);
-                _rightBottom.position = pos1;
+                var rightBottomPosition = new Vector3(offset.x, offset.y, _rightBottom.position.z);
+                _rightBottom.position = rightBottomPosition;
 
                 _stretchableWallData.StartPoint.y = _rightBottom.localPosition.y;
                 _stretchableWallData.Column = Mathf.CeilToInt(_rightBottom.position.x - _leftBottom.position.x);
@@ -315,8 +315,8 @@ namespace Script.Manager.Object.ObjectLogic
                 if (!CheckDistance(offset.x, _rightTop.position.x, offset.y, _rightTop.position.y))
                     return;
 
-                var pos4 = new Vector3(offset.x, offset.y, _leftBottom.position.z);
-                _leftBottom.position = pos4;
+                var leftBottomPosition = new Vector3(offset.x, offset.y, _leftBottom.position.z);
+                _leftBottom.position = leftBottomPosition;
 
                 _stretchableWallData.StartPoint = _leftBottom.localPosition;
                 _stretchableWallData.Column = Mathf.CeilToInt(_rightBottom.position.x - _leftBottom.position.x);
@@ -327,8 +327,8 @@ namespace Script.Manager.Object.ObjectLogic
                 if (!CheckDistance(_leftBottom.position.x, offset.x, _leftBottom.position.y, offset.y))
                     return;
 
-                var pos3 = new Vector3(offset.x, offset.y, _rightTop.position.z);
-                _rightTop.position = pos3;
+                var rightTopPosition = new Vector3(offset.x, offset.y, _rightTop.position.z);
+                _rightTop.position = rightTopPosition;
 
                 _stretchableWallData.Column = Mathf.CeilToInt(_rightTop.position.x - _leftTop.position.x);
                 _stretchableWallData.Row = Mathf.CeilToInt(_rightTop.position.y - _rightBottom.position.y);
