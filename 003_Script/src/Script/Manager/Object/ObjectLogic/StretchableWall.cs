@@ -350,59 +350,59 @@ namespace Script.Manager.Object.ObjectLogic
         {
             var all = EditDirection.Left | EditDirection.Up | EditDirection.Right |
                       EditDirection.Down;
-            var left = all;
-            var up = all;
-            var right = all;
-            var down = all;
+            var leftBottomDirection = all;
+            var leftTopDirection = all;
+            var rightTopDirection = all;
+            var rightBottomDirection = all;
 
             // Width and height are checked on their own, so a handle at both limits loses one
             // direction from each.
             if (_stretchableWallData.Column == _config.MaxWidth)
             {
-                up &= ~EditDirection.Left;
-                left &= ~EditDirection.Left;
-                right &= ~EditDirection.Right;
-                down &= ~EditDirection.Right;
+                leftTopDirection &= ~EditDirection.Left;
+                leftBottomDirection &= ~EditDirection.Left;
+                rightTopDirection &= ~EditDirection.Right;
+                rightBottomDirection &= ~EditDirection.Right;
             }
             else if (_stretchableWallData.Column == _config.MinWidth)
             {
-                up &= ~EditDirection.Right;
-                left &= ~EditDirection.Right;
-                right &= ~EditDirection.Left;
-                down &= ~EditDirection.Left;
+                leftTopDirection &= ~EditDirection.Right;
+                leftBottomDirection &= ~EditDirection.Right;
+                rightTopDirection &= ~EditDirection.Left;
+                rightBottomDirection &= ~EditDirection.Left;
             }
 
             if (_stretchableWallData.Row == _config.MaxHeight)
             {
-                up &= ~EditDirection.Up;
-                left &= ~EditDirection.Down;
-                right &= ~EditDirection.Up;
-                down &= ~EditDirection.Down;
+                leftTopDirection &= ~EditDirection.Up;
+                leftBottomDirection &= ~EditDirection.Down;
+                rightTopDirection &= ~EditDirection.Up;
+                rightBottomDirection &= ~EditDirection.Down;
             }
             else if (_stretchableWallData.Row == _config.MinHeight)
             {
-                up &= ~EditDirection.Down;
-                left &= ~EditDirection.Up;
-                right &= ~EditDirection.Down;
-                down &= ~EditDirection.Up;
+                leftTopDirection &= ~EditDirection.Down;
+                leftBottomDirection &= ~EditDirection.Up;
+                rightTopDirection &= ~EditDirection.Down;
+                rightBottomDirection &= ~EditDirection.Up;
             }
 
             // The other handles get no direction, so only the one being dragged shows arrows.
             if (_currentBar == _leftTopBar)
             {
-                _currentBar.UpdateDirection(up);
+                _currentBar.UpdateDirection(leftTopDirection);
             }
             else if (_currentBar == _leftBottomBar)
             {
-                _currentBar.UpdateDirection(left);
+                _currentBar.UpdateDirection(leftBottomDirection);
             }
             else if (_currentBar == _rightTopBar)
             {
-                _currentBar.UpdateDirection(right);
+                _currentBar.UpdateDirection(rightTopDirection);
             }
             else if (_currentBar == _rightBottomBar)
             {
-                _currentBar.UpdateDirection(down);
+                _currentBar.UpdateDirection(rightBottomDirection);
             }
 
             foreach (var item in _editMoveBarList)
