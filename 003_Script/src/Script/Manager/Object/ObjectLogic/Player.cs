@@ -463,9 +463,9 @@ namespace Script.Manager.Object.ObjectLogic
             animationControl?.Stop();
             
             CurrentState = new PlayerState();
-            var s = CurrentState;
-            s.Reset(_objectData as PlayerObjectData);
-            CurrentState = s;
+            var state = CurrentState;
+            state.Reset(_objectData as PlayerObjectData);
+            CurrentState = state;
             
             Timer.RemoveFixedUpdateEvent(Update);
             Timer.RemoveFixedUpdateEvent(DieUpdate);
