@@ -50,8 +50,8 @@ namespace Script.Manager.Object.ObjectLogic.UgcBlock
             // later blocks reuse them.
             if (_sprites == null)
             {
-                var bg = this.GetConfigData<PhysicsCustomSymbolBlockSettings>();
-                _sprites = bg.textures;
+                var settings = this.GetConfigData<PhysicsCustomSymbolBlockSettings>();
+                _sprites = settings.textures;
                 for (int i = 0; i < _sprites.Count; i++)
                 {
                     // One shared material per sprite, named after the sprite so AddNewGameObject
