@@ -11,26 +11,26 @@ namespace Script.Config.ConfigData
     {
         public List<ObjectTypeConfigDataItem> ListItems = new List<ObjectTypeConfigDataItem>();
 
-        private Dictionary<int, ObjectTypeConfigDataItem> List = new Dictionary<int, ObjectTypeConfigDataItem>();
+        private Dictionary<int, ObjectTypeConfigDataItem> _itemDictionary = new Dictionary<int, ObjectTypeConfigDataItem>();
 
         public override void OnAfterDeserialize()
         {
             // Clearing first means a repeated deserialize rebuilds the map instead of keeping
             // stale entries. This override skips the base call.
-            List.Clear();
+            _itemDictionary.Clear();
 
-            foreach (var Item in ListItems)
+            foreach (var item in ListItems)
             {
-                if (!List.ContainsKey(Item.SrcId))
+                if (!_itemDictionary.ContainsKey(item.SrcId))
                 {
-                    List.Add(Item.SrcId, Item);
+                    _itemDictionary.Add(item.SrcId, item);
                 }
             }
         }
 
         public ObjectType GeObjectType(int srcId)
         {
-            if (List.TryGetValue(srcId, out var item))
+            if (_itemDictionary.TryGetValue(srcId, out var item))
             {
                 return item.Type;
             }
