@@ -100,8 +100,8 @@ namespace Script.UILogic.Activity
                     {
                         // Each entry is a pair: index 0 is the item config id, index 1 is the
                         // amount.
-                        int obj1 = loginMessage.list[i][0];
-                        int obj2 = loginMessage.list[i][1];
+                        int itemId = loginMessage.list[i][0];
+                        int itemCount = loginMessage.list[i][1];
                         ActivityRewardItem item = null;
                         m_ActivityRewardItemDic.TryGetValue(i, out item);
                         if (item == null)
@@ -110,22 +110,22 @@ namespace Script.UILogic.Activity
                             item.transform.SetParent(Grid);
                             m_ActivityRewardItemDic.Add(i, item);
                         }
-                        ItemData itemCfgData = itemConfig.GetItemDataById(obj1);
-                        item.Name.text = $"{LocalizationManager.GetTranslation(itemCfgData.Name)}  X{obj2}";
-                        string iconPath = GameConfigData.GetImageRootPath(Path.Combine("Item",itemConfig.GetItemDataById(obj1).IconPath));
+                        ItemData itemCfgData = itemConfig.GetItemDataById(itemId);
+                        item.Name.text = $"{LocalizationManager.GetTranslation(itemCfgData.Name)}  X{itemCount}";
+                        string iconPath = GameConfigData.GetImageRootPath(Path.Combine("Item",itemConfig.GetItemDataById(itemId).IconPath));
                         item.Icon.sprite = ResourceModule.CreateUISprite(iconPath, item.Icon.rectTransform.rect);
                         item.Show();
                         // The local balance is credited here as each row is drawn, so a repeated
                         // event for the same reward credits it again.
-                        AddRewardData((MailRewardDataType)itemCfgData.TypeID, obj2);
+                        AddRewardData((MailRewardDataType)itemCfgData.TypeID, itemCount);
                     }
                     break;
                 case ActivityType.Mystical:
                     MysticalActivityReceiveCallbackMessage mysticalMessage = data.Message as MysticalActivityReceiveCallbackMessage;
                     for (int i = 0; i < mysticalMessage.list.Length; i++)
                     {
-                        int obj1 = mysticalMessage.list[i][0];
-                        int obj2 = mysticalMessage.list[i][1];
+                        int itemId = mysticalMessage.list[i][0];
+                        int itemCount = mysticalMessage.list[i][1];
                         ActivityRewardItem item = null;
                         m_ActivityRewardItemDic.TryGetValue(i, out item);
                         if (item == null)
@@ -134,12 +134,12 @@ namespace Script.UILogic.Activity
                             item.transform.SetParent(Grid);
                             m_ActivityRewardItemDic.Add(i, item);
                         }
-                        ItemData itemCfgData = itemConfig.GetItemDataById(obj1);
-                        item.Name.text = $"{LocalizationManager.GetTranslation(itemCfgData.Name)}  X{obj2}";
-                        string iconPath = GameConfigData.GetImageRootPath(Path.Combine("Item",itemConfig.GetItemDataById(obj1).IconPath));
+                        ItemData itemCfgData = itemConfig.GetItemDataById(itemId);
+                        item.Name.text = $"{LocalizationManager.GetTranslation(itemCfgData.Name)}  X{itemCount}";
+                        string iconPath = GameConfigData.GetImageRootPath(Path.Combine("Item",itemConfig.GetItemDataById(itemId).IconPath));
                         item.Icon.sprite = ResourceModule.CreateUISprite(iconPath, item.Icon.rectTransform.rect);
                         item.Show();
-                        AddRewardData((MailRewardDataType)itemCfgData.TypeID, obj2);
+                        AddRewardData((MailRewardDataType)itemCfgData.TypeID, itemCount);
                     }
                     break;
             }
