@@ -265,17 +265,17 @@ namespace Script.UI
         /// </summary>
         private int CheckInputCount(string _text)
         {
-            int num1 = 0;
-            int num2 = 0;
+            int wideCount = 0;
+            int narrowCount = 0;
             for (int i = 0; i < _text.Length; i++)
             {
                 if (_text[i] > 127)
-                    num1++;
+                    wideCount++;
                 else
-                    num2++;
+                    narrowCount++;
             }
 
-            return num1 * 2 + num2;
+            return wideCount * 2 + narrowCount;
         }
 
         /// <summary>
