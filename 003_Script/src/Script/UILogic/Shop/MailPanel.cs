@@ -168,13 +168,13 @@ namespace Script.UILogic.Shop
         /// </summary>
         public static DateTime ConvertLongDateTime(long d)
         {
-            var d1 = new DateTime(1970, 1, 1);
+            var epoch = new DateTime(1970, 1, 1);
             // The epoch is shifted to local time first, so the added span lands in the local time
             // zone.
-            d1 = TimeZone.CurrentTimeZone.ToLocalTime(d1);
+            epoch = TimeZone.CurrentTimeZone.ToLocalTime(epoch);
             var lTime = long.Parse(d + "0000");
             var toNow = new TimeSpan(lTime);
-            return d1.Add(toNow);
+            return epoch.Add(toNow);
         }
 
         /// <summary>
@@ -419,7 +419,7 @@ namespace Script.UILogic.Shop
             MailTitle.text = data.Title;
             MailContent.text = data.Content.Replace("<br>", "\n").Replace("\\u00A0", "\u00A0");
             var leftDayStr = "剩余天数";
-            var leftDayStr1 = data.LeftTime.ToString();
+            var leftDaysText = data.LeftTime.ToString();
             if (data.CreateTime == 0)
             {
                 MailCreateTime.text = "";
@@ -434,10 +434,10 @@ namespace Script.UILogic.Shop
                 MailCreateTime.text = "[" + tempTime + "]";
             }
 
-            var color = "FFFFFF";
-            var color1 = "FFE096";
-            MailLeftTime.text = "<color=#" + color + ">" + leftDayStr + "</color>: <color=#" +
-                                color1 + ">" + leftDayStr1 + "</color>";
+            var labelColor = "FFFFFF";
+            var valueColor = "FFE096";
+            MailLeftTime.text = "<color=#" + labelColor + ">" + leftDayStr + "</color>: <color=#" +
+                                valueColor + ">" + leftDaysText + "</color>";
             var itemConfigData = _gameManager.GetManager<DataConfigManager>()
                 .GetConfigData<ItemConfigData>("item_data");
             foreach (var item in data.RewardDataList)
