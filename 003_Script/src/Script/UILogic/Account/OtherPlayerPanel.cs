@@ -282,11 +282,11 @@ namespace Script.UILogic.Account
                 520002
             };
             int[] currentClothes = nudeModeClothes;
-            foreach (var VARIABLE in equips)
+            foreach (var equipId in equips)
             {
                 // currentClothes is reassigned inside the call, so the array passed to the mirror
                 // holds every equipped item.
-                PutOnClothesByItemId(VARIABLE, ref currentClothes, nudeModeClothes);
+                PutOnClothesByItemId(equipId, ref currentClothes, nudeModeClothes);
             }
 
             _gameManager.GetModule<DrassingMirror>().OpenMirror(roleImg, currentClothes, "Idle");
@@ -304,13 +304,13 @@ namespace Script.UILogic.Account
             currentClothes = equipCIds.ToArray();
 
             int clothesCategory = cId % 10;
-            foreach (var VARIABLE in nudeModeClothes)
+            foreach (var defaultClothesId in nudeModeClothes)
             {
-                int defaultClothesCategory = VARIABLE % 10;
+                int defaultClothesCategory = defaultClothesId % 10;
                 if (clothesCategory == defaultClothesCategory)
                 {
                     List<int> clothesList = new List<int>(currentClothes);
-                    clothesList.Remove(VARIABLE);
+                    clothesList.Remove(defaultClothesId);
                     currentClothes = clothesList.ToArray();
                 }
             }

@@ -77,16 +77,16 @@ namespace Script.UILogic.Account
         /// </summary>
         private void InitItem()
         {
-            foreach (Transform VARIABLE in itemRoot)
+            foreach (Transform child in itemRoot)
             {
-                VARIABLE.gameObject.SetActive(false);
+                child.gameObject.SetActive(false);
             }
 
             List<PortraitData> records = DataConfigManager.GetInstance()
                 .GetConfigData<PortraitConfigData>("portrait_data").datas;
-            foreach (var VARIABLE in records)
+            foreach (var portrait in records)
             {
-                Transform tf = itemRoot.Find(VARIABLE.Id.ToString());
+                Transform tf = itemRoot.Find(portrait.Id.ToString());
                 if (tf == null)
                 {
                     // The sprite is loaded only when the item is created; reused items keep their
@@ -95,10 +95,10 @@ namespace Script.UILogic.Account
                     tf = temp.transform;
                     Image icon = tf.Find("Icon").GetComponent<Image>();
 
-                    icon.sprite = ResourceModule.CreateUISprite(GameConfigData.GetPortraitPath(VARIABLE.IconPath), icon.rectTransform.rect);
+                    icon.sprite = ResourceModule.CreateUISprite(GameConfigData.GetPortraitPath(portrait.IconPath), icon.rectTransform.rect);
                 }
 
-                tf.gameObject.name = VARIABLE.Id.ToString();
+                tf.gameObject.name = portrait.Id.ToString();
                 tf.gameObject.SetActive(true);
                 // Listeners are cleared first so a repeat show does not give one click several
                 // handlers.
@@ -106,8 +106,8 @@ namespace Script.UILogic.Account
                 tf.GetComponent<Button>().onClick.AddListener(() =>
                 {
                     AudioManager.GetInstance().PlayUIAudioEffect(ConfigData.UIAudioEvent.CLICK);
-                    selectedIcon = VARIABLE;
-                    OnSelectChanged?.Invoke(VARIABLE, tf.Find("Icon").GetComponent<Image>().sprite);
+                    selectedIcon = portrait;
+                    OnSelectChanged?.Invoke(portrait, tf.Find("Icon").GetComponent<Image>().sprite);
                 });
             }
         }
