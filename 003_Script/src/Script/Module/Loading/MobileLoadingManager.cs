@@ -293,8 +293,8 @@ namespace Script.Module.Loading
             _isUnpackFailed = false;
             Timer.AddFixedUpdateEvent(CheckUnpackComplete);
             Debug.Log("unpack package:" + Time.realtimeSinceStartup);
-            Thread subThread = new Thread(NewFunction);
-            void NewFunction()
+            Thread subThread = new Thread(ExtractPackage);
+            void ExtractPackage()
             {
                 _isUnpackComplete = false;
                 try

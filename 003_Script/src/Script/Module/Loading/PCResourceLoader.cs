@@ -183,10 +183,10 @@ namespace Script.Module.Loading
             Timer.AddFixedUpdateEvent(CheckComplete);
             
             string dest = GameConfigData.GetDataRootPath();
-            _unpackThread = new Thread(NewFunction);
+            _unpackThread = new Thread(ExtractPackage);
             _unpackThread.Start();
             GameManager.GetInstance().GetApplication().ApplicationQuitEvent += OnQuitApplication;
-            void NewFunction()
+            void ExtractPackage()
             {
                 try
                 {
