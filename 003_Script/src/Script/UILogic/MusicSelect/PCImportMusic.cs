@@ -28,9 +28,9 @@ namespace Script.UILogic.MusicSelect
 		public MusicNameView nameView;
 
 		/// <summary>
-		/// Despite the name, this is the maximum size in MB: 10 × 1024 × 1024 = 10,485,760 bytes.
+		/// The maximum size in MB: 10 × 1024 × 1024 = 10,485,760 bytes.
 		/// </summary>
-		private int musicLenghtMinLimit = 10;
+		private int maxMusicSizeMB = 10;
 		private string _tempPath;
 		private string _converterPath;
 		private string _importMusic;
@@ -90,7 +90,7 @@ namespace Script.UILogic.MusicSelect
 				return;
 			}
 
-			if (new FileInfo(fileList[0]).Length > musicLenghtMinLimit * 1024 * 1024)
+			if (new FileInfo(fileList[0]).Length > maxMusicSizeMB * 1024 * 1024)
 			{
 				Alert.ShowWithKey("music_select_too_large");
 				OnFailed();
@@ -184,7 +184,7 @@ namespace Script.UILogic.MusicSelect
 				return false;
 			}
 
-			if (new FileInfo(fullPath).Length > musicLenghtMinLimit * 1024 * 1024)
+			if (new FileInfo(fullPath).Length > maxMusicSizeMB * 1024 * 1024)
 			{
 				Alert.ShowWithKey("music_select_too_large");
 				OnFailed();
