@@ -45,7 +45,7 @@ namespace Script.UILogic.MusicEdit
 
         public Text MusicNameText;
 
-        float SecondPerUnit;
+        float PixelsPerSecond;
 
         AudioSavedInfo audioSavedInfo;
 
@@ -154,15 +154,14 @@ namespace Script.UILogic.MusicEdit
         void OnAudioLoaded(string audioName)
         {
             DeleteOnAudioLoadEvent();
-            // Despite the name this is pixels per second, e.g. 600 px over a 120 s clip is 5 px
-            // per second.
-            SecondPerUnit = _totalWidth / AudioManager.GetInstance().GetLoadedAudioLength();
+            // Pixels per second, e.g. 600 px over a 120 s clip is 5 px per second.
+            PixelsPerSecond = _totalWidth / AudioManager.GetInstance().GetLoadedAudioLength();
             // Handles must stay MinTime seconds apart, e.g. 30 s at 5 px/s is 150 px.
-            BarStartDrag.SetSpace(SecondPerUnit * MinTime);
-            BarEndDrag.Space = SecondPerUnit * MinTime;
+            BarStartDrag.SetSpace(PixelsPerSecond * MinTime);
+            BarEndDrag.Space = PixelsPerSecond * MinTime;
 
-            BarStartDrag.TimePerDis = SecondPerUnit;
-            BarEndDrag.TimePerDis = SecondPerUnit;
+            BarStartDrag.TimePerDis = PixelsPerSecond;
+            BarEndDrag.TimePerDis = PixelsPerSecond;
 
             UpdateDesc();
             RePlayMusic();
@@ -199,12 +198,12 @@ namespace Script.UILogic.MusicEdit
         public void RestStartBarPostion()
         {
             tempStartPostion = audioSavedInfo.StartTime;
-            BarStartDrag.SetPosition(tempStartPostion * SecondPerUnit + 15f);
+            BarStartDrag.SetPosition(tempStartPostion * PixelsPerSecond + 15f);
         }
         public void InitDragPosition()
         {
             tempStartPostion = audioSavedInfo.StartTime;
-            BarStartDrag.SetPosition(tempStartPostion * SecondPerUnit + 15f);
+            BarStartDrag.SetPosition(tempStartPostion * PixelsPerSecond + 15f);
 
             // An end time of 0 means no end was chosen yet, so the full clip length is used.
             if(audioSavedInfo.EndTime == 0)
@@ -212,18 +211,18 @@ namespace Script.UILogic.MusicEdit
                 audioSavedInfo.EndTime = AudioManager.GetInstance().GetLoadedAudioLength();
             }
             tempEndPostion = audioSavedInfo.EndTime;
-            BarEndDrag.SetPosition(tempEndPostion * SecondPerUnit + 15f);
+            BarEndDrag.SetPosition(tempEndPostion * PixelsPerSecond + 15f);
         }
 
         void CaculateStartTime()
         {
-            // Inverse of the position mapping: x = 15 + seconds * SecondPerUnit.
-            tempStartPostion = (BarStartDrag.GetPosition() - 15f) / SecondPerUnit;
+            // Inverse of the position mapping: x = 15 + seconds * PixelsPerSecond.
+            tempStartPostion = (BarStartDrag.GetPosition() - 15f) / PixelsPerSecond;
         }
 
         void CaculateEndTime()
         {
-            tempEndPostion = (BarEndDrag.GetPosition() - 15f) / SecondPerUnit;
+            tempEndPostion = (BarEndDrag.GetPosition() - 15f) / PixelsPerSecond;
         }
 
         void CaculateTime()
@@ -244,7 +243,7 @@ namespace Script.UILogic.MusicEdit
         }
         void UpdateDesc()
         {
-            float num = (BarEndDrag.GetPosition() - BarStartDrag.GetPosition()) / SecondPerUnit;
+            float num = (BarEndDrag.GetPosition() - BarStartDrag.GetPosition()) / PixelsPerSecond;
             // Floored to whole seconds for display.
             num = Mathf.Floor(num);
             DescLabel.text = TimeUtil.GetMinuteTimeFormat((int)num);
@@ -269,7 +268,7 @@ namespace Script.UILogic.MusicEdit
                 }
                 else
                 {
-                    if((pos - 15f) < AudioManager.GetInstance().GetCurrentAudioTime() * SecondPerUnit)
+                    if((pos - 15f) < AudioManager.GetInstance().GetCurrentAudioTime() * PixelsPerSecond)
                     {
                         image.material = PlayedColor;
                     }
