@@ -188,7 +188,7 @@ namespace Script.UI
         {
             // Text that hits the sensitive word filter clears the input and is never written to
             // the block.
-            if (RestrictWordFilterModule.Validate(arg0))
+            if (RestrictWordFilterModule.ContainsRestrictedWord(arg0))
             {
                 textInputField.text = "";
                 Alert.ShowWithKey("sensitive_word", AlertShowType.Return);

@@ -15,7 +15,7 @@ namespace Script.Module.KeywordFilter
             _keywordData = GetManager<DataConfigManager>().GetConfigData<RestrictWordFilterData>("keyword_filter_data");
         }
 
-        public static bool Validate(string word)
+        public static bool ContainsRestrictedWord(string word)
         {
             string subStr = "";
             for (int i = 0; i < word.Length; i++)

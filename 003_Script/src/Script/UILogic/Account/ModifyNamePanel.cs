@@ -59,7 +59,7 @@ namespace Script.UILogic.Account {
 	        }
 	        
 	        //敏感词
-	        if (RestrictWordFilterModule.Validate(input.text.Trim())){
+	        if (RestrictWordFilterModule.ContainsRestrictedWord(input.text.Trim())){
 		        input.text = start;
 		        Alert.Show("昵称中包含非法字符");
               return;

@@ -148,9 +148,9 @@ namespace Script.UILogic.Account {
         private void OnBtnModifyName() {
             Manager.GameAudio.AudioManager.GetInstance().PlayUIAudioEffect(Config.ConfigData.UIAudioEvent.CLICK);
             UgcCore.EventCore.UIEventDispatcher.GetInstance().GetPanel<ModifyNamePanel>().Show(GameManager.GetInstance().GetModule<Module.Account.AccountModule>().GetNickName(), (name) => {
-                // A true result from Validate counts as a restricted word: an alert is shown and
-                // nothing is sent.
-                if (Module.KeywordFilter.RestrictWordFilterModule.Validate(name)) {
+                // A true result from ContainsRestrictedWord counts as a restricted word: an alert is
+                // shown and nothing is sent.
+                if (Module.KeywordFilter.RestrictWordFilterModule.ContainsRestrictedWord(name)) {
                     Alert.ShowWithKey("sensitive_word", AlertShowType.Return);
                     return;
                 }

@@ -51,9 +51,9 @@ namespace Script.UILogic.MusicSelect
 
         private void OnOkBtn()
         {
-            // Validate returning true means a banned word was found; the dialog stays open and the
-            // name is rejected.
-            if (RestrictWordFilterModule.Validate(input.text.Trim()))
+            // ContainsRestrictedWord returning true means a banned word was found; the dialog stays
+            // open and the name is rejected.
+            if (RestrictWordFilterModule.ContainsRestrictedWord(input.text.Trim()))
             {
                 Alert.ShowWithKey("sensitive_word", AlertShowType.Return, null, null, AlertStyle.Default);
                 return;

@@ -379,7 +379,7 @@ namespace Script.UILogic.RemoteLevel
             //发送协议只要输入文字即可完成增加，end
             SendAddTagMessage(text);
 
-            if (!Module.KeywordFilter.RestrictWordFilterModule.Validate(text))
+            if (!Module.KeywordFilter.RestrictWordFilterModule.ContainsRestrictedWord(text))
             {
                 if (!string.IsNullOrEmpty(text) && !TagTextList.Contains(text))
                 {

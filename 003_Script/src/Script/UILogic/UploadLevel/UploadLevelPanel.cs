@@ -186,9 +186,9 @@ namespace Script.UILogic.UploadLevel
 				return;
 
 			LevelTag.text = "";
-			// Validate returns true when the text contains a restricted word, so the negation is
-			// the accepted path.
-			if (!RestrictWordFilterModule.Validate(text))
+			// ContainsRestrictedWord returns true when the text contains a restricted word, so the
+			// negation is the accepted path.
+			if (!RestrictWordFilterModule.ContainsRestrictedWord(text))
 			{
 				// Empty text and duplicates are skipped, so a tag appears only once in the list.
 				if (!string.IsNullOrEmpty(text) && !TagTextList.Contains(text))
