@@ -281,19 +281,19 @@ namespace Script.UILogic.RemoteLevel
                 }
                 
                 //本地如果有
-                var Color = 1;
-                // Colour 2 marks a server tag that is also in the player's list, 1 one that is
+                var buttonType = 1;
+                // Button type 2 marks a server tag that is also in the player's list, 1 one that is
                 // not.
                 foreach (var item in TagTextList)
                 {
                     if (textArray[i] == item)
                     {
-                        Color = 2;
+                        buttonType = 2;
                     }
                 }
                 // A whitespace-separated list cannot be shown here; text is parsed by
                 // GetHotTagTexts, as in "道路交通,框架,战斗".
-                tagItem.SetTag(LevelTagType.Three, textArray[i],Color);
+                tagItem.SetTag(LevelTagType.Three, textArray[i],buttonType);
                 tagItem.Show();
             }
         }
