@@ -97,8 +97,8 @@ namespace Script.UILogic.LevelFileListPanel
             // the special reward id. A checkpoint is never also counted as a star.
             foreach (var v in levelStageData.ObjectDataList)
             {
-                var name = jsonData.GetEditSourceItemData(v.SrcId);
-                if (name.Type == ObjectType.ReviveCheckPoint)
+                var sourceItem = jsonData.GetEditSourceItemData(v.SrcId);
+                if (sourceItem.Type == ObjectType.ReviveCheckPoint)
                 {
                     hasAllRevivePoint = true;
                     AllRevivePoint.SetActive(true);
