@@ -283,14 +283,12 @@ namespace Script.UILogic.Login
 
         private void OnQQLogin()
         {
-            AccountLoginType quickLoginOrQCLoud = AccountLoginType.QQ;
-            OnThridLogin(quickLoginOrQCLoud);
+            OnThridLogin(AccountLoginType.QQ);
         }
 
         private void OnWeChatLogin()
         {
-            AccountLoginType weChat = AccountLoginType.WeChat;
-            OnThridLogin(weChat);
+            OnThridLogin(AccountLoginType.WeChat);
         }
 
 
