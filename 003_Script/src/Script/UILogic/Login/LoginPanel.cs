@@ -509,7 +509,7 @@ namespace Script.UILogic.Login
             // phone and e-mail logins also wipe the typed fields and the stored last-login types.
             // Every other code resets the type to Null, so the next Login press falls back to the
             // telephone path.
-            if (code ==-10002|| code == -10001)
+            if (code == (int)NetErrorCode.ACCOUNT_NOT_EXIST || code == (int)NetErrorCode.PASSWORD_ERROR)
             {
                 switch (currentLoginType)
                 {
