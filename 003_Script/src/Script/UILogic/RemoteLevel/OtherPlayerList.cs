@@ -31,7 +31,7 @@ namespace Script.UILogic.RemoteLevel
             // ten levels per page.
             var message = new GetRemoteLevel2Message()
             {
-                type = 6.ToString(),
+                type = RemoteLevelType.PLAYER.ToString(),
                 q = AccId.ToString(),
                 accId = AccId,
                 pageSize = 10,

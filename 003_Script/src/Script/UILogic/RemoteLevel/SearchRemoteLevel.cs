@@ -86,11 +86,10 @@ namespace Script.UILogic.RemoteLevel
 
         private void OnDifficultyClick(LevelDifficulty difficulty)
         {
-            const int difficultyType = 4;
             SearchGo.SetActive(false);
             SearchViewGo.SetActive(true);
             var level = (int)difficulty;
-            SearchListPanel.Search(difficultyType, level.ToString());
+            SearchListPanel.Search(RemoteLevelType.DIFFICULTY, level.ToString());
         }
 
         private void OnLevel(bool isOn)
@@ -105,7 +104,7 @@ namespace Script.UILogic.RemoteLevel
         {
             if (isOn)
             {
-                this.type = 3;
+                this.type = RemoteLevelType.TAG;
             }
         }
 
