@@ -577,7 +577,7 @@ namespace Script.UI
 			// slot, e.g. 3 to 4 moves to -1160.
 			start++;
 			avatar.transform.DOMoveY(newLevel.avatarGo.transform.position.y, t);
-			itemRoot.DOLocalMoveX((int)-290 * start, t)
+			itemRoot.DOLocalMoveX(-290 * start, t)
 				.SetAutoKill().OnComplete(() =>
 				{
 					player.PlayAnimation("Idle");

@@ -25,7 +25,7 @@ namespace Script.UI
             submitBtn.onClick.AddListener(OnSubmit);
             closeBtn.onClick.AddListener(OnClose);
 
-            lastTime = (float)-300.0f;
+            lastTime = -300.0f;
         }
 
         private void OnClose()
