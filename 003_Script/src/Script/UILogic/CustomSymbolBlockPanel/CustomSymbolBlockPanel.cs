@@ -320,7 +320,7 @@ namespace Script.UILogic.CustomSymbolBlockPanel
             var pos = target.transform.localPosition;
             pos.x = - value;
             target.transform.localPosition = pos;
-            inputFieldX.text = ((float)value).ToString("0.00");
+            inputFieldX.text = value.ToString("0.00");
         }
 		
         public void OnSliderYChange(float value)
@@ -328,7 +328,7 @@ namespace Script.UILogic.CustomSymbolBlockPanel
             var pos = target.transform.localPosition;
             pos.y = value;
             target.transform.localPosition = pos;
-            inputFieldY.text = ((float)value).ToString("0.00");
+            inputFieldY.text = value.ToString("0.00");
         }
 		
         public void OnGraphTabClick()

@@ -15,7 +15,7 @@ namespace Script.UILogic.RemoteLevel
         /// </summary>
         protected override void Reflash()
         {
-            m_RemoteLevelType = (int) RemoteLevelType.FOCUS;
+            m_RemoteLevelType = RemoteLevelType.FOCUS;
             var messageObject = new GetRemoteLevel1Message();
             // The server expects the list type as the numeric enum value in text form.
             messageObject.type = m_RemoteLevelType.ToString();

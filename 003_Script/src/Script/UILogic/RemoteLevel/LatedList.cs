@@ -12,7 +12,7 @@ namespace Script.UILogic.RemoteLevel {
         /// FocusList.
         /// </summary>
         protected override void Reflash() {
-            m_RemoteLevelType = (int)RemoteLevelType.UPLOAD;
+            m_RemoteLevelType = RemoteLevelType.UPLOAD;
             var messageObject = new GetRemoteLevel1Message();
             messageObject.type = m_RemoteLevelType.ToString();
             messageObject.sort = 0;

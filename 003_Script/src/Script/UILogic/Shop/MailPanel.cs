@@ -231,7 +231,7 @@ namespace Script.UILogic.Shop
             
             foreach (var data in _curMailData.RewardDataList)
             {
-                var type = (MailRewardDataType)data.Type;
+                var type = data.Type;
                 switch (type)
                 {
                     case MailRewardDataType.Coin:

@@ -141,7 +141,7 @@ namespace Script.Module.Stage.StageGround
                 // height 1 puts the centre at y = -1.
                 groundData.Position = new Vector3 (startX + groundData.HalfSize.x + i * groundData.Size.x,
                     row - groundData.HalfSize.y, groundData.HalfSize.z);
-                AddObject (GetGround (groundData, (int) i));
+                AddObject (GetGround (groundData, i));
             }
 
            
