@@ -128,18 +128,17 @@ namespace Script.UILogic.LevelFileListPanel
         /// </summary>
         public void ProcessMessage(ProducerLevelDataCallbackMessage message)
         {
-            ProducerLevelDataCallbackMessage msg = message;
             if (message.isContractor == 1)
             {
                 ResourceModule.SetProducerHeadIconByLevel(-1, ref ProducerHeadIcon);
             }
             else
             {
-                ResourceModule.SetProducerHeadIconByLevel(msg.level, ref ProducerHeadIcon);
+                ResourceModule.SetProducerHeadIconByLevel(message.level, ref ProducerHeadIcon);
             }
             // Contractors get the fixed -1 head icon, but the number shown is still the server
             // level.
-            ProducerLevelNum.text = "Lv  " + msg.level;
+            ProducerLevelNum.text = "Lv  " + message.level;
             string id = GameManager.GetInstance().GetModule<AccountModule>().GetId();
             bool hasExp = PlayerPrefs.HasKey("ProducerLevelExp" + id);
             bool hasVotingNum = PlayerPrefs.HasKey("LevelVotingNum" + id);
@@ -159,7 +158,7 @@ namespace Script.UILogic.LevelFileListPanel
                 showUp = 1;
             }
 
-            int currLevel = msg.level;
+            int currLevel = message.level;
 
             ProducerLevelConfigData levelData = DataConfigManager.GetInstance().GetConfigData<ProducerLevelConfigData>("producerLevel_data");
             int totalExp = 0;
@@ -221,14 +220,14 @@ namespace Script.UILogic.LevelFileListPanel
                 {
                     currShowLevel = 1;
                 }
-                if (currShowLevel != msg.level)
+                if (currShowLevel != message.level)
                 {
-                    PlayerPrefs.SetInt("ProducerLevel" + GameManager.GetInstance().GetModule<AccountModule>().GetId(), msg.level);
+                    PlayerPrefs.SetInt("ProducerLevel" + GameManager.GetInstance().GetModule<AccountModule>().GetId(), message.level);
                     // A separate key records the last level announced, so each rank-up panel opens
                     // at most once per level.
-                    if (PlayerPrefs.GetInt("ProducerLevelShow" + GameManager.GetInstance().GetModule<AccountModule>().GetId()) != msg.level)
+                    if (PlayerPrefs.GetInt("ProducerLevelShow" + GameManager.GetInstance().GetModule<AccountModule>().GetId()) != message.level)
                     {
-                        PlayerPrefs.SetInt("ProducerLevelShow" + GameManager.GetInstance().GetModule<AccountModule>().GetId(), msg.level);
+                        PlayerPrefs.SetInt("ProducerLevelShow" + GameManager.GetInstance().GetModule<AccountModule>().GetId(), message.level);
                         GameManager.GetInstance().GetModule<UIModule>().GetPanelController().ShowPanel<ProducerLevelUpPanel>();
                     }
                 }
