@@ -179,9 +179,8 @@ namespace Script.UILogic.Shop
         /// </summary>
         public void OnOfficialBuySuccess(ShopItemListCallbackMessage message)
         {
-            var tMessage = message;
             List<int> ownIds = new List<int>();
-            var itemStr = tMessage.equips;
+            var itemStr = message.equips;
             // An empty string would split into one empty entry, and int.Parse would throw on it,
             // so empty means nothing is owned. A null equips or a non-numeric entry is not guarded
             // and would throw.
