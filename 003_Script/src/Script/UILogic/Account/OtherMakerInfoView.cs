@@ -67,13 +67,12 @@ namespace Script.UILogic.Account
         {
             if (message == null)
                 return;
-            var player = message;
-            WorldRankNum.text =player.rank.ToString();
-            TotalPlayNum.text = player.playedNum.ToString();
-            PlayerTotalLikeNum.text = player.votingNum.ToString();
-            LevelTotalLikeNum.text = player.levelVotingNum.ToString();
+            WorldRankNum.text =message.rank.ToString();
+            TotalPlayNum.text = message.playedNum.ToString();
+            PlayerTotalLikeNum.text = message.votingNum.ToString();
+            LevelTotalLikeNum.text = message.levelVotingNum.ToString();
             // The "followed" total comes from favoritesNum.
-            TotalFollowNum.text = player.favoritesNum.ToString();
+            TotalFollowNum.text = message.favoritesNum.ToString();
         }
         private void AddListener()
         {
