@@ -332,9 +332,8 @@ namespace Script.UILogic.PlayerShop
             data.BuyType = _sentCoin ? CurrencyType.Coin : CurrencyType.Diamond;
             data.Desc = _sentDesc;
             data.Author = GameManager.GetInstance().GetModule<AccountModule>().GetNickName();
-            var priceText = _sentPrice;
             // int.Parse throws here on text that did not parse at upload time.
-            data.Price = string.IsNullOrEmpty(priceText) ? 0 : int.Parse(priceText);
+            data.Price = string.IsNullOrEmpty(_sentPrice) ? 0 : int.Parse(_sentPrice);
             var realPath = LocalStorageManager.GetInstance().GetUserImagePath(_sentThumb);
             // The first group's thumbnail is cached under a .playershopthumb name and is copied
             // only once.
