@@ -59,7 +59,7 @@ namespace Script.UILogic.Login
         private NetResponseHandler<BindEmailCallbackMessage> bindResp;
         public Button SwitchBtn;
         /// <summary>
-        /// True while the code countdown runs; stops OnPhoneValidate from re-enabling CodeBtn
+        /// True while the code countdown runs; stops OnEmailValidate from re-enabling CodeBtn
         /// before the timer ends.
         /// </summary>
         private bool waittingCode;
@@ -71,13 +71,13 @@ namespace Script.UILogic.Login
             CloseBtn.onClick.AddListener(OnClose);
             CodeBtn.onClick.AddListener(OnCodeBtn);
             UserText.onValidateInput = OnValidateInput;
-            UserText.GetComponent<ValidateInput>().OnValidated = OnPhoneValidate;
+            UserText.GetComponent<ValidateInput>().OnValidated = OnEmailValidate;
             PasswordText.onValidateInput = OnValidateInput;
             ConfirmText.onValidateInput = OnValidateInput;
             InfoText.gameObject.SetActive(false);
             ContinueBtn.onClick.AddListener(ContinueClick);
             ContinueBtn2.onClick.AddListener(ContinueClick);
-            // Starts disabled; only a valid e-mail (OnPhoneValidate) or ResetCodeBtn enables it.
+            // Starts disabled; only a valid e-mail (OnEmailValidate) or ResetCodeBtn enables it.
             CodeBtn.interactable = false;
             bindSuccess.SetActive(false);
         }
@@ -202,7 +202,7 @@ namespace Script.UILogic.Login
         private void OnValidateRespError(int code, string error)
         {
             NetManager.GetInstance().NetworkSendErrorEvent -= OnNetworkErrorEvent;
-            ShowPhoneValidateRespError(CodeBtn.transform, error);
+            ShowEmailValidateRespError(CodeBtn.transform, error);
         }
 
         private void OnValidateRespSuccess(EmailValidateCallbackMessage msg)
@@ -289,7 +289,7 @@ namespace Script.UILogic.Login
         /// Called by the ValidateInput component as the e-mail field changes; an invalid address
         /// disables the code button and shows the hint.
         /// </summary>
-        private void OnPhoneValidate(bool ok)
+        private void OnEmailValidate(bool ok)
         {
             if (ok)
             {
@@ -508,7 +508,7 @@ namespace Script.UILogic.Login
             ConfirmBtn.interactable = false;
         }
 
-        public void ShowPhoneValidateRespError(Transform tf, string info)
+        public void ShowEmailValidateRespError(Transform tf, string info)
         {
             // Placed 200 units below the code button instead of 15 so it sits clear of the button.
             InfoText.GetComponent<RectTransform>().anchoredPosition = new Vector2(InfoText.GetComponent<RectTransform>().anchoredPosition.x, tf.GetComponent<RectTransform>().anchoredPosition.y - 200f);
