@@ -176,7 +176,7 @@ namespace Script.UILogic.PlayerShop
         /// <summary>
         /// result is the withdrawn item id returned by the server; an unknown id is ignored.
         /// </summary>
-        protected void RemoteItem(int result)
+        protected void RemoveItem(int result)
         {
             _itemList.TryGetValue(result.ToString(), out PlayerShopItemBase item);
             if (item != null)
@@ -227,7 +227,7 @@ namespace Script.UILogic.PlayerShop
             else
             {
                 Alert.ShowWithKey("play_shop_withdraw_suc", AlertShowType.Return);
-                RemoteItem(result);
+                RemoveItem(result);
             }
         }
         
