@@ -32,7 +32,7 @@ namespace Script.Module.Loading
         private bool _isUnpackComplete = false;
         private volatile bool _isUnpackFailed;
         private LoadingSourceInfo _localSourceInfo;
-        private LoadingSourceInfo _removeSourceInfo;
+        private LoadingSourceInfo _remoteSourceInfo;
         private DownloadRes _downloadInfo;
         private RemoteSourceLoader _remoteResourceLoader;
         private int _loadCount;
@@ -382,7 +382,7 @@ namespace Script.Module.Loading
                 string s = request.downloadHandler.text;
                 try
                 {
-                    _removeSourceInfo = JsonConvert.DeserializeObject<LoadingSourceInfo>(s);
+                    _remoteSourceInfo = JsonConvert.DeserializeObject<LoadingSourceInfo>(s);
                     ParseUpdateFileList();
                     DownloadResFileEvent?.Invoke(_downloadInfo);
                 }
@@ -401,12 +401,12 @@ namespace Script.Module.Loading
 
         private void ParseUpdateFileList()
         {
-            Dictionary<string, UpdateFileInfo> removeFileList = _removeSourceInfo.FileList;
+            Dictionary<string, UpdateFileInfo> remoteFileList = _remoteSourceInfo.FileList;
             _downloadInfo = new DownloadRes();
             //first install
             if (_localSourceInfo?.FileList == null || _localSourceInfo.FileList.Count == 0)
             {
-                foreach (var info in removeFileList.Values)
+                foreach (var info in remoteFileList.Values)
                 {
                     _downloadInfo.TotalSize += info.Size;
                     _downloadInfo.DownloadList.Add(info.RelativePath);
@@ -415,7 +415,7 @@ namespace Script.Module.Loading
             else
             {
                 var localFileList = _localSourceInfo.FileList;
-                foreach (var fileInfo in removeFileList)
+                foreach (var fileInfo in remoteFileList)
                 {
                     if (!localFileList.ContainsKey(fileInfo.Key))
                     {
@@ -451,7 +451,7 @@ namespace Script.Module.Loading
             _remoteResourceLoader.LoadErrorEvent -= OnDownloadError;
             _remoteResourceLoader.LoadCompleteEvent -= OnDownloadComplete;
             //save file list info
-            WriteInfo(_removeSourceInfo);
+            WriteInfo(_remoteSourceInfo);
             WriteNewVersion();
             DispatchEvent(DownloadResFileCompleteEvent);
             ResComplete();
@@ -474,18 +474,18 @@ namespace Script.Module.Loading
                 WriteInfo(_localSourceInfo);
             }
 
-            if (!_removeSourceInfo.FileList.ContainsKey(relative))
+            if (!_remoteSourceInfo.FileList.ContainsKey(relative))
             {
                 return;
             }
 
             if (_localSourceInfo.FileList.TryGetValue(relative, out var value))
             {
-                _localSourceInfo.FileList[relative] = _removeSourceInfo.FileList[relative];
+                _localSourceInfo.FileList[relative] = _remoteSourceInfo.FileList[relative];
             }
             else
             {
-                _localSourceInfo.FileList.Add(relative, _removeSourceInfo.FileList[relative]);
+                _localSourceInfo.FileList.Add(relative, _remoteSourceInfo.FileList[relative]);
             }
         }
 
