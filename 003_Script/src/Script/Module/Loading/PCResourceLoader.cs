@@ -22,7 +22,7 @@ namespace Script.Module.Loading
     public class PCResourceLoader:LoadingManagerBase
     {
         public event Action RequestRemoteVersionEvent;
-        public event Action<int,string> RequestRemoveVersionResultEvent;
+        public event Action<int,string> RequestRemoteVersionResultEvent;
         public event Action LoadResPackageEvent;
         public event Action LoadResPackageErrorEvent;
         public event Action<float> LoadResProgressEvent;
@@ -56,7 +56,7 @@ namespace Script.Module.Loading
         {
             if(!NetManager.GetInstance().IsNetWorkAvailable())
             {
-                RequestRemoveVersionResultEvent?.Invoke(-1,"网络连接不可用，请检查网络链接是否正常");
+                RequestRemoteVersionResultEvent?.Invoke(-1,"网络连接不可用，请检查网络链接是否正常");
                 return;
             }
             RequestRemoteVersionEvent?.Invoke();
@@ -76,14 +76,14 @@ namespace Script.Module.Loading
             if (request.isNetworkError)
             {
                 Debug.LogError(request.error);
-                RequestRemoveVersionResultEvent?.Invoke(-1,request.error);
+                RequestRemoteVersionResultEvent?.Invoke(-1,request.error);
             }
             else if (request.isDone)
             {
                 if (string.IsNullOrEmpty(request.downloadHandler.text))
                 {
                     Debug.LogError("request remote res version error");
-                    RequestRemoveVersionResultEvent?.Invoke(-1,request.error);
+                    RequestRemoteVersionResultEvent?.Invoke(-1,request.error);
                     yield break;
                 }
 
@@ -104,14 +104,14 @@ namespace Script.Module.Loading
                 catch (Exception e)
                 {
                     Debug.LogError(e.Message);
-                    RequestRemoveVersionResultEvent?.Invoke(-1,e.Message);
+                    RequestRemoteVersionResultEvent?.Invoke(-1,e.Message);
                 }
             }
         }
 
         private IEnumerator NoVersion()
         {
-            RequestRemoveVersionResultEvent?.Invoke(0, null);
+            RequestRemoteVersionResultEvent?.Invoke(0, null);
             yield return new WaitForSeconds(0.5f);
             DispatchLoadingCompleteEvent();
         }

@@ -36,7 +36,7 @@ namespace Script.UILogic.Loading
 			_loadingManager.LoadResPackageEvent += OnLoadRes;
 			_loadingManager.LoadResPackageErrorEvent += OnLoadPackageError;
 			_loadingManager.RequestRemoteVersionEvent += OnRequestRemoteVersion;
-			_loadingManager.RequestRemoveVersionResultEvent += OnRequestVersionResult;
+			_loadingManager.RequestRemoteVersionResultEvent += OnRequestVersionResult;
 			_loadingManager.LoadResProgressEvent += OnLoadResProgress;
 			_loadingManager.UnpackCompleteEvent += OnUnpackComplete;
 			_loadingManager.UnPackEvent += OnUnpack;
@@ -71,7 +71,7 @@ namespace Script.UILogic.Loading
 			_loadingManager.RequestRemoteVersionEvent -= OnRequestRemoteVersion;
 			_loadingManager.LoadResProgressEvent -= OnLoadResProgress;
 			_loadingManager.UnpackCompleteEvent -= OnUnpackComplete;
-			// RequestRemoveVersionResultEvent is not removed here, so the panel keeps receiving
+			// RequestRemoteVersionResultEvent is not removed here, so the panel keeps receiving
 			// version results.
 			_loadingManager.UnPackEvent -= OnUnpack;
 		}
