@@ -54,7 +54,14 @@ namespace UgcCore.StageCore.Gizmos.Renderer
             {
                 this.DrawOneRect(d.Point, d.RenderColor);
             }
-            // The mesh is cleared first, so the old triangles never point past the new vertices.
+            this.UpdateMesh();
+        }
+
+        /// <summary>
+        /// The mesh is cleared first, so the old triangles never point past the new vertices.
+        /// </summary>
+        private void UpdateMesh()
+        {
             this._mesh.Clear();
             this._mesh.vertices = this._verticesList.ToArray();
             this._mesh.triangles = _trianglesList.ToArray();
@@ -114,10 +121,7 @@ namespace UgcCore.StageCore.Gizmos.Renderer
                 _colorList.RemoveRange(index, 4);
                 --_count;
             }
-            this._mesh.Clear();
-            this._mesh.vertices = this._verticesList.ToArray();
-            this._mesh.triangles = _trianglesList.ToArray();
-            this._mesh.colors = _colorList.ToArray();
+            this.UpdateMesh();
         }
     }
 }
