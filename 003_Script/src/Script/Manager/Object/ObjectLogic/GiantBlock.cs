@@ -18,7 +18,7 @@ namespace Script.Manager.Object.ObjectLogic
         private PhysicsItemGiantRock _physicsItemGiantRock;
         private ParticleSystem _boom;
         private int _triggeredFrame = 0;
-        private int _moveToken = 0;
+        private TimerDelay _moveDelay;
         private float delta;
 
         public GiantBlock(GiantBlockData objectData) : base(objectData)
@@ -77,8 +77,9 @@ namespace Script.Manager.Object.ObjectLogic
             // A zero or negative delay starts the fall in the same call.
             if (startDelay > 0) 
             {
-                int token = ++_moveToken;
-                new TimerDelay(startDelay, () => { if (token == _moveToken) OnMove(); }).Start();
+                _moveDelay?.Stop();
+                _moveDelay = new TimerDelay(startDelay, OnMove);
+                _moveDelay.Start();
             } 
             else 
             {
@@ -109,7 +110,7 @@ namespace Script.Manager.Object.ObjectLogic
 
         public void RestoreToEdit()
         {
-            _moveToken++;
+            _moveDelay?.Stop();
             _physicsItemGiantRock.enabled = false;
             // InitContainer puts the rock back where it was before it fell.
             InitContainer();
@@ -125,7 +126,7 @@ namespace Script.Manager.Object.ObjectLogic
         {
             // Disabled around InitContainer so the physics component does not act on the container
             // while it is being reset.
-            _moveToken++;
+            _moveDelay?.Stop();
             _physicsItemGiantRock.enabled = false; 
             InitContainer();
             _physicsItemGiantRock.enabled = true;
