@@ -81,6 +81,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFirstStartWithoutTheBundledPackageAsksForThePackageVersionAndShowsWhenThatFails()
+        {
+            string assets = CopyAssets(), data = Host.NewDataFolder();
+            File.Delete(Path.Combine(assets, "StreamingAssets", "source.ulp"));
+            File.Delete(Path.Combine(assets, "Server", "sample_channel", "package", "android", "version"));
+
+            string output = Host.RunWith("--assets \"" + assets + "\"", data, "until Canvas/MobileLoadingPanel(Clone)/InfomationText: 请求远程版本信息失败", "screen");
+            Assert.Contains("InfomationText: 请求远程版本信息失败", output);
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void AStartWhoseResourceVersionCannotBeFetchedShowsTheFailure()
+        {
+            string assets = CopyAssets(), data = Host.NewDataFolder();
+            File.Delete(Path.Combine(assets, "Server", "sample_channel", "resource", "android", "version"));
+
+            string output = Host.RunWith("--assets \"" + assets + "\"", data, "until Canvas/MobileLoadingPanel(Clone)/InfomationText: 请求远程版本信息失败", "screen");
+            Assert.Contains("InfomationText: 请求远程版本信息失败", output);
+            Assert.DoesNotContain("LoginPanel", output);
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
         public void ALaterStartWithANewerResourceVersionDownloadsJustTheChangedFilesAndWritesTheVersion()
         {
             string assets = CopyAssets(), data = Host.NewDataFolder();
@@ -101,6 +125,24 @@ namespace Game.Tests
             Assert.Equal("third file", File.ReadAllText(Path.Combine(persistent, "storage", "extra", "c.txt")));
             Assert.Equal("2", File.ReadAllText(Path.Combine(persistent, "version")));
             Assert.Equal(ResInfo("2", A, changed, added), File.ReadAllText(Path.Combine(persistent, "res_info")));
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void ALaterStartWhoseResInfoListsNoFilesDownloadsEveryFileOfTheNewerVersion()
+        {
+            string assets = CopyAssets(), data = Host.NewDataFolder();
+            string persistent = Path.Combine(data, "persistent");
+            ZipFile.ExtractToDirectory(Path.Combine(assets, "StreamingAssets", "source.ulp"), persistent);
+            Write(Path.Combine(persistent, "res_info"), "{\"Version\":\"1\"}");
+            Write(Path.Combine(assets, "Server", "sample_channel", "resource", "android", "version"), "2");
+            Write(Path.Combine(assets, Site, "2", "res_info"), ResInfo("2", A, B));
+            foreach (var (path, text) in new[] { A, B }) Write(Path.Combine(assets, Site, "2", path), text);
+
+            string output = Host.RunWith("--assets \"" + assets + "\"", data, Login);
+            Assert.Equal("first file", File.ReadAllText(Path.Combine(persistent, "storage", "extra", "a.txt")));
+            Assert.Equal("second file", File.ReadAllText(Path.Combine(persistent, "storage", "extra", "b.txt")));
+            Assert.Equal(ResInfo("2", A, B), File.ReadAllText(Path.Combine(persistent, "res_info")));
             Assert.DoesNotContain("Exception", output);
         }
     }

@@ -104,7 +104,7 @@ namespace Script.Module.Loading
         {
             WWW www = new WWW(Path.Combine(Application.streamingAssetsPath, "source.ulp"));
             yield return www;
-            if (www.isDone)
+            if (string.IsNullOrEmpty(www.error))
             {
                 File.WriteAllBytes(_tempResPackagePath, www.bytes);
                 Debug.Log("copy to local res");
@@ -142,7 +142,7 @@ namespace Script.Module.Loading
             UnityWebRequest request = UnityWebRequest.Get(GameConfigData.GetPackageVersionServer(platform));
             Debug.Log("get remote version url:" + GameConfigData.GetPackageVersionServer(platform));
             yield return request.SendWebRequest();
-            if (request.isDone)
+            if (!request.isNetworkError && !request.isHttpError)
             {
                 Debug.Log("get remote version:" + request.downloadHandler.text);
                 ParseRemoteVersion(request.downloadHandler.text);
@@ -184,7 +184,7 @@ namespace Script.Module.Loading
             string url = GameConfigData.GetResourceVersionServer(platform);
             UnityWebRequest request = UnityWebRequest.Get(url);
             yield return request.SendWebRequest();
-            if (request.isDone)
+            if (!request.isNetworkError && !request.isHttpError)
             {
                 _remoteResVersion = string.IsNullOrEmpty(request.downloadHandler.text)
                     ? 0
@@ -216,7 +216,7 @@ namespace Script.Module.Loading
             UnityWebRequest request = UnityWebRequest.Get(url);
             DispatchEvent(RequestResPackageInfoEvent);
             yield return request.SendWebRequest();
-            if (request.isDone)
+            if (!request.isNetworkError && !request.isHttpError)
             {
                 Debug.Log("res package info:"+request.downloadHandler.text);
                 try
@@ -377,7 +377,7 @@ namespace Script.Module.Loading
             string path = Path.Combine(_resourceServerRoot, _remoteResVersion + @"/res_info");
             UnityWebRequest request = UnityWebRequest.Get(path);
             yield return request.SendWebRequest();
-            if (request.isDone)
+            if (!request.isNetworkError && !request.isHttpError)
             {
                 string s = request.downloadHandler.text;
                 try
@@ -406,6 +406,9 @@ namespace Script.Module.Loading
             //first install
             if (_localSourceInfo?.FileList == null || _localSourceInfo.FileList.Count == 0)
             {
+                // The downloaded files are recorded into the local list as they arrive.
+                if (_localSourceInfo == null) _localSourceInfo = new LoadingSourceInfo();
+                _localSourceInfo.FileList = new Dictionary<string, UpdateFileInfo>();
                 foreach (var info in remoteFileList.Values)
                 {
                     _downloadInfo.TotalSize += info.Size;
