@@ -67,6 +67,24 @@ namespace Game.Tests
             Assert.Contains("recordBtn\n        Text: Record beats\n", output.Split("Canvas\n")[2]);
             Assert.DoesNotContain("Exception", output);
         }
+
+        [Fact]
+        public void ClearingTheBeatsWhileTheyAreRecordedEndsTheRecordingAndClearsThemAndTheOffset()
+        {
+            string data = AccountTests.Seed("Maker");
+            string file = Minute(data);
+            const string Taps = "Canvas/LayerWindow/PCAudioControllerPanel(Clone)/";
+            string output = Host.Run(data, MusicTests.OnNewLevel(MusicTests.Import(file, "Minute").Concat(new[] { "click " + MinuteRow(file) + "ConfirmBtn",
+                "until " + EditorTests.Bar + "EditMusicBtn(Clone)", "click " + EditorTests.Bar + "EditMusicBtn(Clone)", "until " + Edit + "Confirm", "wait 10",
+                "click " + Edit + "MusicControlBtn", "until " + Taps + "recordBtn", "text " + Taps + "offsetInputField 20000", "click " + Taps + "recordBtn",
+                "wait 60", "click " + Taps + "recordLineBtn", "click " + Taps + "clearLineBtn", "click Canvas/LayerAlert/Alert(Clone)/OkBtn", "screen",
+                "click " + Taps + "closeBtn", "click " + Edit + "Confirm", "click " + EditorTests.Bar + "Save(Clone)", "wait 5" }).ToArray()));
+            JsonNode level = EditorTests.Read(Assert.Single(EditorTests.Levels(data)), "data.uld");
+            Assert.Empty(level["AudioProcesserList"]?.AsArray() ?? new JsonArray());
+            Assert.Equal(0, (long)level["AudioTapOffset"]);
+            Assert.Contains("recordBtn\n        Text: Record beats\n", output.Split("Canvas\n").Last());
+            Assert.DoesNotContain("Exception", output);
+        }
     
         [Fact]
         public void TheMusicPreviewPlaysOnTheStageWithOnlyItsButtonShownUntilItIsTurnedOff()

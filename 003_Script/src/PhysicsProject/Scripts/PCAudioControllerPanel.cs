@@ -304,14 +304,13 @@ namespace PhysicsProject.Scripts
 
         private void OnConfirm(AlertCloseType obj)
         {
-            // Clears first, then ends recording, so ClearTaps is refused whenever recording was
-            // on.
+            // Ends recording first, as ClearTaps is refused while recording is on.
             if (obj != AlertCloseType.OK) return;
-            ClearTaps();
             if (recordTap)
             {
                 OnRecordTapClick();
             }
+            ClearTaps();
             if (isPlaying)
             {
                 StopPlay();
