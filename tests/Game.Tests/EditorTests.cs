@@ -79,6 +79,19 @@ namespace Game.Tests
             Assert.DoesNotContain("Exception", output);
         }
 
+        /// <summary>The zoom-in key at the first view's zoom changes nothing; the zoom-out key zooms out as the ZoomOut button does, so a
+        /// block is placed at the cell that the button's zoom shows under that point.</summary>
+        [Fact]
+        public void TheZoomKeysZoomAsTheirButtonsDo()
+        {
+            string data = AccountTests.Seed("Maker");
+            string output = Host.Run(data, AccountTests.TypedLogin.Concat(CreateLevel("Hills")).Concat(new[] {
+                "key Equals", "wait 5", "click " + Item(2), "press " + Cell(2, 3), "release", "key Minus", "wait 5", "press " + Cell(6, 5), "release",
+                "click " + Bar + "Save(Clone)", "wait 5" }).ToArray());
+            Assert.Equal(new[] { "2@2,3", "2@9,7" }, Objects(Assert.Single(Levels(data))));
+            Assert.DoesNotContain("Exception", output);
+        }
+
         /// <summary>Opens the palette page of that tab (all tabs shown first).</summary>
         internal static string[] Page(int tab)
         {

@@ -19,15 +19,13 @@ namespace Script.UILogic.MainUILogic
         public override bool OnKeyDown(string key)
         {
             base.OnKeyDown(key);
-            // The ZoomIn key calls OnZoomOut and the ZoomOut key calls OnZoomIn, so the keys are
-            // crossed relative to the buttons.
             if (HotKeyModule.IsEditorKeyByAction(HotKeyActionDefine.ZoomIn, key))
             {
-                OnZoomOut();
+                OnZoomIn();
             }
             else if (HotKeyModule.IsEditorKeyByAction(HotKeyActionDefine.ZoomOut, key))
             {
-                OnZoomIn();
+                OnZoomOut();
             }
             return true;
         }
