@@ -143,6 +143,9 @@ namespace Game.Tests
         {
             string data = AccountTests.Seed("Seller");
             List(data, 0, 30);
+            JsonNode store = Store(data);
+            store["sets"][0]["locked"] = false;
+            File.WriteAllText(Path.Combine(data, "server", "player_shop.json"), store.ToJsonString());
             const string Detail = Shop + "detailView/";
             string output = Host.Run(data, AccountTests.TypedLogin.Concat(new[] { Open, "until " + Shop + "MineToggle", "click " + Shop + "MineToggle",
                 "until " + Shop + "MineView/Content/1/ItemButton 600", "wait 10", "click " + Shop + "MineView/Content/1/ItemButton", "screen",
@@ -151,7 +154,10 @@ namespace Game.Tests
             Assert.Contains("NameText: Bridges", screens[1]);
             Assert.Contains("DescText: Two blocks", screens[1]);
             Assert.Contains("OfflineBtn", screens[1]);
-            Assert.DoesNotContain("BuyBtn", screens[1].Substring(screens[1].IndexOf("detailView")));
+            string detail = screens[1].Substring(screens[1].IndexOf("detailView"));
+            Assert.DoesNotContain("BuyBtn", detail);
+            Assert.Contains("lockNo", detail);
+            Assert.DoesNotContain("lockYes", detail);
             Assert.Equal(1, (int)Store(data)["sets"][0]["status"]);
             Assert.Contains("Message: The set is taken off the shop", screens[2]);
             Assert.DoesNotContain("MineView\n        Content\n          1\n", screens[2]);

@@ -140,8 +140,9 @@ namespace Script.UILogic.PlayerShop
             // shopItem.
             lastShopItem = shopItem;
             shopItem = item;
-            Init();
+            // Activated first, as the first activation runs Awake, which resets the lock marks.
             gameObject.SetActive(true);
+            Init();
             InitItems();
         }
 
