@@ -86,18 +86,15 @@ namespace Script.UI
             _gameManager.GetModule<AccountModule>().LogoutEvent += StopAuido;
             _gameManager.GetModule<AccountModule>().LogoutEvent += Hide;
 
-            // Already logged in, so show at once; otherwise wait for login, which then shows the
-            // panel and starts the music.
+            // Already logged in, so show at once; each later login shows the panel and starts the
+            // music again.
             if (_gameManager.GetModule<AccountModule>().HasLogin)
             {
                 OnceEnterShow();
                 PlayAudio();
             }
-            else
-            {
-                _gameManager.GetModule<AccountModule>().LoginSuccessedEvent += OnceEnterShow;
-                _gameManager.GetModule<AccountModule>().LoginSuccessedEvent += PlayAudio;
-            }
+            _gameManager.GetModule<AccountModule>().LoginSuccessedEvent += OnceEnterShow;
+            _gameManager.GetModule<AccountModule>().LoginSuccessedEvent += PlayAudio;
 
             _gameManager.GetModule<AccountModule>().UpdatePlayerSuccessEvent += OnUpdatePlayer;
             _uiEventCenter.AddEventListener("DailyStage_ProgressEvent", OnDailyStageProgress);
