@@ -440,18 +440,16 @@ public class BackgroundItem : MonoBehaviour, IBackgroundItem
             {
                 if (LevelSpeedIsShow[curIndex])
                 {
-                    // extraSpeed is applied only when this call is the one that turns the layer
-                    // on; while the layer is already active it is reset to zero.
                     if (!gameObject.activeSelf)
                     {
                         gameObject.SetActive(true);
                         // Catches the layer up to the current camera offset, since it did not move
                         // while inactive.
                         EidtResetPosition();
-                        if (curIndex < additionalSpeed.Count)
-                        {
-                            extraSpeed = additionalSpeed[curIndex];
-                        }
+                    }
+                    if (curIndex < additionalSpeed.Count)
+                    {
+                        extraSpeed = additionalSpeed[curIndex];
                     }
                 }
                 else
