@@ -139,6 +139,9 @@ namespace Script.UILogic.BossBlockEdit
                 return;
             }
 
+	        // The frame is taken when delete is pressed; the selection may change while the dialog
+	        // is open.
+	        BossKeyFrame currentInfo = _currentBar.GetNodeInfo();
 	        Component.Alert.ShowWithKey("boss_block_confirm_delete_position", Component.AlertShowType.OK_Cancel, null, (type) =>
 	        {
 		        if (type == Component.AlertCloseType.Cancel)
@@ -146,9 +149,6 @@ namespace Script.UILogic.BossBlockEdit
 			        return;
 		        }
 
-		        // Reads the current bar when confirmed; the selection may change while the dialog
-		        // is open.
-		        BossKeyFrame currentInfo = _currentBar.GetNodeInfo();
 		        DoDeleteInfo(currentInfo);
 	        });
         }
