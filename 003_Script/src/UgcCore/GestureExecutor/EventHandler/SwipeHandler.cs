@@ -7,10 +7,9 @@ namespace UgcCore.GestureExecutor.EventHandler
     public class SwipeHandler : GestureHandler
     {
         /// <summary>
-        /// This method is not virtual, so subclasses can hide this empty method but cannot override
-        /// it.
+        /// Empty hook. Override it to handle a swipe from startPoint.
         /// </summary>
-        public void OnSwipe(Vector2 startPoint, SwipeDirection _direction)
+        public virtual void OnSwipe(Vector2 startPoint, SwipeDirection _direction)
         {
         }
     }
