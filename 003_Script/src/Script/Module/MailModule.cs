@@ -25,8 +25,10 @@ namespace Script.Module
 			// The wrappers invoke the public event at the moment a message arrives, so a listener
 			// added later still receives later messages.
 			mailListHandler.OnSuccessEvent += (MailListCallbackMessage msg) => { OnMailListSuccess?.Invoke(msg); };		
+			mailListHandler.OnErrorEvent += (int code, string message) => { OnMailListFail?.Invoke(code, message); };
 
 			useMailHandler.OnSuccessEvent += (UseMaiCallBackMessage msg) => { OnMailUseSuccess?.Invoke(msg); };
+			useMailHandler.OnErrorEvent += (int code, string message) => { OnMailUseFail?.Invoke(code, message); };
 		}
 
 		
