@@ -84,9 +84,9 @@ namespace Script.Module.Loading
             LoadProgressEvent = null;
         }
 
-        private static string GetLocalPath(string relativePath)
+        private string GetLocalPath(string relativePath)
         {
-            string root = GameConfigData.GetDataRootPath();
+            string root = _localRoot;
             string path = Path.Combine(root, relativePath);
             string rootFull = Path.GetFullPath(string.IsNullOrEmpty(root) ? "." : root);
             string fullPath = Path.GetFullPath(string.IsNullOrEmpty(path) ? "." : path);
